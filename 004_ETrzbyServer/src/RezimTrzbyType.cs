@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace ETrzbyServer
+{
+	[DataContract(Namespace = "http://cz.valvivex.com/eTrzby/contract")]
+	public enum RezimTrzbyType
+	{
+		[EnumMember]
+		Bezny,
+		[EnumMember]
+		Zjednoduseny,
+	}
+}

@@ -1,0 +1,7 @@
+namespace Gnu.Getopt
+{
+	public enum Argument
+	{
+		No,Required,Optional
+	};
+}

@@ -1,0 +1,9 @@
+namespace raldezo.Warmup2
+{
+    public class WarmupResult
+    {
+        public WarmupResult()
+        {
+        }
+    }
+}

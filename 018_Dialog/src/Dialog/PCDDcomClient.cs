@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+
+namespace Dialog
+{
+    public class PCDDcomClient : IPCDClientConfig
+    {
+
+        private const int maxSecondsForResolve = 1; //aby to opravdu nebylo strasne pomale
+
+        private DateTime maxResolveTime;
+        IAsyncResult directoryExistsAsyncResult;
+
+        private string productCode;
+
+        public PCDDcomClient(string productCode)
+        {
+            this.productCode = productCode;
+
+
+            string directory = generateDirectory_(productCode);
+
+            if (directory != null)
+            {
+                directory += ".";//tecka musi byt na konci
+                directoryExistsInvoker directoryExistsDelegate = new directoryExistsInvoker(System.IO.Directory.Exists);
+                directoryExistsAsyncResult = directoryExistsDelegate.BeginInvoke(directory, null, directory); ;
+                //takze zkontrolu adresar ...
+                maxResolveTime = DateTime.Now.AddSeconds(maxSecondsForResolve); //do kdy ma byt vyresen                    
+            }
+        }
+
+
+        private static string generateDirectory_(string productCode)
+        {
+            string productShareName = PCDhelper.GetShareNameX(productCode);
+            string dcomServerHost = PCDhelper.GetDcomServerHost_();
+
+            string directory = null;
+
+            if (dcomServerHost != null)
+            {
+                directory = string.Format(@"\\{0}\{1}\", dcomServerHost, productShareName);
+            }
+
+            return directory;
+
+        }
+
+
+        #region IPCDClientConfig Members
+
+        public string ProductCode
+        {
+            get { return productCode; }
+        }
+
+
+        private delegate bool directoryExistsInvoker(string path);
+
+        public bool IsCentralUpgrade
+        {
+            get
+            {
+                return CentralUpgradeDir != null;
+            }
+
+        }
+
+        public string CentralUpgradeDir
+        {
+            get
+            {
+
+                string localCentralUpgradeDir = null;
+
+
+
+                if (directoryExistsAsyncResult != null)
+                {
+
+                    TimeSpan maxWaitTime = maxResolveTime.Subtract(DateTime.Now);
+
+                    if (maxWaitTime.CompareTo(TimeSpan.Zero) > 0)
+                    {
+                        directoryExistsAsyncResult.AsyncWaitHandle.WaitOne(maxWaitTime, false);
+                    }
+
+
+                    if (directoryExistsAsyncResult.IsCompleted)
+                    {
+
+                        directoryExistsInvoker directoryExistsDelegate = new directoryExistsInvoker(System.IO.Directory.Exists);
+                        try
+                        {
+                            if (directoryExistsDelegate.EndInvoke(directoryExistsAsyncResult))
+                            {
+                                localCentralUpgradeDir = directoryExistsAsyncResult.AsyncState as string;
+                            }
+                        }
+                        catch
+                        {
+                            localCentralUpgradeDir = null;
+                        }
+
+                    }
+
+                }
+
+
+
+
+
+                return localCentralUpgradeDir;
+            }
+        }
+
+
+
+        #endregion
+
+        #region IPCDConfig Members
+
+        public string Directory
+        {
+            get
+            {
+                string updateDir = PCDhelper.GetApplicationPath_(productCode);
+
+                return updateDir;
+
+            }
+
+        }
+
+
+
+
+        public ConfigType Type
+        {
+            get {  return ConfigType.PCDDcomClient;}
+
+        }
+        #endregion
+    }
+
+}

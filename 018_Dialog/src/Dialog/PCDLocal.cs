@@ -1,0 +1,43 @@
+using System;
+
+namespace Dialog
+{
+
+	/// <summary>
+	/// Summary description for PCDLocal.
+	/// </summary>
+	public class PCDLocal:IPCD
+	{
+
+        private string productCode;
+
+        public PCDLocal(string productCode)    
+        {
+            this.productCode=productCode;
+        }
+
+        public string ProductCode
+        {
+            get { return productCode; }
+        }
+
+        public ConfigType Type
+        {
+           
+            get {  return ConfigType.PCDLocal;}
+        }
+
+
+
+
+        public string Directory
+        {
+            get
+            { 
+                string updateDir=PCDhelper.GetApplicationPath_(ProductCode);
+                return updateDir;
+            }
+        }
+
+    }
+}

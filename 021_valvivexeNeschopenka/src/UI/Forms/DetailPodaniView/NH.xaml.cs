@@ -1,0 +1,24 @@
+using valvivex.eNeschopenka.Core.BusinessLayer;
+using valvivex.eNeschopenka.Core.DataClassLayer;
+using valvivex.lib.Base.IsddContext;
+using valvivex.lib.Base.IsddEnvelope;
+using valvivex.lib.Base.IsdsDataType;
+using System.Security.Cryptography.X509Certificates;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms.Integration;
+
+namespace valvivex.eNeschopenka.UI.Forms.DetailPodaniView
+{
+    /// <summary>
+    /// Interaction logic for NH.xaml
+    /// </summary>
+    public partial class NH : UserControl
+    {
+        public NH()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Data;
+using valvivex.eNeschopenka.UI.Forms.DetailPodaniView.XAMLConverts;
+
+namespace valvivex.eNeschopenka.UI.Forms.XAMLConverts
+{
+    [ValueConversion(typeof(string), typeof(string))]
+    [ComVisible(false)]
+    class XmlConvertAnoNe : XmlConvertBase, IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string tValueString = new XmlConvertString().Convert(value, targetType, parameter, culture).ToString();
+            bool tBoolResult = tValueString != "" && tValueString.Substring(0, 1) != "N";
+
+            WriteLog($"hodnota={tValueString}|parametr={parameter}|return={tBoolResult}");
+
+            return tBoolResult;
+
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return "";
+        }
+    }
+}

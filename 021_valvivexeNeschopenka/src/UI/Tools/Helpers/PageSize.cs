@@ -1,0 +1,55 @@
+using valvivex.eNeschopenka.logger;
+using valvivex.eNeschopenka.Services.CsszServiceClients;
+using valvivex.eNeschopenka.Services.Podani;
+using valvivex.eNeschopenka.SSZR.Mapping.ASEP2401;
+using System;
+using System.Linq;
+using System.Printing;
+using System.Windows;
+using System.Windows.Markup;
+
+namespace valvivex.eNeschopenka.UI.Tools.Helpers
+{
+    [System.Runtime.InteropServices.ComVisible(false)]
+    class PageSize
+  {
+    #region Publish
+    private double _width = 7937.007874015748;
+    private double _height = 11225.1968503937;
+    public Double Width => _width;
+    public Double Height => _height;
+    #endregion
+    #region CTOR
+    public PageSize() { }
+    public PageSize(double? width, double? height) : this()
+    {
+      _width = width ?? _width;
+      _height = height ?? _height;
+    }
+    #endregion
+  }
+  [System.Runtime.InteropServices.ComVisible(false)]
+  class PageSizeHelper
+  {
+    internal static PageSize PageSizeBySizeName(PrintQueue printQueue, PageMediaSizeName pageName)
+    {
+      PageSize page = new PageSize();
+      Logger.Method();
+      PageMediaSize pageSetup = null;
+      try
+      {
+        pageSetup = printQueue.GetPrintCapabilities()
+                              .PageMediaSizeCapability
+                              .Where(t => t.PageMediaSizeName == pageName).First();
+
+        if (pageSetup != null)
+          page = new PageSize(pageSetup.Width, pageSetup.Height);
+      }
+      catch (Exception ex)
+      {
+        Logger.Exception(ex, false);
+      }
+      return page;
+    }
+  }
+}

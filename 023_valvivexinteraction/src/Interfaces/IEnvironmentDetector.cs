@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace valvivex.interaction.Interfaces
+{
+	[ComVisible(false)]
+	interface IEnvironmentDetector
+	{
+		bool IsArmy();
+	}
+}

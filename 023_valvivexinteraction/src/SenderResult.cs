@@ -1,0 +1,13 @@
+using Newtonsoft.Json.Linq;
+using System.Runtime.InteropServices;
+
+namespace valvivex.interaction
+{
+    [ComVisible(false)]
+    public class SenderResult
+    {
+        public JObject json { get; set; }
+
+        public int? HttpStatus { get; set; } 
+    }
+}
