@@ -1,0 +1,179 @@
+// The example host: does the native host's part for the COM and plug-in parts.
+//   mono bin/Host.exe <assembly> <type> <method> [args] [-- <method> [args]]...
+// The assembly is loaded (a path, or a name looked up beside Host.exe), the type is created once
+// (as the host creates the COM class) and each method is called in turn on that instance.
+// Arguments: "@file" gives the file's text; "null" gives null; for a COM IStream parameter the
+// argument is a file read through a managed IStream, or "-" for an empty output stream; "stream:<file>"
+// or "stream:-" hands such a stream to an object parameter; an XmlElement parameter gets the file's
+// root element. Each return value, every out/ref value and every output stream is printed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices.ComTypes;
+using System.Text;
+using System.Xml;
+
+namespace Host
+{
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            if (args.Length < 3)
+            {
+                Console.Error.WriteLine("usage: Host <assembly> <type> <method> [args] [-- <method> [args]]...");
+                return 2;
+            }
+            var assembly = LoadAssembly(args[0]);
+            var type = assembly.GetType(args[1], true);
+            object target = type.IsAbstract && type.IsSealed ? null : Activator.CreateInstance(type);
+            var calls = Split(args.Skip(2).ToList());
+            int rc = 0;
+            foreach (var call in calls)
+            {
+                try
+                {
+                    Invoke(type, target, call[0], call.Skip(1).ToArray());
+                }
+                catch (Exception e)
+                {
+                    var inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                    Console.WriteLine(call[0] + " threw " + inner.GetType().FullName + ": " + inner.Message);
+                    rc = 1;
+                }
+            }
+            (target as IDisposable)?.Dispose();
+            return rc;
+        }
+
+        static Assembly LoadAssembly(string name)
+        {
+            if (File.Exists(name))
+                return Assembly.LoadFrom(Path.GetFullPath(name));
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var ext in new[] { ".dll", ".exe" })
+            {
+                string path = Path.Combine(dir, name + ext);
+                if (File.Exists(path))
+                    return Assembly.LoadFrom(path);
+            }
+            return Assembly.Load(name);
+        }
+
+        static List<string[]> Split(List<string> args)
+        {
+            var calls = new List<string[]>();
+            var current = new List<string>();
+            foreach (var a in args)
+            {
+                if (a == "--")
+                {
+                    if (current.Count > 0) calls.Add(current.ToArray());
+                    current = new List<string>();
+                }
+                else current.Add(a);
+            }
+            if (current.Count > 0) calls.Add(current.ToArray());
+            return calls;
+        }
+
+        static void Invoke(Type type, object target, string name, string[] args)
+        {
+            var flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+            var candidates = type.GetMethods(flags).Where(m => m.Name == name)
+                .Where(m => m.GetParameters().Length == args.Length
+                            || m.GetParameters().Count(p => !(p.IsOut && !p.IsIn)) == args.Length).ToList();
+            var prop = type.GetProperty(name, flags);
+            if (candidates.Count == 0 && prop != null)
+            {
+                if (args.Length == 0)
+                    Print(name, prop.GetValue(target));
+                else
+                    prop.SetValue(target, Convert(args[0], prop.PropertyType, new List<Output>()));
+                return;
+            }
+            if (candidates.Count == 0)
+                throw new MissingMethodException(type.FullName, name);
+            var method = candidates.OrderByDescending(m => m.GetParameters().Length == args.Length).First();
+            var parameters = method.GetParameters();
+            bool everyParameterGiven = parameters.Length == args.Length;
+            var values = new object[parameters.Length];
+            var outputs = new List<Output>();
+            int next = 0;
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                var p = parameters[i];
+                var ptype = p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType;
+                if (p.IsOut && !p.IsIn && !everyParameterGiven)
+                    values[i] = ptype.IsValueType ? Activator.CreateInstance(ptype) : null;
+                else
+                    values[i] = Convert(args[next++], ptype, outputs);
+            }
+            object result = method.Invoke(method.IsStatic ? null : target, values);
+            if (method.ReturnType != typeof(void))
+                Print(name, result);
+            for (int i = 0; i < parameters.Length; i++)
+                if (parameters[i].ParameterType.IsByRef)
+                    Print(parameters[i].Name, values[i]);
+            foreach (var o in outputs)
+                Console.WriteLine("stream " + o.Name + ":" + Environment.NewLine + Encoding.UTF8.GetString(o.Stream.ToArray()));
+        }
+
+        class Output
+        {
+            public string Name;
+            public MemoryStream Stream;
+        }
+
+        static object Convert(string arg, Type type, List<Output> outputs)
+        {
+            if (arg == "null")
+                return null;
+            if (arg.StartsWith("stream:") || typeof(IStream).IsAssignableFrom(type) && type.IsInterface)
+                return OpenStream(arg.StartsWith("stream:") ? arg.Substring(7) : arg, outputs);
+            if (typeof(XmlNode).IsAssignableFrom(type))
+            {
+                var doc = new XmlDocument();
+                doc.Load(arg.TrimStart('@'));
+                return typeof(XmlElement).IsAssignableFrom(type) ? (object)doc.DocumentElement : doc;
+            }
+            if (arg.StartsWith("@"))
+                arg = File.ReadAllText(arg.Substring(1));
+            if (type == typeof(string) || type == typeof(object))
+                return arg;
+            if (type.IsEnum)
+                return Enum.Parse(type, arg, true);
+            var underlying = Nullable.GetUnderlyingType(type) ?? type;
+            return System.Convert.ChangeType(arg, underlying, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        static IStream OpenStream(string file, List<Output> outputs)
+        {
+            if (file == "-" || file == "")
+            {
+                var output = new Output { Name = "#" + (outputs.Count + 1), Stream = new MemoryStream() };
+                outputs.Add(output);
+                return new ManagedIStream(output.Stream);
+            }
+            return new ManagedIStream(new MemoryStream(File.ReadAllBytes(file.TrimStart('@'))));
+        }
+
+        static void Print(string name, object value)
+        {
+            if (value is IStream s)
+            {
+                var ms = new MemoryStream();
+                ManagedIStream.CopyTo(s, ms);
+                value = Encoding.UTF8.GetString(ms.ToArray());
+            }
+            else if (value is XmlNode node)
+                value = node.OuterXml;
+            else if (value is Array array)
+                value = string.Join(", ", array.Cast<object>());
+            Console.WriteLine(name + " = " + (value ?? "null"));
+        }
+    }
+}
