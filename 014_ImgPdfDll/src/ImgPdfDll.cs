@@ -93,7 +93,7 @@ namespace ImgPdfDll
                             iTextSharp.text.pdf.PdfImportedPage page = writer.GetImportedPage(reader, i);
                             writer.AddPage(page);
                         }
-                        iTextSharp.text.pdf.PRAcroForm form = reader.AcroForm;
+                        iTextSharp.text.pdf.PrAcroForm form = reader.AcroForm;
                         if (form != null)
                         {
                             writer.CopyAcroForm(reader);
