@@ -124,7 +124,7 @@ namespace db3Updater {
 					Trace.WriteIf( bs.Enabled, DateTime.Now.ToString( "s" ) );
 					Trace.WriteLineIf( bs.Enabled, "zacatek behu db3updateru" );
 					Trace.Indent( );
-					Gnu.Getopt.Getopt g = new Gnu.Getopt.Getopt( "db3updater", args, "b:r:l:g:p:?" );
+					Gnu.Getopt.Getopt g = new Gnu.Getopt.Getopt( "db3updater", args, "b:r:l:gp:?" );
 					int c;
 					List<string> dbPaths = new List<string>( );
 					string letRevision = null;

@@ -55,9 +55,9 @@ namespace db3Updater {
 
             this.schemaName = Path.GetFileNameWithoutExtension(pgdb3name);
             this.databaseName = database;
-            this.connectionStringMasterDB = string.Format(@"Server=127.0.0.1;Port={2};Database={3};User ID={0};Password={1};Encoding=Unicode;CommandTimeout=180;", "valvivex", "DB_PASSWORD_PLACEHOLDER", port, MASTER_DB_NAME);
-            this.connectionstringSchemaUser = string.Format(@"Server=127.0.0.1;Port={2};Database={3};User ID={0};Password={1};Encoding=Unicode;CommandTimeout=180;", schemaName, schemaName, port, database);
-            this.connectionStringValvivexUser = string.Format(@"Server=127.0.0.1;Port={2};Database={3};User ID={0};Password={1};Encoding=Unicode;CommandTimeout=180;", "valvivex", "DB_PASSWORD_PLACEHOLDER", port, database);
+            this.connectionStringMasterDB = string.Format(@"Server=127.0.0.1;Port={2};Database={3};User ID={0};Password={1};Encoding=UTF8;CommandTimeout=180;", "valvivex", "DB_PASSWORD_PLACEHOLDER", port, MASTER_DB_NAME);
+            this.connectionstringSchemaUser = string.Format(@"Server=127.0.0.1;Port={2};Database={3};User ID={0};Password={1};Encoding=UTF8;CommandTimeout=180;", schemaName, schemaName, port, database);
+            this.connectionStringValvivexUser = string.Format(@"Server=127.0.0.1;Port={2};Database={3};User ID={0};Password={1};Encoding=UTF8;CommandTimeout=180;", "valvivex", "DB_PASSWORD_PLACEHOLDER", port, database);
         }
 
         /// <summary>
