@@ -65,7 +65,7 @@ namespace DORRILIN
         private string getDefaultSrvAddr(string productCode, out string productDirectory)
         {
             string defaultSrvAddr = "";
-            IPCD productIPCD = ProcuctConfigFactory.CreateConfig(productCode);
+            IPCD productIPCD = (IPCD)ProcuctConfigFactory.CreateConfig(productCode);
             productDirectory = productIPCD.Directory.TrimEnd('\\') + "\\";
             if (productIPCD is IPCDClientConfig && (productIPCD as IPCDClientConfig).IsCentralUpgrade)
             {

@@ -70,7 +70,7 @@ namespace Dialog
 
             string localCentralUpgradeDir;
 
-            using (CacheConnector cacheConn = new CacheConnector())
+            using (CacheConnector cacheConn = new CacheConnector(CacheConnector.CreateObject(CacheConnector.MConnectorType.Cache), true))
             {
 
                 

@@ -10,6 +10,8 @@ namespace Dialog
 
         private DateTime maxResolveTime;
         IAsyncResult directoryExistsAsyncResult;
+        directoryExistsInvoker directoryExistsDelegate; // EndInvoke na delegátu, který volal BeginInvoke
+        bool? directoryExists; // EndInvoke jen jednou, vlastnost se čte opakovaně
 
         private string productCode;
 
@@ -23,8 +25,8 @@ namespace Dialog
             if (directory != null)
             {
                 directory += ".";//tecka musi byt na konci
-                directoryExistsInvoker directoryExistsDelegate = new directoryExistsInvoker(System.IO.Directory.Exists);
-                directoryExistsAsyncResult = directoryExistsDelegate.BeginInvoke(directory, null, directory); ;
+                directoryExistsDelegate = new directoryExistsInvoker(System.IO.Directory.Exists);
+                directoryExistsAsyncResult = directoryExistsDelegate.BeginInvoke(directory, null, directory.TrimEnd('.')); ; // stav: adresář bez tečky
                 //takze zkontrolu adresar ...
                 maxResolveTime = DateTime.Now.AddSeconds(maxSecondsForResolve); //do kdy ma byt vyresen                    
             }
@@ -90,10 +92,9 @@ namespace Dialog
                     if (directoryExistsAsyncResult.IsCompleted)
                     {
 
-                        directoryExistsInvoker directoryExistsDelegate = new directoryExistsInvoker(System.IO.Directory.Exists);
                         try
                         {
-                            if (directoryExistsDelegate.EndInvoke(directoryExistsAsyncResult))
+                            if ((directoryExists ?? (directoryExists = directoryExistsDelegate.EndInvoke(directoryExistsAsyncResult))).Value)
                             {
                                 localCentralUpgradeDir = directoryExistsAsyncResult.AsyncState as string;
                             }

@@ -24,7 +24,7 @@ namespace Dialog
 			foreach (string productCode in knownProductCodes)
 			{
 				int p=Msi.MsiQueryProductState(productCode);
-				if (p==Msi.INSTALLSTATE_DEFAULT || p==Msi.INSTALLSTATE_LOCAL || p==Msi.INSTALLSTATE_ADVERTISED)
+				if (p==(int)Msi.INSTALLSTATE.INSTALLSTATE_DEFAULT || p==(int)Msi.INSTALLSTATE.INSTALLSTATE_LOCAL || p==(int)Msi.INSTALLSTATE.INSTALLSTATE_ADVERTISED)
 				{
 					ISolneNixConfig cfg=CreateConfig(productCode);
 					r.Add(productCode,cfg);

@@ -5,7 +5,7 @@
 // Arguments: "@file" gives the file's text; "null" gives null; for a COM IStream parameter the
 // argument is a file read through a managed IStream, or "-" for an empty output stream; "stream:<file>"
 // or "stream:-" hands such a stream to an object parameter; an XmlElement parameter gets the file's
-// root element. Each return value, every out/ref value and every output stream is printed.
+// root element; an array parameter takes its items separated by commas. Each return value, every out/ref value and every output stream is printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -144,6 +144,15 @@ namespace Host
                 arg = File.ReadAllText(arg.Substring(1));
             if (type == typeof(string) || type == typeof(object))
                 return arg;
+            if (type.IsArray)
+            {
+                // an array: its items separated by commas ("" gives an empty array)
+                var items = arg.Length == 0 ? new string[0] : arg.Split(',');
+                var array = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++)
+                    array.SetValue(Convert(items[i], type.GetElementType(), outputs), i);
+                return array;
+            }
             if (type.IsEnum)
                 return Enum.Parse(type, arg, true);
             var underlying = Nullable.GetUnderlyingType(type) ?? type;
