@@ -81,15 +81,17 @@ namespace DocPortal {
     [DllImport("dpconnect.dll", EntryPoint="dpstate_setParentObject", CharSet=CharSet.Ansi)]
     public static extern DP_RETURN_CODE dpstate_setParentObject(int stateId, string parentObjectName, string parentObjectId);
   }
-  [StructLayout(LayoutKind.Explicit)]
+  // Four function pointers one after another: sequential layout puts them at 0, 4, 8, 12 on 32 bits and at
+  // pointer-size steps on 64 bits, where fixed offsets of 4 do not load.
+  [StructLayout(LayoutKind.Sequential)]
   public class structHostApi {
-    [FieldOffset(0), MarshalAs(UnmanagedType.FunctionPtr)]
+    [MarshalAs(UnmanagedType.FunctionPtr)]
     public HostBeginHostAction dphost_beginHostAction;
-    [FieldOffset(4), MarshalAs(UnmanagedType.FunctionPtr)]
+    [MarshalAs(UnmanagedType.FunctionPtr)]
     public HostSetParentObject dphost_setParentObject;
-    [FieldOffset(8), MarshalAs(UnmanagedType.FunctionPtr)]
+    [MarshalAs(UnmanagedType.FunctionPtr)]
     public HostSetActionProperty dphost_setActionProperty;
-    [FieldOffset(12), MarshalAs(UnmanagedType.FunctionPtr)]
+    [MarshalAs(UnmanagedType.FunctionPtr)]
     public HostCommitObjectState dphost_commitObjectState;
   }
 }

@@ -140,7 +140,7 @@ namespace dialogfrmtools
 			{
 				// Npgsql exceptions are recognised by full type name because the type is not
 				// referenced at compile time.
-				if(e.GetType().FullName == "Npgsql.NpgsqlException")
+				if(IsNpgsqlException(e))
 				{
 					Trace.WriteLine(DateTime.Now.ToString("s") + " "+e.ToString());
 					throw new ApplicationErrNoException(e.Message,(short)Errors.NpgsqlException,e);
@@ -291,12 +291,12 @@ namespace dialogfrmtools
 			}
 			catch(System.Exception e)
 			{
-				if(e.GetType().FullName == "Npgsql.NpgsqlException")
+				if(IsNpgsqlException(e))
 				{
 					// PostgreSQL error 23505 is a unique violation, meaning the idWl row already
 					// exists; this exception is thrown from inside the catch, so it leaves the
 					// method unlogged and unwrapped.
-					if(e.Message.StartsWith("ERROR: 23505"))
+					if(e.Message.StartsWith("ERROR: 23505") || e.Message.StartsWith("23505:"))
 					{
 						throw new InvalidOperationException(
 							string.Format(
@@ -360,7 +360,7 @@ namespace dialogfrmtools
 			}
 			catch(Exception e)
 			{
-				if(e.GetType().FullName == "Npgsql.NpgsqlException")
+				if(IsNpgsqlException(e))
 				{
 					Trace.WriteLine(DateTime.Now.ToString("s") + " "+e.ToString());
 					throw new ApplicationErrNoException(e.Message,(short)Errors.NpgsqlException,e);
@@ -537,7 +537,7 @@ namespace dialogfrmtools
 			}
 			catch(Exception e)
 			{
-				if(e.GetType().FullName == "Npgsql.NpgsqlException")
+				if(IsNpgsqlException(e))
 				{
 					Trace.WriteLine(DateTime.Now.ToString("s") + " "+e.ToString());
 					throw new ApplicationErrNoException(e.Message,(short)Errors.NpgsqlException,e);
@@ -555,6 +555,20 @@ namespace dialogfrmtools
 		static string NORM(string constatnt)
 		{
 			return constatnt.Replace("'", "''");
+		}
+
+		/// <summary>
+		/// NpgsqlException or a subclass of it: later Npgsql versions raise server errors as
+		/// PostgresException, whose message starts with the SQLSTATE ("23505: ...").
+		/// </summary>
+		static bool IsNpgsqlException(Exception e)
+		{
+			for(Type t = e.GetType(); t != null; t = t.BaseType)
+			{
+				if(t.FullName == "Npgsql.NpgsqlException")
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>

@@ -1,0 +1,10 @@
+namespace valvivex.lib
+{
+    /// <summary>
+    /// Finds installed products of the program.
+    /// </summary>
+    public interface IValvivexUpdateConnector
+    {
+        string GetProductCodeByProductName(string productName);
+    }
+}

@@ -1,0 +1,9 @@
+namespace valvivex.lib.VelsaTo
+{
+    /// <summary>
+    /// Marks the COM face of the assist connector.
+    /// </summary>
+    public interface IDpConnector
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Threading;
+
+namespace valvivex.lib.cgmserver
+{
+    /// <summary>
+    /// Cancels a running request.
+    /// </summary>
+    public interface ICgmserverInvokerExtendedCore5
+    {
+        CancellationTokenSource CancellationTokenSource { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace valvivex.lib.cgmserver
+{
+    /// <summary>
+    /// Marks the server core service that the host hands to the modules.
+    /// </summary>
+    public interface IServerCoreService
+    {
+    }
+}
