@@ -243,7 +243,7 @@ namespace ETrzbyServer {
                 IsClosed = taskResult != null && taskResult.IsClosed,
                 IsSuspended = taskResult != null && taskResult.IsSuspended
             };
-            if (retVal.ResultType == ProcessingResultEnumType.PortalSuccessReceived) {
+            if (retVal.ResultType == ProcessingResultEnumType.PokReceived || retVal.ResultType == ProcessingResultEnumType.PortalSuccessReceived) {
                 retVal.SuccessResponse = new PortalSuccessResponseType {
                     dat_prij = taskResult.Zprava.RESP_dat_prij.Value,
                     test = taskResult.Zprava.RESP_test.GetValueOrDefault(),
@@ -786,7 +786,7 @@ namespace ETrzbyServer {
             record.Suspended = false;
             persistor.SaveTrzbaRecord(tenant, record);
 
-            TaskProcessor2.QueueTrzbaTask(tenant, record, queueCloseTask: false, persistor: persistor);
+            TaskProcessor2.QueueTrzbaTask(tenant, record, firstAttempt: false, persistor: persistor);
         }
 
         [ETrzbyWebExceptionHandlingBehavior]

@@ -237,17 +237,26 @@ namespace ETrzbyServerService
 			}
 
 			// Level #2 - check credentials using our own service authentication manager
-			if (!(serviceHost.Authentication.ServiceAuthenticationManager is ETrzbyWebServiceAuthenticationManager))
-			{
-				serviceHost.Authentication.ServiceAuthenticationManager
-					= new ETrzbyWebServiceAuthenticationManager();
-			}
+			// (Mono's WCF has no ServiceAuthenticationManager: there a service behavior does the same work)
+			if (Type.GetType("Mono.Runtime") != null)
+				serviceHost.Description.Behaviors.Add(new ETrzbyWebServiceAuthenticationBehavior());
+			else
+				SetETrzbyWebServiceAuthenticationManager(serviceHost);
 
 			// Level #3 - leave permission check based on 
 			// the result of the ServiceAuthenticationManager validation.
 			serviceHost.Authorization.PrincipalPermissionMode = PrincipalPermissionMode.Custom;
 			
             return serviceHost;
+        }
+
+        private static void SetETrzbyWebServiceAuthenticationManager(ServiceHost serviceHost)
+        {
+			if (!(serviceHost.Authentication.ServiceAuthenticationManager is ETrzbyWebServiceAuthenticationManager))
+			{
+				serviceHost.Authentication.ServiceAuthenticationManager
+					= new ETrzbyWebServiceAuthenticationManager();
+			}
         }
 
         /// <summary>

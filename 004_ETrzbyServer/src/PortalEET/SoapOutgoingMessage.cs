@@ -845,6 +845,10 @@ namespace ETrzbyServer.PortalEET
 			var rsaPrivateKey = certificate.GetRSAPrivateKey();
 			if (rsaPrivateKey != null)
 			{
+				// Mono signs SHA-256 with any RSA key and can't reopen its key containers by name: the key is used as is
+				if (Type.GetType("Mono.Runtime") != null)
+					return rsaPrivateKey;
+
 				// Only CSP-backed RSA keys are rewrapped; any other RSA implementation is returned
 				// as it is.
 				using (var rsaPrivateKeyCsp = rsaPrivateKey as RSACryptoServiceProvider)

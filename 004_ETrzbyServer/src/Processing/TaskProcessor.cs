@@ -10,7 +10,7 @@ namespace ETrzbyServer.Processing
     /// <summary>
     /// It enables to queue and send a requests to the EET server
     /// </summary>
-    public static class TaskProcessor
+    public static class TaskProcessor2
     {
         static readonly TimeSpan REPEATED_SEND_INTERVAL = new TimeSpan(hours: 0, minutes: 5, seconds: 0);
         static readonly TimeSpan CACHED_OBJECT_EXPIRATION = new TimeSpan(hours: 0, minutes: 1, seconds: 0);

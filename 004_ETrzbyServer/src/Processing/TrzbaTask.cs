@@ -189,9 +189,9 @@ namespace ETrzbyServer.Processing
                     // Select a proper EET portal URL
                     String portalUrl;
                     if (Trzba.UseTestPortal)
-                        portalUrl = "https://pg.trzbyeet.gov.cz/eet/services/EETServiceSOAP/v4";
+                        portalUrl = String.IsNullOrWhiteSpace(Configuration.Defaults.Instance.TestPortalUrl) ? "https://pg.trzbyeet.gov.cz/eet/services/EETServiceSOAP/v4" : Configuration.Defaults.Instance.TestPortalUrl;
                     else
-                        portalUrl = "https://trzbyeet.gov.cz/eet/services/EETServiceSOAP/v4";
+                        portalUrl = String.IsNullOrWhiteSpace(Configuration.Defaults.Instance.PortalUrl) ? "https://trzbyeet.gov.cz/eet/services/EETServiceSOAP/v4" : Configuration.Defaults.Instance.PortalUrl;
 
                     // Prepare a SOAP request, the signature is created below
                     var soapRequest = new Trzba2SoapRequest(portalUrl);
@@ -379,7 +379,7 @@ namespace ETrzbyServer.Processing
         /// <param name="dat_odesl">The date and time of sending the message.</param>
         /// <param name="prvni_zaslani">Indicates whether this is the first attempt to send the message.</param>
         /// <returns>The created <see cref="TrzbaType"/> structure.</returns>
-        static TrzbaType CreateTrzbaType(DbTrzbaRecord dbTrzba, Guid uuid_zpravy, DateTime dat_odesl, Boolean prvni_zaslani)
+        static PortalEET.SoapReference2.TrzbaType CreateTrzbaType(DbTrzbaRecord dbTrzba, Guid uuid_zpravy, DateTime dat_odesl, Boolean prvni_zaslani)
         {
             var HlavickaType = new TrzbaHlavickaType()
             {
@@ -407,7 +407,7 @@ namespace ETrzbyServer.Processing
                 cerp_zuctSpecified = (dbTrzba.cerp_zuct != null)
             };
 
-            var TrzbaType = new TrzbaType()
+            var TrzbaType = new PortalEET.SoapReference2.TrzbaType()
             {
                 Hlavicka = HlavickaType,
                 Data = DataType,

@@ -102,6 +102,15 @@ namespace ETrzbyServer.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ETrzbyServer.
+        /// </summary>
+        internal static string ETrzbyServer_MSSQLAuthProvider {
+            get {
+                return ResourceManager.GetString("ETrzbyServer_MSSQLAuthProvider", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Byl porušen limit kapacity databáze..
         /// </summary>
         internal static string DB_CONCURRENCY_EX {

@@ -1,0 +1,30 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.ServiceModel;
+using Xunit;
+
+namespace ETrzbyServer.Tests
+{
+    [Collection("server")]
+    public class CertificateTests
+    {
+        readonly ServerFixture server;
+        public CertificateTests(ServerFixture server) { this.server = server; }
+
+        [Fact]
+        public void ImportCertificate_PutsItInTheStoreAndTheList()
+        {
+            var pfx = TestCertificates.CreatePkcs12("CZ1212121218", "import-pwd");
+            var thumbprint = new X509Certificate2(pfx, "import-pwd").Thumbprint;
+
+            var report = server.Call("admin", c => c.ImportCertificate(ServerFixture.Context(), pfx, TestCertificates.ObfuscatePassword("import-pwd")));
+            Assert.Equal("My", report.StoreName);
+
+            var listed = server.Call("admin", c => c.LoadServerCertificates(ServerFixture.Context(), new CertificateFilterType { Thumbprint = thumbprint }));
+            var descriptor = Assert.Single(listed);
+            Assert.True(descriptor.HasPrivateKey);
+            Assert.Contains("CN=CZ1212121218", descriptor.Subject);
+        }
+    }
+}
