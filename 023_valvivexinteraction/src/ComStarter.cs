@@ -5,20 +5,14 @@ using System.Xml;
 using valvivex.lib.General;
 using valvivex.lib.Common;
 using valvivex.interaction.Tools;
+using valvivex.HttpServiceHelpers;
 using Newtonsoft.Json;
 using System.Security;
 using Newtonsoft.Json.Linq;
-using valvivex.interaction.Interactions;
-using valvivex.interaction.Two;
-using valvivex.interaction.Json.Request;
-using valvivex.interaction.Json.Response;
 using valvivex.interaction.logger;
-using valvivex.interaction.Dto;
-using valvivex.interaction.ExceptionServices;
 using valvivex.lib.Token;
 using System.Windows.Forms;
 using System.Threading.Tasks;
-using valvivex.interaction.Services;
 
 namespace valvivex.interaction
 {

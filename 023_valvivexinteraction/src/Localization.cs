@@ -17,7 +17,7 @@ namespace valvivex.interaction
         }
 
         private SupportLocalize _supportLocalize { get; set; }
-        private CultureInfo currentCultureInfo { get; set; } = new CultureInfo("cz-CS");
+        private CultureInfo currentCultureInfo { get; set; } = new CultureInfo("cs-CZ");
 
         public SupportLocalize supportLocalize
         {
@@ -34,7 +34,7 @@ namespace valvivex.interaction
                     currentCultureInfo = new CultureInfo("sk-SK");
 
                 if (value == SupportLocalize.CZ)
-                    currentCultureInfo = new CultureInfo("cz-CS");
+                    currentCultureInfo = new CultureInfo("cs-CZ");
             }
         }
 

@@ -3,6 +3,7 @@ using valvivex.interaction.Tools;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml.Linq;
@@ -16,7 +17,7 @@ namespace valvivex.interaction
         internal ConcurrentDictionary<string, PickupMessage> SemaphoreResults { get; private set; } = new ConcurrentDictionary<string, PickupMessage>(StringComparer.OrdinalIgnoreCase);
 
         private const double expiredTimeout = 3; // minuty
-        private System.Collections.Generic.Subject<string> _notificationSubject;
+        private System.Reactive.Subjects.Subject<string> _notificationSubject;
 
         /// <summary>
         /// Spuštění monitorování očekávání
@@ -26,7 +27,7 @@ namespace valvivex.interaction
         {
             Logger.MethodAndTrace(new LoggerParams("Thread.ID", Thread.CurrentThread.ManagedThreadId));
 
-            Observable.Interval(TimeSpan.FromSeconds(3)).Select(_ => GetSemaphoreResults()).Where(semaphore => !string.IsNullOrEmpty(semaphore)).Subscribe(_notificationSubject = new System.Collections.Generic.Subject<string>());
+            Observable.Interval(TimeSpan.FromSeconds(3)).Select(_ => GetSemaphoreResults()).Where(semaphore => !string.IsNullOrEmpty(semaphore)).Subscribe(_notificationSubject = new System.Reactive.Subjects.Subject<string>());
             return new ComObservableStringWrap(_notificationSubject);
         }
 

@@ -7,9 +7,10 @@ namespace valvivex.interaction
 {
     [System.Runtime.InteropServices.ComVisible(false)]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
-    internal class WebExceptionInfos: IDisposable
+    internal class WebExceptionInfo: IDisposable
     {
         public Exception inner { get;  private set; }
+        public Exception Inner => inner;
         public int ErrorCode { get; set; } = 600;
         public string LastErrorMessage { get; set; } = string.Empty;
         public string ErrorMessage { get => inner.Message; }
@@ -18,7 +19,7 @@ namespace valvivex.interaction
                 return inner.InnerException.ToString(); } 
         }
 
-        public WebExceptionInfos(Exception exc)
+        public WebExceptionInfo(Exception exc)
         {
             inner = exc;
             TryGetErrorCodeByHttp();

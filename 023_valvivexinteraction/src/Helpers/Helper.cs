@@ -2,10 +2,10 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 
-using logger = valvivex.interaction.logger.Logger;
 
 namespace valvivex.interaction.Helpers
 {
+    using logger = valvivex.interaction.logger.Logger;
     static class Helper
     {
         #region ThisIsArmy

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 using System.Xml;
+using Galnobex.Tools;
 
 namespace valvivex.interaction.Tools
 {

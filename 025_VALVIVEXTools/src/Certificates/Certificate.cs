@@ -8,8 +8,8 @@ namespace VALVIVEX.Tools.Certificates
     /// <summary>
     /// An X.509 certificate with its properties in displayable form (names, key usages, validity).
     /// Two certificates are equal when issuer and serial number match; a certificate also equals an
-    /// <see cref="ICertificateInfo"/>, an <see cref="X509Certificate"/> or any object with string properties
-    /// Issuer and SerialNumber that has the same issuer and serial number.
+    /// <see cref="ICertificateInfo"/> (valvivex.lib's certificate descriptions derive from it) or an
+    /// <see cref="X509Certificate"/> with the same issuer and serial number.
     /// </summary>
     public class Certificate : ICertificate2, ICertificateInfo
     {
@@ -69,28 +69,8 @@ namespace VALVIVEX.Tools.Certificates
                     return string.Equals(Issuer, cert.Issuer, StringComparison.CurrentCultureIgnoreCase)
                         && string.Equals(SerialNumber, cert.GetSerialNumberString(), StringComparison.CurrentCultureIgnoreCase);
                 default:
-                    // Other certificate descriptions (e.g. valvivex.lib.Certificates.ICertificateInfo,
-                    // which this library cannot reference) are matched by their Issuer and SerialNumber.
-                    string issuer = GetStringProperty(obj, nameof(Issuer));
-                    string serialNumber = GetStringProperty(obj, nameof(SerialNumber));
-                    return issuer != null && serialNumber != null
-                        && string.Equals(Issuer, issuer, StringComparison.CurrentCultureIgnoreCase)
-                        && string.Equals(SerialNumber, serialNumber, StringComparison.CurrentCultureIgnoreCase);
+                    return false;
             }
-        }
-
-        private static string GetStringProperty(object obj, string name)
-        {
-            var property = obj.GetType().GetProperty(name, typeof(string));
-            if (property != null && property.GetIndexParameters().Length == 0)
-                return (string)property.GetValue(obj, null);
-            foreach (var itf in obj.GetType().GetInterfaces())
-            {
-                property = itf.GetProperty(name, typeof(string));
-                if (property != null && property.GetIndexParameters().Length == 0)
-                    return (string)property.GetValue(obj, null);
-            }
-            return null;
         }
 
         public override int GetHashCode()

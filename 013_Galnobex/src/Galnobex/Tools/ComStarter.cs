@@ -1,4 +1,3 @@
-using Galnobex.Tools.Commons.SettigsConfig;
 using Galnobex.Tools.logger;
 using Galnobex.Tools.Services;
 using System;
@@ -39,7 +38,7 @@ namespace Galnobex.Tools
             {
                 using (ExceptionWriter exceptionWriter = new ExceptionWriter(ex))
                 {
-                    xmlOutputData = exceptionWriter.ToString();
+                    xmlOutputData = exceptionWriter.ToXmlAsString();
                     return exceptionWriter.ErrorCode;
                 }
             }

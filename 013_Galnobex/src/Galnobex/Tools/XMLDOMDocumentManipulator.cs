@@ -6,7 +6,7 @@ using System.Runtime.InteropServices.ComTypes;
 namespace Galnobex.Tools
 {
     [ComVisible(false)]
-    class XMLDOMDocumentManipulator
+    public class XMLDOMDocumentManipulator
     {
         #region const
         private const string IXMLDOMDocument_IID = "2933BF81-7B36-11D2-B20E-00C04F983E60";

@@ -56,7 +56,7 @@ namespace valvivex.Tools
             var success = true;
             // A bare file name has no directory part, so the directory check is skipped and the
             // file is written relative to the current working directory.
-            string path = Path.GetDirectoryName(fileName);
+            string path = System.IO.Path.GetDirectoryName(fileName);
             if (!string.IsNullOrWhiteSpace(path))
                 if (!Directory.Exists(path))
                 {
