@@ -156,7 +156,7 @@ namespace DocumentServer
 				Result.Description = this.Popiska.Text ?? "";
 				Result.DocumentDate = this.Datumovka.Value;
 				this.DialogResult = DialogResult.OK;
-				this._pdfdoc.Dispose();
+				this._pdfdoc?.Dispose();
 				this._pdfdoc = null;
 				this.Close();
 				return;

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
+using CommonDialog = WIA.CommonDialog;
 
 namespace DocumentServer
 {
@@ -417,7 +418,7 @@ namespace DocumentServer
                 if (pdf == null) pdf = new PdfSharp.Pdf.PdfDocument();
                 PdfSharp.Pdf.PdfPage page = pdf.Pages.Add();
                 PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
-                PdfSharp.Drawing.XImage ximage = PdfSharp.Drawing.XImage.FromGdiPlusImage(System.Drawing.Image.FromFile(f));
+                PdfSharp.Drawing.XImage ximage = PdfSharp.Drawing.XImage.FromFile(f);
                 // Draw the image
                 PdfSharp.Drawing.XUnit width = page.Width;
                 PdfSharp.Drawing.XUnit height = width / ximage.PixelWidth * ximage.PixelHeight;

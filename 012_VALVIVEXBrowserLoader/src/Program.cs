@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using valvivex.logger;
+using valvivex.interaction.logger;
 
 namespace VALVIVEXBrowserLoader {
     static class Program {

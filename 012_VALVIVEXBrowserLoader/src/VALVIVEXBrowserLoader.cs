@@ -3,7 +3,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using valvivex.logger;
+using valvivex.interaction.logger;
 using VALVIVEXBrowser;
 
 namespace VALVIVEXBrowserLoader {

@@ -1,7 +1,8 @@
 // The example host: does the native host's part for the COM and plug-in parts.
 //   mono bin/Host.exe <assembly> <type> <method> [args] [-- <method> [args]]...
 // The assembly is loaded (a path, or a name looked up beside Host.exe), the type is created once
-// (as the host creates the COM class) and each method is called in turn on that instance.
+// (as the host creates the COM class) and each method is called in turn on that instance; a control that
+// is no form is shown in a window, kept open HOST_KEEP_OPEN seconds after the calls ("wait": until closed).
 // Arguments: "@file" gives the file's text; "null" gives null; for a COM IStream parameter the
 // argument is a file read through a managed IStream, or "-" for an empty output stream; "stream:<file>"
 // or "stream:-" hands such a stream to an object parameter; an XmlElement parameter gets the file's
@@ -13,6 +14,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 
 namespace Host
@@ -30,6 +33,7 @@ namespace Host
             var assembly = LoadAssembly(args[0]);
             var type = assembly.GetType(args[1], true);
             object target = type.IsAbstract && type.IsSealed ? null : Activator.CreateInstance(type);
+            var window = ShowControl(target as Control);
             var calls = Split(args.Skip(2).ToList());
             int rc = 0;
             foreach (var call in calls)
@@ -44,9 +48,38 @@ namespace Host
                     Console.WriteLine(call[0] + " threw " + inner.GetType().FullName + ": " + inner.Message);
                     rc = 1;
                 }
+                Application.DoEvents();
             }
+            KeepOpen(window);
             (target as IDisposable)?.Dispose();
             return rc;
+        }
+
+        // A control that is no form is embedded in a window, as the native host embeds it.
+        static Form ShowControl(Control control)
+        {
+            if (control == null || control is Form)
+                return null;
+            var window = new Form { Text = control.GetType().FullName, Width = 1000, Height = 750 };
+            control.Dock = DockStyle.Fill;
+            window.Controls.Add(control);
+            window.Show();
+            Application.DoEvents();
+            return window;
+        }
+
+        // HOST_KEEP_OPEN=<seconds> keeps the window open after the calls (0: closes at once; "wait": until it is closed).
+        static void KeepOpen(Form window)
+        {
+            string keep = Environment.GetEnvironmentVariable("HOST_KEEP_OPEN");
+            if (window == null || string.IsNullOrEmpty(keep))
+                return;
+            var until = keep == "wait" ? DateTime.MaxValue : DateTime.Now.AddSeconds(double.Parse(keep));
+            while (window.Visible && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
         }
 
         static Assembly LoadAssembly(string name)
