@@ -6,11 +6,8 @@
  * byte array into it by late-bound invocation. Callers should run the check before loading,
  * because "load" is resolved by name only when it is invoked.
  */
-using Dialog.Mfc;
-using dvbase;
-using dvcore;
-using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.WinForms;
+// (usings of Dialog.Mfc, dvbase, dvcore and Microsoft.Web.WebView2.Core/.WinForms stood here: nothing of them is used
+// in this file; the host's MFC assemblies are not in the repository, and WebView2 is reached through BrowserControl)
 using Microsoft.Win32;
 using System;
 using System.Reflection;

@@ -25,7 +25,7 @@ namespace Dialog.Advert2 {
 		private void InitializeComponent () {
 			ComponentResourceManager resources=new ComponentResourceManager(typeof(DocumentViewer));
 			webBrowser1=Activator.CreateInstance(Assembly.LoadWithPartialName("WebView, PublicKeyToken=78e00a37dbb6a03f").GetType("Dialog.Webview.WebviewControl")) as Control;
-			this.btEsc=new Button();
+			this.btEsc=new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			//
 			// webBrowser1
@@ -73,6 +73,6 @@ namespace Dialog.Advert2 {
 
 		private IContainer components;
 		private Control webBrowser1;
-		private Button btEsc;
+		private System.Windows.Forms.Button btEsc;
 	}
 }

@@ -1,6 +1,5 @@
 using valvivex.eNeschopenka.logger;
 using valvivex.eNeschopenka.Services.SoapServiceClients;
-using valvivex.eNeschopenka.Telemetry;
 using valvivex.eNeschopenka.Tools.Helpers;
 using valvivex.eNeschopenka.UI.Tools.Xml;
 using System;

@@ -27,6 +27,8 @@ namespace valvivex.eNeschopenka {
 
     bool IInterubleResult.IsSuccessful { get { return true; } }
     bool IInterubleResult.NeedFillFailMessage { get { return false; } }
+    bool IResult.IsSuccessful { get { return true; } }
+    bool IResult.NeedFillFailMessage { get { return false; } }
 
     /// <summary>
     /// Konstruktor

@@ -5,7 +5,6 @@ using valvivex.eNeschopenka.xmlSender;
 using System;
 using System.Threading;
 using System.Runtime.InteropServices;
-using valvivex.eNeschopenka.UI.Tools.Config;
 using System.Xml;
 using valvivex.eNeschopenka.UI.Tools.Xml;
 using valvivex.eNeschopenka.logger;

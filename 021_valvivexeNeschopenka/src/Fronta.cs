@@ -173,7 +173,7 @@ namespace valvivex.eNeschopenka {
                     if (podani.xmlAis != null && podani.stavPodani.Equals(stav)) {
                         if (allowSend) {
 
-                            ISoapConsumerContract consumer = ConsumerManager.AllocationSoapByShortName(protokol.TypPodani.ToUpper(), allocInvalid: false);
+                            ISoapConsumerContract consumer = ConsumerManager.AllocationSoapByShortName(protokol.TypPodani.ToUpper());
                             if (consumer != null) {
                                 Logger.Info("Send podani", new LoggerParams(@"idprotokol", protokol.IdProtokol.ToString()), new LoggerParams(@"xmlAis", podani.xmlAis?.DocumentElement?.OuterXml.ToString()));
                                 using (CsszXmlReader request = new CsszXmlReader(podani.xmlAis.DocumentElement.OuterXml, consumer.ID)) {

@@ -3,7 +3,6 @@ using valvivex.eNeschopenka.UI.Forms;
 using System;
 using System.Diagnostics;
 using System.Xml;
-using Telemetry;
 using valvivex.eNeschopenka.UI.Tools.Helpers;
 using valvivex.eNeschopenka.logger;
 using System.Runtime.InteropServices;

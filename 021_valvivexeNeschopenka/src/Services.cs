@@ -293,7 +293,7 @@ namespace valvivex.eNeschopenka.Tools.Xml
 
 		void SetDocType(string name, [Optional] string pubid, [Optional] string sysid, [Optional] string subset);
 		void SaveToFile(string filePath, int codePage = 65001);
-		void SaveToComStream(valvivex.eNeschopenka.Tools.ComTypes.IStream stream, int codePage = 65001);
+		void SaveToComStream(VALVIVEX.Tools.ComTypes.IStream stream, int codePage = 65001);
 		void SaveToStream(Stream stream, [Optional] Encoding encoding);
 		void SaveToTextWriter(TextWriter writer);
 		[ComVisible(false)]
@@ -302,7 +302,7 @@ namespace valvivex.eNeschopenka.Tools.Xml
 		void LoadFromFile(string filePath, int codePage = 65001);
 		[ComVisible(false)]
 		void LoadFromFile(string filePath, [Optional] Encoding encoding);
-		void LoadFromComStream(valvivex.eNeschopenka.Tools.ComTypes.IStream stream, int codePage = 65001);
+		void LoadFromComStream(VALVIVEX.Tools.ComTypes.IStream stream, int codePage = 65001);
 		void LoadFromStream(Stream stream, [Optional] Encoding encoding);
 		void LoadFromTextReader(TextReader reader);
 		[ComVisible(false)]

@@ -1,5 +1,4 @@
 using valvivex.eNeschopenka.Dtos;
-using valvivex.eNeschopenka.eP;
 using valvivex.eNeschopenka.Helpers;
 using valvivex.eNeschopenka.logger;
 using System;

@@ -1,9 +1,7 @@
-using valvivex.eNeschopenka.UI.Tools.Config;
 
 using valvivex.eNeschopenka.UI.Forms;
 
 using System.Xml;
-using Telemetry;
 using valvivex.eNeschopenka.UI.Tools.Helpers;
 using valvivex.eNeschopenka.logger;
 using System.Runtime.InteropServices;

@@ -152,14 +152,14 @@ namespace valvivex.eNeschopenka
                     catch
                     {
                         Logger.Result(new LoggerParams("return", "Nelze načíst privátní klíč z podpisu. Podání nebude elektronicky podepsáno."));
-                        UI.Forms.InformationMessageBox.Show(null, "Nelze načíst privátní klíč z podpisu.\nPodání nebude elektronicky podepsáno.", "Upozornění", MessageBoxIcon.None);
+                        UI.Forms.InformationMessageBox.Show(null, "Nelze načíst privátní klíč z podpisu.\nPodání nebude elektronicky podepsáno.", "Upozornění");
                         return;
                     }
                 }
                 if (k == null)
                 {
                     Logger.Result(new LoggerParams("return", "Nelze inicializovat systémový kryptografický algoritmus. Podání nebude elektronicky podepsáno."));
-                    UI.Forms.InformationMessageBox.Show(null, "Nelze inicializovat systémový kryptografický algoritmus.\nPodání nebude elektronicky podepsáno.", "Upozornění", MessageBoxIcon.None);
+                    UI.Forms.InformationMessageBox.Show(null, "Nelze inicializovat systémový kryptografický algoritmus.\nPodání nebude elektronicky podepsáno.", "Upozornění");
                     return;
                 }
             }

@@ -1,4 +1,3 @@
-using valvivex.eNeschopenka.UI.Tools.Config;
 using System;
 using System.Net;
 using System.Runtime.InteropServices;

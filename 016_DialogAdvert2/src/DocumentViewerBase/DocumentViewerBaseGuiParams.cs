@@ -1,5 +1,5 @@
 using VALVIVEX.Tools.UI.Common;
-using VALVIVEX.Tools.UI.PDFViewer;
+// (a using of VALVIVEX.Tools.UI.PDFViewer stood here: nothing of that namespace is used, and no assembly holds it)
 using VALVIVEX.Tools.UI.CriticalError;
 using VALVIVEX.Tools;
 

@@ -4,9 +4,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Threading;
 
-using valvivex.ext_csszlib;
-using valvivex.ext_csszlib.pojistenec;
-using valvivex.eNeschopenka.BIS;
 using valvivex.eNeschopenka.logger;
 
 namespace valvivex.eNeschopenka.DPN {

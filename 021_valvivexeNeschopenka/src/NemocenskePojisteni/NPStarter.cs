@@ -64,7 +64,7 @@ namespace valvivex.eNeschopenka.NemocenskePojisteni
       {
         if (new int[] { -3, 3 }.Contains(userXml.ServerID) && ComStarter.Core.CurrentWarVersion < c_minVersionForNP)
         {
-          CsszException exc = new CsszException(new Exception(c_ExceptionMessage, new Exception(string.Format(c_ExceptionInner, c_minVersionForNP, ComStarter.Core.CurrentWarVersion))));
+          CsszException exc = new CsszException(new Exception(c_ExceptionMessage, new Exception(string.Format(c_ExceptionInner, c_minVersionForNP, ComStarter.Core.CurrentWarVersion))), CsszErrors.VALVIVEXServerOldVersion);
           using (ExceptionWriter writer = new ExceptionWriter(exc))
           {
             xmlOutput = writer.ToXml().OuterXml;

@@ -1,4 +1,3 @@
-using valvivex.object2010;
 using System;
 using System.Threading;
 

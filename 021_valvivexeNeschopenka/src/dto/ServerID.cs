@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using valvivex.eNeschopenka.logger;
 using valvivex.eNeschopenka.Senders.Servers;
-using ComStarter;
+using static valvivex.eNeschopenka.ComStarter;
 
 namespace valvivex.eNeschopenka.dto
 {
@@ -76,7 +76,7 @@ namespace valvivex.eNeschopenka.dto
             {
                 Type typeOfCsszServerClient = typeof(ICsszServerClient);
 
-                foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(type => type.GetInterfaces().Contains(typeOfCsszServerClient)))
+                foreach (var type in Assembly.GetExecutingAssembly().GetLoadableTypes().Where(type => type.GetInterfaces().Contains(typeOfCsszServerClient)))
                 {
                     var csszServerClient = (ICsszServerClient)Activator.CreateInstance(
                         Assembly.GetAssembly(type).GetName().FullName,

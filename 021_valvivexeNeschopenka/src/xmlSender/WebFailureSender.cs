@@ -16,6 +16,9 @@ namespace valvivex.eNeschopenka.xmlSender
     {
         #region Properties
 
+        /// <summary>Stav WebException, kterou požadavek skončil</summary>
+        public new WebExceptionStatus State => (Exception as WebException)?.Status ?? WebExceptionStatus.UnknownError;
+
         protected string ContentType
         {
             get;

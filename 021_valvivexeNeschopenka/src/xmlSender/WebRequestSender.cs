@@ -216,7 +216,7 @@ namespace valvivex.eNeschopenka.xmlSender
                     case WebExceptionStatus.SecureChannelFailure:
                         state = State.SecureChannelFailure;
                         exception = new CsszException(e, CsszErrors.SecureChannelFailure,
-                            CsszException.CodeToDescription(CsszErrors.SecureChannelFailure, secure: false, e: e));
+                            CsszException.CodeToDescription(CsszErrors.SecureChannelFailure, false, e));
                         break;
 
                     case WebExceptionStatus.NameResolutionFailure:
@@ -303,7 +303,8 @@ namespace valvivex.eNeschopenka.xmlSender
                         $"(Issuer: {serverSettings.SslClientCertificate.Issuer}, SN: {serverSettings.SslClientCertificate.SerialNumber}" :
                         "hash:  " + serverSettings.SslClientCertificate.HashString;
 
-                    throw new CsszException(new InstanceNotFoundException(), CsszErrors.AppSSLCertificateNotFound, "SSL certifikát (" + certInfo + ") nebyl nalezen.");
+                    // Mono's System.Core has no System.Management.Instrumentation.InstanceNotFoundException.
+                    throw new CsszException(new System.Collections.Generic.KeyNotFoundException(), CsszErrors.AppSSLCertificateNotFound, "SSL certifikát (" + certInfo + ") nebyl nalezen.");
                 }
             }
             return cert;

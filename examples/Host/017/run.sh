@@ -21,7 +21,37 @@ sleep 3
 pfx=${LOOPBACK_HTTPS_PFX:-${TMPDIR:-/tmp}/loopback-https/server.pfx}
 cert=$(openssl pkcs12 -in "$pfx" -passin pass:"${LOOPBACK_HTTPS_PASSWORD:-loopback}" -nokeys -clcerts 2>/dev/null | openssl x509 -outform der | base64 -w0)
 sed -e "s#@CERT@#$cert#" -e "s#@TRACE@#$trace#" "$dir/Host.exe.config.in" > "$host/Host.exe.config"
-H() { xvfb-run -a mono "$host/Host.exe" raldezo raldezo.ComClient "$@"; }
+H() { xvfb-run -a mono "$host/Host.exe" raldezo raldezo.ComClient "$@" || true; }
 
-echo "== session: Init2Xml (the background pipeline), then the AIS information once it has run"
-H Init2Xml $dir/init.xml -- WaitServicesStatus 0 5000 -- AisGetInfoByUrlXml -- AisDbId -- GetCgmserverUrl 0 -- GetAisUrl 0
+S="Init2Xml $dir/init.xml"
+echo "== session: Init2Xml (the background pipeline runs: lookup, AisGetInfoByUrl, AisSubscribe, AisInitModule per module, ping),"
+echo "   then the AIS and server information"
+H $S -- WaitServicesStatus 0 5000 -- AisGetInfoByUrlXml -- AisDbId -- GetCgmserverUrl 0 null null \
+  -- GetCgmserverUrl 0 {3850A53F-8A0E-45E1-9F11-D801237D3694} 2.0 -- IsServerModuleAvailable {3850A53F-8A0E-45E1-9F11-D801237D3694} 3.0 \
+  -- GetAisUrl 0 -- GetCgmserverDir 0 -- ValvivexServerUrl -- GetAisList 0 -- Dispose
+echo "== the same through Init/InitAis, Login, ChangeAis and the explicit SOAP calls (AisSubscribe, AisInitModule) into host streams"
+H Init 127.0.0.1 18470 -- InitAis PCDENT file://ordinace-praha/PCDENT -- Login user7 -- AisSubscribe PCDENT file://ordinace-praha/PCDENT null - \
+  -- AisGetInfoByUrl PCDENT file://ordinace-praha/PCDENT - null -- ChangeAis PCDENT file://ordinace-praha/PCDENT2 0 -- AisDbId -- Dispose
+echo "== module hosting: the modules load by name from bin/, get their InitializeDoc and the services"
+H $S -- CreateModule interaction 0 -- CreateModule eneschopenka 0 -- CreateModule etrzby 0 -- CreateNetModule interaction \
+  -- UpdateAndCreateModule interaction 0 null null -- UpdateAllModules 0 null null -- Dispose
+echo "   (the background pipeline, from the trace: its completion)"
+grep -o "backgroutInitComplete = true" "$trace" | sort | uniq -c || true
+echo "== tokens: no licence has been set, so the licence check refuses before any request (-1); validation asks the server"
+H $S -- DejTokenStr @$dir/token.xml -- VyzadejTokenStr @$dir/token.xml -- ValidujToken eyJhbGciOiJub25lIn0.e30. true -- Dispose
+echo "== customer data (ncc/customer-data through the application server)"
+H $S -- NccCustomerDataStr @$dir/customer.xml -- Dispose
+echo "== send e-mail with an attachment (ncc/cgmsvet-api-mail)"
+H $S -- SendEmailStr @$dir/email.xml -- SendEmailXml $dir/email.xml -- Dispose
+echo "== audit (EventLog, in Mono's local store); usage (AppendUsage) queues to the host's COM usage controller, which is not"
+echo "   here (creating it by CLSID aborts Mono), so it is followed through the code only"
+export MONO_EVENTLOG_TYPE=local:$host/eventlog
+H $S -- AuditEvent AuditSuccess Zrizeni_uctu "účet user7 zřízen" -- Dispose
+find "$host/eventlog" -type f | head -3 | while read -r f; do echo "  eventlog entry ${f#$host/}:"; sed 's/^/    /' "$f"; echo; done
+echo "== download a file from posted XML: plain, through XSL (both forms)"
+H $S -- DownloadFileByPostedStream 0 print/zprava $host/zprava.txt $dir/print.xml \
+  -- DownloadFileByXslTransPostedStream 0 print/zprava $host/zprava-xsl.txt $dir/print.xml $dir/print.xsl \
+  -- DownloadFileByXslPostedStream 0 print/zprava $host/zprava-xsl2.txt $dir/print.xml $dir/print.xsl -- Dispose
+for f in zprava.txt zprava-xsl.txt zprava-xsl2.txt; do echo "  $f:"; sed 's/^/    /' "$host/$f"; done
+echo "== what the application-server stand-in logged"
+cat "$host/servers.log"

@@ -1,4 +1,4 @@
-// A COM IStream over a .NET stream, as the native host hands the parts.
+// A COM IStream over a .NET stream, as the native host hands the parts (also as VALVIVEX.Tools' declaration of it).
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -6,7 +6,7 @@ using System.Runtime.InteropServices.ComTypes;
 
 namespace Host
 {
-    public class ManagedIStream : IStream
+    public class ManagedIStream : IStream, VALVIVEX.Tools.ComTypes.IStream
     {
         readonly Stream stream;
 

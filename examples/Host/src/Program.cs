@@ -34,6 +34,8 @@ namespace Host
             var type = assembly.GetType(args[1], true);
             object target = type.IsAbstract && type.IsSealed ? null : Activator.CreateInstance(type);
             var window = ShowControl(target as Control);
+            if (target != null)
+                PrintEvents(target);
             var calls = Split(args.Skip(2).ToList());
             int rc = 0;
             foreach (var call in calls)
@@ -48,7 +50,8 @@ namespace Host
                     Console.WriteLine(call[0] + " threw " + inner.GetType().FullName + ": " + inner.Message);
                     rc = 1;
                 }
-                Application.DoEvents();
+                if (window != null)
+                    Application.DoEvents();
             }
             KeepOpen(window);
             (target as IDisposable)?.Dispose();
@@ -66,6 +69,28 @@ namespace Host
             window.Show();
             Application.DoEvents();
             return window;
+        }
+
+        // Every public event of the instance is printed with its arguments, as the host receives them.
+        static void PrintEvents(object target)
+        {
+            foreach (var e in target.GetType().GetEvents(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var invoke = e.EventHandlerType.GetMethod("Invoke");
+                if (invoke == null || invoke.ReturnType != typeof(void) || e.DeclaringType.Assembly == typeof(Control).Assembly || e.DeclaringType.Assembly == typeof(System.ComponentModel.Component).Assembly)
+                    continue;
+                var parameters = invoke.GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+                var values = System.Linq.Expressions.Expression.NewArrayInit(typeof(object),
+                    parameters.Select(p => System.Linq.Expressions.Expression.Convert(p, typeof(object))));
+                var call = System.Linq.Expressions.Expression.Call(typeof(Program).GetMethod(nameof(PrintEvent), BindingFlags.NonPublic | BindingFlags.Static),
+                    System.Linq.Expressions.Expression.Constant(e.Name), values);
+                e.AddEventHandler(target, System.Linq.Expressions.Expression.Lambda(e.EventHandlerType, call, parameters).Compile());
+            }
+        }
+
+        static void PrintEvent(string name, object[] args)
+        {
+            Console.WriteLine("event " + name + "(" + string.Join(", ", args) + ")");
         }
 
         // HOST_KEEP_OPEN=<seconds> keeps the window open after the calls (0: closes at once; "wait": until it is closed).
@@ -115,6 +140,14 @@ namespace Host
 
         static void Invoke(Type type, object target, string name, string[] args)
         {
+            // "A.B.Method" calls Method on the object that property A.B of the instance gives
+            var path = name.Split('.');
+            for (int i = 0; i < path.Length - 1; i++)
+            {
+                target = type.GetProperty(path[i]).GetValue(target);
+                type = target.GetType();
+            }
+            name = path[path.Length - 1];
             var flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
             var candidates = type.GetMethods(flags).Where(m => m.Name == name)
                 .Where(m => m.GetParameters().Length == args.Length
@@ -165,7 +198,7 @@ namespace Host
         {
             if (arg == "null")
                 return null;
-            if (arg.StartsWith("stream:") || typeof(IStream).IsAssignableFrom(type) && type.IsInterface)
+            if (arg.StartsWith("stream:") || (typeof(IStream).IsAssignableFrom(type) || type == typeof(VALVIVEX.Tools.ComTypes.IStream)) && type.IsInterface)
                 return OpenStream(arg.StartsWith("stream:") ? arg.Substring(7) : arg, outputs);
             if (typeof(XmlNode).IsAssignableFrom(type))
             {

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using valvivex.eNeschopenka.Services.SoapServiceClients;
-using valvivex.eNeschopenka.Services.SoapServiceHandlers;
 
 namespace valvivex.eNeschopenka.Services.CsszServiceConsumers
 {

@@ -45,7 +45,7 @@ namespace valvivex.eNeschopenka.Services.SoapServiceClients
             {
                 var iFaceType = typeof(ISoapConsumerClient);
 
-                foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
+                foreach (var type in Assembly.GetExecutingAssembly().GetLoadableTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
                 {
                     var c = (ISoapConsumerClient)Activator.CreateInstance(Assembly.GetAssembly(type).GetName().FullName, type.FullName)
                         .Unwrap();
@@ -79,7 +79,7 @@ namespace valvivex.eNeschopenka.Services.SoapServiceClients
             {
                 var iFaceType = typeof(ISoapConsumerClient);
 
-                foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
+                foreach (var type in Assembly.GetExecutingAssembly().GetLoadableTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
                 {
                     var c = (ISoapConsumerClient)Activator.CreateInstance(Assembly.GetAssembly(type).GetName().FullName, type.FullName)
                         .Unwrap();
@@ -108,7 +108,7 @@ namespace valvivex.eNeschopenka.Services.SoapServiceClients
             {
                 var iFaceType = typeof(ISoapConsumerClient);
 
-                foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
+                foreach (var type in Assembly.GetExecutingAssembly().GetLoadableTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
                 {
                     var c = (ISoapConsumerClient)Activator.CreateInstance(Assembly.GetAssembly(type).GetName().FullName, type.FullName)
                         .Unwrap();
@@ -137,7 +137,7 @@ namespace valvivex.eNeschopenka.Services.SoapServiceClients
             {
                 var iFaceType = typeof(ISoapConsumerClient);
 
-                foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
+                foreach (var type in Assembly.GetExecutingAssembly().GetLoadableTypes().Where(type => type.GetInterfaces().Contains(iFaceType)))
                 {
                     var c = (ISoapConsumerClient)Activator.CreateInstance(Assembly.GetAssembly(type).GetName().FullName, type.FullName)
                         .Unwrap();

@@ -749,7 +749,7 @@ namespace valvivex.eNeschopenka.UI.Forms
                     {
                         using (var ws = new WsServices())
                         {
-                            var uloz = ws.ZapisOdpoved(Uri, rowData.ProtokolID, new epnResult(), stavId: "P");
+                            var uloz = ws.ZapisOdpoved(Uri, rowData.ProtokolID, new epnResult(), null, "P");
                             if (!uloz)
                             {
                                 Logger.Warning($"Nepodařilo se uložit stav protokolu {rowData.ProtokolID}");

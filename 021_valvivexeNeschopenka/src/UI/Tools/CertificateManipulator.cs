@@ -1,5 +1,4 @@
 using valvivex.eNeschopenka.logger;
-using valvivex.eNeschopenka.SSZR.Mapping.ASEP2401;
 using valvivex.lib;
 using valvivex.lib.Certificates;
 using System;
@@ -32,7 +31,7 @@ namespace valvivex.eNeschopenka.UI.Tools
             if (showWarning)
                 MessageBox.Show("Nebyl vybrán žádný certifikát.", "Upozornění", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-            Logger.Result(new LoggerParams("certificate"));
+            Logger.Result(new LoggerParams("certificate", null));
             return;
         }
 

@@ -48,14 +48,23 @@ namespace valvivex.Tools {
 			}
 		}
 
+		/// <summary>Zapíše text do výstupního IStream (volá stringToIStream).</summary>
+		public static void ToIStream(string inString, IStream outStream) => stringToIStream(outStream, inString);
+
+		/// <summary>Zapíše XmlDocument do výstupního IStream (volá xmlDocumentToIStream).</summary>
+		public static void ToIStream(XmlDocument inXml, IStream outStream) => xmlDocumentToIStream(outStream, inXml);
+
+		/// <summary>Zapíše data do výstupního IStream (volá toIStream).</summary>
+		public static void ToIStream(byte[] data, IStream outStream) => toIStream(outStream, data);
+
 		/// <summary>
 		/// Převádí IStream obsahující XmlDocument na string. Pokud je inStream null, bude jako návratová hodnota
 		/// nastavena hodnota null.
 		/// </summary>
 		/// <param name="inStream"></param>
 		/// <returns></returns>
-		public static string toString(IStream inStream) {
-			var document = toXmlDocument(inStream);
+		public static string ToStr(IStream inStream) {
+			var document = ToXmlDocument(inStream);
 			return document?.OuterXml.ToString();
 		}
 
@@ -63,7 +72,7 @@ namespace valvivex.Tools {
 		/// Převádí IStream obsahující XmlDocument na XmlDocument. Pokud je inStream null, bude jako návratová hodnota
 		/// nastavena hodnota null. 
 		/// </summary>
-		public static XmlDocument toXmlDocument(IStream inStream) {
+		public static XmlDocument ToXmlDocument(IStream inStream) {
 			XmlDocument result = null;
 
 			if(inStream != null) { //Není přípustná práce s null
@@ -76,7 +85,13 @@ namespace valvivex.Tools {
 				using(MemoryStream ms = new MemoryStream()) {
 					UnmanagedStreamWrapper mswrap = new UnmanagedStreamWrapper(ms);
 
-					(inStream as DOMDocument).save(mswrap);
+					if(inStream is DOMDocument domDocument)
+						domDocument.save(mswrap);
+					else { //IStream, který není dokumentem MSXML, se čte celý od začátku a na začátek se vrátí (jako save dokumentu)
+						inStream.Seek(0, 0, IntPtr.Zero);
+						new StreamAdaptor(inStream).CopyTo(ms);
+						inStream.Seek(0, 0, IntPtr.Zero);
+					}
 					ms.Seek(0, SeekOrigin.Begin);
 
 					using(XmlReader xr = XmlReader.Create(ms, xmlSettings)) {

@@ -12,7 +12,7 @@ namespace valvivex.eNeschopenka.Tools.UI.Exceptions
     /// Exception to be shown to a user.
     /// </summary> 
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    public class UserException : valvivex.eNeschopenka.Tools.Exceptions.VALVIVEXException
+    public class UserException : VALVIVEX.Tools.Exceptions.VALVIVEXException
     {
         /// <summary>
         /// Creates a new exception.

@@ -1,5 +1,3 @@
-using valvivex.eNeschopenka.Core.BusinessLayer;
-using valvivex.eNeschopenka.Core.DataClassLayer;
 using valvivex.lib.Base.IsddContext;
 using valvivex.lib.Base.IsddEnvelope;
 using valvivex.lib.Base.IsdsDataType;

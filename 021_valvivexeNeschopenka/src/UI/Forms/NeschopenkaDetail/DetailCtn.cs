@@ -8,7 +8,6 @@ using valvivex.eNeschopenka.logger;
 using System.ComponentModel;
 using valvivex.eNeschopenka.Tools.UI.Common;
 using valvivex.eNeschopenka.UI.Forms;
-using rtf2xps;
 using valvivex.eNeschopenka.Services.SoapServiceClients;
 using valvivex.eNeschopenka.UI.Components;
 using valvivex.eNeschopenka.UI.Forms.GridRecords;

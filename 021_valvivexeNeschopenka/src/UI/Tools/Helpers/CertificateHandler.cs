@@ -1,6 +1,3 @@
-using valvivex.eNeschopenka.SSZR;
-using valvivex.eNeschopenka.SSZR.Mapping.ASEP2401;
-using valvivex.eNeschopenka.SSZR.Mapping.ASEP2501;
 using valvivex.lib;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using valvivex.eNeschopenka.PgActualize;
 using valvivex.lib;
 using valvivex.lib.Support;
 using System;

@@ -1,7 +1,5 @@
 using valvivex.eNeschopenka.logger;
 using valvivex.eNeschopenka.Services.CsszServiceClients;
-using valvivex.eNeschopenka.Services.Podani;
-using valvivex.eNeschopenka.SSZR.Mapping.ASEP2401;
 using System;
 using System.Linq;
 using System.Printing;
