@@ -35,6 +35,15 @@ namespace VALVIVEX.Tools.UI.Bubble
     private List<IBubbleDocument> _bubbleDocuments;
     private int _autoHideDuration;
 
+    public BubbleComponent()
+    {
+      this._lockObject = new object();
+      this._bubbleDocuments = new List<IBubbleDocument>();
+      this._autoHideDuration = 1;
+      this.GuiVersion = 2;
+      ((IBubbleComponent)this).AutoShowExceptions = true;
+    }
+
     protected override void Dispose(bool disposing)
     {
       this.UnInitialize();
@@ -368,13 +377,8 @@ namespace VALVIVEX.Tools.UI.Bubble
     { 
       get
       {
-        switch (this.GuiVersion)
-        {
-          case 2:
-            return new Version2.GuiVersion2(this.UICulture);
-          default:
-            return new Version1.GuiVersion1(this.UICulture);
-        }
+        // Version 2 is the only GUI there is (version 1 is no longer shipped).
+        return new Version2.GuiVersion2(this.UICulture);
       }
     }
 

@@ -18,7 +18,7 @@ namespace VALVIVEX.Tools.UI.Certificates
 	[ComVisible(true)]
 	[Guid("694A88CA-1245-42AF-9235-2D7F1B851737")]
 	[ClassInterface(ClassInterfaceType.None)]
-	public class CertificateUI : ICertificateUI
+	public class CertificateUI : ICertificateUI, valvivex.lib.Certificates.ICertificateUI
 	{
 		/// <summary>
 		/// Creates a throwaway instance and forwards to the ICertificateInfo overload.
@@ -27,6 +27,15 @@ namespace VALVIVEX.Tools.UI.Certificates
 		{
 			var ui = new CertificateUI();
 			return ui.SelectCertificate4PersonalStore(preferredCertificate, dlgOwnerHandle);
+		}
+		/// <summary>
+		/// The COM interface's form of the personal-store picker: the chosen certificate wrapped in
+		/// Certificate, or null.
+		/// </summary>
+		Certificate ICertificateUI.SelectCertificateFromPersonalStore(ICertificateInfo preferredCertificate, IntPtr dlgOwnerHandle)
+		{
+			var selected = this.SelectCertificate4PersonalStore(preferredCertificate, dlgOwnerHandle);
+			return selected == null ? null : new Certificate(selected);
 		}
 		public X509Certificate2 SelectCertificate4PersonalStore(X509Certificate2 preferredCertificate, IntPtr dlgOwnerHandle)
 		{

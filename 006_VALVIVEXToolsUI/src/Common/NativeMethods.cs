@@ -6,6 +6,7 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace VALVIVEX.Tools.UI.Common
 {
@@ -89,6 +90,43 @@ namespace VALVIVEX.Tools.UI.Common
             public TME dwFlags;
             public IntPtr hWnd;
             public uint dwHoverTime;
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+        internal class MEMORYSTATUSEX
+        {
+            public uint dwLength;
+            public uint dwMemoryLoad;
+            public ulong ullTotalPhys;
+            public ulong ullAvailPhys;
+            public ulong ullTotalPageFile;
+            public ulong ullAvailPageFile;
+            public ulong ullTotalVirtual;
+            public ulong ullAvailVirtual;
+            public ulong ullAvailExtendedVirtual;
+        }
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal static extern bool GlobalMemoryStatusEx([In, Out] MEMORYSTATUSEX lpBuffer);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal static extern bool IsWow64Process(IntPtr hProcess, [MarshalAs(UnmanagedType.Bool)] out bool wow64Process);
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal static extern bool LookupAccountName(string lpSystemName, string lpAccountName, byte[] Sid, ref int cbSid,
+            StringBuilder ReferencedDomainName, ref int cchReferencedDomainName, out int peUse);
+
+        /// <summary>
+        /// HRESULT_FROM_WIN32: a Win32 error code as an HRESULT of the Win32 facility.
+        /// </summary>
+        internal static int GetHRForWin32Error(int error)
+        {
+            if ((error & 0x80000000) == 0x80000000)
+                return error;
+            return (error & 0x0000FFFF) | unchecked((int)0x80070000);
         }
     }
 }

@@ -172,7 +172,7 @@ namespace VALVIVEX.Tools.UI.Bubble.Version2
       this.webBrowser.Size = new System.Drawing.Size(484, 260);
       this.webBrowser.TabIndex = 0;
       this.webBrowser.WebBrowserShortcutsEnabled = false;
-      this.webBrowser.DocumentCompletedExceptionOccurred += new VALVIVEX.Tools.UI.Bubble.Version2.ExceptionEventHandler(this.webBrowser_DocumentCompletedExceptionOccurred);
+      this.webBrowser.DocumentCompletedExceptionOccurred += new VALVIVEX.Tools.UI.Bubble.ExceptionEventHandler(this.webBrowser_DocumentCompletedExceptionOccurred);
       this.webBrowser.Navigating += new System.Windows.Forms.WebBrowserNavigatingEventHandler(this.webBrowser_Navigating);
       this.webBrowser.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.webBrowser_PreviewKeyDown);
       // 

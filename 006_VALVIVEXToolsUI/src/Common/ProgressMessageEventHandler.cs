@@ -1,0 +1,7 @@
+/*
+ * Handles a progress message raised by an IProgressProvider.
+ */
+namespace VALVIVEX.Tools.UI.Common
+{
+    public delegate void ProgressMessageEventHandler(object sender, ProgressMessageEventArgs e);
+}
