@@ -49,7 +49,7 @@ namespace ETrzbyFirebirdPersistor
 
         private static string decodeString(string str, out string sRet)
         {
-            sRet = "<ETRZBY_PASSWORD>";
+            sRet = "<ETRZBY_DB_PASSWORD>";
             return sRet;
         }
 
@@ -146,7 +146,7 @@ namespace ETrzbyFirebirdPersistor
 		public Tenant[] GetTenants(object state)
 		{
 			List<Tenant> tenants = new List<Tenant>();
-			foreach (var t in th.GetTenantsHistoryList()) {
+			foreach (string[] t in th.GetTenantsHistoryList()) {
 				Tenant tenant = new Tenant(t[0], t[1]);
 				tenants.Add(tenant);
 				}
@@ -466,9 +466,9 @@ namespace ETrzbyFirebirdPersistor
 							helper.CreateSqlParameters(cmd);
 						}
 						var resObj = cmd.ExecuteScalar();
-						if (resObj is Int32)
+						if (resObj is Int64)
 						{
-							count = (Int32)resObj;
+							count = Convert.ToInt32(resObj);
 						}
 					}
 					tran.Commit();
@@ -645,9 +645,9 @@ namespace ETrzbyFirebirdPersistor
 					{
 						cmd.Parameters.AddWithValue("@guid_trzba", guidTrzba);
 						var resObj = cmd.ExecuteScalar();
-						if (resObj is Int32)
+						if (resObj is Int64)
 						{
-							count = (Int32)resObj;
+							count = Convert.ToInt32(resObj);
 						}
 					}
 					tran.Commit();
@@ -838,7 +838,7 @@ namespace ETrzbyFirebirdPersistor
 					using (FbCommand cmd = new FbCommand(sqlCheckExists, conn, t))
 					{
 						cmd.Parameters.AddWithValue("@guid", record.GUID);
-						exists = (Int32)cmd.ExecuteScalar();
+						exists = Convert.ToInt32(cmd.ExecuteScalar());
 					}
 					string sql;
 					if (exists > 0)
@@ -919,7 +919,7 @@ namespace ETrzbyFirebirdPersistor
 					using (FbCommand cmd = new FbCommand(sqlCheckExists, conn, t))
 					{
 						cmd.Parameters.AddWithValue("@guid", record.GUID);
-						exists = (Int32)cmd.ExecuteScalar();
+						exists = Convert.ToInt32(cmd.ExecuteScalar());
 					}
 					string sql;
 					if (exists > 0)
@@ -1020,7 +1020,7 @@ namespace ETrzbyFirebirdPersistor
 					using (FbCommand cmd = new FbCommand(sqlCheckExists, conn, t))
 					{
 						cmd.Parameters.AddWithValue("@uuid_zpravy", record.uuid_zpravy);
-						exists = (Int32)cmd.ExecuteScalar();
+						exists = Convert.ToInt32(cmd.ExecuteScalar());
 					}
 					string sql;
 					if (exists > 0)

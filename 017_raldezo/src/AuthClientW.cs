@@ -2,15 +2,16 @@ using System;
 using System.Linq;
 using System.Xml;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace raldezo
 {
     public class AuthClientW : IAuthW
     {        
-        private global::AuthClient inner;
+        private Valvivex.G2.Client.AuthClient inner;
         private static BooleanSwitch ssIntf = new BooleanSwitch(typeof(AuthClientW).Name.ToLowerInvariant()
                                                         , "Protokoluje rozhranni " + typeof(AuthClientW).ToString(), "1");
-        public AuthClientW(global::AuthClient inner)
+        public AuthClientW(Valvivex.G2.Client.AuthClient inner)
         {
             this.inner = inner;
         }
@@ -78,7 +79,16 @@ namespace raldezo
         public IAsyncResult BeginAisGetInfoByUrlWithTrace(string AisType, string AisUrl, AsyncCallback callback, object asyncState)
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}", ssIntf.DisplayName, "BeginAisGetInfoByUrl", DateTime.Now.ToString("o"), AisType, AisUrl));
-            IAsyncResult retval = inner.BeginAisGetInfoByUrl(AisType, AisUrl, callback, asyncState);
+            // Mono's WCF client cannot send the asynchronous form of an operation whose out parameters come before its
+            // in parameters (AisGetInfoByUrl, AisSubscribe): the synchronous operation runs on a task instead.
+            IAsyncResult retval = RunAsync(() =>
+            {
+                System.Guid g;
+                XmlElement e;
+                string s, sp;
+                bool r = inner.AisGetInfoByUrl(out e, out s, out sp, out g, AisType, AisUrl);
+                return new AisGetInfoByUrlWithTraceResult(g, e, r) { ServerName = s, ServerPort = sp };
+            }, callback, asyncState);
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}", ssIntf.DisplayName, "BeginAisGetInfoByUrl", DateTime.Now.ToString("o"), retval));
             return retval;
         }
@@ -102,7 +112,12 @@ namespace raldezo
         public IAsyncResult BeginAisSubscribeWithTrace(string AisType, string AisUrl, string Certificate, AsyncCallback callback, object asyncState)
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}|{5}", ssIntf.DisplayName, "BeginAisSubscribe", DateTime.Now.ToString("o"), AisType, AisUrl, Certificate));
-            IAsyncResult retval = inner.BeginAisSubscribe(AisType, AisUrl, Certificate, callback, asyncState);
+            IAsyncResult retval = RunAsync(() =>
+            {
+                XmlElement e;
+                Guid g = inner.AisSubscribe(out e, AisType, AisUrl, Certificate);
+                return Tuple.Create(g, e);
+            }, callback, asyncState);
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}", ssIntf.DisplayName, "BeginAisSubscribe", DateTime.Now.ToString("o"), retval));
             return retval;
         }
@@ -117,13 +132,7 @@ namespace raldezo
         public AisGetInfoByUrlWithTraceResult EndAisGetInfoByUrlWithTrace(IAsyncResult result)
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|", ssIntf.DisplayName, "EndAisGetInfoByUrl", DateTime.Now.ToString("o")));
-            System.Guid g;
-            XmlElement e;
-            string s, sp;
-            bool retval = inner.EndAisGetInfoByUrl(out e, out s, out sp, out g, result);
-            AisGetInfoByUrlWithTraceResult rs = new AisGetInfoByUrlWithTraceResult(g, e,retval);
-            rs.ServerName = s;
-            rs.ServerPort = sp;
+            AisGetInfoByUrlWithTraceResult rs = ((Task<AisGetInfoByUrlWithTraceResult>)result).GetAwaiter().GetResult();
                
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}", ssIntf.DisplayName, "EndAisGetInfoByUrl", DateTime.Now.ToString("o"), rs));
             return rs;
@@ -148,9 +157,21 @@ namespace raldezo
         public Guid EndAisSubscribeWithTrace(out XmlElement AisManifest, IAsyncResult result)
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}", ssIntf.DisplayName, "EndAisSubscribe", DateTime.Now.ToString("o")));
-            Guid retval = inner.EndAisSubscribe(out AisManifest, result);
+            var subscribed = ((Task<Tuple<Guid, XmlElement>>)result).GetAwaiter().GetResult();
+            Guid retval = subscribed.Item1;
+            AisManifest = subscribed.Item2;
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}|{4}", ssIntf.DisplayName, "EndAisSubscribe", DateTime.Now.ToString("o"), retval, AisManifest != null ? AisManifest.OuterXml : "null"));
             return retval;
+        }
+
+        private static Task<T> RunAsync<T>(Func<T> call, AsyncCallback callback, object asyncState)
+        {
+            var task = Task.Factory.StartNew(state => call(), asyncState);
+            if (callback != null)
+            {
+                task.ContinueWith(t => callback(t));
+            }
+            return task;
         }
 
         public class AisGetInfoByUrlWithTraceResult 

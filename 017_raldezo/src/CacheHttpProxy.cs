@@ -42,7 +42,8 @@ namespace raldezo
             object summaryRes = null;
             object expirationRes = null;
 
-            object result =con.Do("SoapPx^SrvCache", ref srvName, ref timeOut, ref op, ref inStrm, ref SOAPAction, ref usr, ref pass, ref dh1, ref TLSLevel, ref vppProto, ref vppReq, ref vppRes, ref alg, ref pwd, ref vppHandRes, ref summaryRes, ref expirationRes);
+            // ICacheConnector.Do carries the routine and 16 arguments: the unread output expirationRes is not passed.
+            object result =con.Do("SoapPx^SrvCache", ref srvName, ref timeOut, ref op, ref inStrm, ref SOAPAction, ref usr, ref pass, ref dh1, ref TLSLevel, ref vppProto, ref vppReq, ref vppRes, ref alg, ref pwd, ref vppHandRes, ref summaryRes);
 
             System.Diagnostics.Trace.WriteLineIf(ssIntf.Enabled,
                         string.Format("[{0}]|doResult|{1}|{2}",

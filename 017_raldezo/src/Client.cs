@@ -5,7 +5,6 @@ using raldezo.Alcatraz;
 using raldezo.NCC;
 using raldezo.Startup;
 using raldezo.Warmup2;
-using raldezo.Serialize;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -26,7 +25,7 @@ using raldezo.Tokeny;
 
 namespace raldezo
 {
-	public class Client : IClient, IDisposable, IClientGui, IClientDirect, ICoreService, ICoreServiceCommon, IServerInitProgress, IComWsClientParent, ICgmserverServicesParent
+	public partial class Client : IClient, IDisposable, IClientGui, IClientDirect, ICoreService, ICoreServiceCommon, IServerInitProgress, IComWsClientParent, ICgmserverServicesParent
 	{
 		#region private fields
 		private static BooleanSwitch ssIntf = new BooleanSwitch(typeof(Client).Name.ToLowerInvariant(), "Protokoluje rozhranni " + typeof(Client).ToString(), "1");

@@ -1,4 +1,4 @@
-using valvivex.service;
+using Valvivex.G2.Client;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Caching;

@@ -5,8 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Security;
 using System.Xml;
-using valvivex.service.library;
-using static valvivex.service.library.Auth;
+using Valvivex.G2.Client;
 
 namespace raldezo {
     public class ClientHelper {

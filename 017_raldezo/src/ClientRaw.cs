@@ -14,7 +14,6 @@ using cgmbackup;
 
 using raldezo.Alcatraz;
 using raldezo.cgmserver;
-using raldezo.Logging;
 using raldezo.PCDR;
 
 using Newtonsoft.Json.Linq;

@@ -1030,6 +1030,7 @@ namespace raldezo
 
         public void DownloadFileByXslPostedStream(int hwnd, string relativeUrl, string outputFileName, IStream rqData, IStream xslStream)
         {
+            this.DownloadFileByXslTransPostedStream(hwnd, relativeUrl, outputFileName, rqData, xslStream);
         }
 
         public void DownloadFileByXslTransPostedStream(int hwnd, string relativeUrl, string outputFileName, IStream rqData, IStream xslData)

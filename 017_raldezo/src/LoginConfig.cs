@@ -190,6 +190,11 @@ namespace raldezo
             return !(String.Equals(inputData.AisType, AisType) && String.Equals(inputData.AisUrl, AisUrl) && !String.IsNullOrEmpty(serverName) && !String.IsNullOrEmpty(serverPort));
         }
 
+        public Boolean IsAisGetInfoByUrlCallable(InputData inputData)
+        {
+            return IsAisGetInfoByUrlNeeded(inputData);
+        }
+
         public Boolean IsAisStartCallable(InputData inputData)
         {
             return !IsAisGetInfoByUrlNeeded(inputData) &&

@@ -336,6 +336,13 @@ namespace raldezo
             Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|-InicializeModule|{DateTime.Now:o}|{moduleName}");
         }
 
+        // Client.VelsaToInitialize calls these forms: the version is the one of the module assembly loaded by the constructor,
+        // the values it has no part in stay empty.
+        public bool IsInitPossible() => IsInitPossible(assembly?.GetName().Version);
+
+        public XmlElement GenerateInitializeElement(string aisDbId, XmlElement manifest, string aisType, string aisUrl, string serverName, string serverPort, bool isMissingComMsmHandle)
+            => GenerateInitializeElement(aisDbId, manifest, aisType, aisUrl, serverName, serverPort, isMissingComMsmHandle, null, null, null);
+
         public bool IsInitPossible(Version version)
         {
             switch (this.moduleName)

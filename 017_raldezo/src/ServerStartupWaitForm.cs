@@ -1,8 +1,6 @@
 using valvivex.lib;
-using raldezo.WebServices;
 using Dialog;
 using System;
-using System.Concurrency;
 using System.Diagnostics;
 using System.Drawing;
 using System.Security.Cryptography;

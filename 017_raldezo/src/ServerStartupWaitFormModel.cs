@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using valvivex.lib;
-using System.Concurrency;
 
 namespace raldezo
 {

@@ -89,7 +89,7 @@ namespace raldezo
                     var doc = new XmlDocument { XmlResolver = null };
                     var ns = new XmlNamespaceManager(doc.NameTable);
                     ns.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
-                    ns.AddNamespace("c", "http://ns.vendor.example/");
+                    ns.AddNamespace("c", "http://cz.valvivex.com/");
                     doc.Load(responseStream);
                     Trace.WriteLine(UTF8Encoding.UTF8.GetString(responseStream.ToArray()));
                 }
@@ -118,7 +118,7 @@ namespace raldezo
                         var doc = new XmlDocument { XmlResolver = null };
                         var ns = new XmlNamespaceManager(doc.NameTable);
                         ns.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
-                        ns.AddNamespace("c", "http://ns.vendor.example/");
+                        ns.AddNamespace("c", "http://cz.valvivex.com/");
                         doc.Load(responseStream);
                         var dbidNode = doc.SelectSingleNode("/response/serverResponse/s:Envelope/s:Body/c:AisSubscribeResponse/c:AisSubscribeResult/text()", ns);
                         if (dbidNode != null)

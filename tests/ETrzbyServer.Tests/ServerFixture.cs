@@ -32,7 +32,7 @@ namespace ETrzbyServer.Tests
             string bin = FindProductBin();
             Sandbox = Path.Combine(Path.GetTempPath(), "etrzby-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Sandbox, "home", ".config"));
-            foreach (var file in new[] { "ETrzbyServerService.exe", "ETrzbyServer.dll", "VALVIVEX.Tools.dll", "libmsi.so" })
+            foreach (var file in new[] { "ETrzbyServerService.exe", "ETrzbyServer.dll", "VALVIVEX.Tools.dll", "libmsi.so", "ETrzbyFirebirdPersistor.dll", "ETrzbyGalnobexAuth.dll", "ETrzbyDentistPersistor.dll", "FirebirdSql.Data.FirebirdClient.dll", "System.Threading.Tasks.Extensions.dll", "System.Runtime.CompilerServices.Unsafe.dll" })
                 File.Copy(Path.Combine(bin, file), Path.Combine(Sandbox, file));
             File.Copy(TestAssemblyPath, Path.Combine(Sandbox, Path.GetFileName(TestAssemblyPath)));
 

@@ -36,10 +36,12 @@ public interface IUpgrade {
 }
 
 
+#if false // AuthTest.LogonUserCallback stands twice: it is built once, from AuthTest/AuthPrompt.cs.
 namespace AuthTest
 {
     public delegate bool LogonUserCallback(string userID, string userPassword);
 }
+#endif
 namespace raldezo
 {
     using System;
@@ -52,6 +54,7 @@ namespace raldezo
                               string password);
     }
 }
+#if false // Dialog.ICacheConnector stands twice here (and in 018): it is built once, in 018 (msqlcnet).
 namespace Dialog
 {
     public interface ICacheConnector
@@ -67,6 +70,7 @@ namespace Dialog
                   ref object v14, ref object v15, ref object v16);
     }
 }
+#endif
 namespace raldezo
 {
     using System;

@@ -15,7 +15,7 @@ namespace raldezo.Messages
         /// <summary>
         /// The SOAP action that must be used when sending this request.
         /// </summary>
-        public const string SOAP_ACTION = @"http://vendor.example/IAuth/AisGetInfoByUrl";
+        public const string SOAP_ACTION = @"http://cz.valvivex.com/IAuth/AisGetInfoByUrl";
 
         /// <summary>
         /// Initializes a new instance of the AisGetInfoByUrlResponse class.
@@ -129,7 +129,7 @@ namespace raldezo.Messages
         {
             StringBuilder response = new System.Text.StringBuilder();
 
-            response.AppendFormat(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisGetInfoByUrl xmlns=""http://vendor.example/""><AisType>{0}</AisType><AisUrl>{1}</AisUrl></AisGetInfoByUrl></s:Body></s:Envelope>", AisType, AisUrl);
+            response.AppendFormat(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisGetInfoByUrl xmlns=""http://cz.valvivex.com/""><AisType>{0}</AisType><AisUrl>{1}</AisUrl></AisGetInfoByUrl></s:Body></s:Envelope>", AisType, AisUrl);
 
             return response.ToString();
         }

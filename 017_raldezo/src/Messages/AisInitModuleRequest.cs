@@ -21,7 +21,7 @@ namespace raldezo.Messages
         /// <param name="moduleVersion">Minimal version of module.</param>
         public AisInitModuleRequest(Guid dbId, string moduleName, int moduleVersion)
         {
-            this.requestString = String.Format(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisInitModule xmlns=""http://vendor.example/""><DbId>{0}</DbId><ModuleName>{1}</ModuleName><ModuleVersion>{2}</ModuleVersion></AisInitModule></s:Body></s:Envelope>", dbId, moduleName, moduleVersion);
+            this.requestString = String.Format(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisInitModule xmlns=""http://cz.valvivex.com/""><DbId>{0}</DbId><ModuleName>{1}</ModuleName><ModuleVersion>{2}</ModuleVersion></AisInitModule></s:Body></s:Envelope>", dbId, moduleName, moduleVersion);
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace raldezo.Messages
         /// <summary>
         /// Gets the SOAP Action that the request uses.
         /// </summary>
-        public string SoapAction => "http://vendor.example/IAuth/AisInitModule";
+        public string SoapAction => "http://cz.valvivex.com/IAuth/AisInitModule";
 
         /// <summary>
         /// Returns the suitable response instance

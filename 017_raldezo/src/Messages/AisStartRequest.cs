@@ -26,7 +26,7 @@ namespace raldezo.Messages
         {
             StringBuilder builder = new StringBuilder();
 
-            builder.AppendFormat(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisStart xmlns=""http://vendor.example/""><dbId>{0}</dbId><serial>{1}</serial><key>{2}</key>", dbId, serial, key);
+            builder.AppendFormat(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisStart xmlns=""http://cz.valvivex.com/""><dbId>{0}</dbId><serial>{1}</serial><key>{2}</key>", dbId, serial, key);
 
             builder.Append(@"<productCode xmlns:a=""http://schemas.microsoft.com/2003/10/Serialization/Arrays"" xmlns:i=""http://www.w3.org/2001/XMLSchema-instance"">");
             foreach (string productCode in productCodes)
@@ -47,7 +47,7 @@ namespace raldezo.Messages
         /// <summary>
         /// Gets the SOAP Action that the request uses.
         /// </summary>
-        public string SoapAction => "http://vendor.example/IAuth/AisStart";
+        public string SoapAction => "http://cz.valvivex.com/IAuth/AisStart";
 
         /// <summary>
         /// Returns the suitable response instance

@@ -24,7 +24,7 @@ namespace raldezo.Messages
         {
             StringBuilder builder = new System.Text.StringBuilder();
 
-            builder.AppendFormat(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisSubscribe xmlns=""http://vendor.example/""><AisType>{0}</AisType><AisUrl>{1}</AisUrl><Certificate>{2}</Certificate></AisSubscribe></s:Body></s:Envelope>", AisType, AisUrl, Certificate);
+            builder.AppendFormat(@"<s:Envelope xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><AisSubscribe xmlns=""http://cz.valvivex.com/""><AisType>{0}</AisType><AisUrl>{1}</AisUrl><Certificate>{2}</Certificate></AisSubscribe></s:Body></s:Envelope>", AisType, AisUrl, Certificate);
 
             this.requestString = builder.ToString();
         }
@@ -37,7 +37,7 @@ namespace raldezo.Messages
         /// <summary>
         /// Gets the SOAP Action that the request uses.
         /// </summary>
-        public string SoapAction => "http://vendor.example/IAuth/AisSubscribe";
+        public string SoapAction => "http://cz.valvivex.com/IAuth/AisSubscribe";
 
         /// <summary>
         /// return an instance of the Response

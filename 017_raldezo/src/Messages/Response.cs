@@ -64,7 +64,7 @@ namespace raldezo.Messages
 
 
 
-        public static void WriteResponse(IResponse response, System.IO.Stream sa, writerRsultPayloadCallback writerRsultPayload)
+        public static void WriteResponse(IResponse response, System.IO.Stream sa, writerRsultPayloadCallback writerRsultPayload = null)
         {
             System.Xml.XmlWriterSettings settings = new System.Xml.XmlWriterSettings();
             settings.Indent = true;

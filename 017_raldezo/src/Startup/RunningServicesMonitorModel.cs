@@ -1,4 +1,3 @@
-using raldezo.DorrilinConn;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Xml;
-using raldezo.AwsWrapper;
 using raldezo.NCC;
 using valvivex.lib;
 using System.Diagnostics;

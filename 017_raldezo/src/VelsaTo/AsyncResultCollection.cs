@@ -22,7 +22,7 @@ namespace raldezo.VelsaTo
         private volatile int asyncCookieCount = 0;
         private IDictionary<String, String> asyncCookieByRawAsyncCookie = new ConcurrentDictionary<string, string>();
         private IDictionary<String, AsyncEventWrapper> asyncResults = new ConcurrentDictionary<string, AsyncEventWrapper>();
-        private System.Collections.Generic.ISubject<object> loginInstitutionFailure = new System.Collections.Generic.Subject<object>();
+        private ISubject<object> loginInstitutionFailure = new Subject<object>();
         private int loginInstitutionCount = 0;
         private HashSet<string> loginInstitutionsAsyncCookies = new HashSet<string>();
         private IAsyncResultCollectionParent parent;

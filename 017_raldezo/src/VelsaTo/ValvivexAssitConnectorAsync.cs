@@ -83,7 +83,7 @@ namespace raldezo.VelsaTo
 
             asyncResultCollection
                 .LoginInstitutionFailure
-                .BufferWithTime(TimeSpan.FromMinutes(1))
+                .Buffer(TimeSpan.FromMinutes(1))
                 .Where(l => l.Count > 0)
                 .Select(dummy => new object());
 
@@ -331,6 +331,18 @@ namespace raldezo.VelsaTo
                 $"[{ssIntf.DisplayName}]|-InitDone|{DateTime.Now:o}|{result}");
 
             return result;
+        }
+
+        // IDpAsyncConnector members the worker thread already serves (DInitEnterMsgLoop_Call, dpinternalSetFlags_Call).
+        public void DInitEnterMsgLoop()
+        {
+            asyncResultCollection.commandsEnqueue(new DInitEnterMsgLoop_Call());
+        }
+
+        public Int32 dpinternalSetFlags(Int32 flags, Int32 qtConnectionType)
+        {
+            asyncResultCollection.commandsEnqueue(new dpinternalSetFlags_Call());
+            return 0;
         }
 
         [DispId(14)]

@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using valvivex.lib;
 using valvivex.lib.cgmserver;
 using raldezo.Startup;
-using raldezo.Utilities;
 using WinForms = System.Windows.Forms;
 
 namespace raldezo.Warmup2
@@ -282,7 +281,7 @@ namespace raldezo.Warmup2
             this.hwnd, "/servercore/warmup/", "waitservicesstatus",
             request));
 
-         Trace.WriteLine(dynamicResult.ToString(Newtonsoft.Json.Formatting.Indented));
+         Trace.WriteLine((string)dynamicResult.ToString(Newtonsoft.Json.Formatting.Indented));
 
          return new StartupMessageAdaptor(dynamicResult);
       }

@@ -10,7 +10,7 @@ using valvivex.lib.cgmserver;
 using raldezo.Helpers;
 
 using CCL = raldezo.cgmserver.ClientRawCore;
-using C = raldezo.cgmserver.ClientRaw;
+using C = raldezo.ClientRaw;
 using IC4 = valvivex.lib.cgmserver.ICgmserverInvokerCore4;
 using System.Linq;
 using valvivex.lib.Common;

@@ -53,5 +53,17 @@ H $S -- DownloadFileByPostedStream 0 print/zprava $host/zprava.txt $dir/print.xm
   -- DownloadFileByXslTransPostedStream 0 print/zprava $host/zprava-xsl.txt $dir/print.xml $dir/print.xsl \
   -- DownloadFileByXslPostedStream 0 print/zprava $host/zprava-xsl2.txt $dir/print.xml $dir/print.xsl -- Dispose
 for f in zprava.txt zprava-xsl.txt zprava-xsl2.txt; do echo "  $f:"; sed 's/^/    /' "$host/$f"; done
+echo "== server services: restart them, then wait until they run again (warmup 2 path: no wait form once all run)"
+H $S -- RestartServices 0 -- WaitServicesStatus 0 20000 -- RestartSubservices 0 -- WaitServicesStatus 0 20000 -- Dispose
+grep -o "UnstartedServiceCount\": [0-9]*" "$trace" | uniq | tr '\n' ' '; echo
+echo "== credential vault: generate the key pair (its document kept as the host keeps it), log in with it, save, list,"
+echo "   load and delete a credential of the practice and of a user, change the vault password"
+vault=$host/vault.xml
+H AlcatrazGenerate heslo123 - -- Dispose | sed -n '/^stream #1:/,$p' | tail -n +2 > "$vault"
+H $S -- AlcatrazLogin heslo123 "$vault" -- AlcatrazSaveCredential 0 cssz.cz lekar1 tajne -- AlcatrazGetTargets 0 zam1 "$vault" "" \
+  -- AlcatrazLoadCredential 0 cssz.cz "" "" -- AlcatrazDeleteCredential 0 cssz.cz -- AlcatrazLoadCredential 0 cssz.cz "" "" \
+  -- AlcatrazSaveCredentialUser 0 "$vault" zam1 auth1 heslo123 portal.example uzivatel1 heslo-uzivatele \
+  -- AlcatrazLoadCredentialUser 0 "$vault" zam1 auth1 heslo123 portal.example "" "" \
+  -- AlcatrazChangePassword heslo123 noveheslo "$vault" - -- Dispose | cut -c1-160
 echo "== what the application-server stand-in logged"
 cat "$host/servers.log"

@@ -2,7 +2,7 @@
 //   mono bin/Host.exe <assembly> <type> <method> [args] [-- <method> [args]]...
 // The assembly is loaded (a path, or a name looked up beside Host.exe), the type is created once
 // (as the host creates the COM class) and each method is called in turn on that instance; a control that
-// is no form is shown in a window, kept open HOST_KEEP_OPEN seconds after the calls ("wait": until closed).
+// is no form is shown in a window; HOST_KEEP_OPEN=<seconds> keeps the windows open after the calls ("wait": until closed).
 // Arguments: "@file" gives the file's text; "null" gives null; for a COM IStream parameter the
 // argument is a file read through a managed IStream, or "-" for an empty output stream; "stream:<file>"
 // or "stream:-" hands such a stream to an object parameter; an XmlElement parameter gets the file's
@@ -93,14 +93,14 @@ namespace Host
             Console.WriteLine("event " + name + "(" + string.Join(", ", args) + ")");
         }
 
-        // HOST_KEEP_OPEN=<seconds> keeps the window open after the calls (0: closes at once; "wait": until it is closed).
+        // HOST_KEEP_OPEN=<seconds> keeps the windows open after the calls ("wait": until they are closed).
         static void KeepOpen(Form window)
         {
             string keep = Environment.GetEnvironmentVariable("HOST_KEEP_OPEN");
-            if (window == null || string.IsNullOrEmpty(keep))
+            if (string.IsNullOrEmpty(keep))
                 return;
             var until = keep == "wait" ? DateTime.MaxValue : DateTime.Now.AddSeconds(double.Parse(keep));
-            while (window.Visible && DateTime.Now < until)
+            while (Application.OpenForms.Count > 0 && DateTime.Now < until)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
@@ -149,10 +149,11 @@ namespace Host
             }
             name = path[path.Length - 1];
             var flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
-            var candidates = type.GetMethods(flags).Where(m => m.Name == name)
+            // the members a COM host reaches through the class's interfaces count too (explicit implementations)
+            var candidates = type.GetMethods(flags).Concat(type.GetInterfaces().SelectMany(i => i.GetMethods())).Where(m => m.Name == name)
                 .Where(m => m.GetParameters().Length == args.Length
                             || m.GetParameters().Count(p => !(p.IsOut && !p.IsIn)) == args.Length).ToList();
-            var prop = type.GetProperty(name, flags);
+            var prop = type.GetProperty(name, flags) ?? type.GetInterfaces().Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null);
             if (candidates.Count == 0 && prop != null)
             {
                 if (args.Length == 0)

@@ -247,9 +247,9 @@ namespace ETrzbyServer.Authentication
                         cmd.Parameters[0].Value = username;
 
                         object o = cmd.ExecuteScalar();
-                        if (o is int)
+                        if (o is long)
                         {
-                            res = (int)o;
+                            res = Convert.ToInt32(o);
                         }
                     }
                     tr.Commit();

@@ -1,0 +1,113 @@
+// The certificate pickers: from the user's personal store (a Mono X509 store seeded with a test
+// certificate), from a repository the caller hands in, and the certificate selector saved and loaded as XML.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
+using valvivex.lib.Certificates;
+using VALVIVEX.Tools.UI.Certificates;
+using Xunit;
+
+namespace VALVIVEX.Tools.UI.Tests
+{
+    [Collection("UI")]
+    public class CertificateTests
+    {
+        static readonly string Dir = Path.GetDirectoryName(typeof(CertificateTests).Assembly.Location);
+        static readonly X509Certificate2 TestCertificate = new X509Certificate2(Path.Combine(Dir, "test-user.cer"));
+
+        public CertificateTests(BubbleFixture fixture) { }
+
+        [Fact]
+        public void A_certificate_is_picked_from_the_personal_store_preselected_by_issuer_and_serial_number()
+        {
+            // The store the picker opens: the user's default one (Mono keeps it in the folder "MY").
+            var store = new X509Store(StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(TestCertificate);
+            try
+            {
+                var ui = new ValvivexCertificateUI();
+                var selector = ui.CreateCertificateSelector();
+                selector.Issuer = TestCertificate.Issuer;
+                selector.SerialNumber = TestCertificate.SerialNumber;
+                Ui.When("SelectCertificateFrm", form => Ui.Call(form, "btnOK_Click", form, EventArgs.Empty));
+                var picked = ui.SelectCertificateFromPersonalStore(IntPtr.Zero, selector);
+                Assert.Equal(TestCertificate.Thumbprint, picked.Thumbprint);
+                Assert.Equal(TestCertificate.Thumbprint, picked.Certificate.Thumbprint);
+
+                Ui.When("SelectCertificateFrm", form => Ui.Field<Button>(form, "btnCancel").PerformClick());
+                Assert.Null(CertificateUI.SelectCertificateFromPersonalStore(TestCertificate.Thumbprint, IntPtr.Zero));
+            }
+            finally
+            {
+                store.Remove(TestCertificate);
+                store.Close();
+            }
+        }
+
+        class Report : ICertificateImportReport
+        {
+            public string StoreName => "My";
+            public string UserName => "lekar";
+            public string MachineName => "ambulance";
+        }
+
+        class Repository : ICertificateRepository
+        {
+            public readonly List<ICertificateDescriptor> Certificates = new List<ICertificateDescriptor>();
+            public readonly List<string> ImportedPasswords = new List<string>();
+
+            public ICertificateDescriptor[] LoadServerCertificates(ICertificateFilter filter) => Certificates.ToArray();
+
+            public ICertificateImportReport ImportCertificate(byte[] pkcs12, string password)
+            {
+                var certificate = new X509Certificate2(pkcs12, password);
+                ImportedPasswords.Add(password);
+                Certificates.Add(new Certificate(certificate));
+                return new Report();
+            }
+        }
+
+        [Fact]
+        public void A_certificate_is_picked_from_the_repository_the_caller_hands_in()
+        {
+            var repository = new Repository();
+            repository.Certificates.Add(new Certificate(TestCertificate));
+            var ui = new ValvivexCertificateUI();
+            var settings = ui.CreateCertificateFormSettings();
+            settings.ShowCertificatesWithoutPrivateKey = true;
+            settings.ShowExpiredCertificates = true;
+            Ui.When("SelectServerCertificateForm", form =>
+            {
+                Ui.Field<Button>(form, "btnOK").PerformClick();
+            });
+            var picked = ui.SelectCertificateFromRepository(IntPtr.Zero, settings, null, repository, "Výběr certifikátu");
+
+            Assert.Equal(TestCertificate.Thumbprint, picked.Thumbprint);
+        }
+
+        [Fact]
+        public void A_certificate_selector_is_saved_and_loaded_as_xml()
+        {
+            var ui = new ValvivexCertificateUI();
+            var selector = ui.CreateCertificateSelector();
+            selector.Issuer = "CN=Test CA";
+            selector.SerialNumber = "";
+            selector.Thumbprint = "AB12";
+            var xml = ui.SaveCertificateSelector(selector);
+            var loaded = ui.LoadCertificateSelector(xml);
+            Assert.Equal("CN=Test CA", loaded.Issuer);
+            Assert.Equal("", loaded.SerialNumber);
+            Assert.Equal("AB12", loaded.Thumbprint);
+
+            var withUnknown = ui.LoadCertificateSelector("<?xml version=\"1.0\"?><CertificateSelector><Other><Thumbprint>X</Thumbprint></Other><Thumbprint>CD34</Thumbprint></CertificateSelector>");
+            Assert.Null(withUnknown.Issuer);
+            Assert.Equal("CD34", withUnknown.Thumbprint);
+            Assert.Null(ui.LoadCertificateSelector("<CertificateSelector/>").Thumbprint);
+            Assert.Throws<InvalidDataException>(() => ui.LoadCertificateSelector("<Selector/>"));
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Xml;
+using LoopbackServers;
+
+namespace raldezo.Tests
+{
+    /// <summary>
+    /// The application-server stand-in on 127.0.0.1:18471, started once; its certificate is put into the settings
+    /// (serverCertificate) as the host's configuration would carry it.
+    /// </summary>
+    public static class Server
+    {
+        public const int Port = 18471;
+        static readonly object gate = new object();
+        static ApplicationServerService service;
+
+        public static void Start()
+        {
+            lock (gate)
+            {
+                if (service != null)
+                    return;
+                service = new ApplicationServerService();
+                service.Start(Port);
+                string pfx = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PFX")
+                    ?? Path.Combine(Path.GetTempPath(), "loopback-https", "server.pfx");
+                string password = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PASSWORD") ?? "loopback";
+                var certificate = new X509Certificate2(pfx, password);
+                // the settings are read-only once loaded: opened for this one value
+                var settings = ConfigurationManager.AppSettings;
+                typeof(System.Collections.Specialized.NameObjectCollectionBase)
+                    .GetProperty("IsReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(settings, false);
+                settings["serverCertificate"] = Convert.ToBase64String(certificate.Export(X509ContentType.Cert));
+            }
+        }
+
+        /// <summary> The host's init XML for a practice database of its own (so tests don't share one). </summary>
+        public static XmlElement InitXml(string aisUrl, params string[] modules)
+        {
+            string xml = "<Init><AisType>PCDOKTOR</AisType><AisUrl>" + aisUrl + "</AisUrl><ServerName>127.0.0.1</ServerName>"
+                + "<ServerPort>" + Port + "</ServerPort><Serial>SN-0001</Serial>"
+                + "<Products><Product>{8FE2C676-72E8-4024-9066-710FE32112E8}</Product></Products><Modules>";
+            foreach (var m in modules)
+                xml += "<Module><ModuleName>" + m + "</ModuleName><Version>1</Version></Module>";
+            var doc = new XmlDocument();
+            doc.LoadXml(xml + "</Modules></Init>");
+            return doc.DocumentElement;
+        }
+
+        /// <summary> A client whose background pipeline has run to its end for the given init XML. </summary>
+        public static Client Session(XmlElement init, Action<Client> meanwhile = null)
+        {
+            Start();
+            var client = new Client(new valvivex.lib.ValvivexContainer());
+            var done = new ManualResetEventSlim();
+            client.ProgressObserver.Subscribe(_ => { }, _ => done.Set(), done.Set);
+            client.Init2Xml(init);
+            meanwhile?.Invoke(client);
+            if (!done.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("The background pipeline did not end.");
+            return client;
+        }
+    }
+}
