@@ -103,11 +103,24 @@ namespace valvivex.lib
                 .Where(a => a == service.Assembly || a.GetReferencedAssemblies().Any(r => r.Name == serviceAssembly))
                 .SelectMany(LoadableTypes)
                 .Where(t => t.IsPublic && t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters)
-                .Where(t => service.IsAssignableFrom(t))
-                .Where(t => t.GetConstructor(Type.EmptyTypes) != null || t.GetConstructor(new[] { typeof(IValvivexContainer) }) != null)
+                .Where(t => Implements(service, t))
                 .OrderBy(t => t.Assembly.GetName().Name, StringComparer.OrdinalIgnoreCase)
                 .ThenBy(t => t.FullName, StringComparer.Ordinal)
                 .FirstOrDefault();
+        }
+
+        // A type whose members name what this runtime can't load (Mono: the WPF-hosting forms) implements nothing here.
+        static bool Implements(Type service, Type t)
+        {
+            try
+            {
+                return service.IsAssignableFrom(t)
+                       && (t.GetConstructor(Type.EmptyTypes) != null || t.GetConstructor(new[] { typeof(IValvivexContainer) }) != null);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
