@@ -58,7 +58,7 @@ namespace ECommunicationFirebirdPersistor
             return items.ToArray();
         }
 
-        public static void AddParametrToSqlCmd(ref string cmd, string newParametr, string boolOp = "and", string orgFieldName = "")
+        public static void AddParametrToSqlCmd(ref string cmd, string newParametr = "", string boolOp = "and", string orgFieldName = "")
         {
             if (cmd != string.Empty)
                 cmd += string.Format(" {0} ", boolOp);

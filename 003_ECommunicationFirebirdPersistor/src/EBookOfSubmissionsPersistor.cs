@@ -301,6 +301,9 @@ namespace ECommunicationFirebirdPersistor
 
                     DataTable table = new DataTable();
                     FbCommand command = adapter.InsertCommand;
+                    FbCommand delete = new FbCommand("delete from ED_BOOKOFSUBMISSIONATTACH where BOOK_OF_SUBMISSION_ID = (select ID from ED_BOOKOFSUBMISSIONS where UNIQUEID = @UNIQUEID)", Connector.Connection);
+                    delete.Parameters.Add("@UNIQUEID", uniqueId);
+                    delete.ExecuteNonQuery();
                     for (int i = 0; i < attachments.Count; i++)
                     {
                         command.Parameters.Clear();

@@ -287,6 +287,7 @@ namespace ECommunicationFirebirdPersistor
 							if (!mailboxFilter.IncludeEmptyMailboxes)
 							{
 								CommonStaticMethods.AddParametrToSqlCmd(ref mailboxStr, string.Format(""));
+								mailboxStr += "((select count(*) from ED_MAILBOXMESSAGE m where m.ID > 0 and m.MAILBOXID = ED_MAILBOX.MAILBOXID and m.HICCODE = ED_MAILBOX.HICCODE) > 0)";
 							}
 							num++;
 

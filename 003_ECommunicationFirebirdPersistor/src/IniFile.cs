@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace ECommunicationFirebirdPersistor
+namespace ECommunication
 {
     public class IniFile
     {
