@@ -66,6 +66,12 @@ namespace VALVIVEX.Tools.UI.Common
         public string CustomPreferencesKey { get; set; }
 
         /// <summary>
+        /// Whether F1 opens the form's help (020's WaitingForm turns it off).
+        /// </summary>
+        [DefaultValue(true)]
+        public bool HelpEnabled { get; set; } = true;
+
+        /// <summary>
         /// Redeclared so the designer default of true matches the value the constructor sets.
         /// </summary>
         [DefaultValue(true)]
@@ -124,7 +130,7 @@ namespace VALVIVEX.Tools.UI.Common
             // Handled is checked first, so a control or handler that already processed F1 keeps
             // it. Help opens only when the form or the shared parameters supply a URL, and any
             // failure is shown as an error dialog instead of escaping the key handler.
-            if (!e.Handled && e.KeyData == Keys.F1 )
+            if (!e.Handled && e.KeyData == Keys.F1 && HelpEnabled)
             {
                 string url = HelpUrl;
                 if (string.IsNullOrEmpty(url))
@@ -290,6 +296,18 @@ namespace VALVIVEX.Tools.UI.Common
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// A message box with a help button when a help keyword is given (the help file is the default help URL).
+        /// </summary>
+        public static DialogResult ShowMessageBox(IWin32Window owner, string text, string caption, MessageBoxButtons buttons,
+            MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions? options, HelpNavigator navigator, object param)
+        {
+            string url = GuiParams.DefaultHelpUrl;
+            if (param == null || string.IsNullOrEmpty(url))
+                return MessageBox.Show(owner, text, caption, buttons, icon, defaultButton, options ?? 0);
+            return MessageBox.Show(owner, text, caption, buttons, icon, defaultButton, options ?? 0, url, navigator, param);
         }
 
         public static void ShowError(IWin32Window dlgOwner, string message)

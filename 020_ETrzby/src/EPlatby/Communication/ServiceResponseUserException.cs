@@ -62,7 +62,7 @@ namespace EPlatby.Communication
 
       if (response != null)
       {
-        if (response.RequestType == CardServiceRequestTypeEnum.Diagnostics)
+        if (response.RequestType == ServiceRequestTypeEnum.Diagnosis)
           message = ETrzby.Properties.Resources.EP_DIAGNOSTICS_FAILED;
 
         if (response.Tender?.Authorisation != null)

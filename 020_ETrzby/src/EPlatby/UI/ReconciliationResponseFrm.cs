@@ -6,6 +6,7 @@
  * button opens the raw terminal reply in NotepadFrm.
  */
 using EPlatby.Communication;
+using ETrzby.UI.Trzba;
 using System;
 using System.Windows.Forms;
 

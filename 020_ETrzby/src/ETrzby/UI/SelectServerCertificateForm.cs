@@ -19,6 +19,7 @@ namespace ETrzby.UI
     using VALVIVEX.Tools.Helpers;
     using VALVIVEX.Tools.UI;
     using VALVIVEX.Tools.UI.Common;
+    using VALVIVEX.Tools.UI.Certificates;
     using VALVIVEX.Tools.XML;
     using ETrzby.Helpers;
     using ETrzby.Properties;

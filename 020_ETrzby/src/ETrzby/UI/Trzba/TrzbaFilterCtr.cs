@@ -569,7 +569,11 @@ namespace ETrzby.UI.Trzba
             // chbClosed
             // 
             this.chbClosed.AutoEllipsis = true;
-            this.chbClosed.DataBindings.Add( new Binding( "CheckState", this.trzbaFilterCmp1, "Closed", true ) );
+            var closedBinding = new Binding( "CheckState", this.trzbaFilterCmp1, "Closed", true );
+            // bool? <-> CheckState spelled out: Mono's Binding does not convert between them as .NET's does
+            closedBinding.Format += ( s, e ) => { if ( e.DesiredType == typeof( CheckState ) ) e.Value = e.Value is bool b ? ( b ? CheckState.Checked : CheckState.Unchecked ) : CheckState.Indeterminate; };
+            closedBinding.Parse += ( s, e ) => { if ( e.Value is CheckState c ) e.Value = c == CheckState.Indeterminate ? (bool?)null : c == CheckState.Checked; };
+            this.chbClosed.DataBindings.Add( closedBinding );
             this.chbClosed.Dock = DockStyle.Fill;
             this.chbClosed.Font = new Font( "Microsoft Sans Serif", 9.75F, FontStyle.Bold );
             this.chbClosed.ForeColor = Color.SteelBlue;

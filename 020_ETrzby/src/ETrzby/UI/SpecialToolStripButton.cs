@@ -1,0 +1,17 @@
+/*
+ * A toolbar button whose command state (EnabledSpecial) is set by the screen from the selected record.
+ */
+using System.Windows.Forms;
+
+namespace ETrzby.UI
+{
+    internal class SpecialToolStripButton : ToolStripButton
+    {
+        /// <summary>Whether the command applies to the current selection; the button is enabled accordingly.</summary>
+        public bool EnabledSpecial
+        {
+            get => Enabled;
+            set => Enabled = value;
+        }
+    }
+}
