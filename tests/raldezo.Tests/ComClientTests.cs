@@ -140,6 +140,25 @@ namespace raldezo.Tests
             Assert.Equal(-1, client.AlcatrazLoadCredential(0, "cssz.cz", ref login, ref password));
         }
 
+        [Fact]
+        public void OpenPatientRequestsOfTheLocalListenerComeThroughTheMergedObservable()
+        {
+            // the socket half (wss to the server) is run by examples/Host/017/run.sh: Mono's websocket client checks the
+            // server's certificate against Mono's trust store only
+            var seen = new System.Collections.Concurrent.BlockingCollection<string>();
+            using (((IObservable<string>)client.GetG2OpenPatientObs()).Subscribe(seen.Add))
+            using (var web = new System.Net.WebClient())
+            {
+                // the local listener (medeviolocalserver=1 on its port): a request without the id is refused and gives nothing
+                var refused = Assert.Throws<System.Net.WebException>(() => web.DownloadString("http://localhost:18522/ui/openrc"));
+                Assert.Equal(System.Net.HttpStatusCode.BadRequest, ((System.Net.HttpWebResponse)refused.Response).StatusCode);
+                Assert.Contains("8001011234", web.DownloadString("http://localhost:18522/ui/openrc?id=8001011234"));
+                Assert.True(seen.TryTake(out string fromListener, 10000));
+                Assert.Equal("8001011234", fromListener);
+                Assert.Equal(0, seen.Count);
+            }
+        }
+
         static UnmanagedStreamWrapper Stream(string text) => new UnmanagedStreamWrapper(new MemoryStream(Encoding.UTF8.GetBytes(text)));
     }
 }

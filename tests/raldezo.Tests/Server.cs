@@ -26,17 +26,28 @@ namespace raldezo.Tests
                     return;
                 service = new ApplicationServerService();
                 service.Start(Port);
-                string pfx = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PFX")
-                    ?? Path.Combine(Path.GetTempPath(), "loopback-https", "server.pfx");
-                string password = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PASSWORD") ?? "loopback";
-                var certificate = new X509Certificate2(pfx, password);
-                // the settings are read-only once loaded: opened for this one value
-                var settings = ConfigurationManager.AppSettings;
-                typeof(System.Collections.Specialized.NameObjectCollectionBase)
-                    .GetProperty("IsReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .SetValue(settings, false);
-                settings["serverCertificate"] = Convert.ToBase64String(certificate.Export(X509ContentType.Cert));
+                PutCertificate();
             }
+        }
+
+        /// <summary> The stand-in's certificate put into the settings (serverCertificate). </summary>
+        static void PutCertificate()
+        {
+            // the settings are read-only once loaded: opened for this one value
+            var settings = ConfigurationManager.AppSettings;
+            typeof(System.Collections.Specialized.NameObjectCollectionBase)
+                .GetProperty("IsReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(settings, false);
+            settings["serverCertificate"] = Certificate();
+        }
+
+        /// <summary> The stand-in's certificate, base64 (DER). </summary>
+        public static string Certificate()
+        {
+            string pfx = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PFX")
+                ?? Path.Combine(Path.GetTempPath(), "loopback-https", "server.pfx");
+            string password = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PASSWORD") ?? "loopback";
+            return Convert.ToBase64String(new X509Certificate2(pfx, password).Export(X509ContentType.Cert));
         }
 
         /// <summary> The host's init XML for a practice database of its own (so tests don't share one). </summary>

@@ -18,7 +18,7 @@ namespace raldezo.MEDEVIO
 
         public static string pageData = "<!DOCTYPE><html>Zaznamenán požadavek na otevření pacienta s RČ: {0}</html>";
 
-        public static string url = "http://localhost:8000/";
+        public static string url = "http://localhost:" + (System.Configuration.ConfigurationManager.AppSettings["medeviolocalserverport"] ?? "8000") + "/";
         private static System.Diagnostics.BooleanSwitch ssIntf = new System.Diagnostics.BooleanSwitch(
             typeof(MedevioHttpServer).Name.ToLowerInvariant(), "Protokoluje rozhranni " + typeof(MedevioHttpServer).ToString(), "1");
 

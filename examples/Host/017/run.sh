@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Runs the jobs of 017_raldezo through examples/Host as the native host does (raldezo.ComClient), against the
-# application-server stand-in (LoopbackServers "appserver", HTTPS on 127.0.0.1:18470; needs openssl for its
-# certificate). The host's configuration (Host.exe.config.in here, with the stand-in's certificate put in as
+# application-server stand-in (LoopbackServers "appserver", HTTPS on 127.0.0.1:18470, and its notification socket
+# "pcdrctl" on 12343 and the local gateway of the older login "gateway" on 12385, the ports the code names; needs openssl for the certificate, cert-sync (mono) for the socket,
+# xdotool and ImageMagick's import for the backup/restore dialogs, which are screenshot then closed). The host's configuration (Host.exe.config.in here, with the stand-in's certificate put in as
 # serverCertificate) is given by a host folder with Host.exe copied beside links to bin/. Needs bin/ built and Xvfb.
 #   examples/Host/017/run.sh [trace-file]
 set -euo pipefail
@@ -13,7 +14,7 @@ ln -s "$PWD"/bin/* "$host"/
 rm "$host/Host.exe" "$host/Host.exe.config"
 cp bin/Host.exe "$host"/
 mkfifo "$host/stdin"
-mono bin/LoopbackServers.exe appserver < "$host/stdin" > "$host/servers.log" &
+mono bin/LoopbackServers.exe appserver pcdrctl=12343 gateway=12385 < "$host/stdin" > "$host/servers.log" &
 servers=$!
 exec 3> "$host/stdin"
 trap 'kill $servers 2>/dev/null; exec 3>&-; rm -rf "$host"' EXIT
@@ -30,7 +31,7 @@ H $S -- WaitServicesStatus 0 5000 -- AisGetInfoByUrlXml -- AisDbId -- GetCgmserv
   -- GetCgmserverUrl 0 {3850A53F-8A0E-45E1-9F11-D801237D3694} 2.0 -- IsServerModuleAvailable {3850A53F-8A0E-45E1-9F11-D801237D3694} 3.0 \
   -- GetAisUrl 0 -- GetCgmserverDir 0 -- ValvivexServerUrl -- GetAisList 0 -- Dispose
 echo "== the same through Init/InitAis, Login, ChangeAis and the explicit SOAP calls (AisSubscribe, AisInitModule) into host streams"
-H Init 127.0.0.1 18470 -- InitAis PCDENT file://ordinace-praha/PCDENT -- Login user7 -- AisSubscribe PCDENT file://ordinace-praha/PCDENT null - \
+H Init 127.0.0.1 18470 -- InitAis PCDENT file://ordinace-praha/PCDENT -- Login 7 -- AisSubscribe PCDENT file://ordinace-praha/PCDENT null - \
   -- AisGetInfoByUrl PCDENT file://ordinace-praha/PCDENT - null -- ChangeAis PCDENT file://ordinace-praha/PCDENT2 0 -- AisDbId -- Dispose
 echo "== module hosting: the modules load by name from bin/, get their InitializeDoc and the services"
 H $S -- CreateModule interaction 0 -- CreateModule eneschopenka 0 -- CreateModule etrzby 0 -- CreateNetModule interaction \
@@ -65,5 +66,30 @@ H $S -- AlcatrazLogin heslo123 "$vault" -- AlcatrazSaveCredential 0 cssz.cz leka
   -- AlcatrazSaveCredentialUser 0 "$vault" zam1 auth1 heslo123 portal.example uzivatel1 heslo-uzivatele \
   -- AlcatrazLoadCredentialUser 0 "$vault" zam1 auth1 heslo123 portal.example "" "" \
   -- AlcatrazChangePassword heslo123 noveheslo "$vault" - -- Dispose | cut -c1-160
+echo "== backup and restore: the server job polled to its end, backup/{id}.7z downloaded (the dialog that ClientService.ShowBackup"
+echo "   opens for a module, looked at, then closed), its manifest read, the archive uploaded back through ShowRestore"
+shot() { # window title, png: waits for the window, takes the screen, closes the window
+  for i in $(seq 60); do w=$(DISPLAY=:$disp xdotool search --name "$1" 2>/dev/null | head -1 || true); [ -n "$w" ] && break; sleep 0.5; done
+  sleep 4; DISPLAY=:$disp import -window root "$2"; echo "  screen: $2"
+  eval "$(DISPLAY=:$disp xdotool getwindowgeometry --shell "$w")"; DISPLAY=:$disp xdotool mousemove $((X + WIDTH / 2)) $((Y + HEIGHT - 12)) click 1
+}
+disp=$((90 + RANDOM % 9)); Xvfb :$disp -screen 0 1024x768x24 >/dev/null 2>&1 & xvfb=$!; sleep 1
+C() { DISPLAY=:$disp mono "$host/Host.exe" raldezo raldezo.ClientServices.ClientService Client.Init2Xml $dir/init.xml "$@" || true; }
+C -- ShowBackup null "$host/zaloha.7z" Database null -- Client.Dispose & shot "loha datab" "${SHOTS:-$host}/017-backup.png"; wait $!
+H $S -- AisBackupGetManifest - -- LoadManifestFromArchive "$host/zaloha.7z" - -- Dispose | cut -c1-200
+C -- ShowRestore null "$host/zaloha.7z" "" null -- Client.Dispose & shot "Obnova datab" "${SHOTS:-$host}/017-restore.png"; wait $!
+kill $xvfb
+echo "== open-patient notifications: GetG2OpenPatientObs connects to the server's socket wss://127.0.0.1:12343/pcdrctl/api1/"
+echo "   (the stand-in \"pcdrctl\"; Mono's websocket client trusts the server's certificate from Mono's trust store, here a"
+echo "   store of the run's own under a HOME of its own) beside the local listener (medeviolocalserver=1, port 18523)"
+mkdir -p "$host/home"; openssl pkcs12 -in "$pfx" -passin pass:"${LOOPBACK_HTTPS_PASSWORD:-loopback}" -nokeys -clcerts 2>/dev/null | openssl x509 > "$host/server.pem"
+HOME=$host/home cert-sync --user "$host/server.pem" >/dev/null
+HOME=$host/home H $S -- GetG2OpenPatientObs -- WaitServicesStatus 0 5000 -- GetAisList 0 -- Dispose | cut -c1-120
+grep pcdrctl "$host/servers.log" || true
+echo "== the older login (raldezo.ComValvivexLogin): AisGetInfoByUrl through DirectProxy (no record-database connection:"
+echo "   plain HTTP to the local gateway 127.0.0.1:12385, the stand-in \"gateway\", which passes it on to the application server);"
+echo "   a database the server knows, then one it does not"
+xvfb-run -a mono "$host/Host.exe" raldezo raldezo.ComValvivexLogin AisGetInfoByUrl PCDOKTOR cache://ordinace-brno/DOKTOR stream:- \
+  -- AisGetInfoByUrl PCDOKTOR cache://neznama/X stream:- | cut -c1-200 || true
 echo "== what the application-server stand-in logged"
 cat "$host/servers.log"

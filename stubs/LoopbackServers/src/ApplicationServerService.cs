@@ -6,6 +6,12 @@
 //   (after a restart one more service runs at each status question), the ncc paths (token get/validate,
 //   customer-data, cgmsvet-api-mail), the update pages (/upgrade/...), the SOAP Ping of the server modules and any other
 //   POST of an XML document (a document the server renders: answered with the text of the posted document).
+// - backup and restore jobs (AisBackupInit with function backup/restore, AisBackupGetStatus giving the job's log from
+//   an offset and its end at the second question, AisBackupCancel): a backup packs the database's data with its manifest
+//   into a 7z archive it builds (stored files) served at GET/DELETE backup/{id}.7z; a restore takes the archive
+//   uploaded by PUT restore/{id}.7z;
+// - servercore/G2/G2Invoke/{dbid}: the function PatientScan1 that the assist's patient scans call (the patients'
+//   records below, by table);
 // - the credential vault at servercore/alcatraz/ (save/load/delete credentials, for the practice and for a user; targets).
 // It keeps what it is sent: the practice databases subscribed by (AIS type, AIS URL) with their DBID, the modules
 // initialised in each, the e-mails sent and the vault's credentials (their passwords encrypted by the client). The deployment it reports (the "deploy" part of the manifest) is its own
@@ -48,7 +54,17 @@ namespace LoopbackServers
         readonly object sync = new object();
         readonly List<Database> databases = new List<Database>();
         readonly List<string> mails = new List<string>();
-        readonly Dictionary<Guid, int> backupPolls = new Dictionary<Guid, int>();
+        // the backup and restore jobs (by job id) and their archives: made by a backup, uploaded for a restore
+        readonly Dictionary<Guid, BackupJob> jobs = new Dictionary<Guid, BackupJob>();
+        readonly Dictionary<string, byte[]> archives = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+
+        class BackupJob
+        {
+            public string Function, Type, DbId;
+            public int Polls;
+            public bool? Done;
+            public readonly List<string> Log = new List<string>();
+        }
         int starting; // services still starting after a restart: one more runs at each status question
         // the credential vault: encrypted credentials by key (thumbprint of the holder's public key), target and user
         readonly Dictionary<string, Dictionary<string, string>> credentials = new Dictionary<string, Dictionary<string, string>>();
@@ -70,6 +86,8 @@ namespace LoopbackServers
                 Console.WriteLine("appserver: " + path.Substring(path.LastIndexOf('/') + 1));
                 return new Response { Body = "{\"status\":\"RESTARTING\",\"services\":" + Deployment.Length + "}" };
             }
+            if (path.StartsWith("/servercore/G2/G2Invoke/", StringComparison.OrdinalIgnoreCase))
+                return G2Invoke(path.Substring("/servercore/G2/G2Invoke/".Length), request);
             if (path.StartsWith("/servercore/alcatraz/", StringComparison.OrdinalIgnoreCase))
                 return Alcatraz(path.Substring("/servercore/alcatraz/".Length).ToLowerInvariant(), request);
             if (path.Equals("/ncc/token/get", StringComparison.OrdinalIgnoreCase))
@@ -82,6 +100,9 @@ namespace LoopbackServers
                 return CustomerData(request);
             if (path.Equals("/ncc/cgmsvet-api-mail", StringComparison.OrdinalIgnoreCase))
                 return Mail(request);
+            var archive = Regex.Match(path, @"^/(backup|restore)/([0-9a-fA-F]{32})\.7z$");
+            if (archive.Success)
+                return Archive(request.Method, archive.Groups[1].Value + "/" + archive.Groups[2].Value.ToLowerInvariant(), request.Data);
             if (request.Method == "POST" && request.Body.TrimStart('\ufeff', ' ', '\r', '\n', '\t').StartsWith("<"))
                 return request.Headers.ContainsKey("SOAPAction") ? Ping(request) : Render(request);
             if (request.Method == "GET" && path.Length == 0)
@@ -166,23 +187,31 @@ namespace LoopbackServers
                         return Reply(name, new XElement(C + "LdapListResult", new XElement(C + "Trace", NoDirectory)), Nil("AuthInfos"));
                     case "AisBackupInit":
                         {
-                            var job = ParseGuid(P("JobId"));
-                            backupPolls[job] = 0;
+                            var job = new BackupJob { Function = P("function"), Type = P("backupType"), DbId = P("dbid") };
+                            jobs[ParseGuid(P("JobId"))] = job;
+                            job.Log.Add("Úloha " + job.Function + " (" + job.Type + ") přijata.");
                             return Reply(name);
                         }
                     case "AisBackupGetStatus":
                         {
-                            var job = ParseGuid(P("JobId"));
-                            if (!backupPolls.TryGetValue(job, out int polls))
+                            var id = ParseGuid(P("JobId"));
+                            if (!jobs.TryGetValue(id, out var job))
                                 return Fault("s:Client", "Úloha " + P("JobId") + " neexistuje.");
-                            backupPolls[job] = ++polls;
-                            bool? done = polls >= 2 ? true : (bool?)null;
-                            return Reply(name, done.HasValue ? Bool(done.Value) : (object)new XAttribute(Xsi + "nil", "true"),
-                                new XElement(C + "progress", "krok " + polls));
+                            if (job.Done == null && ++job.Polls >= 2)
+                                Finish(id, job);
+                            int offset = int.TryParse(P("offset"), out int o) ? o : 0, limit = int.TryParse(P("limit"), out int l) ? l : int.MaxValue;
+                            return Reply(name, job.Done.HasValue ? Bool(job.Done.Value) : (object)new XAttribute(Xsi + "nil", "true"),
+                                new XElement(C + "progress", string.Join("\n", job.Log.Skip(offset).Take(limit))));
                         }
                     case "AisBackupCancel":
-                        backupPolls.Remove(ParseGuid(P("JobId")));
-                        return Reply(name);
+                        {
+                            if (jobs.TryGetValue(ParseGuid(P("JobId")), out var job) && job.Done == null)
+                            {
+                                job.Log.Add("Úloha zrušena.");
+                                job.Done = false;
+                            }
+                            return Reply(name);
+                        }
                     case "AisBackupGetManifest":
                         return Reply(name, new XElement(C + "BackupManifest", Manifest(null, null, null)));
                     default:
@@ -243,6 +272,121 @@ namespace LoopbackServers
             return new Response { Status = status, ContentType = "text/xml", Body = envelope.ToString(SaveOptions.DisableFormatting) };
         }
 
+        /// <summary>
+        /// Ends a job at its second status question. A backup packs the database's data (its manifest as the server holds
+        /// it) with the archive's manifest into backup/{id}.7z; a restore takes the archive uploaded to restore/{id}.7z.
+        /// </summary>
+        void Finish(Guid id, BackupJob job)
+        {
+            string key = (job.Function == "restore" ? "restore/" : "backup/") + id.ToString("N");
+            var db = databases.FirstOrDefault(d => d.Id == ParseGuid(job.DbId));
+            if (job.Function == "backup")
+            {
+                if (db == null && !string.Equals(job.Type, "ServerConfig", StringComparison.OrdinalIgnoreCase))
+                {
+                    job.Log.Add("Databáze " + job.DbId + " neexistuje.");
+                    job.Done = false;
+                    return;
+                }
+                var manifest = new XElement("manifest", new XAttribute("backupType", job.Type ?? ""), new XAttribute("dbid", db?.Id.ToString() ?? ""),
+                    db == null ? null : new XElement("database", new XAttribute("name", db.Name), new XAttribute("aisType", db.AisType), new XAttribute("aisUrl", db.AisUrl)));
+                string data = Manifest(db, db?.AisType, db?.AisUrl).ToString();
+                job.Log.Add("Záloha " + (db?.Name ?? "konfigurace serveru") + ": " + Encoding.UTF8.GetByteCount(data) + " B dat.");
+                archives[key] = SevenZip.Pack(new[] { "manifest.xml", (db?.Name ?? "serverconfig") + ".xml" },
+                    new[] { Encoding.UTF8.GetBytes(manifest.ToString()), Encoding.UTF8.GetBytes(data) });
+                job.Log.Add("Archiv " + key + ".7z vytvořen (" + archives[key].Length + " B).");
+                job.Done = true;
+            }
+            else if (!archives.TryGetValue(key, out byte[] uploaded) || !SevenZip.IsArchive(uploaded))
+            {
+                job.Log.Add("Archiv " + key + ".7z nebyl nahrán nebo není 7z.");
+                job.Done = false;
+            }
+            else
+            {
+                job.Log.Add("Obnova " + (db?.Name ?? job.DbId) + " z archivu " + key + ".7z (" + uploaded.Length + " B) dokončena.");
+                archives.Remove(key);
+                job.Done = true;
+            }
+        }
+
+        Response Archive(string method, string key, byte[] data)
+        {
+            Console.WriteLine("appserver: " + method + " " + key + ".7z");
+            lock (sync)
+            {
+                switch (method)
+                {
+                    case "GET":
+                        return archives.TryGetValue(key, out byte[] archive)
+                            ? new Response { ContentType = "application/x-7z-compressed", Data = archive }
+                            : new Response { Status = 404, ContentType = "text/plain", Body = "Not found: " + key };
+                    case "PUT":
+                        archives[key] = data ?? new byte[0];
+                        return new Response { Status = 201, ContentType = "text/plain", Body = "" };
+                    case "DELETE":
+                        return archives.Remove(key) ? new Response { ContentType = "text/plain" } : new Response { Status = 404, ContentType = "text/plain", Body = "Not found: " + key };
+                    default:
+                        return new Response { Status = 405, ContentType = "text/plain", Body = method };
+                }
+            }
+        }
+
+        /// <summary> A 7z archive of whole files stored as they are (the "copy" coder), with their CRCs. </summary>
+        static class SevenZip
+        {
+            static readonly byte[] Signature = { (byte)'7', (byte)'z', 0xBC, 0xAF, 0x27, 0x1C };
+
+            public static bool IsArchive(byte[] data) => data.Length > 32 && data.Take(6).SequenceEqual(Signature);
+
+            public static byte[] Pack(string[] names, byte[][] files)
+            {
+                var header = new System.IO.MemoryStream();
+                void B(int b) => header.WriteByte((byte)b);
+                void N(long n)
+                {
+                    if (n < 0x80) { B((int)n); return; }
+                    B(0xFF);
+                    header.Write(BitConverter.GetBytes(n), 0, 8);
+                }
+                long total = files.Sum(f => (long)f.Length);
+                B(0x01); B(0x04);                                   // header, main streams
+                B(0x06); N(0); N(1); B(0x09); N(total); B(0x00);    // pack info: one packed stream
+                B(0x07); B(0x0B); N(1); B(0x00); N(1); B(0x01); B(0x00); B(0x0C); N(total); B(0x00); // one folder, copy coder
+                B(0x08); B(0x0D); N(files.Length); B(0x09);         // substreams: the files
+                foreach (var f in files.Take(files.Length - 1))
+                    N(f.Length);
+                B(0x0A); B(0x01);
+                foreach (var f in files)
+                    header.Write(BitConverter.GetBytes(Crc(f, 0, f.Length)), 0, 4);
+                B(0x00); B(0x00);
+                var nameBytes = names.SelectMany(n => Encoding.Unicode.GetBytes(n + "\0")).ToArray();
+                B(0x05); N(files.Length); B(0x11); N(nameBytes.Length + 1); B(0x00); header.Write(nameBytes, 0, nameBytes.Length); B(0x00);
+                B(0x00);
+                byte[] h = header.ToArray();
+                var start = new byte[32];
+                Array.Copy(Signature, start, 6);
+                start[7] = 4;
+                Array.Copy(BitConverter.GetBytes(total), 0, start, 12, 8);
+                Array.Copy(BitConverter.GetBytes((long)h.Length), 0, start, 20, 8);
+                Array.Copy(BitConverter.GetBytes(Crc(h, 0, h.Length)), 0, start, 28, 4);
+                Array.Copy(BitConverter.GetBytes(Crc(start, 12, 20)), 0, start, 8, 4);
+                return start.Concat(files.SelectMany(f => f)).Concat(h).ToArray();
+            }
+
+            static uint Crc(byte[] data, int offset, int count)
+            {
+                uint crc = 0xFFFFFFFF;
+                for (int i = offset; i < offset + count; i++)
+                {
+                    crc ^= data[i];
+                    for (int k = 0; k < 8; k++)
+                        crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+                }
+                return ~crc;
+            }
+        }
+
         // ---- REST ----
 
         /// <summary>
@@ -289,6 +433,42 @@ namespace LoopbackServers
                         return new Response { Status = 404, Body = "{\"status\":\"NOT_FOUND\"}" };
                 }
             }
+        }
+
+        // The patients' records the practice databases hold for the assist's scans: by patient id, then by table.
+        static readonly Dictionary<string, Dictionary<string, string[]>> PatientRecords = new Dictionary<string, Dictionary<string, string[]>>
+        {
+            ["7001011234"] = new Dictionary<string, string[]>
+            {
+                ["vysetreni"] = new[]
+                {
+                    "{\"id\":\"1\",\"created\":\"20240112093000000\",\"diagnosis\":\"J06.9\"}",
+                    "{\"id\":\"2\",\"created\":\"20240305101500000\",\"diagnosis\":\"I10\"}",
+                },
+                ["leky"] = new[] { "{\"id\":\"5\",\"created\":\"20240305102000000\",\"atc\":\"C09AA05\"}" },
+            },
+        };
+
+        /// <summary>
+        /// The server's functions on a practice database (POST servercore/G2/G2Invoke/{dbid}, {"func":..,"input":..}):
+        /// PatientScan1 answers the rows of the scanned table (input.scan.sqlfrom) for the patient (input.scan.patientid[0]).
+        /// </summary>
+        Response G2Invoke(string dbid, Request request)
+        {
+            lock (sync)
+            {
+                if (!databases.Any(d => d.Id == ParseGuid(dbid)))
+                    return new Response { Status = 404, Body = "{\"moduleErrorCode\":\"2\",\"message\":" + Json("Databáze " + dbid + " neexistuje.") + "}" };
+            }
+            string Member(string pattern) { var m = Regex.Match(request.Body ?? "", pattern); return m.Success ? Unescape(m.Groups[1].Value) : null; }
+            string func = Member("\"func\"\\s*:\\s*\"((?:[^\"\\\\]|\\\\.)*)\"");
+            if (func != "PatientScan1")
+                return new Response { Status = 400, Body = "{\"moduleErrorCode\":\"1\",\"message\":" + Json("Neznámá funkce " + func + ".") + "}" };
+            string table = Member("\"sqlfrom\"\\s*:\\s*\"((?:[^\"\\\\]|\\\\.)*)\"") ?? "";
+            string patient = Member("\"patientid\"\\s*:\\s*\\[\\s*\"?([^\",\\]\\s]*)") ?? "";
+            string[] rows = PatientRecords.TryGetValue(patient, out var tables) && tables.TryGetValue(table, out var found) ? found : new string[0];
+            Console.WriteLine("appserver: G2Invoke " + func + " " + table + " of " + patient + ": " + rows.Length + " row(s)");
+            return new Response { Body = "{\"tablename\":" + Json(table) + ",\"moduleErrorCode\":\"0\",\"rows\":[" + string.Join(",", rows) + "]}" };
         }
 
         Response ServicesStatus()

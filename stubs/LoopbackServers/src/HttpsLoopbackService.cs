@@ -34,6 +34,7 @@ namespace LoopbackServers
             public NameValueCollection Query;
             public Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             public string Body;
+            public byte[] Data; // the body's bytes (a file uploaded)
         }
 
         public class Response
@@ -41,9 +42,13 @@ namespace LoopbackServers
             public int Status = 200;
             public string ContentType = "application/json";
             public string Body = "";
+            public byte[] Data; // a binary body (a file), sent in place of Body when set
         }
 
         protected abstract Response Handle(Request request);
+
+        /// <summary> A service that takes the connection over (a websocket) answers true once it is done with it. </summary>
+        protected virtual bool Upgrade(Request request, Stream stream) => false;
 
         public void Start(int port)
         {
@@ -76,12 +81,14 @@ namespace LoopbackServers
                     var ssl = new SslStream(client.GetStream(), false);
                     ssl.AuthenticateAsServer(certificate, false, SslProtocols.Tls12, false);
                     var request = Read(ssl);
+                    if (Upgrade(request, ssl))
+                        return;
                     Response response;
                     try { response = Handle(request); }
                     catch (Exception e) { response = new Response { Status = 500, ContentType = "text/plain", Body = e.Message }; }
-                    byte[] body = Encoding.UTF8.GetBytes(response.Body ?? "");
+                    byte[] body = response.Data ?? Encoding.UTF8.GetBytes(response.Body ?? "");
                     string head = "HTTP/1.1 " + response.Status + " " + ((HttpStatusCode)response.Status) + "\r\n"
-                        + "Content-Type: " + response.ContentType + "; charset=utf-8\r\n"
+                        + "Content-Type: " + response.ContentType + (response.Data == null ? "; charset=utf-8" : "") + "\r\n"
                         + "Content-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
                     byte[] headBytes = Encoding.ASCII.GetBytes(head);
                     ssl.Write(headBytes, 0, headBytes.Length);
@@ -127,6 +134,18 @@ namespace LoopbackServers
                 }
                 body.Write(buffer, 0, read);
             }
+            else if (request.Headers.TryGetValue("Transfer-Encoding", out var coding) && coding.Equals("chunked", StringComparison.OrdinalIgnoreCase))
+            {
+                // a chunked upload: size lines in hex, each chunk followed by CRLF, a size of 0 at the end
+                for (int size; (size = Convert.ToInt32(ReadLine(stream).Split(';')[0].Trim(), 16)) > 0; ReadLine(stream))
+                {
+                    var buffer = new byte[size];
+                    for (int read = 0, r; read < size && (r = stream.Read(buffer, read, size - read)) > 0; read += r) { }
+                    body.Write(buffer, 0, size);
+                }
+                for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream)) { }
+            }
+            request.Data = body.ToArray();
             request.Body = Encoding.UTF8.GetString(body.ToArray());
             return request;
         }
