@@ -2,7 +2,7 @@ using NETMSXML2;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Windows;
+using System.Windows.Forms;
 using System.Xml;
 
 namespace valvivex.eNeschopenka {
