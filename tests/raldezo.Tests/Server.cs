@@ -24,21 +24,13 @@ namespace raldezo.Tests
             {
                 if (service != null)
                     return;
+                // the stand-in serves the certificate that App.config names (serverCertificate): the settings are read
+                // before a test starts the stand-in
+                Environment.SetEnvironmentVariable("LOOPBACK_HTTPS_PFX",
+                    Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "loopback-https.pfx"));
                 service = new ApplicationServerService();
                 service.Start(Port);
-                PutCertificate();
             }
-        }
-
-        /// <summary> The stand-in's certificate put into the settings (serverCertificate). </summary>
-        static void PutCertificate()
-        {
-            // the settings are read-only once loaded: opened for this one value
-            var settings = ConfigurationManager.AppSettings;
-            typeof(System.Collections.Specialized.NameObjectCollectionBase)
-                .GetProperty("IsReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(settings, false);
-            settings["serverCertificate"] = Certificate();
         }
 
         /// <summary> The stand-in's certificate, base64 (DER). </summary>
