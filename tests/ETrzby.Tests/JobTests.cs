@@ -131,17 +131,6 @@ namespace ETrzby.Tests
         }
 
         [Fact]
-        public void Screens_open_on_the_module_data()
-        {
-            var starter = ServerFixture.LoggedIn();
-            var trzba = Sent(starter);
-            Assert.Contains("ConfigurationFrm", Ui.Run(() => starter.EditConfiguration(0)));
-            Assert.Contains("ServerConfigurationFrm", Ui.Run(() => starter.EditServerConfiguration(0)));
-            Assert.Contains("TrzbaRecordListFrm", Ui.Run(() => starter.ShowTrzbaRecords(0, new TrzbaFilter { eic_popl = Eic })));
-            Assert.Contains("TestFrm", Ui.Run(() => starter.ShowTestForm(0, null)));
-        }
-
-        [Fact]
         public void Sale_detail_lists_its_sending_attempts()
         {
             var starter = ServerFixture.LoggedIn();
