@@ -98,6 +98,7 @@ namespace LoopbackServers
                         p["idprotokol"] = (protokoly.Count + 1).ToString();
                         p["stav"] = "S";
                         p["casovaznacka"] = Now();
+                        p["datumpodani"] = p["casovaznacka"];
                         protokoly.Add(p);
                         historie[p["idprotokol"]] = new List<Dictionary<string, string>>();
                         return Object(("idprotokol", p["idprotokol"]));

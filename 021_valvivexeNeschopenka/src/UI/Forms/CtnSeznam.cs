@@ -376,7 +376,7 @@ namespace valvivex.eNeschopenka.UI.Forms
                         pbLoad.Value = 0;
                         for (var i = 0; i < seznam.Count(); i++)
                         {
-                            if (pnlFiltr.StavPodani != "N" || !new[] { "X", "F", "S" }.Contains(seznam.Protokoly.Protokoly[i].Stav))
+                            if (pnlFiltr.StavPodani != "N" || new[] { "X", "F", "S" }.Contains(seznam.Protokoly.Protokoly[i].Stav))
                             {
                                 lstRecord.Add(new SeznamGridRecord(seznam.Protokoly.Protokoly[i]));
                                 loadData = true;
