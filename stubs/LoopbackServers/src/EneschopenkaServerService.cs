@@ -7,6 +7,9 @@
 //   ZablokujPodani, PocetNeodeslanych, PocetZablokovanych, PosledniOdeslani, DejPodani, DejSeznam), the offline-mode
 //   notifications (ZalozNotifikaceBIS, UpravNotifikaceBIS, DejNotifikaceBIS) and KeepAlive (module version and server time).
 //   Protocol states: S new/unsent, F formatted for resend, P sent, E refused by the authority, B blocked, X given up.
+// - The server's certificate store at servercore/certificates/ (JSON, as valvivex.lib's ServerCertificateRepository
+//   calls it): "loadservercertificates" lists the certificates imported into it, "importcertificate" takes a PKCS#12
+//   file (base64) with its password (a wrong password is refused, 400). The private keys stay here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -29,12 +32,16 @@ namespace LoopbackServers
         readonly List<Dictionary<string, string>> protokoly = new List<Dictionary<string, string>>();
         readonly Dictionary<string, List<Dictionary<string, string>>> historie = new Dictionary<string, List<Dictionary<string, string>>>();
         readonly List<Dictionary<string, string>> notifikace = new List<Dictionary<string, string>>();
+        readonly List<System.Security.Cryptography.X509Certificates.X509Certificate2> certificates = new List<System.Security.Cryptography.X509Certificates.X509Certificate2>();
 
         static string Now() => DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
 
         protected override Response Handle(Request request)
         {
             string path = request.Path.TrimEnd('/');
+            if (path.StartsWith("/servercore/certificates/"))
+                lock (sync)
+                    return CertificateStore(path.Substring("/servercore/certificates/".Length), ParseFlatObject(request.Body ?? "") ?? new Dictionary<string, string>());
             if (!path.StartsWith("/eneschopenka/"))
                 return new Response { Status = 404, ContentType = "text/plain", Body = "Not found" };
             string action = path.Substring("/eneschopenka/".Length).Trim('/');
@@ -158,6 +165,43 @@ namespace LoopbackServers
                     return new Response { Body = "[" + string.Join(",", notifikace.Where(n => input.All(f => string.IsNullOrEmpty(f.Value) || n.TryGetValue(f.Key, out string v) && v == f.Value)).Select(n => ObjectJson(n))) + "]" };
             }
             return new Response { Status = 404, ContentType = "text/plain", Body = "Unknown service " + action };
+        }
+
+        Response CertificateStore(string function, Dictionary<string, string> input)
+        {
+            switch (function)
+            {
+                case "loadservercertificates":
+                    return new Response
+                    {
+                        Body = "[" + string.Join(",", certificates.Select(c => ObjectJson(new Dictionary<string, string>
+                        {
+                            ["subject"] = c.Subject, ["issuer"] = c.Issuer, ["serialnumber"] = c.SerialNumber, ["thumbprint"] = c.Thumbprint,
+                            ["friendlyname"] = c.FriendlyName, ["notbefore"] = c.NotBefore.ToString("o"), ["notafter"] = c.NotAfter.ToString("o"),
+                            ["keyusage"] = c.Extensions.OfType<System.Security.Cryptography.X509Certificates.X509KeyUsageExtension>().FirstOrDefault()?.KeyUsages.ToString() ?? "",
+                            ["enhancedkeyusage"] = string.Join(", ", c.Extensions.OfType<System.Security.Cryptography.X509Certificates.X509EnhancedKeyUsageExtension>()
+                                .SelectMany(e => e.EnhancedKeyUsages.Cast<System.Security.Cryptography.Oid>()).Select(o => o.FriendlyName ?? o.Value)),
+                        }, "hasprivatekey", c.HasPrivateKey ? "true" : "false"))) + "]"
+                    };
+                case "importcertificate":
+                    {
+                        System.Security.Cryptography.X509Certificates.X509Certificate2 certificate;
+                        try
+                        {
+                            string password = Get(input, "password");
+                            certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(Convert.FromBase64String(Get(input, "pkcs12") ?? ""),
+                                password == "null" ? null : password, System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+                        }
+                        catch (Exception e) when (e is FormatException || e is System.Security.Cryptography.CryptographicException)
+                        {
+                            return new Response { Status = 400, Body = Object(("chyba", e.Message)).Body };
+                        }
+                        certificates.RemoveAll(c => c.Thumbprint == certificate.Thumbprint);
+                        certificates.Add(certificate);
+                        return Object(("storename", "My"), ("username", Environment.UserName), ("machinename", Environment.MachineName));
+                    }
+            }
+            return new Response { Status = 404, ContentType = "text/plain", Body = "Unknown service " + function };
         }
 
         static string Get(Dictionary<string, string> input, string key) => input.TryGetValue(key, out string v) ? v : null;
