@@ -5,7 +5,9 @@
 // is no form is shown in a window; HOST_KEEP_OPEN=<seconds> keeps the windows open after the calls ("wait": until closed).
 // Arguments: "@file" gives the file's text; "null" gives null; for a COM IStream parameter the
 // argument is a file read through a managed IStream, or "-" for an empty output stream; "stream:<file>"
-// or "stream:-" hands such a stream to an object parameter; an XmlElement parameter gets the file's
+// or "stream:-" hands such a stream to an object parameter; "dom:<file>" or "dom:-" hands a managed MSXML
+// DOMDocument (NETMSXML2.DOMDocument60Class, also an IStream) where the native host hands an MSXML document, printed
+// after the call; an XmlElement parameter gets the file's
 // root element; an array parameter takes its items separated by commas. Each return value, every out/ref value and every output stream is printed.
 using System;
 using System.Collections.Generic;
@@ -186,19 +188,28 @@ namespace Host
                 if (parameters[i].ParameterType.IsByRef)
                     Print(parameters[i].Name, values[i]);
             foreach (var o in outputs)
-                Console.WriteLine("stream " + o.Name + ":" + Environment.NewLine + Encoding.UTF8.GetString(o.Stream.ToArray()));
+                Console.WriteLine("stream " + o.Name + ":" + Environment.NewLine + (o.Document != null ? o.Document.xml : Encoding.UTF8.GetString(o.Stream.ToArray())));
         }
 
         class Output
         {
             public string Name;
             public MemoryStream Stream;
+            public NETMSXML2.DOMDocument60Class Document;
         }
 
         static object Convert(string arg, Type type, List<Output> outputs)
         {
             if (arg == "null")
                 return null;
+            if (arg.StartsWith("dom:"))
+            {
+                var document = new NETMSXML2.DOMDocument60Class();
+                if (arg != "dom:-" && !document.load(File.ReadAllBytes(arg.Substring(4).TrimStart('@'))))
+                    throw new ArgumentException(arg + " is no XML document");
+                outputs.Add(new Output { Name = "#" + (outputs.Count + 1), Document = document });
+                return document;
+            }
             if (arg.StartsWith("stream:") || (typeof(IStream).IsAssignableFrom(type) || type == typeof(VALVIVEX.Tools.ComTypes.IStream)) && type.IsInterface)
                 return OpenStream(arg.StartsWith("stream:") ? arg.Substring(7) : arg, outputs);
             if (typeof(XmlNode).IsAssignableFrom(type))
