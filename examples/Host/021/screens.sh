@@ -75,17 +75,25 @@ H BIS.BisImportStr $ub
 wait_window "souboru"
 xdotool type --delay 10 "$work/resultCssz_vysledek.json"; xdotool key Return; done_host
 
-echo "== certificate pickers over Mono's store (the result goes into the MSXML document the host hands in)"
+echo "== certificate pickers over Mono's store (the result goes into the MSXML document the host hands in: dom:-)"
 echo "<Zprava/>" > "$work/msg.xml"
-H VALVIVEX.SelectPersonalCertificateFromLocalStore 0 "$work/msg.xml" - "Osobní certifikát pro podpis"
+H VALVIVEX.SelectPersonalCertificateFromLocalStore 0 "$work/msg.xml" dom:- "Osobní certifikát pro podpis"
 wait_window "certifik" && shot picker-personal
-click "^OK$"
-# the picked certificate's XML is loaded into the MSXML document the native host hands in; examples/Host hands a
-# plain managed stream, so the cast fails and the module shows its critical-error window
-wait_window "Chyba" && shot picker-result-error; closing "Zav"; done_host
-H VALVIVEX.SelectCsszCertificateFromLocalStore 0 "$work/msg.xml" - "Certifikát pro ČSSZ"
+click "^OK$"; done_host
+H VALVIVEX.SelectCsszCertificateFromLocalStore 0 "$work/msg.xml" dom:- "Certifikát pro ČSSZ"
 wait_window "certifik" && shot picker-cssz
-click "^Storno$"; wait_window "Chyba"; closing "Zav"; done_host
+click "^Storno$"; done_host
+
+echo "== the server's certificate store: the signing certificate imported with the picker's import (PKCS#12), then picked"
+H VALVIVEX.SelectCertificateFromServerStore 0 "$work/msg.xml" dom:- "Certifikát na serveru"
+wait_window "na serveru"
+w=$(xdotool search --onlyvisible --name "na serveru" | tail -1)
+xdotool mousemove --window "$w" 300 70 click 1
+wait_window "Import certifik"
+xdotool type --delay 10 "$work/sign.pfx"; xdotool key Tab Tab; xdotool type --delay 10 "test"; xdotool key Return
+wait_window "Informace" && shot picker-server-imported
+xdotool key Return; sleep 1
+click "^OK$"; done_host
 
 echo "== compose a case with its progress form: a submission, its decision number, then the case"
 sed "s/@FORM@/PodaniRdpn1/g" $dir/podani.xml > "$work/Rdpn1.xml"
