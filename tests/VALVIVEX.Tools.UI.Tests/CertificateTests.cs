@@ -64,8 +64,8 @@ namespace VALVIVEX.Tools.UI.Tests
 
             public ICertificateImportReport ImportCertificate(byte[] pkcs12, string password)
             {
-                var certificate = new X509Certificate2(pkcs12, password);
                 ImportedPasswords.Add(password);
+                var certificate = new X509Certificate2(pkcs12, password);
                 Certificates.Add(new Certificate(certificate));
                 return new Report();
             }
@@ -86,6 +86,80 @@ namespace VALVIVEX.Tools.UI.Tests
             });
             var picked = ui.SelectCertificateFromRepository(IntPtr.Zero, settings, null, repository, "Výběr certifikátu");
 
+            Assert.Equal(TestCertificate.Thumbprint, picked.Thumbprint);
+        }
+
+        [Fact]
+        public void F4_on_the_repository_picker_shows_the_certificate_detail()
+        {
+            var repository = new Repository();
+            repository.Certificates.Add(new Certificate(new X509Certificate2(Path.Combine(Dir, "test-user.pfx"), "heslo")));
+            var ui = new ValvivexCertificateUI();
+            var settings = ui.CreateCertificateFormSettings();
+            settings.ShowExpiredCertificates = true;
+            string subject = null, serial = null, thumbprint = null;
+            bool? privateKey = null;
+            Ui.When("SelectServerCertificateForm", form =>
+            {
+                Ui.When("CertificateDescriptorFrm", detail =>
+                {
+                    subject = Ui.Field<TextBox>(detail, "txtSubject").Text;
+                    serial = Ui.Field<TextBox>(detail, "txtSerialNumber").Text;
+                    thumbprint = Ui.Field<TextBox>(detail, "txtThumbprint").Text;
+                    privateKey = Ui.Field<CheckBox>(detail, "chbHasPrivateKey").Checked;
+                    Ui.Field<Button>(detail, "btnClose").PerformClick();
+                });
+                Ui.Call(form, "OnKeyDown_dataGridView", form, new KeyEventArgs(Keys.F4));
+                Ui.Field<Button>(form, "btnCancel").PerformClick();
+            });
+            Assert.Null(ui.SelectCertificateFromRepository(IntPtr.Zero, settings, null, repository, null));
+
+            Assert.Equal(TestCertificate.Subject, subject);
+            Assert.Equal("5A6B7C", serial);
+            Assert.Equal(TestCertificate.Thumbprint, thumbprint);
+            Assert.True(privateKey);
+        }
+
+        [Fact]
+        public void A_pfx_import_with_a_wrong_password_is_refused_and_with_the_right_one_reaches_the_repository()
+        {
+            var repository = new Repository();
+            var ui = new ValvivexCertificateUI();
+            var settings = ui.CreateCertificateFormSettings();
+            settings.ShowExpiredCertificates = true;
+            string refusal = null, report = null;
+            bool stillOpen = false;
+            int importsAfterRefusal = -1;
+            Ui.When("SelectServerCertificateForm", form =>
+            {
+                Ui.When("CertificateImportFrm", import =>
+                {
+                    Ui.Field<TextBox>(import, "txtFileName").Text = Path.Combine(Dir, "test-user.pfx");
+                    Ui.Field<TextBox>(import, "txtPassword").Text = "spatne";
+                    Ui.When("MessageBoxForm", box => refusal = Ui.ReadAndClose(box));
+                    Ui.Field<Button>(import, "btnOK").PerformClick();
+                    // Once the dialog's loop has run on, it is still open: the right password goes through.
+                    Ui.When("CertificateImportFrm", again =>
+                    {
+                        stillOpen = again == import;
+                        importsAfterRefusal = repository.ImportedPasswords.Count;
+                        Ui.Field<TextBox>(again, "txtPassword").Text = "heslo";
+                        Ui.When("MessageBoxForm", box => report = Ui.ReadAndClose(box));
+                        Ui.Field<Button>(again, "btnOK").PerformClick();
+                    });
+                });
+                var menu = Ui.Field<ToolStripMenuItem>(form, "miImportCertificate");
+                Ui.Call(form, "OnItemClicked_menuStrip", form, new ToolStripItemClickedEventArgs(menu));
+                Ui.Field<Button>(form, "btnOK").PerformClick();
+            });
+            var picked = ui.SelectCertificateFromRepository(IntPtr.Zero, settings, null, repository, null);
+
+            // Mono reports a wrong PKCS#12 password as a general decoding error, so the box is the generic one.
+            Assert.False(string.IsNullOrEmpty(refusal));
+            Assert.True(stillOpen);
+            Assert.Equal(0, importsAfterRefusal);
+            Assert.Equal(new[] { "heslo" }, repository.ImportedPasswords);
+            Assert.Contains("lekar", report);
             Assert.Equal(TestCertificate.Thumbprint, picked.Thumbprint);
         }
 

@@ -28,7 +28,8 @@ namespace VALVIVEX.Tools.UI.Tests
                 else if ((DateTime.UtcNow - started).TotalMilliseconds > timeoutMs)
                 {
                     timer.Stop();
-                    foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    // Innermost first: Mono hangs when a modal form closes under a nested one.
+                    foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().ToList())
                         f.Close();
                 }
             };
