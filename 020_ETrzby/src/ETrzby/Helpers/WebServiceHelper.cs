@@ -104,6 +104,11 @@ namespace ETrzby.Helpers
         /// <summary>Runs one operation on a new client, with the contract-version header, and maps its faults.</summary>
         private static T Invoke<T>(Func<IETrzbyWebService, CallContextType, T> operation)
         {
+            // The call blocks this thread until the answer is read: Mono's HTTP client posts parts of its reading to the
+            // thread's synchronization context, which on a thread that has shown a form (the wait dialog) is the
+            // blocked message loop, so without this the call hung until the send timeout.
+            SynchronizationContext callerContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
             ETrzbyWebServiceClient client = CreateClient();
             try
             {
@@ -127,6 +132,10 @@ namespace ETrzby.Helpers
             {
                 client.Abort();
                 throw;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(callerContext);
             }
         }
 
