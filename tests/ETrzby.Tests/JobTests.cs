@@ -1,8 +1,10 @@
 // The module's jobs as the host runs them (Initialize and Login first, then the job) against the running server.
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using Host;
 using Xunit;
@@ -128,6 +130,25 @@ namespace ETrzby.Tests
             Assert.True(status.CertificateHasPrivateKey);
             Assert.False(starter.GetCertificateRuleStatus("CZ00000000", 1, "X").RuleExists);
             Assert.InRange(starter.GetEarliestCertificateExpirationTime(Eic, 1, "X"), DateTime.Now, DateTime.Now.AddDays(31));
+        }
+
+        [Fact]
+        public void List_screen_shows_the_sales_of_the_filter()
+        {
+            var starter = ServerFixture.LoggedIn();
+            var trzba = Sent(starter);
+            List<string> shown = null;
+            var seen = Ui.Run(() => starter.ShowTrzbaRecords(0, new TrzbaFilter { eic_popl = Eic, id_jednotky = trzba.id_jednotky }), form =>
+            {
+                if (form is ETrzby.UI.Trzba.TrzbaRecordListFrm && shown == null)
+                {
+                    var grid = (DataGridView)form.Controls.Find("grid1", true).Single();
+                    shown = grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells["col_porad_cis"].FormattedValue as string).ToList();
+                }
+                return true;
+            });
+            Assert.Equal(new[] { "TrzbaRecordListFrm" }, seen);
+            Assert.Equal(new[] { trzba.porad_cis }, shown);
         }
 
         [Fact]

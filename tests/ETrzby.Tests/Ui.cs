@@ -1,14 +1,20 @@
-// Plays the user at the screens a job opens: a timer on the test's own UI thread (it ticks inside the modal loop)
-// notes each window that opens and closes it, so that the job returns.
+// Plays the user at the screens a job opens: the job runs on the tests' UI thread with a timer (it ticks inside the
+// modal loops) that notes each window that opens and closes it, so that the job returns. Nothing waits for focus or
+// activation (Xvfb has no window manager), and the test gives up on a job that has not returned in time.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace ETrzby.Tests
 {
     static class Ui
     {
+        static readonly TimeSpan Limit = TimeSpan.FromSeconds(90);
+
         /// <summary>The texts of the windows closed so far (for failure messages).</summary>
         public static readonly List<string> Texts = new List<string>();
 
@@ -19,7 +25,43 @@ namespace ETrzby.Tests
         public static List<string> Run(Action job, Func<Form, bool> onShown = null)
         {
             var seen = new List<string>();
-            using (var timer = new Timer { Interval = 300 })
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            Jobs.Add(() =>
+            {
+                try
+                {
+                    RunHere(job, onShown, seen);
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                done.Set();
+            });
+            if (!done.Wait(Limit))
+                throw new TimeoutException($"The job did not return within {Limit.TotalSeconds} s; windows seen: {string.Join(", ", seen)}");
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+            return seen;
+        }
+
+        // One thread for all the jobs' windows: Mono's WinForms posts every synchronization-context callback (the wait
+        // dialog closes itself so) to the thread that made the first such context.
+        static readonly BlockingCollection<Action> Jobs = StartUiThread();
+
+        static BlockingCollection<Action> StartUiThread()
+        {
+            var jobs = new BlockingCollection<Action>();
+            var thread = new Thread(() => { foreach (var run in jobs.GetConsumingEnumerable()) run(); }) { IsBackground = true, Name = "ui" };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return jobs;
+        }
+
+        static void RunHere(Action job, Func<Form, bool> onShown, List<string> seen)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 300 })
             {
                 timer.Tick += (s, e) =>
                 {
@@ -29,8 +71,9 @@ namespace ETrzby.Tests
                             continue;
                         string name = form.GetType().Name;
                         Texts.Add(name + ": " + string.Join(" ", AllTexts(form)));
-                        if (seen.LastOrDefault() != name)
-                            seen.Add(name);
+                        lock (seen)
+                            if (seen.LastOrDefault() != name)
+                                seen.Add(name);
                         if (onShown == null || onShown(form))
                             form.Close();
                     }
@@ -38,7 +81,6 @@ namespace ETrzby.Tests
                 timer.Start();
                 job();
             }
-            return seen;
         }
     }
 }
