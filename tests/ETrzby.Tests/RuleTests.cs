@@ -1,5 +1,5 @@
-// The rules the jobs rest on: the server contract gate, the fault of a refused call, the filter's XML form and the
-// EET CSV export of the record list.
+// The rules the jobs rest on: the server contract gate, the fault of a refused call, the filter panel's dates, the
+// filter's XML form and the EET CSV export of the record list.
 using System;
 using System.IO;
 using System.Linq;
@@ -38,6 +38,26 @@ namespace ETrzby.Tests
             var error = Assert.Throws<UserException>(() => Ui.Run(() => starter.GetServerConfiguration()));
             Assert.IsAssignableFrom<System.ServiceModel.FaultException>(error.InnerException);
             Assert.Equal(error.InnerException.Message, error.Message);
+        }
+
+        [Fact]
+        public void Filter_panel_today_button_sets_both_dates()
+        {
+            TrzbaFilter filter = null;
+            Ui.Run(() =>
+            {
+                using (var form = new System.Windows.Forms.Form())
+                {
+                    var panel = new TrzbaFilterCtr { Filter = new TrzbaFilter { eic_popl = "CZ1212121218" } };
+                    form.Controls.Add(panel);
+                    form.Show(); // loads the panel, which then follows its date pickers
+                    ((System.Windows.Forms.Button)panel.Controls.Find("btDnes", true).Single()).PerformClick();
+                    filter = panel.Filter;
+                }
+            });
+            Assert.Equal(DateTime.Today, filter.dat_trzby_od);
+            Assert.Equal(DateTime.Today, filter.dat_trzby_do);
+            Assert.Equal("CZ1212121218", filter.eic_popl);
         }
 
         [Fact]

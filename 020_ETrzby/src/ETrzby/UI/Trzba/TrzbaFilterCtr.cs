@@ -198,16 +198,19 @@ namespace ETrzby.UI.Trzba
         /// </summary>
         void UpdateDates()
             {
-            if ( Filter.dat_trzby_od.HasValue )
+            // Checked before Value: Mono's picker stays unchecked when its Value is set (Windows' becomes checked), and
+            // the ValueChanged handlers would then clear the date they are given
+            DateTime? od = Filter.dat_trzby_od, @do = Filter.dat_trzby_do;
+            datTrzbaOd.Checked = od.HasValue;
+            if ( od.HasValue )
                 {
-                datTrzbaOd.Value = Filter.dat_trzby_od.Value;
+                datTrzbaOd.Value = od.Value;
                 }
-            datTrzbaOd.Checked = Filter.dat_trzby_od.HasValue;
-            if ( Filter.dat_trzby_do.HasValue )
+            datTrzbaDo.Checked = @do.HasValue;
+            if ( @do.HasValue )
                 {
-                datTrzbaDo.Value = Filter.dat_trzby_do.Value;
+                datTrzbaDo.Value = @do.Value;
                 }
-            datTrzbaDo.Checked = Filter.dat_trzby_do.HasValue;
             }
 
         public event EventHandler FilterApplyClick;
