@@ -76,6 +76,8 @@ namespace ETrzby.Tests
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
 
+            Ui.Run(() => { }); // the tests' UI thread makes the process's first control (see Ui)
+
             var deadline = DateTime.UtcNow.AddSeconds(60);
             while (true)
             {

@@ -47,13 +47,18 @@ namespace ETrzby.Tests
         }
 
         // One thread for all the jobs' windows: Mono's WinForms posts every synchronization-context callback (the wait
-        // dialog closes itself so) to the thread that made the first such context.
+        // dialog closes itself so) to the thread that made its first control (ServerFixture starts this thread first).
         static readonly BlockingCollection<Action> Jobs = StartUiThread();
 
         static BlockingCollection<Action> StartUiThread()
         {
             var jobs = new BlockingCollection<Action>();
-            var thread = new Thread(() => { foreach (var run in jobs.GetConsumingEnumerable()) run(); }) { IsBackground = true, Name = "ui" };
+            var thread = new Thread(() =>
+            {
+                using (new Control()) { } // the first control made in the process makes that context's thread: this one
+                foreach (var run in jobs.GetConsumingEnumerable())
+                    run();
+            }) { IsBackground = true, Name = "ui" };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             return jobs;
