@@ -77,6 +77,25 @@ namespace VALVIVEX.Tools.UI.Common {
             base.FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow;
         }
 
+        /// <summary>
+        /// For forms that pass their own scaling factor in percent (100 is no change, 021's forms), in
+        /// place of the shared parameters' factor.
+        /// </summary>
+        public NcPaintFrm(int formScalingFactor) : this() {
+            _formScalingFactor = formScalingFactor / 100f;
+        }
+
+        private readonly float? _formScalingFactor;
+
+        protected override float CustomScalingFactor => _formScalingFactor ?? base.CustomScalingFactor;
+
+        /// <summary>
+        /// Shows the help file, at the topic's keyword when one is given (021's forms call it with their own URL and topic).
+        /// </summary>
+        protected void ShowHelp(string helpUrl, string helpTopic) {
+            ShowHelp(this, helpUrl, string.IsNullOrEmpty(helpTopic) ? HelpNavigator.TableOfContents : HelpNavigator.KeywordIndex, helpTopic);
+        }
+
         protected bool IsNcActive {
             get {
                 return _isNcActive;

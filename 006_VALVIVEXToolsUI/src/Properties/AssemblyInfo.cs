@@ -1,8 +1,9 @@
 /*
- * 020 (assembly ETrzby) overrides the internal NcHitTest of NcPaintFrm in its own forms; the tests
- * drive the internal forms (bubble, error report, certificate pickers).
+ * 020 (assembly ETrzby) and 021 (valvivex.eNeschopenka, GraphicBaseFrm) override the internal NcHitTest of
+ * NcPaintFrm in their own forms; the tests drive the internal forms (bubble, error report, certificate pickers).
  */
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("ETrzby")]
+[assembly: InternalsVisibleTo("valvivex.eNeschopenka")]
 [assembly: InternalsVisibleTo("VALVIVEX.Tools.UI.Tests")]

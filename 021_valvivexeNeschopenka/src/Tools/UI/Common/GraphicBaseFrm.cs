@@ -10,7 +10,7 @@ using valvivex.eNeschopenka.Properties;
 
 namespace valvivex.eNeschopenka.Tools.UI.Common
 {
-	public class GraphicBaseFrm : NcPaintFrm
+	public class GraphicBaseFrm : VALVIVEX.Tools.UI.Common.NcPaintFrm
 	{
 		private static readonly Int32 BORDER_SIZE = 1;
 		private static readonly Color DARK_BLUE_COLOR = Color.FromArgb(7, 124, 192);
@@ -176,7 +176,7 @@ namespace valvivex.eNeschopenka.Tools.UI.Common
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
-		protected override void OnNcMouseDown(NcMouseEventArgs e)
+		protected override void OnNcMouseDown(VALVIVEX.Tools.UI.Common.NcMouseEventArgs e)
 		{
 			base.OnNcMouseDown(e);
 
@@ -197,7 +197,7 @@ namespace valvivex.eNeschopenka.Tools.UI.Common
 			}
 		}
 
-		protected override void OnNcMouseUp(NcMouseEventArgs e)
+		protected override void OnNcMouseUp(VALVIVEX.Tools.UI.Common.NcMouseEventArgs e)
 		{
 			base.OnNcMouseUp(e);
 
@@ -221,7 +221,7 @@ namespace valvivex.eNeschopenka.Tools.UI.Common
 			}
 		}
 
-		protected override void OnNcMouseMove(NcMouseEventArgs e)
+		protected override void OnNcMouseMove(VALVIVEX.Tools.UI.Common.NcMouseEventArgs e)
 		{
 			base.OnNcMouseMove(e);
 
