@@ -25,12 +25,14 @@ namespace valvivex.eNeschopenka
 		System.Security.Cryptography.X509Certificates.X509Certificate LastServerCertificate { get; }
 	}
 
+#if false // the same interface is built once, in 023 (valvivex.interaction.IServerIDInitializeDoc), with InitializeDocW
 	[ComVisible(false)]
 	public interface IServerIDInitializeDoc
 	{
 		string ServerName { get; }
 		string ServerPort { get; }
 	}
+#endif
 
 	[ComVisible(false)]
 	[Guid("52149AFC-764F-4E3F-AADE-7337484B4932")]

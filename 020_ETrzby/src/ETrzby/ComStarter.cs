@@ -10,6 +10,7 @@ using System.ComponentModel;
 
 using ETrzby.Configuration;
 using ETrzby.Helpers;
+using InitializeDocW = valvivex.interaction.InitializeDocW;
 
 namespace ETrzby
 {
