@@ -90,10 +90,14 @@ namespace VALVIVEX.Tools.UI.Common {
         protected override float CustomScalingFactor => _formScalingFactor ?? base.CustomScalingFactor;
 
         /// <summary>
-        /// Shows the help file, at the topic's keyword when one is given (021's forms call it with their own URL and topic).
+        /// Shows the help file, at the topic's keyword when both are given (021's forms call it with their own URL and topic).
         /// </summary>
         protected void ShowHelp(string helpUrl, string helpTopic) {
-            ShowHelp(this, helpUrl, string.IsNullOrEmpty(helpTopic) ? HelpNavigator.TableOfContents : HelpNavigator.KeywordIndex, helpTopic);
+            if (!string.IsNullOrEmpty(helpUrl) && !string.IsNullOrEmpty(helpTopic)) {
+                ShowHelp(this, helpUrl, HelpNavigator.KeywordIndex, helpTopic);
+            } else {
+                Help.ShowHelp(this, helpUrl);
+            }
         }
 
         protected bool IsNcActive {
