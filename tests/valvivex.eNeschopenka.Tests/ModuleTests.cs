@@ -3,7 +3,6 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using valvivex.eNeschopenka.dto;
-using InitializeDocW = valvivex.interaction.InitializeDocW;
 using Xunit;
 
 namespace valvivex.eNeschopenka.Tests

@@ -1,3 +1,6 @@
+using System;
+using System.Reflection;
+using System.Xml;
 using Newtonsoft.Json.Linq;
 using valvivex.eNeschopenka.Services.SoapServiceClients;
 using valvivex.Tools;
@@ -6,10 +9,10 @@ using Xunit;
 namespace valvivex.eNeschopenka.Tests
 {
     /// <summary>
-    /// The background resend queue. StartQueue builds it only once the licence check has passed (and for the server ids
-    /// 1/-1); the tests run its loop from behind the check, with the user XML's server id -3 (the stand-ins). Each call of
-    /// the loop to the company server checks the licence again, so what runs there is the offline-mode recovery through
-    /// the authority's service; the protocols wait.
+    /// The background resend queue. StartQueue builds it only once the licence check has passed, and only for the
+    /// server ids 1/-1 (the authority's fixed address); the initialize XML does not pass the check. The loop is run as
+    /// the queue's timer runs it, from behind the check (with the answer the module keeps once it has passed) and with
+    /// the user XML's server id -3: the stand-ins of the authority and of the company server.
     /// </summary>
     [Collection("module")]
     public class QueueTests
@@ -25,34 +28,50 @@ namespace valvivex.eNeschopenka.Tests
         }
 
         [Fact]
-        public void QueueLoopEndsTheOfflineModeThroughTheServiceAndLeavesTheProtocolsUnsent()
+        public void QueueLoopEndsTheOfflineModeAndResendsTheUnsentProtocols()
         {
-            Module.Sender();
-            int id = Zaloz("7203037777");
-            var userXml = new UserXml(Module.User());
-            ComStarter.Core.CsszOffline = true;
+            var sender = Module.Sender();
+            BehindTheLicenceCheck(() =>
+            {
+                int id = Unsent(sender, "7203037777");
+                int accepted = Module.Cssz.AcceptedCount;
+                var userXml = new UserXml(Module.User());
+                ComStarter.Core.CsszOffline = true;
+                try
+                {
+                    using (var fronta = new Fronta(userXml, new User(userXml, ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnTestService), ComStarter.Core.InitializeXml), false))
+                        fronta.Loop(null);
+
+                    // the test call through the authority's service ended the offline mode; the company server answered
+                    Assert.False(ComStarter.Core.CsszOffline);
+                    Assert.False(ComStarter.Core.ValvivexOffline);
+                    // the unsent protocol (its signed envelope) was sent, accepted and its answer written into the protocol book
+                    var podani = new Protokol();
+                    podani.AddXml(Call("DejPodani", new JObject(new JProperty("idprotokol", id))));
+                    Assert.Equal("O", podani.Stav);
+                    Assert.Equal(accepted + 1, Module.Cssz.AcceptedCount);
+                }
+                finally
+                {
+                    ComStarter.Core.CsszOffline = false;
+                    ComStarter.Core.ValvivexOffline = false;
+                }
+            });
+        }
+
+        /// <summary>Runs the action with the licence check's kept answer set as once it has passed, then puts it back.</summary>
+        static void BehindTheLicenceCheck(Action action)
+        {
+            var kept = typeof(InitializeDocW).GetField("tryGetEneschopenkaEnable", BindingFlags.Instance | BindingFlags.NonPublic);
+            var before = kept.GetValue(ComStarter.Core.InitializeXml);
+            kept.SetValue(ComStarter.Core.InitializeXml, (bool?)true);
             try
             {
-                using (var fronta = new Fronta(userXml, new User(userXml, ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnTestService), ComStarter.Core.InitializeXml), false))
-                {
-                    fronta.Loop(null);
-
-                    // the test call went through the authority's stand-in: the offline mode is off
-                    Assert.False(ComStarter.Core.CsszOffline);
-                    Assert.True(ComStarter.Core.QueueRunning);
-                    // the company server is reached only once the licence check passes: it counts as offline, and the
-                    // unsent protocol is not resent
-                    Assert.True(ComStarter.Core.ValvivexOffline);
-                }
-                var podani = new Protokol();
-                podani.AddXml(Call("DejPodani", new JObject(new JProperty("idprotokol", id))));
-                Assert.Equal("S", podani.Stav);
-                Assert.True(string.IsNullOrEmpty(podani.CsszEvidCislo));
+                action();
             }
             finally
             {
-                ComStarter.Core.CsszOffline = false;
-                ComStarter.Core.ValvivexOffline = false;
+                kept.SetValue(ComStarter.Core.InitializeXml, before);
             }
         }
 
@@ -62,14 +81,20 @@ namespace valvivex.eNeschopenka.Tests
                 return client.CallWebServiceValvivexServer(service, data, 20000, false);
         }
 
-        /// <summary>An unsent protocol, as WsServices.ZalozProtokol writes it for a queued submission.</summary>
-        static int Zaloz(string rc)
+        /// <summary>
+        /// An unsent protocol as the module writes it when it sends a submission to the authority directly (server ids 1/-1):
+        /// WsServices.ZalozProtokol with the signed envelope, not queued on the company server. The envelope is the one the
+        /// module built and signed for the submission (its answer carries it under Input/CsszMessageFactory).
+        /// </summary>
+        static int Unsent(eNeschopenkaSender sender, string rc)
         {
-            var json = new JObject(new JProperty("typpodani", "RDPN1"), new JProperty("cislodpn", "E12345678"), new JProperty("icpe", "12345678"),
-                new JProperty("rc", rc), new JProperty("frontovat", "A"),
-                new JProperty("xmlais", Base64.Encode(SubmissionTests.Podani("PodaniRdpn1", rc))));
-            Assert.True(JsonTool.SelectValue(Call("ZalozProtokol", json), "idprotokol", out int id));
-            return id;
+            // the protocol book wants the submission's number (cislodpn, from CisloRozhodnuti)
+            Assert.Equal(0, sender.PripravPodaniRdpn1Str(SubmissionTests.Podani("PodaniRdpn1", rc, "<CisloRozhodnuti>E72030377</CisloRozhodnuti>"), Module.User(), out string answer));
+            var envelope = new XmlDocument { PreserveWhitespace = true };
+            envelope.LoadXml(Module.Xml(answer).SelectSingleNode("Result/Input/CsszMessageFactory/*").OuterXml);
+            using (var consumer = ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnPripravPodaniRdpn1, true))
+            using (var ws = new WsServices())
+                return ws.ZalozProtokol(CsszFunctionID.IkreDpnPripravPodaniRdpn1, consumer, envelope, false, true);
         }
     }
 }
