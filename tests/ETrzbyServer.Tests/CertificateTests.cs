@@ -15,7 +15,8 @@ namespace ETrzbyServer.Tests
         [Fact]
         public void ImportCertificate_PutsItInTheStoreAndTheList()
         {
-            var pfx = TestCertificates.CreatePkcs12("CZ1212121218", "import-pwd");
+            // a key of the shape that Mono's certificate dropped when joined with its key from the key container
+            var pfx = TestCertificates.CreatePkcs12("CZ1212121218", "import-pwd", keyPem: TestCertificates.ShortExponentKey);
             var thumbprint = new X509Certificate2(pfx, "import-pwd").Thumbprint;
 
             var report = server.Call("admin", c => c.ImportCertificate(ServerFixture.Context(), pfx, TestCertificates.ObfuscatePassword("import-pwd")));

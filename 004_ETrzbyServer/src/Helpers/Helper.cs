@@ -21,6 +21,7 @@ namespace ETrzbyServer.Helpers
     {
         private const StoreName STORE_NAME = StoreName.My;
         private const StoreLocation STORE_LOCATION = StoreLocation.CurrentUser;
+        private static readonly object storeLock = new object(); // Mono's store and key files can't be read while written
 
         /// <summary>
         /// Cuts the value to whole seconds (the portal and the databases keep no fractions), keeping its kind.
@@ -57,6 +58,7 @@ namespace ETrzbyServer.Helpers
         {
             var store = new X509Store(STORE_NAME, STORE_LOCATION);
             store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
+            lock (storeLock)
             try
             {
                 var certificates = store.Certificates.Cast<X509Certificate2>().ToArray();
@@ -89,6 +91,7 @@ namespace ETrzbyServer.Helpers
 
             var store = new X509Store(STORE_NAME, STORE_LOCATION);
             store.Open(OpenFlags.ReadWrite);
+            lock (storeLock)
             try
             {
                 store.Add(certificate);
@@ -129,12 +132,33 @@ namespace ETrzbyServer.Helpers
             {
                 var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = certificate.Thumbprint, Flags = CspProviderFlags.UseExistingKey });
                 key.PersistKeyInCsp = true; // disposing the key must not delete the container
-                return certificate.CopyWithPrivateKey(key);
+                return certificate.CopyWithPrivateKey(new MinimalRsa(key));
             }
             catch (CryptographicException)
             {
                 return certificate;
             }
+        }
+
+        /// <summary>
+        /// Hands on a key's parameters without the leading zero bytes that Mono pads them to full length with: Mono's
+        /// native certificate silently drops a key whose DER integers then start with needless zeros.
+        /// </summary>
+        private sealed class MinimalRsa : RSA
+        {
+            private readonly RSA key;
+
+            internal MinimalRsa(RSA key) { this.key = key; }
+
+            public override RSAParameters ExportParameters(bool includePrivateParameters)
+            {
+                var p = key.ExportParameters(includePrivateParameters);
+                Func<byte[], byte[]> trim = B => B == null ? null : B.SkipWhile((b, i) => b == 0 && i < B.Length - 1).ToArray();
+                p.D = trim(p.D); p.P = trim(p.P); p.Q = trim(p.Q); p.DP = trim(p.DP); p.DQ = trim(p.DQ); p.InverseQ = trim(p.InverseQ);
+                return p;
+            }
+
+            public override void ImportParameters(RSAParameters parameters) => key.ImportParameters(parameters);
         }
 
         internal static string GetKeyUsage(X509Certificate2 certificate)
