@@ -18,6 +18,10 @@ namespace raldezo.VelsaTo
 		private object dialogHost = null;
 		private object dpConnector = null;
 
+		// The engine is created by its CLSID, which only COM on Windows does (Mono aborts in Activator.CreateInstance);
+		// where there is no COM, the engine's stand-in is handed in here.
+		internal static Func<object> CreateDpConnector;
+
 		public ValvivexAssitConnector()
 		{
 			// init trace output 
@@ -78,7 +82,7 @@ namespace raldezo.VelsaTo
 
 					try
 					{
-						dpConnector = Activator.CreateInstance(dpConnectorType);
+						dpConnector = CreateDpConnector != null ? CreateDpConnector() : Activator.CreateInstance(dpConnectorType);
 						Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|created dpConnector|{DateTime.Now:o}|{dpConnector}");
 					}
 					catch (COMException exc)
