@@ -1,13 +1,19 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
 using Dialog;
 using Xunit;
 
 namespace raldezo.Tests
 {
-    /// <summary> The older login (ComValvivexLogin) without a record-database connection: DirectProxy to the local gateway. </summary>
+    /// <summary>
+    /// The older login (ComValvivexLogin) without a record-database connection: DirectProxy to the local gateway. Its other
+    /// calls need that connection (the M-server tunnel, followed through the code); what they run after it, with the
+    /// login client that HttpProxyFactory gives without one, is tested here too.
+    /// </summary>
     public class LoginTests
     {
         [Fact]
@@ -36,6 +42,66 @@ namespace raldezo.Tests
                 var unknown = new MemoryStream();
                 Assert.Equal("False", login.AisGetInfoByUrl("PCDOKTOR", "cache://login/none", new UnmanagedStreamWrapper(unknown)));
                 Assert.Contains("false", Encoding.UTF8.GetString(unknown.ToArray()));
+            }
+            finally
+            {
+                gateway.Stop();
+            }
+        }
+
+        const string Jana = "5d0c8a0e-2b7f-4c1e-9a44-0f6d3b1c2a01", Petr = "9b3e1f52-6c0d-4a7b-8e15-2d4f6a7b8c02";
+
+        [Fact]
+        public void UserListLookupAndLoginAskTheServerThroughTheGateway()
+        {
+            Server.Start();
+            var gateway = new LoopbackServers.LocalGatewayService { AppServerPort = Server.Port };
+            gateway.Start(12385);
+            try
+            {
+                // the COM calls refuse without the record-database connection
+                Assert.Throws<ArgumentException>(() => new ComValvivexLogin().Lookup("s1", Jana, new UnmanagedStreamWrapper(new MemoryStream())));
+                var client = new LoginClient(HttpProxyFactory.Create("PCDOKTOR", null));
+
+                // the user list: typing searches the server a second after the last key; the chosen user comes back
+                int step = 0, ticks = 0;
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (o, e) =>
+                {
+                    var form = Application.OpenForms.OfType<ListForm>().FirstOrDefault();
+                    if (form == null || ++ticks > 300)
+                        return;
+                    var list = (ListBox)form.Controls.Find("lList", true)[0];
+                    if (step++ == 0)
+                        foreach (var c in "nov")
+                            form.Model.CharacterKeyPressed(c);
+                    else if (list.Items.Count == 2)
+                    {
+                        list.SelectedIndex = 1;
+                        timer.Stop();
+                        form.DialogResult = DialogResult.OK;
+                    }
+                };
+                timer.Start();
+                var listed = new MemoryStream();
+                Assert.Equal(Petr, ValvivexLogin.List("s1", 0, listed, client));
+                var doc = new XmlDocument();
+                doc.LoadXml(Encoding.UTF8.GetString(listed.ToArray()).TrimStart('\ufeff'));
+                var ns = new XmlNamespaceManager(doc.NameTable);
+                ns.AddNamespace("c", "http://cz.valvivex.com/");
+                Assert.Equal("Petr Novotný", doc.SelectSingleNode("/response/result/c:AuthInfo/c:FullName", ns).InnerText);
+                Assert.Equal(new[] { "Jana Nováková", "Petr Novotný" },
+                    doc.SelectNodes("//c:AuthInfos/c:AuthInfo/c:FullName", ns).Cast<XmlNode>().Select(n => n.InnerText).ToArray());
+
+                var found = new MemoryStream();
+                Assert.Equal("true", ValvivexLogin.Lookup("s1", Jana, found, client));
+                Assert.Contains("isSuccesful=\"true\"", Encoding.UTF8.GetString(found.ToArray()));
+                Assert.Equal("", ValvivexLogin.Lookup("s1", Guid.NewGuid().ToString(), new MemoryStream(), client));
+
+                // a login: the password goes encrypted for the server's certificate; the directory keeps no passwords
+                var login = new MemoryStream();
+                Assert.Equal("", ValvivexLogin.Login("jana", "heslo", login, client));
+                Assert.Contains("isValid=\"false\"", Encoding.UTF8.GetString(login.ToArray()));
             }
             finally
             {

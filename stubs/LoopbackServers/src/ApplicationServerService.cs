@@ -17,7 +17,9 @@
 // initialised in each, the e-mails sent and the vault's credentials (their passwords encrypted by the client). The deployment it reports (the "deploy" part of the manifest) is its own
 // installation list below. It is no licence server: AisStart (which hands the server the host's serial and key), the
 // token service and the update pages (signed in with the licence) always refuse; token validation answers INVALID.
-// There is no directory server behind the Ldap* operations: logins are not valid and look-ups find nobody.
+// Behind the Ldap* operations stands a small directory of users (below): LdapList finds them by a part of the name or
+// e-mail, LdapLookup by their GUID; it keeps no passwords, so logins are not valid. GetCert gives the server's own
+// certificate (the client encrypts the password of a login for it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -173,18 +175,26 @@ namespace LoopbackServers
                     case "AisStart":
                         return Fault("s:Client", "Licenci se nepodařilo ověřit (sériové číslo " + P("serial") + ").");
                     case "GetCert":
-                        return Reply(name, Convert.ToBase64String(Encoding.ASCII.GetBytes("CN=127.0.0.1, O=VALVIVEX loopback")),
-                            new XElement(C + "ServerPort", Port));
+                        return Reply(name, ServerCertificate(), new XElement(C + "ServerPort", Port));
                     case "Logout":
                         return Reply(name);
                     case "LdapLogin":
                         return Reply(name, new XElement(C + "LdapLoginResult", new XElement(C + "IsValid", "false"),
-                            new XElement(C + "SessionId", ""), new XElement(C + "Trace", NoDirectory)), Nil("AuthInfo"));
+                            new XElement(C + "SessionId", ""), new XElement(C + "Trace", InvalidLogin)), Nil("AuthInfo"));
                     case "LdapLookup":
-                        return Reply(name, new XElement(C + "LdapLookupResult", new XElement(C + "IsSucessful", "false"),
-                            new XElement(C + "Trace", NoDirectory)), Nil("AuthInfo"));
+                        {
+                            var user = Users.FirstOrDefault(u => ParseGuid(u[0]) == ParseGuid(P("Guid")));
+                            return Reply(name, new XElement(C + "LdapLookupResult", new XElement(C + "IsSucessful", Bool(user != null)),
+                                new XElement(C + "Trace", user == null ? "Uživatel nenalezen." : "")), user == null ? Nil("AuthInfo") : AuthInfo("AuthInfo", user));
+                        }
                     case "LdapList":
-                        return Reply(name, new XElement(C + "LdapListResult", new XElement(C + "Trace", NoDirectory)), Nil("AuthInfos"));
+                        {
+                            string filter = P("Filter") ?? "";
+                            int.TryParse(P("Count"), out int count);
+                            var found = Users.Where(u => (u[1] + " " + u[2] + " " + u[3]).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).Take(count);
+                            return Reply(name, new XElement(C + "LdapListResult", new XElement(C + "Trace", "")),
+                                new XElement(C + "AuthInfos", found.Select(u => AuthInfo("AuthInfo", u))));
+                        }
                     case "AisBackupInit":
                         {
                             var job = new BackupJob { Function = P("function"), Type = P("backupType"), DbId = P("dbid") };
@@ -220,7 +230,29 @@ namespace LoopbackServers
             }
         }
 
-        const string NoDirectory = "Server nemá adresářovou službu.";
+        const string InvalidLogin = "Uživatelské jméno nebo heslo není platné.";
+
+        // The directory's users: GUID, first name, last name, e-mail.
+        static readonly string[][] Users =
+        {
+            new[] { "5d0c8a0e-2b7f-4c1e-9a44-0f6d3b1c2a01", "Jana", "Nováková", "jana.novakova@ordinace.example" },
+            new[] { "9b3e1f52-6c0d-4a7b-8e15-2d4f6a7b8c02", "Petr", "Novotný", "petr.novotny@ordinace.example" },
+            new[] { "c41a7d93-0e2b-4f6c-b3d8-5e9f0a1b2c03", "Marie", "Svobodová", "marie.svobodova@ordinace.example" },
+        };
+
+        static XElement AuthInfo(string element, string[] user) => new XElement(C + element,
+            new XElement(C + "Email", user[3]), new XElement(C + "FirstName", user[1]), new XElement(C + "FullName", user[1] + " " + user[2]),
+            new XElement(C + "Guid", user[0]), new XElement(C + "LastName", user[2]));
+
+        static string ServerCertificate()
+        {
+            string pfx = Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PFX");
+            if (string.IsNullOrEmpty(pfx))
+                pfx = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "loopback-https", "server.pfx");
+            var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(pfx,
+                Environment.GetEnvironmentVariable("LOOPBACK_HTTPS_PASSWORD") ?? "loopback");
+            return Convert.ToBase64String(certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Cert));
+        }
 
         static readonly XNamespace Xsi = "http://www.w3.org/2001/XMLSchema-instance";
 
