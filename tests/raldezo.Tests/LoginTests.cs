@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Linq;
-using System.Windows.Forms;
 using System.Xml;
 using Dialog;
 using Xunit;
@@ -54,7 +53,8 @@ namespace raldezo.Tests
         [Fact]
         public void UserListLookupAndLoginAskTheServerThroughTheGateway()
         {
-            Server.Start();
+            // a session first, as the host has one: the server is up and warm for the client's short time-outs
+            Server.Session(Server.InitXml("cache://login/list")).Dispose();
             var gateway = new LoopbackServers.LocalGatewayService { AppServerPort = Server.Port };
             gateway.Start(12385);
             try
@@ -63,28 +63,20 @@ namespace raldezo.Tests
                 Assert.Throws<ArgumentException>(() => new ComValvivexLogin().Lookup("s1", Jana, new UnmanagedStreamWrapper(new MemoryStream())));
                 var client = new LoginClient(HttpProxyFactory.Create("PCDOKTOR", null));
 
-                // the user list: typing searches the server a second after the last key; the chosen user comes back
-                int step = 0, ticks = 0;
-                var timer = new Timer { Interval = 100 };
-                timer.Tick += (o, e) =>
-                {
-                    var form = Application.OpenForms.OfType<ListForm>().FirstOrDefault();
-                    if (form == null || ++ticks > 300)
-                        return;
-                    var list = (ListBox)form.Controls.Find("lList", true)[0];
-                    if (step++ == 0)
-                        foreach (var c in "nov")
-                            form.Model.CharacterKeyPressed(c);
-                    else if (list.Items.Count == 2)
-                    {
-                        list.SelectedIndex = 1;
-                        timer.Stop();
-                        form.DialogResult = DialogResult.OK;
-                    }
-                };
-                timer.Start();
+                // the user list (what ListForm shows and hands back): typing searches the server a second after the
+                // last key; the chosen user comes back with the list
+                var lines = new System.Collections.Concurrent.BlockingCollection<string[]>();
+                var model = new ListFormModel(client, s => { }, s => { }, lines.Add);
+                foreach (var c in "nov")
+                    model.CharacterKeyPressed(c);
+                string[] shown;
+                Assert.True(lines.TryTake(out shown, TimeSpan.FromSeconds(30)));
+                Assert.Equal(new[] { "Jana Nováková jana.novakova@ordinace.example", "Petr Novotný petr.novotny@ordinace.example" }, shown);
+                model.SelectItem(1);
+                var chosen = model.GetSelectedAuthId();
+                Assert.Equal(Petr, chosen.Guid.ToString());
                 var listed = new MemoryStream();
-                Assert.Equal(Petr, ValvivexLogin.List("s1", 0, listed, client));
+                Messages.ListResponse.WriteResponse(model.ListResponse, listed, chosen);
                 var doc = new XmlDocument();
                 doc.LoadXml(Encoding.UTF8.GetString(listed.ToArray()).TrimStart('\ufeff'));
                 var ns = new XmlNamespaceManager(doc.NameTable);

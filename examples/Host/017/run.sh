@@ -91,5 +91,11 @@ echo "   plain HTTP to the local gateway 127.0.0.1:12385, the stand-in \"gateway
 echo "   a database the server knows, then one it does not"
 xvfb-run -a mono "$host/Host.exe" raldezo raldezo.ComValvivexLogin AisGetInfoByUrl PCDOKTOR cache://ordinace-brno/DOKTOR stream:- \
   -- AisGetInfoByUrl PCDOKTOR cache://neznama/X stream:- | cut -c1-200 || true
+echo "   its other calls need the record-database connection (the M-server tunnel): without it Logout only logs, List fails"
+echo "   reading the M server's folder from the registry, and the rest refuse (Login reports it in the critical-error dialog, left out here)"
+xvfb-run -a mono "$host/Host.exe" raldezo raldezo.ComValvivexLogin Logout s1 -- List s1 0 - \
+  -- Lookup s1 5d0c8a0e-2b7f-4c1e-9a44-0f6d3b1c2a01 - -- AisSubscribe PCDOKTOR cache://ordinace-brno/DOKTOR "" - | cut -c1-200 || true
+echo "== the assist connector (ComClient.ValvivexAssitConnector) is not run: its worker creates the engine by CLSID, which"
+echo "   aborts Mono (tests/raldezo.Tests/AssistConnectorTests hands it the engine's stand-in, stubs/DpConnector)"
 echo "== what the application-server stand-in logged"
 cat "$host/servers.log"
