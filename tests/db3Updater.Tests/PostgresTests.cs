@@ -66,8 +66,9 @@ namespace db3Updater.Tests
         [Fact]
         public void Port_ComesFromCgmserverConf_ElseFromPostgresqlConf()
         {
+            // PostgreSQL's own postgresql.conf ends its port line with a comment
             var pgconf = Path.Combine(dir, "postgresql.conf");
-            File.WriteAllText(pgconf, "# settings\nlisten_addresses = '127.0.0.1'\nport = 5439\n");
+            File.WriteAllText(pgconf, "# settings\nlisten_addresses = '127.0.0.1'\nport = 5439\t\t\t\t# (change requires restart)\n");
 
             Assert.Equal("5439", PostgresConfig.ResolvePgPort(pgconf));
 

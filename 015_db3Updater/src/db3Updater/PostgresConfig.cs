@@ -39,7 +39,7 @@ namespace db3Updater {
                 String line = sr.ReadLine();
                 while (line != null) {
                     if (line.ToLower().StartsWith("port")) {
-                        result = line.Split('=')[1].Trim();
+                        result = line.Split('=')[1].Split('#')[0].Trim();
                         break;
                     }
                     line = sr.ReadLine();
