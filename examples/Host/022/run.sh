@@ -10,14 +10,14 @@ dir=examples/Host/022
 cs=${1:-${RTGTONIKA_PG_CONNECTION:-"Host=127.0.0.1;Port=5432;Username=rtgtonika;Password=rtgtonika;Database=rtgtonika"}}
 H="mono bin/Host.exe"
 tmp=$(mktemp -d)
-mcs -t:library -out:bin/FormToolsScript.dll -r:bin/dialogfrmtools.dll -r:bin/db3Updater.exe -r:bin/Host.exe -r:System.Xml.dll $dir/FormToolsScript.cs
+mcs -t:library -out:bin/FormToolsScript.dll -r:bin/dialogfrmtools.dll -r:bin/db3Updater.exe -r:bin/Host.exe -r:bin/VALVIVEX.Tools.dll -r:System.Xml.dll $dir/FormToolsScript.cs
 script() { $H bin/FormToolsScript.dll FormToolsScript "$@"; }
 
 echo "== licence download from the licence server (the loopback stand-in refuses), then store and convert (refused)"
 mono bin/LoopbackServers.exe licence=18450 < /dev/null & server=$!
 trap 'kill $server 2>/dev/null || true; rm -rf "$tmp"' EXIT
 sleep 2
-cp bin/Host.exe "$tmp/" && cp $dir/Host.exe.config "$tmp/"     # the host's own config: webLicenceUrl on loopback
+cp bin/Host.exe bin/VALVIVEX.Tools.dll bin/NETMSXML2.dll "$tmp/" && cp $dir/Host.exe.config "$tmp/"  # the host with its own config: webLicenceUrl on loopback
 mono "$tmp/Host.exe" "$PWD/bin/dialogfrmtools.dll" DialogLicence.LicenceEnrolWeb TryDownload example-product 12345 key \
   -- DumpToFile || true
 kill $server
