@@ -177,7 +177,7 @@ namespace DocumentServer
         {
             this._read_registry();
             this._delete_files();
-            this._auto_run_test();
+            this.BeginInvoke(new Func<bool>(this._auto_run_test));
         }
 
         private void LabelTxt_Validating(object sender, CancelEventArgs e)

@@ -35,8 +35,8 @@ namespace DocumentServer.Tests
             return file;
         }
 
-        [Fact]
-        public void ExecImporter_RunsTheProgramAndTakesTheFileItLeaves()
+        // The profile UnitTest: a program that leaves a page in the exchange folder, which it returns, auto-run.
+        private string Profile()
         {
             string source = Image(Path.Combine(_dir, "page.jpg"));
             string exchange = Path.Combine(_dir, "exchange");
@@ -49,9 +49,30 @@ namespace DocumentServer.Tests
             Registry.SetValue(node, "Directory", exchange);
             Registry.SetValue(node, "Popiska", "Z programu");
             Registry.SetValue(node, "AutoRun", "True");
+            return exchange;
+        }
+
+        [Fact]
+        public void ExecImporter_RunsTheProgramAndTakesTheFileItLeaves()
+        {
+            string exchange = Profile();
             var doc = new Document();
 
             bool ok = Dialogs.Drive(() => doc.ExecImporter("Import", "UnitTest"), Dialogs.Wait, Dialogs.Click("SaveBtn"));
+
+            Assert.True(ok);
+            Assert.Equal(Path.Combine(exchange, "scan.jpg"), doc.Path);
+            Assert.Equal("Z programu", doc.Description);
+        }
+
+        [Fact]
+        public void ExecImporter_AutoSave_ReturnsTheFileWithoutAClick()
+        {
+            string exchange = Profile();
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + ProfileKey, "AutoSave", "True");
+            var doc = new Document();
+
+            bool ok = Dialogs.Drive(() => doc.ExecImporter("Import", "UnitTest"));
 
             Assert.True(ok);
             Assert.Equal(Path.Combine(exchange, "scan.jpg"), doc.Path);
