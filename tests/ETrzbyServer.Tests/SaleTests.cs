@@ -30,6 +30,18 @@ namespace ETrzbyServer.Tests
         }
 
         [Fact]
+        public void WholeAmount_GoesOutWithTwoDecimals_AndIsConfirmed()
+        {
+            var sale = ServerFixture.NewSale(Eic);
+            sale.celk_trzba = 100m; // the portal's amount pattern wants "100.00"
+            server.Call("clerk", c => c.QueueTrzba(ServerFixture.Context(), sale));
+
+            var result = server.Call("clerk", c => c.GetTrzbaResult(ServerFixture.Context(), sale.GUID, 30));
+
+            Assert.True(result.ResultType == ProcessingResultEnumType.PokReceived, result.ResultType + ": " + result.ErrorResponse?.Chyba?.Chyba);
+        }
+
+        [Fact]
         public void SendAttempts_AreListed_WithTheSignedRequestAndTheAnswer()
         {
             var sale = ServerFixture.NewSale(Eic, testPortal: false);

@@ -32,11 +32,12 @@ namespace ETrzbyServer.Helpers
         }
 
         /// <summary>
-        /// Rounds an amount to two decimal places.
+        /// Rounds an amount to two decimal places and gives it exactly two (100 as 100.00, 80.5 as 80.50), as the
+        /// portal's amount pattern wants them written.
         /// </summary>
         internal static decimal NormalizeDecimal(decimal a)
         {
-            return decimal.Round(a, 2, MidpointRounding.AwayFromZero);
+            return decimal.Round(a, 2, MidpointRounding.AwayFromZero) + 0.00m;
         }
 
         /// <summary>

@@ -399,7 +399,8 @@ namespace ETrzbyServer.Processing
                 id_jednotky = dbTrzba.id_jednotky,
                 id_pokl = dbTrzba.id_pokl,
                 porad_cis = dbTrzba.porad_cis,
-                dat_trzby = Helper.NormalizeDateTime(dbTrzba.dat_trzby),
+                // a time read back from storage comes without its kind: it was kept as the server's local time
+                dat_trzby = Helper.NormalizeDateTime(dbTrzba.dat_trzby.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(dbTrzba.dat_trzby, DateTimeKind.Local) : dbTrzba.dat_trzby),
                 celk_trzba = Helper.NormalizeDecimal(dbTrzba.celk_trzba),
                 urceno_cerp_zuct = Helper.NormalizeDecimal(dbTrzba.urceno_cerp_zuct ?? 0),
                 urceno_cerp_zuctSpecified = (dbTrzba.urceno_cerp_zuct != null),

@@ -1,7 +1,8 @@
 // Stand-in for the tax authority's sales-registration portal (EET, SOAP service "EETServiceSOAP/v4"), which 004's
 // sending queue (TrzbaTask) calls; the real playground and production portals can't be reached from here.
 // It reads the signed v4 Trzba envelope, checks its WS-Security signature against the certificate in its
-// BinarySecurityToken, the required attributes and their formats, and answers Odpoved as the portal does:
+// BinarySecurityToken, the required attributes and their formats as the portal's schema has them (an amount with exactly
+// two decimals, a date-time in whole seconds with its time-zone offset), and answers Odpoved as the portal does:
 //   - Potvrzeni with a confirmation code (pok) computed from the signed Data and the message id, and dat_prij;
 //   - Chyba kod 0 (dat_odmit) for a request in verification mode (overeni) that passes the checks;
 //   - Chyba kod 4 for a missing or invalid signature, kod 3 for a missing or malformed attribute;
@@ -149,6 +150,10 @@ namespace LoopbackServers
             return null;
         }
 
+        /// <summary>The amounts of Data (the schema's amount type); celk_trzba is required, the others optional.</summary>
+        static readonly string[] Amounts = { "celk_trzba", "zakl_nepodl_dph", "zakl_dan1", "dan1", "zakl_dan2", "dan2", "zakl_dan3", "dan3",
+            "cest_sluz", "pouzit_zboz1", "pouzit_zboz2", "pouzit_zboz3", "urceno_cerp_zuct", "cerp_zuct" };
+
         static string CheckAttributes(XmlElement hlavicka, XmlElement data)
         {
             if (hlavicka == null) return "Hlavicka is missing";
@@ -160,12 +165,15 @@ namespace LoopbackServers
             if (!Regex.IsMatch(data.GetAttribute("id_pokl"), "^[0-9a-zA-Z\\.,:;/#\\-_ ]{1,20}$")) return "id_pokl";
             if (!Regex.IsMatch(data.GetAttribute("porad_cis"), "^[0-9a-zA-Z\\.,:;/#\\-_ ]{1,25}$")) return "porad_cis";
             if (!IsDateTime(data.GetAttribute("dat_trzby"))) return "dat_trzby";
-            if (!Regex.IsMatch(data.GetAttribute("celk_trzba"), "^((0|-?[1-9][0-9]{0,7})\\.[0-9]{2})$")) return "celk_trzba";
+            if (!data.HasAttribute("celk_trzba")) return "celk_trzba";
+            foreach (string amount in Amounts)
+                if (data.HasAttribute(amount) && !Regex.IsMatch(data.GetAttribute(amount), "^((0|-?[1-9][0-9]{0,7})\\.[0-9]{2})$")) return amount;
             return null;
         }
 
         static bool IsDateTime(string value)
         {
+            if (!Regex.IsMatch(value, "^[0-9]{4}-[0-9]{2}-[0-9]{2}T[0-9]{2}:[0-9]{2}:[0-9]{2}(Z|[+-][0-9]{2}:[0-9]{2})$")) return false;
             try
             {
                 XmlConvert.ToDateTimeOffset(value);
