@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
@@ -26,6 +27,25 @@ namespace ETrzbyServer.Tests
             var descriptor = Assert.Single(listed);
             Assert.True(descriptor.HasPrivateKey);
             Assert.Contains("CN=CZ1212121218", descriptor.Subject);
+        }
+
+        [Fact]
+        public void MissingCertificateStore_ReadsAsAnEmptyOne()
+        {
+            // a fresh account under Mono has no personal store until its first import
+            string store = Path.Combine(server.Sandbox, "home", ".config", ".mono", "certs", "My");
+            string kept = store + ".kept";
+            if (Directory.Exists(store)) Directory.Move(store, kept);
+            try
+            {
+                Assert.Empty(server.Call("admin", c => c.LoadServerCertificates(ServerFixture.Context(), new CertificateFilterType())));
+                Assert.NotNull(server.Call("admin", c => c.GetServerConfiguration(ServerFixture.Context())));
+            }
+            finally
+            {
+                if (Directory.Exists(store)) Directory.Delete(store, true);
+                if (Directory.Exists(kept)) Directory.Move(kept, store);
+            }
         }
     }
 }

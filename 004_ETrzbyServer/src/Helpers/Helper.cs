@@ -53,12 +53,12 @@ namespace ETrzbyServer.Helpers
         }
 
         /// <summary>
-        /// Gives the certificates of the store.
+        /// Gives the certificates of the store (a store never created, as on a fresh account under Mono, is made empty).
         /// </summary>
         internal static X509Certificate2[] LoadCertificates()
         {
             var store = new X509Store(STORE_NAME, STORE_LOCATION);
-            store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
+            store.Open(OpenFlags.ReadOnly);
             lock (storeLock)
             try
             {
