@@ -26,9 +26,9 @@ namespace ETrzbyServerService
 			// therefore all text output could be garbled when passed from other system processes.
 			// We risk that user cannot read all command line errors, but at least for all of the actually used
 			// invocation paramters no text output is necessary.
-			// (Mono reports every process as not interactive: there the service runs under mono-service, whose
-			// assembly is then the entry one, and a process started from this exe is the hand-run mode)
-			if (Environment.UserInteractive || (Type.GetType("Mono.Runtime") != null && System.Reflection.Assembly.GetEntryAssembly() == typeof(Program).Assembly))
+			// (Mono reports every process as not interactive: there the service runs under mono-service, which hooks
+			// ServiceBase's RunService before it runs this Main, and a process started without it is the hand-run mode)
+			if (Environment.UserInteractive || (Type.GetType("Mono.Runtime") != null && typeof(ServiceBase).GetField("RunService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.GetValue(null) == null))
 			{
 				// Try to run as console application or install/uninstall the service.
 				try
