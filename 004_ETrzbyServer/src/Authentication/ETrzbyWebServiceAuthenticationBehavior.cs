@@ -17,8 +17,9 @@ namespace ETrzbyServer.Authentication
     /// <summary>
     /// The work of <see cref="ETrzbyWebServiceAuthenticationManager"/> for Mono, whose WCF has neither
     /// ServiceAuthenticationManager nor a per-call ServiceSecurityContext (its ServiceSecurityContext.Current is
-    /// a static field that it never sets, and its PrimaryIdentity an empty identity). Each operation's invoker is
-    /// wrapped: before the call it resolves the tenant and the user (<see cref="CallerAuthentication"/>), makes a
+    /// a static field that it never sets, and its PrimaryIdentity an empty identity). Each operation's invoker of the
+    /// service's endpoints (not of the metadata the host serves) is wrapped: before the call it resolves the tenant
+    /// and the user (<see cref="CallerAuthentication"/>), makes a
     /// ServiceSecurityContext whose authorization context holds "Tenant", "Principal" and "Identities" and whose
     /// primary identity is the user's, makes it Mono's current one and the principal the thread's, and undoes
     /// both after the call. Because Mono keeps the current context in one static field, the calls run one at a time.
@@ -49,6 +50,10 @@ namespace ETrzbyServer.Authentication
 
                 foreach (EndpointDispatcher endpointDispatcher in channelDispatcher.Endpoints)
                 {
+                    // the host's own endpoints (the metadata that HTTP GET serves) name no tenant and are left as they are
+                    if (!serviceDescription.Endpoints.Any(E => !E.IsSystemEndpoint && E.Contract.Name == endpointDispatcher.ContractName && E.Contract.Namespace == endpointDispatcher.ContractNamespace))
+                        continue;
+
                     var runtime = endpointDispatcher.DispatchRuntime;
                     var deferredInspectors = new List<IDispatchMessageInspector>();
                     foreach (DispatchOperation operation in runtime.Operations)
