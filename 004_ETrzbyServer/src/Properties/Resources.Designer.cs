@@ -452,7 +452,7 @@ namespace ETrzbyServer.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Podepisující certifikát &apos;{0}&apos; nebyl identifikován v &apos;{1}&apos; AIS pomocí parametrů &apos;{2}&apos;, &apos;{3}&apos;, &apos;{4}&apos; a &apos;{5}&apos; (Kód chyby: VALVIVEX2 = {6}, VALVIVEX = {7})..
+        ///   Looks up a localized string similar to Podepisující certifikát &apos;{0}&apos; (subjekt &apos;{1}&apos;, vydavatel &apos;{2}&apos;, sériové číslo &apos;{3}&apos;, otisk &apos;{4}&apos;) nebyl nalezen v úložišti certifikátů serveru (pravidlo: {5}; {6}; {7})..
         /// </summary>
         internal static string TRZBA_CERT_0_NOT_FOUND_1_2_3_4_5_6_7 {
             get {
