@@ -187,7 +187,8 @@ namespace LoopbackServers
 
         static string Odpoved(string uuid, string pok, int kod, string chyba, bool test, string varovani)
         {
-            string now = XmlConvert.ToString(DateTimeOffset.Now.AddTicks(-(DateTimeOffset.Now.Ticks % TimeSpan.TicksPerSecond)));
+            var clock = DateTimeOffset.Now; // read once: dat_prij is not earlier than dat_odesl
+            string now = XmlConvert.ToString(clock.AddTicks(-(clock.Ticks % TimeSpan.TicksPerSecond)));
             string testAttribute = test ? " test=\"true\"" : "";
             string item = pok != null
                 ? $"<eet:Hlavicka uuid_zpravy=\"{Esc(uuid)}\" dat_prij=\"{now}\"/><eet:Potvrzeni pok=\"{pok}\"{testAttribute}/>"

@@ -1,7 +1,7 @@
 // Stand-in for a card payment terminal (EFTPOS, reached by 020's card-payment module, EPlatby): a TCP server on
 // 127.0.0.1 speaking length-prefixed XML (4-byte big-endian length, then the message). It answers a
 // CardServiceRequest with a CardServiceResponse (approved when the amount is positive, declined otherwise; a
-// TicketReprint prints its lines) and a ServiceRequest (reconciliation, diagnosis) with a ServiceResponse, echoing
+// TicketReprint prints its Output lines to the stand-in's output) and a ServiceRequest (reconciliation, diagnosis) with a ServiceResponse, echoing
 // the request's type, workstation, request ID and amount. Totals of approved payments are kept per run and
 // reported by the reconciliation; a reconciliation with closure starts a new batch.
 using System;
@@ -110,6 +110,9 @@ namespace LoopbackServers
                     XElement total = request.Element("TotalAmount");
                     decimal amount = total == null ? 0 : decimal.Parse(total.Value, CultureInfo.InvariantCulture);
                     bool printOnly = type == "TicketReprint";
+                    if (printOnly) // the terminal's printer is its output here
+                        foreach (XElement line in request.Elements("Output").Elements("TextLine"))
+                            Console.WriteLine("payment-terminal: print " + line.Value);
                     bool approved = printOnly || amount > 0;
                     if (approved && !printOnly)
                     {
