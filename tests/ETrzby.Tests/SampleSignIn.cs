@@ -1,6 +1,7 @@
 // Test stand-in for the tenant's sign-in service (the SAMPLE AIS's MSSQLAuthProvider checks users against SQL Server,
 // which can't run here): a fixed list of users, passwords and roles. User "7" is the host's user number that
-// ComStarter.Login signs in with its fixed password; Commands and ManageServer need the Admin role.
+// ComStarter.Login signs in with its fixed password; Commands, ManageServer and (as the tenant's SQL Server may rule)
+// ConfigureServer need the Admin role.
 using System;
 using System.Collections.Generic;
 using System.Security.Principal;
@@ -24,6 +25,6 @@ namespace ETrzby.Tests
             Users.TryGetValue(userIdentity.Name, out var user) ? user.Item2 : new string[0];
 
         public bool AuthorizeUser(Tenant tenant, IPrincipal userPrincipal, SecurityTarget target, string targetParams, object state = null) =>
-            userPrincipal.IsInRole(target == SecurityTarget.Commands || target == SecurityTarget.ManageServer ? "Admin" : "User");
+            userPrincipal.IsInRole(target == SecurityTarget.Commands || target == SecurityTarget.ManageServer || target == SecurityTarget.ConfigureServer ? "Admin" : "User");
     }
 }
