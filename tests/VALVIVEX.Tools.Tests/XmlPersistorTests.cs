@@ -22,6 +22,9 @@ namespace VALVIVEX.Tools.Tests
         public int Count { get; set; }
         [XmlIgnore]
         public string Transient { get; set; }
+        private readonly List<Entry> _lines = new List<Entry>();
+        [XmlArray("Output")]
+        public List<Entry> Lines => _lines; // a read-only collection (020 PrintRequest)
     }
 
     [XmlRoot("Record", Namespace = "", IsNullable = false)]
@@ -94,6 +97,7 @@ namespace VALVIVEX.Tools.Tests
         public void FromXml_FillsTheBoundInstance_AndToXmlRoundTrips()
         {
             var original = new PlainSettings { Name = "Ordinace Příliš žluťoučký", Count = 7 };
+            original.Lines.Add(new Entry { Name = "Účtenka" });
             string xml = new XmlPersistor<PlainSettings>(original).ToXml();
 
             var target = new PlainSettings { Transient = "kept" };
@@ -103,6 +107,7 @@ namespace VALVIVEX.Tools.Tests
             Assert.Equal("Ordinace Příliš žluťoučký", target.Name);
             Assert.Equal(7, target.Count);
             Assert.Equal("kept", target.Transient); // [XmlIgnore] members are not overwritten
+            Assert.Equal("Účtenka", Assert.Single(target.Lines).Name);
         }
 
         [Fact]

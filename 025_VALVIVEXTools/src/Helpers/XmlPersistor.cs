@@ -13,7 +13,8 @@ namespace VALVIVEX.Tools.Helpers
     /// Persists one bound instance of <typeparamref name="T"/> as XML through <see cref="XmlSerializer"/>
     /// (which hands over to the type's own <see cref="IXmlSerializable"/> code where it has one).
     /// Loading fills the bound instance: an <see cref="IXmlSerializable"/> instance reads the XML itself,
-    /// any other type is deserialized and its public read/write properties and fields are copied over.
+    /// any other type is deserialized and its public read/write properties and fields are copied over, and the
+    /// items of its read-only collection properties.
     /// </summary>
     [ComVisible(false)]
     public class XmlPersistor<T> : IXmlPersist where T : class
@@ -199,6 +200,16 @@ namespace VALVIVEX.Tools.Helpers
                 if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
                     && property.GetSetMethod() != null && !property.IsDefined(typeof(XmlIgnoreAttribute), true))
                     property.SetValue(target, property.GetValue(source, null), null);
+                // XmlSerializer fills a read-only collection property in place: its items are copied
+                else if (property.CanRead && !property.CanWrite && property.GetIndexParameters().Length == 0
+                    && typeof(System.Collections.IList).IsAssignableFrom(property.PropertyType) && !property.PropertyType.IsArray
+                    && !property.IsDefined(typeof(XmlIgnoreAttribute), true)
+                    && property.GetValue(target, null) is System.Collections.IList to && property.GetValue(source, null) is System.Collections.IList from)
+                {
+                    to.Clear();
+                    foreach (object item in from)
+                        to.Add(item);
+                }
             }
             foreach (FieldInfo field in target.GetType().GetFields(flags))
             {
