@@ -152,6 +152,40 @@ namespace ETrzby.Tests
         }
 
         [Fact]
+        public void List_screen_filter_reset_empties_the_panel_it_loads_from()
+        {
+            var starter = ServerFixture.LoggedIn();
+            var first = Sent(starter);
+            var second = Sent(starter);
+            List<string> opened = null, loaded = null, boxes = null;
+            bool reset = false;
+            Func<Form, List<string>> rows = form => ((DataGridView)form.Controls.Find("grid1", true).Single()).Rows.Cast<DataGridViewRow>()
+                .Select(row => row.Cells["col_porad_cis"].FormattedValue as string).ToList();
+            Ui.Run(() => starter.ShowTrzbaRecords(0, new TrzbaFilter { eic_popl = Eic, id_jednotky = first.id_jednotky, id_pokl = first.id_pokl, AuthUser = "7" }), form =>
+            {
+                if (!(form is ETrzby.UI.Trzba.TrzbaRecordListFrm))
+                    return true;
+                if (opened == null)
+                {
+                    // the user presses the panel's reset button (after this tick) and the list stays open meanwhile
+                    opened = rows(form);
+                    var button = (Button)form.Controls.Find("btnFilterReset", true).Single();
+                    form.BeginInvoke((Action)(() => { button.PerformClick(); reset = true; }));
+                    return false;
+                }
+                if (!reset)
+                    return false;
+                loaded = rows(form);
+                boxes = new[] { "txtEic", "txtJednotka", "txtPokladna", "txtAuthUser" }.Select(name => form.Controls.Find(name, true).Single().Text).ToList();
+                return true;
+            });
+            Assert.Equal(new[] { first.porad_cis }, opened);
+            // the filter was emptied and every sale loaded: the panel shows no criteria
+            Assert.Contains(second.porad_cis, loaded);
+            Assert.Equal(new[] { "", "", "", "" }, boxes);
+        }
+
+        [Fact]
         public void Sale_detail_lists_its_sending_attempts()
         {
             var starter = ServerFixture.LoggedIn();

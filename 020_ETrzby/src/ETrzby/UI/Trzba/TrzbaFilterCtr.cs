@@ -325,14 +325,18 @@ namespace ETrzby.UI.Trzba
             }
 
         /// <summary>
-        /// Clear resets the filter; UpdateDates then re-syncs the pickers, which are not bound. An
-        /// apply is requested only when the filter reports itself dirty.
+        /// Clear resets the filter; the boxes and pickers then show it again: the bound boxes are
+        /// refreshed from the component (Mono's binding passes a change of the bound object on to
+        /// the boxes only while one is being edited), the unit box and the pickers are set by hand.
+        /// An apply is requested only when the filter reports itself dirty.
         /// </summary>
         private void btnFilterReset_Click( object sender, EventArgs e )
             {
             try
                 {
                 Filter.Clear();
+                ( (CurrencyManager)this.BindingContext[this.trzbaFilterCmp1] ).Refresh();
+                this.txtJednotka.Text = string.Empty;
                 this.UpdateDates();
                 if ( this.Filter.Dirty )
                     {
