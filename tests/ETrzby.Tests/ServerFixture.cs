@@ -43,8 +43,8 @@ namespace ETrzby.Tests
                 other.ParentNode.RemoveChild(other);
             var sample = (XmlElement)settings.SelectSingleNode("aisDefinitions/add[@aisType='SAMPLE']");
             sample.SetAttribute("authProviderType", typeof(SampleSignIn).FullName + ", " + typeof(SampleSignIn).Assembly.GetName().Name);
-            var endpoint = (XmlElement)config.SelectSingleNode("/configuration/system.serviceModel/services/service/endpoint");
-            endpoint.SetAttribute("address", endpoint.GetAttribute("address").Replace(":12397/", $":{ServicePort}/"));
+            foreach (XmlAttribute address in config.SelectNodes("/configuration/system.serviceModel/services/service//@*[name()='address' or name()='baseAddress']"))
+                address.Value = address.Value.Replace(":12397/", $":{ServicePort}/");
             config.Save(Path.Combine(Sandbox, "ETrzbyServerService.exe.config"));
 
             // the client module's own configuration, beside the module the tests load
