@@ -48,7 +48,8 @@ namespace raldezo
         public bool AisGetInfoByUrl(out XmlElement AisManifest, out string ServerName, out string ServerPort, out Guid AisDbId, string AisType, string AisUrl)
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}", ssIntf.DisplayName, "AisGetInfoByUrl", DateTime.Now.ToString("o"), AisType, AisUrl));
-            bool retval = inner.AisGetInfoByUrl(out AisManifest, out ServerName, out ServerPort, out AisDbId, AisType, AisUrl);
+            bool retval;
+            lock (inner) retval = inner.AisGetInfoByUrl(out AisManifest, out ServerName, out ServerPort, out AisDbId, AisType, AisUrl);
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}|{4}|{5}|{6}", ssIntf.DisplayName, "AisGetInfoByUrl", DateTime.Now.ToString("o"), AisManifest, ServerName, ServerPort, AisDbId));
             return retval;
         }
@@ -80,13 +81,15 @@ namespace raldezo
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}", ssIntf.DisplayName, "BeginAisGetInfoByUrl", DateTime.Now.ToString("o"), AisType, AisUrl));
             // Mono's WCF client cannot send the asynchronous form of an operation whose out parameters come before its
-            // in parameters (AisGetInfoByUrl, AisSubscribe): the synchronous operation runs on a task instead.
+            // in parameters (AisGetInfoByUrl, AisSubscribe): the synchronous operation runs on a task instead. It must not
+            // overlap the synchronous AisGetInfoByUrl (a backup's) on this client: Mono's formatter fills its serializers unguarded.
             IAsyncResult retval = RunAsync(() =>
             {
                 System.Guid g;
                 XmlElement e;
                 string s, sp;
-                bool r = inner.AisGetInfoByUrl(out e, out s, out sp, out g, AisType, AisUrl);
+                bool r;
+                lock (inner) r = inner.AisGetInfoByUrl(out e, out s, out sp, out g, AisType, AisUrl);
                 return new AisGetInfoByUrlWithTraceResult(g, e, r) { ServerName = s, ServerPort = sp };
             }, callback, asyncState);
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}", ssIntf.DisplayName, "BeginAisGetInfoByUrl", DateTime.Now.ToString("o"), retval));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Threading;
 using Xunit;
 
 namespace raldezo.Tests
@@ -54,6 +55,64 @@ namespace raldezo.Tests
             }
             finally
             {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary> The application server answering AisGetInfoByUrl slowly; it counts the calls in flight at once. </summary>
+        class SlowInfoServer : LoopbackServers.ApplicationServerService
+        {
+            int inFlight;
+            public int Calls, MostInFlight;
+
+            protected override Response Handle(Request request)
+            {
+                if (!request.Body.Contains("AisGetInfoByUrl"))
+                    return base.Handle(request);
+                Interlocked.Increment(ref Calls);
+                int now = Interlocked.Increment(ref inFlight);
+                lock (this)
+                    MostInFlight = Math.Max(MostInFlight, now);
+                Thread.Sleep(300);
+                Interlocked.Decrement(ref inFlight);
+                return base.Handle(request);
+            }
+        }
+
+        [Fact]
+        public void BackupAndRestoreStraightAfterInit2Xml()
+        {
+            // the host starts the backup while the session pipeline still asks the server for the database (AisGetInfoByUrl):
+            // under Mono two first calls on one client that overlap break each other, so the client sends them one by one
+            Server.Start();
+            var server = new SlowInfoServer();
+            server.Start(Server.Port + 1);
+            string file = Path.Combine(Path.GetTempPath(), "raldezo-early-" + Guid.NewGuid().ToString("N") + ".7z");
+            try
+            {
+                var init = Server.InitXml("cache://backup/E");
+                init["ServerPort"].InnerText = server.Port.ToString();
+                // the server knows the database from an earlier session (of another process: not in this one's cache)
+                init["ServerName"].InnerText = "localhost";
+                Server.Session(init).Dispose();
+                init["ServerName"].InnerText = "127.0.0.1";
+                server.Calls = server.MostInFlight = 0;
+
+                IObservable<IProgress> backup = null;
+                using (var client = Server.Session(init, c => backup = c.Backup(file, "Database", null, out Guid _)))
+                {
+                    var log = Run(backup, out Exception error);
+                    Assert.True(error == null, string.Join("\n", log));
+                    Assert.Equal("cache://backup/E", client.LoadManifestFromArchive(file).SelectSingleNode("manifest/database/@aisUrl").Value);
+                    log = Run(client.Restore(file, null, null, null, out Guid _), out error);
+                    Assert.True(error == null, string.Join("\n", log));
+                }
+                Assert.True(server.Calls >= 2);
+                Assert.Equal(1, server.MostInFlight);
+            }
+            finally
+            {
+                server.Stop();
                 File.Delete(file);
             }
         }
