@@ -157,6 +157,8 @@ namespace raldezo.Tests
                 Assert.Equal("8001011234", fromListener);
                 Assert.Equal(0, seen.Count);
             }
+            // the request leaves the host's settings as they were (the server's certificate that HTTPS downloads are checked against)
+            Assert.NotNull(System.Configuration.ConfigurationManager.AppSettings["serverCertificate"]);
         }
 
         static UnmanagedStreamWrapper Stream(string text) => new UnmanagedStreamWrapper(new MemoryStream(Encoding.UTF8.GetBytes(text)));

@@ -113,12 +113,12 @@ namespace raldezo.MEDEVIO
 
                 if (req.HttpMethod == "GET" && req.Url.AbsolutePath == "/ui/openrc")
                 {
-                    var rc = HttpUtility.ParseQueryString(req.Url.Query).Get("id");
+                    var rc = req.QueryString.Get("id");
                     if (!string.IsNullOrWhiteSpace(rc))
                     {
                         Trace.WriteLine(string.Format("openrc requested: {0}", rc));
                         this.g2OpenPatientSubject.OnNext(rc);
-                        data = Encoding.UTF8.GetBytes(string.Format(pageData, HttpUtility.HtmlEncode(rc)));
+                        data = Encoding.UTF8.GetBytes(string.Format(pageData, WebUtility.HtmlEncode(rc)));
                         resp.ContentType = "text/html; charset=utf-8";
                         httpStatusCode = 200;
                     }
