@@ -76,8 +76,10 @@ shot() { # window title, png: waits for the window, takes the screen, closes the
 disp=$((90 + RANDOM % 9)); Xvfb :$disp -screen 0 1024x768x24 >/dev/null 2>&1 & xvfb=$!; sleep 1
 C() { DISPLAY=:$disp mono "$host/Host.exe" raldezo raldezo.ClientServices.ClientService Client.Init2Xml $dir/init.xml "$@" || true; }
 C -- ShowBackup null "$host/zaloha.7z" Database null -- Client.Dispose & shot "loha datab" "${SHOTS:-$host}/017-backup.png"; wait $!
+if [ -f "$host/zaloha.7z" ]; then # (without the archive LoadManifestFromArchive stops on the critical-error dialog)
 H $S -- AisBackupGetManifest - -- LoadManifestFromArchive "$host/zaloha.7z" - -- Dispose | cut -c1-200
 C -- ShowRestore null "$host/zaloha.7z" "" null -- Client.Dispose & shot "Obnova datab" "${SHOTS:-$host}/017-restore.png"; wait $!
+else echo "  the backup wrote no archive: its manifest and the restore are left out"; fi
 kill $xvfb
 echo "== open-patient notifications: GetG2OpenPatientObs connects to the server's socket wss://127.0.0.1:12343/pcdrctl/api1/"
 echo "   (the stand-in \"pcdrctl\"; Mono's websocket client trusts the server's certificate from Mono's trust store, here a"
