@@ -35,7 +35,7 @@ namespace Galnobex.Tests
             using (var writer = new WebExceptionWriter(new WebException(message), "https://127.0.0.1:1/ncc/dpgw/token"))
             {
                 Assert.Equal(code, writer.ErrorCode);
-                Assert.Equal(code.ToString(), (string)writer.ToJson()["errorCode"]);
+                Assert.Equal(code.ToString(), (string)writer.ToJson()["result"]["errorCode"]);
             }
         }
     }

@@ -31,15 +31,18 @@ namespace Galnobex.Tests
         [Fact]
         public void GetTokenTextDPGW_returns_the_error_code_when_the_server_refuses_or_cannot_be_reached_or_the_input_is_bad()
         {
-            Assert.Equal(400, new ComStarter().GetTokenTextDPGW(Request("", Fixture.TokenPort), out _));
+            Assert.Equal(400, new ComStarter().GetTokenTextDPGW(Request("", Fixture.TokenPort), out string output));
+            var xml = new XmlDocument();
+            xml.LoadXml(output);
+            Assert.Equal("400", xml.SelectSingleNode("/result/errorCode")?.InnerText);
 
-            int status = new ComStarter().GetTokenTextDPGW(Request("<clientId>x</clientId>", 18449), out string output);
+            int status = new ComStarter().GetTokenTextDPGW(Request("<clientId>x</clientId>", 18449), out output);
             Assert.NotEqual(200, status);
-            Assert.False(string.IsNullOrEmpty(output));
+            xml.LoadXml(output);
+            Assert.Equal(status.ToString(), xml.SelectSingleNode("/result/errorCode")?.InnerText);
 
             status = new ComStarter().GetTokenTextDPGW("<Request><params>", out output);
             Assert.True(status < 0);
-            var xml = new XmlDocument();
             xml.LoadXml(output);
             Assert.Equal("result", xml.DocumentElement.Name);
             Assert.NotNull(xml.SelectSingleNode("/result/exception"));

@@ -214,7 +214,8 @@ namespace valvivex.HttpServiceException
             else { this.ErrorCode = 0; json.Add(new JProperty("item", JObject.Parse( WebResponseJson.ToString()))); }
             if (!string.IsNullOrEmpty(StackTrace) && result.ErrorCode >= 600 && result.ErrorCode < 1000)
                 json.Add(new JProperty("trace", StackTrace));
-            return json;
+            // one root, as the callers convert it (JsonToXml(json, "")) and as ExceptionWriter's XML is shaped
+            return new JObject(new JProperty("result", json));
         }
         private dynamic WebResponseBody()
         {
@@ -286,7 +287,7 @@ namespace valvivex.HttpServiceException
         {
             try
             {
-                return new Xml(JsonTool.JsonToXml(ToJson(), "result"));
+                return new Xml(JsonTool.JsonToXml(ToJson(), ""));
             }
             catch (Exception exc)
             {
