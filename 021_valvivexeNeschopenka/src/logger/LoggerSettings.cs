@@ -206,7 +206,7 @@ namespace valvivex.eNeschopenka.logger
 
                 try
                 {
-                    if (sectionInformation != null && sectionInformation.IsDeclared)
+                    if (sectionInformation != null)
                     {
                         config = ConfigurationManager.GetSection(nameSection) as NameValueCollection;
                         if (config != null)

@@ -214,7 +214,7 @@ namespace valvivex.interaction.logger
             NameValueCollection moduleSection = null;
             try
             {
-               if ( SectionInfo != null && SectionInfo.IsDeclared )
+               if ( SectionInfo != null )
                {
                   moduleSection = ConfigurationManager.GetSection(sectioningName) as NameValueCollection;
                   if (moduleSection != null)
@@ -256,7 +256,7 @@ namespace valvivex.interaction.logger
                         LoggedResultMethod = valueBool;
                      if ( ParseFlag( moduleSection["LoggedSeparator"], out valueBool ) )
                         LoggedSeparator = valueBool;
-                     if ( ParseFlag( moduleSection["LoggedMemorty"], out valueBool ) )
+                     if ( ParseFlag( moduleSection["LoggedMemory"], out valueBool ) )
                         LoggedMemory = valueBool;
                   }
 

@@ -404,7 +404,7 @@ namespace Galnobex.Tools.logger
 
 				try
 				{
-					if (configSection != null && configSection.IsDeclared)
+					if (configSection != null)
 					{
 						section = ConfigurationManager.GetSection(moduleName) as NameValueCollection;
 						if (section != null)

@@ -313,7 +313,7 @@ namespace Galnobex.Tools.logger
 					DataWritten = 0;
 
 					CanOpen = false;
-					Application.DoEvents();
+					try { Application.DoEvents(); } catch (TypeInitializationException) { } // Mono without a display: no message queue
 					if (compressCurrentFile)
 					{
 						if (LoggerSettings.Settings.CompressLog)
@@ -328,7 +328,7 @@ namespace Galnobex.Tools.logger
 						{
 							File.Copy(stream.FileFullPath, zipFile);
 						}
-						Application.DoEvents();
+						try { Application.DoEvents(); } catch (TypeInitializationException) { } // Mono without a display: no message queue
 					}
 
 				}
