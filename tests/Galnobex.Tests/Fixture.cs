@@ -9,8 +9,8 @@ namespace Galnobex.Tests
 {
     /// <summary>
     /// The stand-ins (DPGW token on 18443, interaction service on 18444) and the log settings of the module.
-    /// Mono does not hand the module its config section (SectionInformation.IsDeclared is false there), so the
-    /// values that section would give (DirectoryLogs, SizeOneLog, CompressUnusedLogs) are set before anything logs.
+    /// The test process's configuration holds no Galnobex_logger section, so the values that section would give
+    /// (DirectoryLogs, SizeOneLog, CompressUnusedLogs) are set before anything logs.
     /// </summary>
     public class Fixture : IDisposable
     {
