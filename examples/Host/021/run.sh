@@ -5,13 +5,15 @@
 # 127.0.0.1:18461), which the initialize XML names (server id -3 in user.xml goes through the relay).
 # Mono's certificate stores live in a temporary HOME: a signing certificate with its private key (openssl, certmgr),
 # the stand-in's server certificate trusted (cert-sync), the "Ca" store the module installs its CA certificates into.
+# The module's log (the log section of Host.exe.config here) goes to HOST_LOGS (default: a new temporary folder).
 # Needs bin/ built (with the ReachFramework stand-in), openssl and Xvfb.
-#   examples/Host/021/run.sh
+#   [HOST_LOGS=<folder>] examples/Host/021/run.sh
 set -euo pipefail
 cd "$(dirname "$0")/../../.."
 dir=examples/Host/021
 work=$(mktemp -d)
 host=$work/host
+export HOST_LOGS=${HOST_LOGS:-$(mktemp -d)}
 mkdir -p "$host"
 ln -s "$PWD"/bin/* "$host"/
 rm "$host/Host.exe" "$host/Host.exe.config"
@@ -51,3 +53,5 @@ echo "== compose the case of the first submission (E10000001, progress form unde
 H SestavPripadStr E10000001 12345678 $u true -- PrevezmiVratPripad @$dir/prevezmi.xml $u
 echo "== the company server's protocol calls sit behind the licence check: no count, no list"
 H PocetNeodeslanychStr -- VratSeznamPodaniStr "<filtr><stav>S</stav></filtr>"
+echo "== the module's log in $HOST_LOGS"
+ls -l "$HOST_LOGS"

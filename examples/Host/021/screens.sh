@@ -15,6 +15,7 @@ mkdir -p "$shots"
 shots=$(cd "$shots" && pwd)
 work=$(mktemp -d)
 host=$work/host
+export HOST_LOGS=${HOST_LOGS:-$work}   # the module's log (DirectoryLogs in Host.exe.config)
 mkdir -p "$host"
 ln -s "$PWD"/bin/* "$host"/
 rm "$host/Host.exe" "$host/Host.exe.config"
