@@ -85,9 +85,10 @@ namespace valvivex.eNeschopenka.Tests
             Run("openssl", $"x509 -in \"{pem}\" -outform DER -out \"{cer}\"");
             Run("certmgr", $"-importKey -c -p test My \"{pfx}\"");
             Run("certmgr", $"-add -c My \"{cer}\"");
-            string thumbprint = new X509Certificate2(cer).Thumbprint;
             Directory.Delete(dir, true);
-            return thumbprint;
+            // The store's certificate loses about 1 fresh key in 27 on Mono (a private exponent or CRT parameter shorter than
+            // full length, whose zero padding is not minimal DER): then the search above passes it by and makes another.
+            return MakeSigningCertificate();
         }
 
         static void Run(string file, string arguments)
