@@ -20,10 +20,7 @@ rm "$host/Host.exe" "$host/Host.exe.config"
 cp bin/Host.exe "$dir/Host.exe.config" "$host"/
 export HOME=$work/home
 mkdir -p "$HOME/.config/.mono/certs/Ca"
-# A key whose private exponent and CRT parameters are full length: Mono pads them to it, and a certificate from its store
-# silently loses a key where that padding is not minimal DER (about 1 fresh key in 27; the module then can't sign)
-until openssl genrsa -traditional -out "$work/key.pem" 2048 2>/dev/null
-  openssl asn1parse -in "$work/key.pem" | awk '/INTEGER/ { n++; sub(/.*l= */, ""); if ($1 < (n == 4 ? 256 : n > 4 ? 128 : 0)) short = 1 } END { exit short }'; do :; done
+. $dir/signing-key.sh
 openssl req -x509 -key "$work/key.pem" -out "$work/cert.pem" -days 365 -subj "/CN=MUDr. Jan Novak/O=Example test" 2>/dev/null
 openssl pkcs12 -export -in "$work/cert.pem" -inkey "$work/key.pem" -out "$work/sign.pfx" -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
 openssl x509 -in "$work/cert.pem" -outform DER -out "$work/cert.cer"
