@@ -145,7 +145,7 @@ namespace ETrzbyServer.Authentication
 			datasource = "";
 			port = 0;
 
-			const string pattern = @"^firebird://(?<datasource>[^/]+)/(?<port>[^:]+):(?<database>[^$]+)";
+			const string pattern = @"^firebird://(?<datasource>[^/]+)/(?<port>[^:]+):(?<database>[^?]+?)/?(\?.*)?$";
 			Match m = Regex.Match(dbName, pattern, RegexOptions.IgnoreCase);
 			if (!m.Success)
 				throw new ArgumentException(@"AisUrl '{0}' has invalid format. Required format is firebird://{machine}/{port}:{database}"
