@@ -87,8 +87,10 @@ namespace DocumentServer
         {
             try
             {
-                Image img = Image.FromFile(path);
-                img.Save(dest, ImageFormat.Jpeg);
+                using (Image img = Image.FromFile(path))
+                {
+                    img.Save(dest, ImageFormat.Jpeg);
+                }
             }
             catch
             {
