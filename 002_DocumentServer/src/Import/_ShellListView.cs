@@ -48,7 +48,8 @@ namespace DocumentServer.Import
                 shi = new ShellInfo(KnownFolders.Desktop);
             else
                 shi = new ShellInfo(path);
-            this._create_node(shi);
+            this._root = shi;
+            this.Items.Add(this._create_node(shi));
         }
         /// <summary>
         /// Vytvoří komponent
