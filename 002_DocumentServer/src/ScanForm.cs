@@ -250,7 +250,9 @@ namespace DocumentServer
 			if (img == null) { this.SaveBtn.Enabled = false; }
 			else { this.SaveBtn.Enabled = true; }
 			CurrentImg.Width = CurrentImg.Height * 210/297;
+			Image old = CurrentImg.Image;
 			CurrentImg.Image = img;
+			if (_pdfdoc == null && old != null && old != img) old.Dispose();
 			CurrentImg.Refresh();
 			if (_pdfdoc != null) {
 				int i = ThumNails.Controls.Count + 1;
