@@ -103,10 +103,10 @@ namespace DocumentServer
                         switch( _parsingname )
                         {
                             case "::{323CA680-C24D-4099-B94D-446DD2D7249E}":
-                                ret = KnownFolders.Favorites;
+                                ret = (ShellObject)KnownFolders.Favorites;
                                 break;
                             case "::{22877A6D-37A1-461A-91B0-DBDA5AAEBC99}":
-                                ret = KnownFolders.Recent;
+                                ret = (ShellObject)KnownFolders.Recent;
                                 _isvalid = true;
                                 break;
                             default:
@@ -306,9 +306,22 @@ namespace DocumentServer
                         try
                         {
                             shobj.Thumbnail.FormatOption = ShellThumbnailFormatOption.IconOnly;
-                            Bitmap bmp = shobj.Thumbnail.Bitmap;
-                            bmp.MakeTransparent();
-                            ret = System.Drawing.Icon.FromHandle( bmp.GetHicon() );
+                            using( Bitmap bmp = shobj.Thumbnail.Bitmap )
+                            {
+                                bmp.MakeTransparent();
+                                IntPtr hicon = bmp.GetHicon();
+                                try
+                                {
+                                    using( System.Drawing.Icon tmp = System.Drawing.Icon.FromHandle( hicon ) )
+                                    {
+                                        ret = (System.Drawing.Icon)tmp.Clone();
+                                    }
+                                }
+                                finally
+                                {
+                                    DestroyIcon( hicon );
+                                }
+                            }
                         }
                         catch { }
                     }
@@ -406,7 +419,7 @@ namespace DocumentServer
 
                 Image ret = null;
 
-                if( ret == null && System.IO.Path.GetExtension( Path ).ToLower() == ".pdf" )
+                if( ret == null && FileExtension == ".pdf" )
                 {
                     ret = _PdfThumbNail( Path );
                 }
@@ -427,7 +440,7 @@ namespace DocumentServer
 
                 if( ret == null )
                 {
-                    string ext = System.IO.Path.GetExtension( Path ).ToLower();
+                    string ext = FileExtension;
 
                     if( ext == ".doc" || ext == ".docx" || ext == ".html" )
                     {
@@ -736,6 +749,9 @@ namespace DocumentServer
         [DllImport("gdi32.dll")]
         static extern bool DeleteObject(IntPtr hObject);
 
+        [DllImport("user32.dll")]
+        static extern bool DestroyIcon(IntPtr hIcon);
+
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         static extern int SHCreateItemFromParsingName(
            string path,
@@ -775,7 +791,7 @@ namespace DocumentServer
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ParsingName == null ? 0 : ParsingName.GetHashCode();
         }
         public string GetTextFullInfo()
         {
