@@ -63,7 +63,10 @@ namespace ECommunicationFirebirdPersistor
 			try
 			{
 				if (Transaction != null)
+				{
 					Transaction.Commit();
+					Transaction = null;
+				}
 				Connection.Close();
 				return (Connection.State == System.Data.ConnectionState.Closed) ? true : false;
 			}
