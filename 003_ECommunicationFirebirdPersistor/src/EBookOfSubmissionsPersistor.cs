@@ -359,7 +359,7 @@ namespace ECommunicationFirebirdPersistor
 
                     FbCommand command = table.Rows.Count == 0 ? adapter.InsertCommand : adapter.UpdateCommand;
                     command.Parameters.Clear();
-                    command.Parameters.Add("@Created", DateTime.Now);
+                    command.Parameters.Add("@Created", table.Rows.Count == 0 ? DateTime.Now : table.Rows[0].Field<DateTime>("Created"));
                     command.Parameters.Add("@Creator", record.Creator);
                     command.Parameters.Add("@FDavkaContent", record.FDavkaContent);
                     command.Parameters.Add("@HCPCode", record.HCPCode);
