@@ -471,6 +471,7 @@ namespace ECommunicationFirebirdPersistor
 					if (filter.MailboxFilters != null && filter.MailboxFilters.Length > 0)
 					{
 						int num = 1;
+						string mailboxCondition = "";
 						foreach (IMailboxFilter mailboxFilter in filter.MailboxFilters)
 						{
 							string whereStr = "";
@@ -494,9 +495,10 @@ namespace ECommunicationFirebirdPersistor
 								")";
 							}
 							num++;
-							CommonStaticMethods.AddParametrToSqlCmd(ref whereString);
-							whereString = string.Format("{0} ({1})", whereString, whereStr);
+							mailboxCondition += (mailboxCondition == string.Empty ? "" : " or ") + string.Format("({0})", whereStr);
 						}
+						CommonStaticMethods.AddParametrToSqlCmd(ref whereString);
+						whereString = string.Format("{0} ({1})", whereString, mailboxCondition);
 					}
 
 					sqlString += (whereString == string.Empty ? "" : " where ") + whereString;
@@ -630,6 +632,8 @@ namespace ECommunicationFirebirdPersistor
 				}
 				dbTransactionContext = Connector.Transaction;
 
+				try
+				{
 				FbDataAdapter da = new FbDataAdapter();
 
 				da.SelectCommand = new FbCommand(
@@ -648,9 +652,14 @@ namespace ECommunicationFirebirdPersistor
 
 				FbCommand cmd = dataTable.Rows.Count == 0 ? da.InsertCommand : da.UpdateCommand;
 
-				cmd.Parameters.Add("@VALUEB", lastMessagesDownloadTime.ToShortDateString());
+				cmd.Parameters.Add("@VALUEB", lastMessagesDownloadTime.ToString("s"));
 
 				cmd.ExecuteNonQuery();
+				}
+				finally
+				{
+					Connector.Disconnect();
+				}
 			}
 			catch (Exception ex)
 			{
@@ -791,7 +800,7 @@ namespace ECommunicationFirebirdPersistor
 						FbCommand cmd = dataTable.Rows.Count == 0 ? da.InsertCommand : da.UpdateCommand;
 						cmd.Parameters.Clear();
 
-						cmd.Parameters.Add("@Created", DateTime.Now);
+						cmd.Parameters.Add("@Created", dataTable.Rows.Count == 0 ? DateTime.Now : dataTable.Rows[0]["Created"]);
 						cmd.Parameters.Add("@Creator", record.Creator);
 						cmd.Parameters.Add("@Delivered", record.Delivered);
 						cmd.Parameters.Add("@HasAttachments", record.HasAttachments);
@@ -884,7 +893,7 @@ namespace ECommunicationFirebirdPersistor
 						FbCommand cmd = dataTable.Rows.Count == 0 ? da.InsertCommand : da.UpdateCommand;
 						cmd.Parameters.Clear();
 
-						cmd.Parameters.Add("@Created", DateTime.Now);
+						cmd.Parameters.Add("@Created", dataTable.Rows.Count == 0 ? DateTime.Now : dataTable.Rows[0]["Created"]);
 						cmd.Parameters.Add("@Creator", record.Creator);
 						cmd.Parameters.Add("@Delivered", record.Delivered);
 						cmd.Parameters.Add("@HasAttachments", record.HasAttachments);
