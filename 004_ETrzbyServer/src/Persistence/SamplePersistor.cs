@@ -183,7 +183,7 @@ namespace ETrzbyServer.Persistence
             {
                 new DbVarovaniRecord
                 {
-                    Tag = $"TS={GetNextTS()}",
+                    Tag = $"GUID={Guid.NewGuid():N};TS={GetNextTS()}",
                     uuid_zpravy = _zpravaRecords[2].uuid_zpravy,
                     kod_varov = 1,
                     Varovani = "EIC poplatnika v datove zprave se neshoduje s EIC v certifikatu"
@@ -191,7 +191,7 @@ namespace ETrzbyServer.Persistence
 
                 new DbVarovaniRecord
                 {
-                    Tag = $"TS={GetNextTS()}",
+                    Tag = $"GUID={Guid.NewGuid():N};TS={GetNextTS()}",
                     uuid_zpravy = _zpravaRecords[2].uuid_zpravy,
                     kod_varov = 2,
                     Varovani = "Chybny format EIC poverujiciho poplatnika"
