@@ -800,7 +800,7 @@ namespace ETrzbyServer.PortalEET
 				signedXml.KeyInfo = keyInfo;
 
 				// compute the signature
-				CryptoHelper.ComputeXmlSignature(signedXml, IntPtr.Zero);
+				CryptoHelper.ComputeXmlSignature(signedXml, dlgOwnerHandle);
 
 				// get the Signature element and append it to the <Security/> element
 				XmlElement xmlSignature = signedXml.GetXml();
