@@ -192,7 +192,7 @@ namespace ETrzbyServer.Processing
                     // pokud je processing hotov, tak ulozime vysledek do cache a odebereme task z queue
                     lock (_lockObj)
                     {
-                        _cache.Add(tt.Trzba.GUID.ToString("D"), tt, new DateTimeOffset(DateTime.UtcNow + CACHED_OBJECT_EXPIRATION));
+                        _cache.Set(tt.Trzba.GUID.ToString("D"), tt, new DateTimeOffset(DateTime.UtcNow + CACHED_OBJECT_EXPIRATION));
                         _queue.Remove(tt);
                     }
                 }
