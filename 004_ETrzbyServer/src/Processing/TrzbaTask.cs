@@ -194,10 +194,10 @@ namespace ETrzbyServer.Processing
                         portalUrl = String.IsNullOrWhiteSpace(Configuration.Defaults.Instance.PortalUrl) ? "https://trzbyeet.gov.cz/eet/services/EETServiceSOAP/v4" : Configuration.Defaults.Instance.PortalUrl;
 
                     // Prepare a SOAP request, the signature is created below
+                    _zprava.dat_odesl = Helper.NormalizeDateTime(DateTime.Now);
+
                     var soapRequest = new Trzba2SoapRequest(portalUrl);
                     soapRequest.ParameterObject = CreateTrzbaType(this.Trzba, _zprava.uuid_zpravy, _zprava.dat_odesl, _zprava.prvni_zaslani);
-
-                    _zprava.dat_odesl = Helper.NormalizeDateTime(DateTime.Now);
 
                     _cancellationToken.ThrowIfCancellationRequested();
 
@@ -358,6 +358,10 @@ namespace ETrzbyServer.Processing
                         this.Trzba = updatedTrzba;
                     }
                 }
+            }
+            catch (OperationCanceledException) when (_cancellationToken.IsCancellationRequested)
+            {
+                throw;
             }
             catch (Exception ex)
             {
