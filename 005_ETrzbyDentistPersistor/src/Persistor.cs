@@ -519,7 +519,9 @@ namespace ETrzbyDentistPersistor
 
             using (var t = BeginTransaction(tenant, state))
             {
-                var existingRecord = LoadVarovaniRecordsCore(t, null, record.uuid_zpravy, true).FirstOrDefault();
+                var existingRecords = LoadVarovaniRecordsCore(t, null, record.uuid_zpravy, true);
+                var existingIds = existingRecords.Select(v => TryGetID_TS(v.Tag).ID).ToList();
+                var existingRecord = existingRecords.FirstOrDefault(v => ID_TS.ID != null && TryGetID_TS(v.Tag).ID == ID_TS.ID);
 
                 if (ID_TS.TS != null)
                 { // in case the App specifies ID and TS, check that it still matches ...request was prepared for current state
@@ -545,15 +547,17 @@ namespace ETrzbyDentistPersistor
                 else
                 { // update
                     var update_command = "UPDATE EET_VarovaniRecord SET kod_varov=@kod_varov, varovani=@varovani";
-                    update_command += " WHERE uuid_zpravy = @uuid_zpravy";
+                    update_command += " WHERE ID = @ID AND uuid_zpravy = @uuid_zpravy";
                     var cmd = t.CreateCommand(update_command);
                     cmd.Parameters.AddWithValue("@uuid_zpravy", record.uuid_zpravy);
+                    cmd.Parameters.AddWithValue("@ID", ID_TS.ID.Value);
                     cmd.Parameters.AddWithValue("@kod_varov", record.kod_varov);
                     cmd.Parameters.Add("@varovani", SqlDbType.NVarChar).Value = Helper.DbNullIfNullOrEmpty(record.Varovani);
                     cmd.ExecuteNonQuery();
                 }
 
-                existingRecord = LoadVarovaniRecordsCore(t, null, record.uuid_zpravy, false).FirstOrDefault();
+                var updated = existingRecord != null;
+                existingRecord = LoadVarovaniRecordsCore(t, null, record.uuid_zpravy, false).FirstOrDefault(v => updated ? TryGetID_TS(v.Tag).ID == ID_TS.ID : !existingIds.Contains(TryGetID_TS(v.Tag).ID));
                 record.Tag = existingRecord.Tag;
 
                 t.Commit();
@@ -632,12 +636,12 @@ namespace ETrzbyDentistPersistor
 
         public int[] LoadIdJednotky(Tenant tenant, string eic, object state)
         {
-            return LoadDistinctTrzbaFieldList<int>(tenant, "id_jednotky", state);
+            return LoadDistinctTrzbaFieldList<int>(tenant, "id_jednotky", state, eic);
         }
 
         public string[] LoadIdPokladna(Tenant tenant, string eic, int? id_jednotky, object state)
         {
-            return LoadDistinctTrzbaFieldList<string>(tenant, "id_pokl", state);
+            return LoadDistinctTrzbaFieldList<string>(tenant, "id_pokl", state, eic, id_jednotky);
         }
 
         public DbCertificateRecord[] LoadCertificates(Tenant tenant, object state)
@@ -1058,13 +1062,13 @@ AS bit)";
             return (ID, TS);
         }
 
-        private static T[] LoadDistinctTrzbaFieldList<T>(Tenant tenant, string columnName, object state)
+        private static T[] LoadDistinctTrzbaFieldList<T>(Tenant tenant, string columnName, object state, string eic = null, int? id_jednotky = null)
         {
             var guidCompany = TryGetGuidCompany(tenant?.Tag?.ToString());
 
             using (var t = BeginTransaction(tenant, state))
             {
-                var result = LoadDistinctTrzbaFieldList<T>(t, columnName, guidCompany);
+                var result = LoadDistinctTrzbaFieldList<T>(t, columnName, guidCompany, eic, id_jednotky);
                 t.Commit(); // commit1
                 return result;
             }
@@ -1073,17 +1077,32 @@ AS bit)";
         private static T[] LoadDistinctTrzbaFieldList<T>(
             ATransaction t,
             string columnName,
-            Guid? guidCompany)
+            Guid? guidCompany,
+            string eic = null,
+            int? id_jednotky = null)
         {
             var result = new List<T>();
 
             using (var cmd = t.CreateCommand(""))
             {
                 var sql = "SELECT DISTINCT [" + columnName.Replace("[", "_").Replace("]", "_") + "] FROM EET_Trzba";
+                var sep = " WHERE ";
                 if (guidCompany != null)
                 {
-                    sql += " WHERE GUID_TObchodnyPartner_Template = @GUID_Company";
+                    sql += sep + "GUID_TObchodnyPartner_Template = @GUID_Company";
                     cmd.Parameters.AddWithValue("@GUID_Company", guidCompany.Value);
+                    sep = " AND ";
+                }
+                if (!string.IsNullOrEmpty(eic))
+                {
+                    sql += sep + "eic_popl = @eic_popl";
+                    cmd.Parameters.AddWithValue("@eic_popl", eic);
+                    sep = " AND ";
+                }
+                if (id_jednotky.HasValue)
+                {
+                    sql += sep + "id_jednotky = @id_jednotky";
+                    cmd.Parameters.AddWithValue("@id_jednotky", id_jednotky.Value);
                 }
                 sql += " ORDER BY 1";
                 cmd.CommandText = sql;
