@@ -30,7 +30,7 @@ namespace VALVIVEX.Tools.UI.Bubble
     private Thread _thread;
     private NotifyIcon _notifyIcon;
     [ThreadStatic]
-    private Exception _lastException;
+    private static Exception _lastException;
     private volatile object _lockObject;
     private List<IBubbleDocument> _bubbleDocuments;
     private int _autoHideDuration;
@@ -511,7 +511,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 
     public Exception GetLastException()
     {
-      return this._lastException;
+      return _lastException;
     }
 
     public void ShowException(int hwndOwner, Exception exception)
@@ -695,7 +695,18 @@ namespace VALVIVEX.Tools.UI.Bubble
         Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|{ DateTime.Now:o}|+CreateNotifyIcon|{iconFilePath}|{textMax63Chars}");
 
         var icon = new Icon(iconFilePath);
-        this.CreateNotifyIcon(icon, textMax63Chars);
+        try
+        {
+          this.CreateNotifyIcon(icon, textMax63Chars);
+        }
+        catch
+        {
+          if (this._notifyIcon?.Icon != icon)
+          {
+            icon.Dispose();
+          }
+          throw;
+        }
 
         Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|{ DateTime.Now:o}|-CreateNotifyIcon");
       }
