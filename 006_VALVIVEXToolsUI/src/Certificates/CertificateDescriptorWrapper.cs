@@ -215,9 +215,8 @@ namespace VALVIVEX.Tools.UI.Certificates
         }
 
         /// <summary>
-        /// Group 2 is the text after the CN= prefix. On a match it is passed through
-        /// SecurityElement.Escape, which replaces &amp;, &lt;, &gt;, the quote and the apostrophe
-        /// with XML entities. Without a match, or if the regex throws, the input comes back
+        /// Group 2 is the text after the CN= prefix. On a match it is returned as it is.
+        /// Without a match, or if the regex throws, the input comes back
         /// unchanged with the trailing comma included, so "O=Org" yields "O=Org,".
         /// </summary>
         public string TryRegex(string value, string pattern)
@@ -228,7 +227,7 @@ namespace VALVIVEX.Tools.UI.Certificates
                 Match m = r.Match(value);
                 if (m.Success)
                 {
-                    return SecurityElement.Escape(m.Groups[2].Value);
+                    return m.Groups[2].Value;
                 }
                 else
                 {
