@@ -30,6 +30,11 @@ namespace VALVIVEX.Tools.UI.Common
         {
             // A fresh T from its parameterless constructor, so the list is never empty.
             _item = new T();
+            var npc = _item as INotifyPropertyChanged;
+            if (npc != null)
+            {
+                npc.PropertyChanged += new PropertyChangedEventHandler(Item_PropertyChanged);
+            }
         }
 
         [Browsable(false)]
