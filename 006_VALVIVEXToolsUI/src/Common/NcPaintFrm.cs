@@ -292,10 +292,10 @@ namespace VALVIVEX.Tools.UI.Common {
                         } else if (m.Msg == WM_NCRBUTTONDOWN) {
                             button = MouseButtons.Right;
                         } else if (m.Msg == WM_NCXBUTTONDOWN) {
-                            button = MouseButtons.XButton1;
+                            button = ((m.WParam.ToInt32() >> 16) & 0xFFFF) == 2 ? MouseButtons.XButton2 : MouseButtons.XButton1;
                         }
 
-                        var hitTest = (FormHitTest)m.WParam.ToInt32();
+                        var hitTest = (FormHitTest)unchecked((short)m.WParam.ToInt32());
                         var point = new Point(m.LParam.ToInt32());
                         var ncMouseEventArgs = new NcMouseEventArgs(hitTest, button, 1, point.X, point.Y, 0);
                         OnNcMouseDown(ncMouseEventArgs);
@@ -321,10 +321,10 @@ namespace VALVIVEX.Tools.UI.Common {
                         } else if (m.Msg == WM_NCRBUTTONUP) {
                             button = MouseButtons.Right;
                         } else if (m.Msg == WM_NCXBUTTONUP) {
-                            button = MouseButtons.XButton1;
+                            button = ((m.WParam.ToInt32() >> 16) & 0xFFFF) == 2 ? MouseButtons.XButton2 : MouseButtons.XButton1;
                         }
 
-                        var hitTest = (FormHitTest)m.WParam.ToInt32();
+                        var hitTest = (FormHitTest)unchecked((short)m.WParam.ToInt32());
                         var point = new Point(m.LParam.ToInt32());
                         var ncMouseEventArgs = new NcMouseEventArgs(hitTest, button, 1, point.X, point.Y, 0);
                         OnNcMouseUp(ncMouseEventArgs);
