@@ -5,6 +5,7 @@
  */
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace VALVIVEX.Tools.UI.Common {
@@ -27,7 +28,21 @@ namespace VALVIVEX.Tools.UI.Common {
 				}
 				else {
 					base.Value = value.Value;
+					if( _value == null ) {
+						_value = value.Value;
+						Text = Hexadecimal
+							? ( (long)value.Value ).ToString( "X", CultureInfo.CurrentCulture )
+							: value.Value.ToString( ( ThousandsSeparator ? "N" : "F" ) + DecimalPlaces.ToString( CultureInfo.CurrentCulture ), CultureInfo.CurrentCulture );
+					}
 				}
+			}
+		}
+
+		protected override void UpdateEditText() {
+			base.UpdateEditText();
+
+			if( !_settingNull && _value == null && !string.IsNullOrEmpty( Text ) ) {
+				_value = base.Value;
 			}
 		}
 
