@@ -162,7 +162,7 @@ namespace VALVIVEX.Tools.UI.CriticalError
 		{
 			// Serial number and product are passed as null, so FailException2 always takes both
 			// from the running process.
-			FailException2(ex, detailMessage, sourceStack, null, dlgOwner, null, null);
+			FailException2(ex, detailMessage, sourceStack, trackLines, dlgOwner, null, null);
 		}
 
 		/// <summary>
