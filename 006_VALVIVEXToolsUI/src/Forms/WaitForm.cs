@@ -235,6 +235,7 @@ namespace VALVIVEX.Tools.UI.Forms
                 if (!value && waitForm != null)
                 {
                     waitForm.Dispose();
+                    waitForm = null;
                 }
             }
         }
