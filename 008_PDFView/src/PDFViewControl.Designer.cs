@@ -39,6 +39,10 @@ namespace PDFView
                     {
                         foreach (System.Diagnostics.Process s in this.processArray)
                         {
+                            if (s == null)
+                            {
+                                continue;
+                            }
                             if (!s.HasExited)
                             {
                                 s.CloseMainWindow();
@@ -1001,6 +1005,8 @@ namespace PDFView
             }
             catch (Exception ex)
             {
+                this.pdfPageView.Enabled = true;
+                this.pdfPageView.Visible = true;
                 System.Windows.Forms.MessageBox.Show("Načtení dokumentu se nezdařilo." + "\n" + ex.Message.ToString(), "PDF", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
@@ -1011,6 +1017,7 @@ namespace PDFView
         /// <param name="streamPDF">Obsah dokumentu</param>
         public void ShowView(System.IO.Stream streamPDF)
         {
+            this.fileNamePDF = "";
             try
             {
                 if (streamPDF != null && streamPDF.Length > 0)
@@ -1175,8 +1182,8 @@ namespace PDFView
             using (SolidBrush brush = new SolidBrush(SystemColors.Control))
             {
                 using (SolidBrush textBrush = new SolidBrush(SystemColors.ControlText))
+                using (StringFormat stringFormat = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
                 {
-                    StringFormat stringFormat = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
                     if (Convert.ToBoolean(e.State & DrawItemState.Selected))
                     {
                         brush.Color = SystemColors.ControlLight;
