@@ -132,7 +132,7 @@ namespace Galnobex.Tools
                 using (var serverError = new Xml("<result />"))
                 {
                     serverError.InsertChild("error", ex.Message);
-                    senderResult.json = JObject.Parse(serverError.ToString());
+                    senderResult.json = new JObject(new JProperty("result", new JObject(new JProperty("error", ex.Message))));
                 }
             }
             return senderResult;
