@@ -74,7 +74,8 @@ namespace Galnobex.Tools
                 #region tmpResult.stateDrugCode
                 if (xml.SelectSingleNode($@"{roorElementName}/StateCodes") != null)
                 {
-                    tmpResult.Add(new JProperty("stateDrugCode", xml.SelectSingleNode($@"{roorElementName}/StateCodes").InnerText.ToLower().Substring(0,2)));
+                    var stateCodes = xml.SelectSingleNode($@"{roorElementName}/StateCodes").InnerText.ToLower();
+                    tmpResult.Add(new JProperty("stateDrugCode", stateCodes.Substring(0, Math.Min(2, stateCodes.Length))));
                 }
                 #endregion
             }
