@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Security;
 using System.Xml;
 
 namespace Galnobex.Tools
@@ -140,7 +141,7 @@ namespace Galnobex.Tools
             catch (Exception ex)
             {
                 Logger.Exception(ex, false);
-                string innerError = "<protokoly><internalError>" + ex.Message + "</internalError></protokoly>";
+                string innerError = "<protokoly><internalError>" + SecurityElement.Escape(ex.Message) + "</internalError></protokoly>";
                 jsonXml = new XmlDocument();
                 jsonXml.LoadXml(innerError);
             }
@@ -161,7 +162,7 @@ namespace Galnobex.Tools
             catch (Exception ex)
             {
                 Logger.Exception(ex, false);
-                string innerError = "<protokoly><internalError>" + ex.Message + "</internalError></protokoly>";
+                string innerError = "<protokoly><internalError>" + SecurityElement.Escape(ex.Message) + "</internalError></protokoly>";
                 toXml = new XmlDocument();
                 toXml.LoadXml(innerError);
             }
