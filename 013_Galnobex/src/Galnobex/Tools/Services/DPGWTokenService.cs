@@ -67,10 +67,10 @@ namespace Galnobex.Tools.Services
 
             XmlNode lastNode = xmlInput.DocumentElement.SelectSingleNode("params")?.LastChild;
 
-            foreach (XmlNode node in xmlInput.DocumentElement.SelectSingleNode("params"))
+            foreach (XmlNode node in xmlInput.DocumentElement.SelectSingleNode("params")?.ChildNodes ?? new XmlDocument().ChildNodes)
             {
                 sb.Append(" \"" + node.Name + "\": " + JsonConvert.ToString(node.InnerText.Replace("\n", "")));
-                if (lastNode.Name != node.Name)
+                if (!ReferenceEquals(lastNode, node))
                 {
                     sb.Append(",\n");
                 }
