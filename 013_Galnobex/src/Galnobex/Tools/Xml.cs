@@ -120,7 +120,7 @@ namespace Galnobex.Tools
                 {
                     var i = xpath.LastIndexOf('/');
                     if (i < 0) i = 0;
-                    var element = xpath.Substring(i, xpath.Length - i);
+                    var element = xpath.Substring(i).TrimStart('/');
                     renewXml = CreateElement(element);
                     renewXml.InnerText = value.ToString();
                     DocumentElement.AppendChild(renewXml);
@@ -153,12 +153,12 @@ namespace Galnobex.Tools
         {
             try
             {
-                XmlNode tmpXml = DocumentElement.SelectSingleNode(xpath)?.FirstChild;
+                XmlNode tmpXml = DocumentElement.SelectSingleNode(xpath);
                 if (tmpXml == null)// pokud node neexistuje, vlozime ji k rodici
                 {
                     var i = xpath.LastIndexOf('/');
                     if (i < 0) i = 0;
-                    var element = xpath.Substring(i, xpath.Length - i);
+                    var element = xpath.Substring(i).TrimStart('/');
                     tmpXml = CreateElement(element);
                     DocumentElement.AppendChild(tmpXml);
                 }
@@ -180,7 +180,7 @@ namespace Galnobex.Tools
                 {
                     var i = xpath.LastIndexOf('/');
                     if (i < 0) i = 0;
-                    var element = xpath.Substring(i, xpath.Length - i);
+                    var element = xpath.Substring(i).TrimStart('/');
                     insertNode = CreateElement(element);
                     insertNode.InnerText = value.ToString();
                     DocumentElement.AppendChild(insertNode);
