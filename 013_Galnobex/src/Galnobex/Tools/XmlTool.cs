@@ -208,7 +208,7 @@ namespace Galnobex.Tools
             {
                 return xml;
             }
-            return XmlString.Replace("&quot;", "\"");
+            return XmlString;
         }
         #endregion
     }
