@@ -126,26 +126,32 @@ namespace Galnobex.Tools.logger
 			{
 				logZip = ZipFile.Open(fileZip, ZipArchiveMode.Update);
 			}
-			logZip.CreateEntryFromFile(fileLog, Path.GetFileName(fileLog), CompressionLevel.Optimal);
-
-			logZip.Dispose();
+			try
+			{
+				logZip.CreateEntryFromFile(fileLog, Path.GetFileName(fileLog), CompressionLevel.Optimal);
+			}
+			finally
+			{
+				logZip.Dispose();
+			}
 			File.Delete(fileLog);
 			Logger.Info(string.Format("Smazání logu '{0}' po jeho archivaci {1}.", Path.GetFileName(fileLog), fileZip));
 		}
 
 		public bool ReceiveResult(int timeout)
 		{
-			var result = asynchResultCompress.AsyncWaitHandle.WaitOne(timeout);
+			var asynchResult = callback is FindOldLogsCallback ? asynchResultFind : asynchResultCompress;
+			var result = asynchResult.AsyncWaitHandle.WaitOne(timeout);
 			if (result)
 			{
 
 				if (callback is CompressLogCallback)
 				{
-					((CompressLogCallback)callback).EndInvoke(asynchResultCompress);
+					((CompressLogCallback)callback).EndInvoke(asynchResult);
 				}
 				else if (callback is FindOldLogsCallback)
 				{
-					((FindOldLogsCallback)callback).EndInvoke(asynchResultCompress);
+					((FindOldLogsCallback)callback).EndInvoke(asynchResult);
 				}
 				else
 				{
@@ -275,11 +281,11 @@ namespace Galnobex.Tools.logger
 				{
 					if (Path.GetExtension(fileMask) == ext)
 					{
-						files2 = Directory.GetFiles(loggerStream.FileLogPath, fileMask);
+						files2 = files2.Concat(Directory.GetFiles(loggerStream.FileLogPath, fileMask)).ToArray();
 					}
 					else
 					{
-						files2 = Directory.GetFiles(loggerStream.FileLogPath, fileMask + ext);
+						files2 = files2.Concat(Directory.GetFiles(loggerStream.FileLogPath, fileMask + ext)).ToArray();
 					}
 				}
 
@@ -289,6 +295,8 @@ namespace Galnobex.Tools.logger
 				foreach (string file in files2)
 				{
 					DateTime date = File.GetLastWriteTime(file);
+					while (files.ContainsKey(date))
+						date = date.AddTicks(1);
 					files.Add(date, file);
 				}
 			}
