@@ -26,6 +26,7 @@ namespace Galnobex.Tools.logger
 			if (!File.Exists(file)) return;
 
 			WatchesFile = file;
+			fileSystemWatcher?.Dispose();
 			fileSystemWatcher = new FileSystemWatcher();
 			fileSystemWatcher.Path = Path.GetDirectoryName(WatchesFile);
 			fileSystemWatcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.LastAccess;
