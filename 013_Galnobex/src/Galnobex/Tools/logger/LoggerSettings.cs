@@ -267,6 +267,13 @@ namespace Galnobex.Tools.logger
 				{
 					configModification = true;
 					el.InnerText = valueString;
+					foreach (XElement add in xDoc.Root.Elements("add"))
+					{
+						if ((string)add.Attribute("key") == key)
+						{
+							add.SetAttributeValue("value", valueString);
+						}
+					}
 				}
 			}
 
@@ -314,6 +321,7 @@ namespace Galnobex.Tools.logger
 				UpdateAttribute("CompressUnusedLogs", CompressLog);
 				UpdateAttribute("LoggedHint", LoggedHint);
 				UpdateAttribute("LoggedInfo", LoggedInfo);
+				UpdateAttribute("LoggedWarning", LoggedWarning);
 				UpdateAttribute("LoggedException", LoggedException);
 				UpdateAttribute("LoggedHttpRequest", LoggedHttpRequest);
 				UpdateAttribute("LoggedHttpResponse", LoggedHttpResponse);
@@ -465,6 +473,11 @@ namespace Galnobex.Tools.logger
 								LoggedInfo = b;
 							}
 
+							if (TryParseFlag(section["LoggedWarning"], out b))
+							{
+								LoggedWarning = b;
+							}
+
 							if (TryParseFlag(section["LoggedException"], out b))
 							{
 								LoggedException = b;
@@ -598,11 +611,13 @@ namespace Galnobex.Tools.logger
 		internal static bool TryParseFlag(string input, out bool stav)
 		{
 			stav = false;
+			bool parsed = false;
 			if (!string.IsNullOrEmpty(input))
 			{
 				stav = input == "1" || input == "-1";
+				parsed = stav || input == "0";
 			}
-			return stav;
+			return parsed;
 		}
 	}
 }
