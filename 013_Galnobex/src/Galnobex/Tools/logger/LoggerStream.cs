@@ -255,7 +255,7 @@ namespace Galnobex.Tools.logger
 				if (File.Exists(CurrentLogPath))
 				{
 					this.stream.current = new FileStream(CurrentLogPath, FileMode.Open);
-					DataWritten = this.stream.current.Length;
+					DataWritten = this.stream.current.Seek(0, SeekOrigin.End);
 				}
 				else
 				{
@@ -334,6 +334,7 @@ namespace Galnobex.Tools.logger
 				}
 
 				this.stream.current = new FileStream(CurrentLogPath, compressCurrentFile ? FileMode.Create : FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+				DataWritten = this.stream.current.Seek(0, SeekOrigin.End);
 
 				this.stream.FileFullPath = CurrentLogPath;
 
@@ -350,6 +351,20 @@ namespace Galnobex.Tools.logger
 			{
 
 				Trace.WriteLine("LoggerStream.Error. Exception.Hint " + exc.Message);
+				if (!CanOpen)
+				{
+					try
+					{
+						this.stream.current = new FileStream(CurrentLogPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+						DataWritten = this.stream.current.Seek(0, SeekOrigin.End);
+						this.stream.FileFullPath = CurrentLogPath;
+						CanOpen = true;
+					}
+					catch (Exception ex)
+					{
+						Trace.WriteLine("LoggerStream.ErrorOpenFile. Exception.Messages: " + ex.Message);
+					}
+				}
 			}
 
 		}
@@ -460,7 +475,7 @@ namespace Galnobex.Tools.logger
 			}
 			catch (IOException)
 			{
-				return -1;
+				throw;
 			}
 		}
 
