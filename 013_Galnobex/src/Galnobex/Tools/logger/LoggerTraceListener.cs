@@ -51,17 +51,25 @@ namespace Galnobex.Tools.logger
 		/// </summary>
 		public static LoggerStream circularStream = null;
 
+		private static readonly Object streamLock = new Object();
+		private static Int32 instanceCount = 0;
+		private Boolean disposed = false;
+
 		/// <summary>
 		/// Loger do zadaneho souboru.
 		/// </summary>
 		/// <param name="file">je jen ten file name protoze full name je dano projektem</param>
 		public LoggerTraceListener(String file)
 		{
+			lock (streamLock)
+			{
+				circularStream?.Dispose();
+				circularStream = new LoggerStream(file);
 
-			circularStream = new LoggerStream(file);
 
-
-			circularStream.SwitchFiles(false);
+				circularStream.SwitchFiles(false);
+				instanceCount++;
+			}
 		}
 
 		/// <summary>
@@ -69,9 +77,14 @@ namespace Galnobex.Tools.logger
 		/// </summary>
 		public LoggerTraceListener()
 		{
-			circularStream = new LoggerStream(String.Format(DefaultTraceFile, (Assembly.GetExecutingAssembly().GetName().Name.ToString().Replace(".", "_"))));
+			lock (streamLock)
+			{
+				circularStream?.Dispose();
+				circularStream = new LoggerStream(String.Format(DefaultTraceFile, (Assembly.GetExecutingAssembly().GetName().Name.ToString().Replace(".", "_"))));
 
-			circularStream.SwitchFiles(false);
+				circularStream.SwitchFiles(false);
+				instanceCount++;
+			}
 		}
 
 		/// <summary>
@@ -129,9 +142,19 @@ namespace Galnobex.Tools.logger
 
 		public void Dispose()
 		{
-			if (circularStream != null)
+			lock (streamLock)
 			{
-				circularStream.Dispose();
+				if (disposed)
+				{
+					return;
+				}
+				disposed = true;
+				instanceCount--;
+				if (instanceCount == 0 && circularStream != null)
+				{
+					circularStream.Dispose();
+					circularStream = null;
+				}
 			}
 		}
 	}
