@@ -95,7 +95,7 @@ namespace valvivex.HttpService
                 if (duration == TimeSpan.Zero && durationTimeStamp > DateTime.MinValue)
                 {
                     duration = DateTime.Now - durationTimeStamp;
-                    durationTimeStamp = DateTime.MinValue;
+                    _durationTimeStamp = DateTime.MinValue;
                 }
                 return duration;
             }
@@ -103,7 +103,7 @@ namespace valvivex.HttpService
             private set
             {
                 duration = value;
-                durationTimeStamp = DateTime.MinValue;
+                _durationTimeStamp = DateTime.MinValue;
             }
         }
 
@@ -192,7 +192,7 @@ namespace valvivex.HttpService
                         content = null;
                         return;
                     }
-                    content = Encoding.ASCII.GetBytes(value);
+                    content = Encoding.UTF8.GetBytes(value);
                 }
                 catch (Exception ex)
                 {
@@ -238,11 +238,9 @@ namespace valvivex.HttpService
                 {
                     try
                     {
-                        if (ResponseContent == null)
-                        {
-                            ResponseContent = new MemoryStream();
-                        }
+                        ResponseContent = new MemoryStream();
                         value.CopyTo(ResponseContent);
+                        ResponseContent.Seek(0, SeekOrigin.Begin);
                         value.Seek(0, SeekOrigin.Begin);
                     }
                     catch
@@ -316,8 +314,10 @@ namespace valvivex.HttpService
             HttpClient httpClient1 = new HttpClient(handler) { Timeout = TimeSpan.FromMilliseconds(TimeoutInMiliseconds) };
             httpClient1.DefaultRequestHeaders.Add("Accept", accept.ContentMediaType);
             httpClient1.DefaultRequestHeaders.Add("Accept-charset", accept.ContentCharset);
-            httpClient1.DefaultRequestHeaders.Add("Accept-encoding", accept.ContentCharset);
+            httpClient1.DefaultRequestHeaders.Add("Accept-encoding", "identity");
             httpClient1.DefaultRequestHeaders.ExpectContinue = false;
+            foreach (var header in handler.Properties)
+                httpClient1.DefaultRequestHeaders.TryAddWithoutValidation(header.Key, header.Value?.ToString());
             HttpClient httpClient2 = httpClient1;
             switch (AuthorizationType)
             {
@@ -345,7 +345,7 @@ namespace valvivex.HttpService
             try
             {
                 Task<HttpResponseMessage> response = null;
-                response = Send(httpClient2, stringContent);
+                response = Task.Run(() => Send(httpClient2, stringContent));
                 if (response.Result == null)
                 {
                     TraceHelper.WriteLineIf(ssIntf, this, "", "response.Result==null");
