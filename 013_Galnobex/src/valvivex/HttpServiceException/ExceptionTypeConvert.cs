@@ -88,7 +88,7 @@ namespace valvivex.HttpServiceException
                 eKey = "ApplicationException";
                 ErrorCode = -2;
             }
-            else if (this.exc is System.ArgumentException)
+            else if (this.exc is System.ArgumentException && !(this.exc is System.ArgumentNullException))
             {
                 // Derived types such as ArgumentOutOfRangeException also land here and get -3.
                 eKey = "ArgumentException";
@@ -99,7 +99,7 @@ namespace valvivex.HttpServiceException
                 eKey = "ArgumentNullException";
                 ErrorCode = -4;
             }
-            else if (this.exc is JsonException)
+            else if (this.exc is JsonException && !(this.exc is JsonSerializationException) && !(this.exc is JsonWriterException) && !(this.exc is JsonSchemaException))
             {
                 eKey = "JsonException";
                 ErrorCode = -5;
@@ -109,7 +109,7 @@ namespace valvivex.HttpServiceException
                 eKey = "NullReferenceException";
                 ErrorCode = -6;
             }
-            else if (this.exc is FormatException)
+            else if (this.exc is FormatException && !(this.exc is UriFormatException))
             {
                 eKey = "FormatException";
                 ErrorCode = -7;
@@ -154,19 +154,12 @@ namespace valvivex.HttpServiceException
                 eKey = "StackOverflowException";
                 ErrorCode = -16;
             }
-            else if (this.exc is OperationCanceledException)
+            else if (this.exc is OperationCanceledException && !(this.exc is System.Threading.Tasks.TaskCanceledException))
             {
                 // Tested before SystemException, from which it derives, so an
                 // OperationCanceledException gets -52 rather than the generic -17.
                 eKey = "OperationCanceledException";
                 ErrorCode = -52;
-            }
-            else if (this.exc is System.SystemException)
-            {
-                eKey = "SystemException";
-                // Catches every SystemException-derived type not matched above; for example, a
-                // KeyNotFoundException gives "SystemException" with -17.
-                ErrorCode = -17;
             }
             else if (this.exc is System.Threading.Tasks.TaskCanceledException)
             {
@@ -337,6 +330,13 @@ namespace valvivex.HttpServiceException
             {
                 eKey = "InvalidAsynchronousStateException";
                 ErrorCode = -51;
+            }
+            else if (this.exc is System.SystemException)
+            {
+                eKey = "SystemException";
+                // Catches every SystemException-derived type not matched above; for example, a
+                // KeyNotFoundException gives "SystemException" with -17.
+                ErrorCode = -17;
             }
             else
             {
