@@ -169,7 +169,7 @@ namespace valvivex.HttpServiceException
             {
                 using (var writer = new ExceptionWriter(e))
                 {
-                    return writer.ToXml();
+                    return new Xml(JsonTool.JsonToXml(writer.ToJson(), "result"));
                 }
             }
             catch (Exception ex)
@@ -177,7 +177,7 @@ namespace valvivex.HttpServiceException
                 Logger.Exception(ex,true);
                 using (var writer = new ExceptionWriter(ex))
                 {
-                    return writer.ToXml();
+                    return new Xml(JsonTool.JsonToXml(writer.ToJson(), "result"));
                 }
             }            
         }
@@ -188,7 +188,7 @@ namespace valvivex.HttpServiceException
             {
                 using ( var writer = new ExceptionWriter(e))
                 {
-                    writer.ToIStream(output);
+                    StreamConventor.xmlDocumentToIStream(writer.ToXmlDoc(), output);
                 }
             } 
             catch (Exception ex)
@@ -197,7 +197,7 @@ namespace valvivex.HttpServiceException
                 // else retry on plain output
                 using (var writer = new ExceptionWriter(ex))
                 {
-                    writer.ToIStream(output);
+                    StreamConventor.xmlDocumentToIStream(writer.ToXmlDoc(), output);
                 }
             }
         }
