@@ -66,14 +66,14 @@ namespace valvivex.HttpServiceException
             // if nothing from above
             if (result == null)
             {
-                if (WebException().InnerException != null)
+                if (inner.InnerException != null)
                 {
-                    var txt = WebException().InnerException.Message;
+                    var txt = inner.InnerException.Message;
                     result = txt.Replace("Nemohlo být vytvořeno žádné připojení, protože cílový počítač je aktivně odmítl", "");
                 }
                 else
                 {
-                    result = WebException().Message;
+                    result = inner.Message;
                 }
             }
             if (result != null)
