@@ -92,9 +92,9 @@ namespace valvivex.HttpServiceExceptions
             }
             catch
             {
-                // Fallback when the Xml conversion throws; it builds the errors object by string
-                // concatenation.
-                return "{\"errors\": { \"fieldName\": \"" + ExceptionType() + "\", \"message\": \"" + originalMessage + "\"}}";
+                // Fallback when the Xml conversion throws; it builds the errors object directly
+                // as a JObject.
+                return new JObject(new JProperty("errors", new JObject(new JProperty("fieldName", ExceptionType()), new JProperty("message", originalMessage)))).ToString();
             }
 
             return result.ToString();
