@@ -26,8 +26,8 @@ namespace valvivex.HttpServiceHelpers
             string content = null;
             try
             {
-                // Any exception inside is swallowed and yields null, for example a non-seekable
-                // stream failing the Seek after copying.
+                // Any exception inside is swallowed and yields null, for example a stream that
+                // cannot be read.
                 switch (obj)
                 {
                     // ToArray returns the whole buffer regardless of Position, so a MemoryStream
@@ -39,10 +39,10 @@ namespace valvivex.HttpServiceHelpers
                     default:
                         using (MemoryStream message = new MemoryStream())
                         {
-                            // Copies from the current position to the end, then rewinds so the
-                            // caller can read the stream again.
+                            // Copies from the current position to the end, then rewinds a seekable
+                            // stream so the caller can read it again.
                             obj.CopyTo(message);
-                            obj.Seek(0, SeekOrigin.Begin);
+                            if (obj.CanSeek) obj.Seek(0, SeekOrigin.Begin);
                             content = Encoding.UTF8.GetString(message.ToArray());
                         }
                         break;
