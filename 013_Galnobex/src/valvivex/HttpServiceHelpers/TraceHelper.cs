@@ -61,7 +61,7 @@ namespace valvivex.HttpServiceHelpers
                 if (holder != null) type = holder.GetType().ToString();
                 if (type.StartsWith("valvivex.eRecept."))
                 {
-                    type = type.Substring(12);
+                    type = type.Substring("valvivex.eRecept.".Length);
                 }
                 line.Append(type);
                 line.Append("|");
