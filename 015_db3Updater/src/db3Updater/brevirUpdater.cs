@@ -231,13 +231,24 @@ namespace db3Updater
                             // brevir.db3 ulozim
                             File.SetAttributes(BREVIRDB3PARTFILENAME, FileAttributes.Normal);
 
-                            // brevir.db3 smazat a brevirpart db3 premenovat na brevir.db3
+                            // brevir.db3 nahradit souborem brevirpart db3, puvodni brevir.db3 se zalohuje do commitu
                             File.SetAttributes(BREVIRDBFILENAME, FileAttributes.Normal);
-                            File.Delete(BREVIRDBFILENAME);
-                            File.Move(BREVIRDB3PARTFILENAME, BREVIRDBFILENAME);
-                            File.SetAttributes(BREVIRDBFILENAME, FileAttributes.ReadOnly);
-                            trans.Commit();
+                            string brevirZaloha = BREVIRDBFILENAME + ".bak";
+                            File.Replace(BREVIRDB3PARTFILENAME, BREVIRDBFILENAME, brevirZaloha);
+                            try
+                            {
+                                trans.Commit();
+                            }
+                            catch
+                            {
+                                File.Replace(brevirZaloha, BREVIRDBFILENAME, null);
+                                File.SetAttributes(BREVIRDBFILENAME, FileAttributes.ReadOnly);
+                                throw;
+                            }
                             retval = true;
+                            File.SetAttributes(brevirZaloha, FileAttributes.Normal);
+                            File.Delete(brevirZaloha);
+                            File.SetAttributes(BREVIRDBFILENAME, FileAttributes.ReadOnly);
                         }
                         catch (Exception sqlex)
                         {
@@ -447,6 +458,10 @@ namespace db3Updater
                 // kdyz se hleda revize letaku
                 for (int i = 0; i != revisions.Count; i++)
                 {
+                    if (letakRevision == null || !revisions.ContainsKey(letakRevision))
+                    {
+                        break;
+                    }
                     nextLetakRevision = revisions[letakRevision];
                     retval.Add(newLetakList[letakRevision]);
                     if (nextLetakRevision == actualLetakRevision)
@@ -477,6 +492,7 @@ namespace db3Updater
                     throw new InvalidOperationException(String.Format("Není možné aktualizaci brevíře: \r\n Důvod:  {0}", message));
 
                 }
+                retval.Clear();
 
 
             }
@@ -501,7 +517,7 @@ namespace db3Updater
             using (FileStream fs = new FileStream(BREVIRDB3PARTFILENAME, FileMode.CreateNew, FileAccess.Write))
             {
 
-                using (SQLiteConnection connection = new SQLiteConnection(String.Format("Data Source={0};Read Only=false", chdbPaths[0])))
+                using (SQLiteConnection connection = new SQLiteConnection(String.Format("Data Source={0};Read Only=false", chdbPaths[chdbPaths.Count - 1])))
                 {
                     connection.Open();
                     using (SQLiteCommand cmd = connection.CreateCommand())
