@@ -74,14 +74,14 @@ namespace db3Updater
                                         Trace.WriteLineIf(this.db3database.Enabled, String.Format("[{0}|zacetek rollbacku databaze: {1}| na verzi: {2}]", this.db3database.DisplayName, DateTime.Now.ToString("s"), version));
 
                                         trans.Rollback();
-                                        sw.WriteLine(String.Format("[{0}| konec rollbacku uspesny: {1}]", this.db3database.Enabled, DateTime.Now.ToString("s")));
+                                        sw.WriteLine(String.Format("[{0}| konec rollbacku uspesny: {1}]", this.db3database.DisplayName, DateTime.Now.ToString("s")));
 
-                                        Trace.WriteLineIf(this.db3database.Enabled, String.Format("[{0}| konec rollbacku uspesny: {1}]", this.db3database.Enabled, DateTime.Now.ToString("s")));
+                                        Trace.WriteLineIf(this.db3database.Enabled, String.Format("[{0}| konec rollbacku uspesny: {1}]", this.db3database.DisplayName, DateTime.Now.ToString("s")));
                                     }
                                     catch (Exception ex1)
                                     {
-                                        sw.WriteLine(String.Format("[{0}|Chyba pri rollbacku databaze: {1} chybova hlaska {2}]", this.db3database.Enabled, Path.GetFileName(this.databaseFilePath), ex1.ToString()));
-                                        Trace.WriteLineIf(this.db3database.Enabled, String.Format("[{0}|Chyba pri rollbacku databaze: {1} chybova hlaska {2}]", this.db3database.Enabled, Path.GetFileName(this.databaseFilePath), ex1.ToString()));
+                                        sw.WriteLine(String.Format("[{0}|Chyba pri rollbacku databaze: {1} chybova hlaska {2}]", this.db3database.DisplayName, Path.GetFileName(this.databaseFilePath), ex1.ToString()));
+                                        Trace.WriteLineIf(this.db3database.Enabled, String.Format("[{0}|Chyba pri rollbacku databaze: {1} chybova hlaska {2}]", this.db3database.DisplayName, Path.GetFileName(this.databaseFilePath), ex1.ToString()));
 
                                         throw;
                                     }
