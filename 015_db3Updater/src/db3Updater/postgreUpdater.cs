@@ -162,6 +162,7 @@ namespace db3Updater {
             }
             catch (Exception e) {
                 Trace.WriteLine(e.ToString());
+                throw;
             }
         }
 
@@ -388,6 +389,7 @@ namespace db3Updater {
                                 Trace.WriteLine("nastala vyjímka při rolbacku "+ ex.ToString());
                                 throw;
                             }
+                            throw;
                         }
                     }
                 }
