@@ -70,6 +70,7 @@ namespace Dialog.Advert2
                         // otherwise resSrv stays null.
                         if (File.Exists(Path.Combine(value, "advert.db3")))
                         {
+                            resSrv?.Dispose();
                             resSrv = new DbResServer(value, "");
                         }
                     }
@@ -140,7 +141,7 @@ namespace Dialog.Advert2
                 {
                     try
                     {
-                        // An empty entry, recorded for a file that got no data, makes File.Delete
+                        // An empty entry, recorded for a file that is missing, makes File.Delete
                         // throw. Like other failures, it is only logged and the loop continues.
                         File.Delete(fileName);
                     }
@@ -286,8 +287,8 @@ namespace Dialog.Advert2
                             stream.Write(bmpData, 0, bmpData.Length);
                         }
                     }
-                    // A missing or empty file is recorded as "" instead of its path.
-                    if (!file.Exists || file.Length == 0)
+                    // A missing file is recorded as "" instead of its path.
+                    if (!file.Exists)
                     {
                         fullFileName = "";
                     }
