@@ -100,7 +100,9 @@ namespace Dialog.Advert2 {
 			if (data != null && data.Length != 0) {
 				using (MemoryStream memStr1 = new MemoryStream(data)) {
 					if (memStr1 != null) {
-						ret = new Bitmap(memStr1);
+						using (Bitmap tmp = new Bitmap(memStr1)) {
+							ret = new Bitmap(tmp);
+						}
 					}
 				}
 			}
@@ -188,6 +190,8 @@ namespace Dialog.Advert2 {
 					fs.Write(data, 0, data.Length);
 			}
 			if (!fi.Exists || fi.Length==0) {
+				if (fi.Exists)
+					fi.Delete();
 				localName = "";
 			}
 			BannerControl.WriteLog("+DbResServer.PrepInfoFile", localName);
