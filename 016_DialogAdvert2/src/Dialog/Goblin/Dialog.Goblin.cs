@@ -8,6 +8,7 @@
 #define TRACE
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace Dialog.Goblin
@@ -92,20 +93,24 @@ namespace Dialog.Goblin
                 throw new ArgumentException("musi byt nula", "offset");
             }
 
-            IntPtr read = new IntPtr(0);
+            IntPtr read = Marshal.AllocCoTaskMem(sizeof(int));
 
-            // Clearing the whole buffer first means the first zero byte after the read marks where
-            // the data ends.
+            // The whole buffer is cleared before the read.
             Array.Clear(buffer, 0, buffer.Length);
 
-            // read is an IntPtr passed by value, so it still holds zero after this call and the
-            // length is always taken from the buffer below.
-            inner.Read(buffer, count, read);
-
-            int res = read.ToInt32();
-            // The length is the index of the first zero byte. For example, a 4096-byte buffer
-            // holding 10 text bytes returns 10, and a buffer with no zero byte returns its full
-            // length. The content is therefore treated as text without zero bytes.
+            // read points to unmanaged memory that receives the number of bytes read.
+            int res;
+            try
+            {
+                inner.Read(buffer, count, read);
+                res = Marshal.ReadInt32(read);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(read);
+            }
+            // The length is the byte count reported by the stream. Only when it is zero is the
+            // index of the first zero byte used instead.
             if (res == 0)
             {
                 //mozna, ze se nepodarilo precist zadnou bajt, zkusme najit, kde retezec konci
@@ -138,11 +143,18 @@ namespace Dialog.Goblin
                     throw new ArgumentException("Neplatný parametr origin", "origin");
             }
 
-            nint newPos = default(nint);
+            nint newPos = Marshal.AllocCoTaskMem(sizeof(long));
 
-            inner.Seek(offset, whence, newPos);
+            try
+            {
+                inner.Seek(offset, whence, newPos);
 
-            return ((IntPtr)newPos).ToInt64();
+                return Marshal.ReadInt64(newPos);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(newPos);
+            }
         }
 
         public override void SetLength(long value)
