@@ -330,7 +330,9 @@ namespace Dialog.Advert2
         if (Magnify > 1.0)
         {
           Size newSize = new Size(Magnif(bn.BannerBmp.Width), Magnif(bn.BannerBmp.Height));
-          bn.BannerBmp = new Bitmap(bn.BannerBmp, newSize);
+          Bitmap origBmp = bn.BannerBmp;
+          bn.BannerBmp = new Bitmap(origBmp, newSize);
+          origBmp.Dispose();
           if (bn.ButtonDivision > 1) bn.ButtonDivision = Magnif(bn.ButtonDivision);
           if (bn.ButtonStretchArea > 1) bn.ButtonStretchArea = Magnif(bn.ButtonStretchArea);
           if (bn.LogoDivision > 1) bn.LogoDivision = Magnif(bn.LogoDivision);
@@ -395,7 +397,9 @@ namespace Dialog.Advert2
       if (delRect)
       {
         ra = new Rectangle(0, 0, BnImg.BannerBmp.Width - Magnif(bWidth), BnImg.BannerBmp.Height);
-        BnImg.BannerBmp = BnImg.BannerBmp.Clone(ra, PixelFormat.Undefined);
+        Bitmap fullBmp = BnImg.BannerBmp;
+        BnImg.BannerBmp = fullBmp.Clone(ra, PixelFormat.Undefined);
+        fullBmp.Dispose();
       }
 
       // Kontrola přípravy banneru a tlačítek
