@@ -43,7 +43,7 @@ namespace Dialog.Advert2
       {
         if (ms != null)
         {
-            bmp = new Bitmap(ms);
+            using (Bitmap tmp = new Bitmap(ms)) bmp = new Bitmap(tmp);
         }
       }
       return bmp;
@@ -77,9 +77,9 @@ namespace Dialog.Advert2
       }
 
       // Pokud je zadáno jméno file
-      if (file != "")
+      if (!string.IsNullOrEmpty(file))
       {
-        path += file;  // přidá jméno souboru
+        path = Path.Combine(path, file.TrimStart('\\', '/'));  // přidá jméno souboru
 
         // Vymaže případný starý dočasný soubor 
         if (File.Exists(path))
