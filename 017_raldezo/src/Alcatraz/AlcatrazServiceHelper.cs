@@ -39,7 +39,10 @@ namespace raldezo.Alcatraz
             }
 
             Byte[] derEncodedKey = Convert.FromBase64String(sb.ToString());
-            return ByteArrayToString(SHA256.Create().ComputeHash(derEncodedKey));
+            using (SHA256 sha = SHA256.Create())
+            {
+                return ByteArrayToString(sha.ComputeHash(derEncodedKey));
+            }
         }
 
         public static int? ExtractAlcatrazError(Exception ex)
