@@ -34,7 +34,7 @@ namespace raldezo
         {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}|{5}", ssIntf.DisplayName, "AisBackupInit", DateTime.Now.ToString("o"), JobId, limit, offset));
             bool? retval = inner.AisBackupGetStatus(out progress, JobId, limit, offset);
-            Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}", ssIntf.DisplayName, "AisBackupInit", DateTime.Now.ToString("o"), retval, progress));
+            Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}|{3}|{4}", ssIntf.DisplayName, "AisBackupInit", DateTime.Now.ToString("o"), retval, progress));
             return retval;
         }
 
@@ -64,7 +64,7 @@ namespace raldezo
 
         public void AisStart(Guid dbId, string serial, string key, string[] productCodes)
         {
-            Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}|{5}", ssIntf.DisplayName, "AisInitModule", DateTime.Now.ToString("o"), dbId, serial, "***", productCodes != null ? string.Join(",",productCodes) : string.Empty));
+            Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+{1}|{2}|{3}|{4}|{5}|{6}", ssIntf.DisplayName, "AisInitModule", DateTime.Now.ToString("o"), dbId, serial, "***", productCodes != null ? string.Join(",",productCodes) : string.Empty));
             inner.AisStart(dbId, serial, key, productCodes);
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-{1}|{2}", ssIntf.DisplayName, "AisInitModule", DateTime.Now.ToString("o")));
         }
