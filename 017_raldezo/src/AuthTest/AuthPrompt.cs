@@ -70,6 +70,10 @@ namespace AuthTest
                      CREDUI_FLAGS flags
        );
 
+        [DllImport("gdi32", EntryPoint = "DeleteObject")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         [DllImport("credui", EntryPoint = "CredUIConfirmCredentials")]
         private static extern CredUIReturnCodes CredUIConfirmCredentials
                     (string targetName,
@@ -135,7 +139,8 @@ namespace AuthTest
 
             // banner must not be null, because its bitmap handle is passed to Init along with the
             // server name, texts and parent window.
-            type1.InvokeMember("Init", System.Reflection.BindingFlags.InvokeMethod, null, comobj,new object[] { serverName, message, caption, hwndParent,banner.GetHbitmap() });
+            IntPtr hBanner = banner.GetHbitmap();
+            type1.InvokeMember("Init", System.Reflection.BindingFlags.InvokeMethod, null, comobj,new object[] { serverName, message, caption, hwndParent,hBanner });
 
             string user = credentialUser;
             string pass = null;
@@ -193,6 +198,8 @@ namespace AuthTest
                     flags |= CREDUI_FLAGS.INCORRECT_PASSWORD;
             }
 
+
+            DeleteObject(hBanner);
 
             // After the loop, a NO_ERROR status can only mean that logonUser accepted the
             // credentials.
