@@ -183,12 +183,14 @@ namespace raldezo
           if (parentHwnd != -1)
           {
             System.Windows.Forms.NativeWindow nw = System.Windows.Forms.NativeWindow.FromHandle(new System.IntPtr(parentHwnd));
-            ssFrm.ShowDialog(nw);
+            ssFrm.ShowDialog((System.Windows.Forms.IWin32Window)nw ?? new AuthTest.WindowWrapper(new System.IntPtr(parentHwnd)));
           }
           else
           {
             ssFrm.ShowDialog();
           }
+
+          ssFrm.Dispose();
         }
 
         res = fm.LastResult ?? String.Empty;
