@@ -10,6 +10,7 @@ using Valvivex.G2.Client;
 namespace raldezo {
     public class ClientHelper {
         private static System.Diagnostics.BooleanSwitch ssIntf = new System.Diagnostics.BooleanSwitch(typeof(ClientHelper).Name.ToLowerInvariant(), "Protokoluje rozhranni " + typeof(ClientHelper).ToString(), "1");
+        private static System.Net.Security.RemoteCertificateValidationCallback serverCertificateValidationCallback;
 
         internal static bool AllowInitServicePointManager {
             get {
@@ -66,10 +67,12 @@ namespace raldezo {
             System.Net.ServicePointManager.DefaultConnectionLimit = int.MaxValue;
             System.Net.ServicePointManager.UseNagleAlgorithm = false;
             X509Certificate2 cgmserverCertificate = StartupToolbox.GetCgmserverCertificate();
-            System.Net.ServicePointManager.ServerCertificateValidationCallback += delegate (object se, System.Security.Cryptography.X509Certificates.X509Certificate cert
+            System.Net.ServicePointManager.ServerCertificateValidationCallback -= serverCertificateValidationCallback;
+            serverCertificateValidationCallback = delegate (object se, System.Security.Cryptography.X509Certificates.X509Certificate cert
                     , System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslerror) {
                 return sslerror == System.Net.Security.SslPolicyErrors.None || isCgmserverCertificate(cert, cgmserverCertificate);
             };
+            System.Net.ServicePointManager.ServerCertificateValidationCallback += serverCertificateValidationCallback;
         }
         private static bool isCgmserverCertificate(X509Certificate cert, X509Certificate2 cgmserverCertificate) {
             return cert != null && cgmserverCertificate != null
