@@ -91,7 +91,7 @@ namespace raldezo
 							{
 								Trace.WriteLineIf(ssIntf.Enabled,
 									$"[{ssIntf.DisplayName}]|GetCgmserverUrl|versions|{DateTime.Now.ToString("o")}|{cur}|{required}");
-								if (cur.CompareTo(required) > 0) rtnval = true;
+								if (cur.CompareTo(required) >= 0) rtnval = true;
 							}
 						}
 					}
@@ -124,7 +124,7 @@ namespace raldezo
 					{
 						Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|ComDatabaseClient.GetCgmserverUrl|foundproduct|{DateTime.Now.ToString("o")}|{verattr.Value}");
 
-						if (String.CompareOrdinal(verattr.Value, requiredServerBuildDate) > 0)
+						if (String.CompareOrdinal(verattr.Value, requiredServerBuildDate) >= 0)
 							rtnval = true;
 					}
 				}
@@ -827,7 +827,7 @@ namespace raldezo
 			restoreRequest.ContentType = "application/octet-stream";
 			restoreRequest.SendChunked = false;
 			restoreRequest.ContentLength = 0;
-			restoreRequest.GetResponse();
+			restoreRequest.GetResponse().Dispose();
 		}
 
 		private void downloadFile(string targetFile, Guid jobId, CancellationToken ct,
@@ -835,12 +835,15 @@ namespace raldezo
 		{
 			var address = string.Format("https://{0}:{1}/backup/{2}.7z", serverName, serverPort, jobId.ToString("N"));
 			Trace.WriteLine(address);
-			var client = new WebClient();
-			client.DownloadProgressChanged += (sender, dpcea) =>
+			using (var client = new WebClient())
+			using (ct.Register(client.CancelAsync))
 			{
-				progress.OnNext(new Progress(dpcea.ProgressPercentage.ToString()));
-			};
-			client.DownloadFile(address, targetFile);
+				client.DownloadProgressChanged += (sender, dpcea) =>
+				{
+					progress.OnNext(new Progress(dpcea.ProgressPercentage.ToString()));
+				};
+				client.DownloadFileTaskAsync(address, targetFile).GetAwaiter().GetResult();
+			}
 		}
 
 		private bool IsProductMissing()
@@ -868,6 +871,7 @@ namespace raldezo
 				{
 					while ((bytesRead = fs.Read(buffer, 0, buffer.Length)) > 0)
 					{
+						ct.ThrowIfCancellationRequested();
 						rs.Write(buffer, 0, bytesRead);
 						rs.Flush();
 						progress.OnNext(new Progress(string.Format("Uploaded {0}", fs.Position)));
@@ -875,7 +879,7 @@ namespace raldezo
 				}
 			}
 
-			restoreRequest.GetResponse();
+			restoreRequest.GetResponse().Dispose();
 			progress.OnNext(new Progress(string.Format("Uploading finished")));
 		}
 
