@@ -117,7 +117,7 @@ namespace raldezo
 				else if (Tmp == "dent32")
 					result = "{600362F4-875E-4F3C-80E4-134C8DEE4A4C}";
 				else if (Tmp == "clickbox")
-					result = "{3F14CB46-0B25-40AF-B7A3-4578A77583C1";
+					result = "{3F14CB46-0B25-40AF-B7A3-4578A77583C1}";
 				else if (!string.IsNullOrWhiteSpace(aisType))
 					result = cgmupdateconnector.GetProductCodeByProductName(aisType);
 
