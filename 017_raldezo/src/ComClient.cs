@@ -1894,7 +1894,8 @@ namespace raldezo
                 {
                     if (e.Response != null)
                     {
-                        var s = e.Response.GetResponseStream();
+                        using (e.Response)
+                        using (var s = e.Response.GetResponseStream())
                         if (s != null)
                         {
                             using (var ms = new MemoryStream())
