@@ -955,9 +955,9 @@ namespace Dialog
 			string path;
 			using (RegistryKey alreadyExistingKeyForRead = Registry.LocalMachine.OpenSubKey(registryPath, false))
 			{
-				path = alreadyExistingKeyForRead.GetValue("") as string;
+				path = alreadyExistingKeyForRead == null ? null : alreadyExistingKeyForRead.GetValue("") as string;
 			}
-			int i = path.LastIndexOf("\\");
+			int i = path == null ? -1 : path.LastIndexOf("\\");
 			if (i == -1)
 				throw new ApplicationException("Adresář, kde je instalováno MSMOLE32.DLL je v registru špatně uveden.");
 			return path.Substring(0, i + 1);
