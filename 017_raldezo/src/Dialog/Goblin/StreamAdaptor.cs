@@ -45,20 +45,32 @@ namespace Dialog.Goblin
         public static int RawRead(IStream strm, byte[] buffer)
         {
             IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
-            strm.Read(buffer, buffer.Length, ptr);
-            int ptrRes = Marshal.ReadInt32(ptr);
-            Marshal.FreeCoTaskMem(ptr);
-            return ptrRes;
+            try
+            {
+                strm.Read(buffer, buffer.Length, ptr);
+                int ptrRes = Marshal.ReadInt32(ptr);
+                return ptrRes;
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(ptr);
+            }
         }
 
         public static int RawWrite(IStream strm, byte[] buffer)
         {
             IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
-            strm.Write(buffer, buffer.Length, ptr);
+            try
+            {
+                strm.Write(buffer, buffer.Length, ptr);
 
-            int ptrRes = Marshal.ReadInt32(ptr);
-            Marshal.FreeCoTaskMem(ptr);
-            return ptrRes;
+                int ptrRes = Marshal.ReadInt32(ptr);
+                return ptrRes;
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(ptr);
+            }
         }
 
         /// <summary>
@@ -84,21 +96,28 @@ namespace Dialog.Goblin
                 throw new ArgumentException("musi byt nula", "offset");
 
             IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
-            // The whole buffer is zeroed first so that the fallback below can find where the data
-            // ends.
-            Array.Clear(buffer, 0, buffer.Length);
-            inner.Read(buffer, count, ptr);
+            int ptrRes;
+            try
+            {
+                // The requested region is zeroed first so that the fallback below can find where the data
+                // ends.
+                Array.Clear(buffer, 0, count);
+                inner.Read(buffer, count, ptr);
 
-            int ptrRes = Marshal.ReadInt32(ptr);
-            Marshal.FreeCoTaskMem(ptr);
+                ptrRes = Marshal.ReadInt32(ptr);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(ptr);
+            }
             // When the native stream reports zero bytes, the count becomes the index of the first
-            // zero byte, or the full buffer length if there is none. For example, a buffer that
+            // zero byte within the requested region, or count if there is none. For example, a buffer that
             // ends up as 5, 7, 0, 0 yields 2.
             if (ptrRes == 0)
             {
-                ptrRes = Array.IndexOf<byte>(buffer, 0);
+                ptrRes = Array.IndexOf<byte>(buffer, 0, 0, count);
                 if (ptrRes == -1)
-                    ptrRes = buffer.Length;
+                    ptrRes = count;
             }
             return ptrRes;
         }
@@ -114,9 +133,16 @@ namespace Dialog.Goblin
                 case SeekOrigin.End: origintrans = 2; break;
                 default: throw new ArgumentException("Neplatný parametr origin", "origin");
             }
-            IntPtr pp = IntPtr.Zero;
-            inner.Seek(offset, origintrans, pp);
-            return pp.ToInt64();
+            IntPtr pp = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(long)));
+            try
+            {
+                inner.Seek(offset, origintrans, pp);
+                return Marshal.ReadInt64(pp);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(pp);
+            }
         }
 
         public override void SetLength(long value)
@@ -126,8 +152,8 @@ namespace Dialog.Goblin
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            // Nothing is written unless count is greater than offset.
-            if (count > offset)
+            // Nothing is written unless count is greater than zero.
+            if (count > 0)
             {
                 // IStream.Write takes no offset, so a slice that starts after index 0 is copied
                 // into a new array of count bytes, and that array is written.
@@ -161,10 +187,16 @@ namespace Dialog.Goblin
         internal static int RawSeek(IStream strm, long dlibMove, int dwOrigin)
         {
             IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(System.Runtime.InteropServices.Marshal.SizeOf(typeof(int)));
-            strm.Seek(dlibMove, dwOrigin, ptr);
-            int ptrRes = System.Runtime.InteropServices.Marshal.ReadInt32(ptr);
-            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
-            return ptrRes;
+            try
+            {
+                strm.Seek(dlibMove, dwOrigin, ptr);
+                int ptrRes = System.Runtime.InteropServices.Marshal.ReadInt32(ptr);
+                return ptrRes;
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
+            }
         }
     }
 }
