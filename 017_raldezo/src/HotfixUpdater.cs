@@ -8,6 +8,8 @@ using System.Configuration;
 
 using System.Diagnostics;
 
+using System.Linq;
+
 using System.Threading.Tasks;
 
 using System.Windows.Forms;
@@ -131,6 +133,7 @@ namespace raldezo {
             modalResult = updateInfoForm.ShowDialog(handleWrapper);
           }
 
+          updateInfoForm.Dispose();
           result = (modalResult == DialogResult.Yes);
         }
 
@@ -211,7 +214,7 @@ namespace raldezo {
 
         var hotfixResultElement = (XmlElement)hotfixresult.HotfixResult.CloneNode(true);
 
-        foreach (XmlElement hotfixInfo in hotfixResultElement.SelectNodes("//hotfixInfo[@lastSaveDateString<20160128000000 and normalize-space(@name)='ecommunication']")) {
+        foreach (XmlElement hotfixInfo in hotfixResultElement.SelectNodes("//hotfixInfo[@lastSaveDateString<20160128000000 and normalize-space(@name)='ecommunication']").Cast<XmlElement>().ToList()) {
 
           Trace.WriteLineIf(ssIntf.Enabled, string.Format(("[{0}]|remove node|{1}|{2}"
 
@@ -390,7 +393,13 @@ namespace raldezo {
           if (int.TryParse(processIdResult, out processId)) {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|getting proces|{1}"
               , ssIntf.DisplayName, DateTime.Now.ToString("o"))); ;
-            var prc = Process.GetProcessById(processId);
+            Process prc = null;
+            try {
+              prc = Process.GetProcessById(processId);
+            } catch (ArgumentException ex) {
+              Trace.WriteLineIf(ssIntf.Enabled, string.Format(("[{0}]|{2}|{1}")
+                , ssIntf.DisplayName, DateTime.Now.ToString("o"), ex.ToString())); ;
+            }
             if (prc != null) {
               try {
 
@@ -424,6 +433,7 @@ namespace raldezo {
         new UpdateWaitForm(updateactivity);
 
         updateformorg.ShowDialog();
+        updateformorg.Dispose();
 
         updateactivity.Wait();
 
