@@ -40,6 +40,8 @@ namespace raldezo
                 NativeWindow containing = NativeWindow.FromHandle(new IntPtr(parentHwnd));
                 this.ShowDialog(containing);
             }
+
+            this.backgroundProcessSubscription.Dispose();
         }
 
         protected override void Dispose(bool disposing)
