@@ -69,11 +69,11 @@ namespace raldezo{
               ((System.Collections.Queue)lines[currentSection]).Enqueue(trimedLine);
               var iPos=line.IndexOf('=');
               if(iPos == -1){
-                var key=line;
+                var key=trimedLine;
                 values[new sectionKeyInfo(currentSection, key)]="";
                 continue;
               }
-              var keyString = line.Substring(0, iPos);
+              var keyString = line.Substring(0, iPos).Trim();
               var keyValue="";
               if(line.Length>iPos+1){
                 keyValue=line.Substring(iPos+1,line.Length-(iPos+1));
