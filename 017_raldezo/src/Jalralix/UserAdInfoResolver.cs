@@ -436,7 +436,7 @@ namespace raldezo.Jalralix
         {
             var queue = new Queue<GroupAdInfo>();
 
-            if (groups.Length > 0)
+            if (groups.Any(group => group.Contains(LDAP_GROUP_PREFIX)))
             {
                 var filter = BuildGroupFilter(groups);
                 searcher.Filter = filter;
@@ -447,7 +447,7 @@ namespace raldezo.Jalralix
                 try
                 {
                     Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|Finding adsSearchResult|{DateTime.Now.ToString("o")}");
-                    var adsSearchResult = searcher.FindAll();
+                    using var adsSearchResult = searcher.FindAll();
                     if (adsSearchResult != null)
                     {
                         Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|adsSearchResult found|{DateTime.Now.ToString("o")}");
