@@ -258,6 +258,7 @@ namespace raldezo
         StringBuilder keyBuffer = new StringBuilder();
         System.Threading.Timer keyTimer;
         serverCallback serverDeleg;
+        object stateLock = new object();
 
         IListResponse res = null;
         public IListResponse ListResponse { get => res; }
@@ -298,14 +299,17 @@ namespace raldezo
 
 
             // Created disabled (due time -1). Each keystroke re-arms it for a single shot one
-            // second later, so a burst of typing produces one search. A call starts only from
-            // Idle; in any other state the request is deferred through dirty.
+            // second later, so a burst of typing produces one search. A call starts only when no
+            // call is running; while Calling the request is deferred through dirty.
             keyTimer = new System.Threading.Timer(delegate (object state) {
-                if (this.state == State.Idle) {
-                    string key = keyBuffer.ToString();
-                    if (key.Length > 0) this.beginServerCall(key);
-                } else {
-                    dirty = true;
+                lock (stateLock) {
+                    if (this.state != State.Calling) {
+                        string key;
+                        lock (keyBuffer) key = keyBuffer.ToString();
+                        if (key.Length > 0) this.beginServerCall(key);
+                    } else {
+                        dirty = true;
+                    }
                 }
             }, null, -1, -1);
 
@@ -325,11 +329,13 @@ namespace raldezo
             }
 
         public void CharacterKeyPressed(char c) {
-            if (c == 8) {
-                // Backspace drops the last character and does nothing on an empty buffer.
-                if (keyBuffer.Length > 0) keyBuffer.Length += -1; // erase last
-            } else {
-                keyBuffer.Append(c);
+            lock (keyBuffer) {
+                if (c == 8) {
+                    // Backspace drops the last character and does nothing on an empty buffer.
+                    if (keyBuffer.Length > 0) keyBuffer.Length += -1; // erase last
+                } else {
+                    keyBuffer.Append(c);
+                }
             }
 
             // Example: typing "a" then "b" re-arms the timer twice, and one search for "ab" runs a
@@ -344,7 +350,7 @@ namespace raldezo
 
         public void CursorKeyPressed() {
             keyTimer.Change(-1, -1);
-            keyBuffer.Length = 0;
+            lock (keyBuffer) keyBuffer.Length = 0;
             setLabel(keyBuffer.ToString());
         }
 
@@ -372,8 +378,8 @@ namespace raldezo
             Trace.WriteLine(string.Format(@"Calling|"+key));
             // Runs List on a thread-pool thread with the typed filter, 10 as count and 60000 as
             // maxDocumentAge. serverResponse runs when the call finishes.
-            serverDeleg.BeginInvoke(key, 10, 60000, new AsyncCallback(this.serverResponse), null);
             state = State.Calling;
+            serverDeleg.BeginInvoke(key, 10, 60000, new AsyncCallback(this.serverResponse), null);
         }
 
         private void serverResponse(IAsyncResult ar)
@@ -398,16 +404,19 @@ namespace raldezo
                     // Example: a search for "ab" is running and the user types "c". The timer sets
                     // dirty, so when the "ab" reply arrives, a search for "abc" starts at once
                     // instead of the model going Idle.
-                    if (dirty) {
-                        dirty = false;
-                        string key = keyBuffer.ToString();
-                        if (key.Length > 0) this.beginServerCall(key);
-                        else this.state = State.Idle;
-                    } else {
-                        this.state = State.Idle;
+                    lock (stateLock) {
+                        if (dirty) {
+                            dirty = false;
+                            string key;
+                            lock (keyBuffer) key = keyBuffer.ToString();
+                            if (key.Length > 0) this.beginServerCall(key);
+                            else this.state = State.Idle;
+                        } else {
+                            this.state = State.Idle;
+                        }
                     }
                 } else {
-                    // A null response sets Error, and the timer starts new calls only from Idle.
+                    // A null response sets Error; the next search the timer fires starts a new call.
                     this.state = State.Error;
                 }
             }
