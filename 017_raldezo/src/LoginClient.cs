@@ -42,7 +42,7 @@ namespace raldezo
             }
 
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-LoginClient.AisGetInfoByUrl|{1}|{2}|{3}|{4}|{5}|{6}|{7}", ssIntf.DisplayName, DateTime.Now.ToString("s"), response.AisDbId, response.ErrorMessage, response.IsFailure, response.IsSuccesful, response.ServerName, response.ServerPort));
-            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc.OuterXml);
+            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc != null ? response.Doc.OuterXml : null);
 
             return response;
         }
@@ -99,8 +99,8 @@ namespace raldezo
             }
 
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-LoginClient.GetServerInfo|{1}|{2}|{3}|{4}", ssIntf.DisplayName, DateTime.Now.ToString("s"), response.ErrorMessage, response.IsFailure, response.ServerPort));
-            Trace.WriteLineIf(ssIntf.Enabled && response.Certificate != null, response.Certificate.Length);
-            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc.OuterXml);
+            Trace.WriteLineIf(ssIntf.Enabled && response.Certificate != null, response.Certificate != null ? response.Certificate.Length : 0);
+            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc != null ? response.Doc.OuterXml : null);
 
             return response;
         }
@@ -125,8 +125,8 @@ namespace raldezo
             }
 
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-LoginClient.List|{1}|{2}|{3}|{4}", ssIntf.DisplayName, DateTime.Now.ToString("s"), response.Auths, response.ErrorMessage, response.IsFailure));
-            Trace.WriteLineIf(ssIntf.Enabled && response.Auths != null, response.Auths.Length);
-            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc.OuterXml);
+            Trace.WriteLineIf(ssIntf.Enabled && response.Auths != null, response.Auths != null ? response.Auths.Length : 0);
+            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc != null ? response.Doc.OuterXml : null);
 
             return response;
         }
@@ -151,7 +151,7 @@ namespace raldezo
             }
 
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-LoginClient.Lookup|{1}|{2}|{3}|{4}|{5}|{6}|{7}|{8}|{9}", ssIntf.DisplayName, DateTime.Now.ToString("s"), response.Email, response.ErrorMessage, response.FirstName, response.FullName, response.Guid, response.IsFailure, response.IsSuccesful, response.LastName));
-            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc.OuterXml);
+            Trace.WriteLineIf(ssIntf.Enabled && response.Doc != null, response.Doc != null ? response.Doc.OuterXml : null);
 
             return response;
         }
