@@ -50,8 +50,11 @@ namespace raldezo
             this.Key = original.Key;
             this.Modules = new List<ValvivexServerModule>(original.Modules);
             this.Certificate = original.Certificate;
-            this.ProductCodes = new String[original.ProductCodes.Length];
-            original.ProductCodes.CopyTo(this.ProductCodes, 0);
+            if (original.ProductCodes != null)
+            {
+                this.ProductCodes = new String[original.ProductCodes.Length];
+                original.ProductCodes.CopyTo(this.ProductCodes, 0);
+            }
         }
     }
 
@@ -131,7 +134,7 @@ namespace raldezo
         
         public void EndConfigure(IAsyncResult ar)
         {
-            this.configureFunc.EndInvoke(ar);
+            ar.AsyncWaitHandle.WaitOne();
         }
 
         delegate void configureCallback(AsyncState asyncState, IHttpProxy proxy, int timeout);
@@ -305,7 +308,7 @@ namespace raldezo
                     {
                         maxSleepTime = timeout - DateTime.UtcNow.Subtract(startTime).TotalMilliseconds;
                     }
-                    System.Threading.Thread.Sleep((int)Math.Min(maxSleepTime, RETRY_PERIOD));
+                    System.Threading.Thread.Sleep((int)Math.Max(0, Math.Min(maxSleepTime, RETRY_PERIOD)));
                     if (cancelEvent.Cancel)
                     {
                         throw new OperationCanceledException("Waiting for reconnect");
