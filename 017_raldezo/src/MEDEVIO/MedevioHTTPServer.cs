@@ -29,7 +29,7 @@ namespace raldezo.MEDEVIO
         {
             listener.Prefixes.Add(url);
             listener.Start();
-            Trace.WriteLine("Listening for connections on {0}", url);
+            Trace.WriteLine(string.Format("Listening for connections on {0}", url));
             // Handle requests
             // Kick off the server loop
             this.listenTask = HandleIncomingConnections();
@@ -99,6 +99,8 @@ namespace raldezo.MEDEVIO
                 // Peel out the requests and response objects
                 var req = ctx.Request;
                 var resp = ctx.Response;
+                try
+                {
                 resp.ContentEncoding = Encoding.UTF8;
                 // gen. data
                 int httpStatusCode = 404;
@@ -137,7 +139,15 @@ namespace raldezo.MEDEVIO
                 resp.ContentLength64 = data.Length;
 
                 await resp.OutputStream.WriteAsync(data, 0, data.Length, this.cts.Token);
-                resp.Close();
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine($"Error handling request {ex.ToString()}");
+                }
+                finally
+                {
+                    resp.Close();
+                }
             }
             return;
         }
