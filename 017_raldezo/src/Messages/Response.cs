@@ -73,21 +73,23 @@ namespace raldezo.Messages
                 w.WriteStartDocument();
                 w.WriteStartElement("response");
                 w.WriteStartElement("result");
+                if (response is LoginResponse)
+                {
+                    LoginResponse loginResponse = (LoginResponse)response;
+                    w.WriteAttributeString("isValid", response != null ? System.Xml.XmlConvert.ToString(loginResponse.IsValid) : System.Xml.XmlConvert.ToString(false));
+                }
+                else if (response is LookupResponse)
+                {
+                    LookupResponse lookupResponse = (LookupResponse)response;
+                    w.WriteAttributeString("isSuccesful", response != null ? System.Xml.XmlConvert.ToString(lookupResponse.IsSuccesful) : System.Xml.XmlConvert.ToString(false));
+                }
                 if (writerRsultPayload != null)
                 {
                     writerRsultPayload(w);
                 }
                 if (response is LoginResponse)
                 {
-                    LoginResponse loginResponse = (LoginResponse)response;
-                    w.WriteAttributeString("isValid", response != null ? System.Xml.XmlConvert.ToString(loginResponse.IsValid) : System.Xml.XmlConvert.ToString(false));
-
-                    w.WriteElementString("sessionId", loginResponse.SessionId ?? "");
-                }
-                else if (response is LookupResponse)
-                {
-                    LookupResponse lookupResponse = (LookupResponse)response;
-                    w.WriteAttributeString("isSuccesful", response != null ? System.Xml.XmlConvert.ToString(lookupResponse.IsSuccesful) : System.Xml.XmlConvert.ToString(false));
+                    w.WriteElementString("sessionId", ((LoginResponse)response).SessionId ?? "");
                 }
 
                 w.WriteEndElement(); // result
