@@ -112,7 +112,7 @@ namespace raldezo.NCC
                 }
 
                 // Prozatimni oprava pro chybny kod u timeouteu
-                if (ErrorCode == 600)
+                if (ErrorCode == 600 || ErrorCode == 0)
                 {
                     if (inner.Message.Contains("Platnost operace vypršela."))
                     {
