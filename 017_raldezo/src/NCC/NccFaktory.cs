@@ -81,7 +81,14 @@ namespace raldezo.NCC
                 try
                 {
                     Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|*NccFaktory.NccCustomerData.Json.Parse|{DateTime.Now:o}|{jsonAsString}|");
-                    return JsonConvert.DeserializeXmlNode("{ \"result\": " + jsonAsString + "}");
+                    try
+                    {
+                        return JsonConvert.DeserializeXmlNode("{ \"result\": " + jsonAsString + "}");
+                    }
+                    catch (Exception) when (jsonAsString.StartsWith("["))
+                    {
+                        return JsonConvert.DeserializeXmlNode("{ \"result\": { \"item\": " + jsonAsString + "} }");
+                    }
                 }
                 catch (Exception ex)
                 {
