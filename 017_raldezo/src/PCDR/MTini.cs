@@ -462,7 +462,7 @@ namespace raldezo.PCDR
             {
                 return -1;
             }
-            KEY = undupC(E(keyVal, 1, num1 - 2), '=');
+            KEY = E(keyVal, 1, num1 - 2);
             VAL = E(keyVal, num1, keyVal.Length);
             return 1;
         }
