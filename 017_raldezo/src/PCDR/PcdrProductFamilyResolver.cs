@@ -94,7 +94,7 @@ namespace raldezo.PCDR
                         {
                             if (localServer32Key == null)
                             {
-                                string appIdRemoteServerName = (string) appIdKey.GetValue("RemoteServerName");
+                                string appIdRemoteServerName = appIdKey == null ? null : (string) appIdKey.GetValue("RemoteServerName");
                                 if (appIdRemoteServerName != null)
                                 {
                                     serverName = appIdRemoteServerName;
