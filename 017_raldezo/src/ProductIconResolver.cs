@@ -29,6 +29,7 @@ namespace raldezo
                         case "dent32":
                             _product = "DENTIST";
                             break;
+                        case "msmws002":
                         case "msmws002.dll":
                             _product = GetPcDoktorVariant();
                             break;
