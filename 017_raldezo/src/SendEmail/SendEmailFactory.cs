@@ -300,6 +300,11 @@ namespace raldezo.SendEmail
                     else if (Tools.IsNotNullOrEmpty(path))
                     {
                         fields.AddAttachmentFile(name, path);
+                        if (fields.Attachments[fields.Attachments.Count - 1].AttachmentBody == null)
+                        {
+                            ErrorCode = -28;
+                            return false;
+                        }
                     }
                     else
                     {
