@@ -132,6 +132,7 @@ namespace raldezo.Startup
             catch (Exception ex)
             {
                 this.lastDcomException = ex;
+                this.UpdateGui();
             }
             finally
             {
@@ -217,7 +218,7 @@ namespace raldezo.Startup
         private string ExtractRelevantErrorMessage(Exception ex)
         {
             string ret = ex.Message;
-            TargetException ex2 = ex as TargetException;
+            TargetInvocationException ex2 = ex as TargetInvocationException;
             if (ex2 != null && ex2.InnerException != null)
             {
                 COMException ex3 = ex2.InnerException as COMException;
