@@ -125,7 +125,7 @@ namespace raldezo.Tokeny
                                     var m = new TokenModule {
                                         Product = (string)jmdl?.SelectToken("product"),
                                         Code = (string)jmdl?.SelectToken("code"),
-                                        Count = int.Parse((string)jmdl?.SelectToken("count"))
+                                        Count = (int?)jmdl?.SelectToken("count") ?? 0
                                     };
                                     Modules.Add(m);
                                 }
@@ -260,6 +260,7 @@ namespace raldezo.Tokeny
 
         private String NormalizeEncodedBase64(string base64EncodedData)
         {
+            base64EncodedData = base64EncodedData.Replace('-', '+').Replace('_', '/');
             switch (base64EncodedData.Length % 4)
             {
                 case 2: base64EncodedData += "=="; goto case 0;
