@@ -92,7 +92,7 @@ namespace raldezo.Tokeny
             string status = null;
             int serverStatus = 0;
             
-            string validateFunction = "ncc/token/validate?token=" + token;
+            string validateFunction = "ncc/token/validate?token=" + Uri.EscapeDataString(token);
             string result = null;
 
             string nccServerId = (ConfigurationManager.AppSettings["nccServerId"]) ?? (productionServer ? "3" : "-3");
@@ -110,7 +110,7 @@ namespace raldezo.Tokeny
                 status = "FAILED";
                 Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|*TokenFaktory.Validate.WebException|{1}|{2}|", ssIntf.DisplayName, DateTime.Now.ToString("o"), exc.Message));
                 string body = core.WebExceptionResponseBody;
-                var writer = new WebExceptionWriter(exc, string.Format("{0}{1}", core.ValvivexServerUrl, function));
+                var writer = new WebExceptionWriter(exc, string.Format("{0}{1}", core.ValvivexServerUrl, validateFunction));
                 //uplatnime filtr inputu dorucenych ze serweru
                 result = writer.toXml(body).OuterXml;
                 serverStatus = writer.ErrorCode;
@@ -228,6 +228,7 @@ namespace raldezo.Tokeny
             catch (Exception exc)
             {
                 token = null;
+                status = -1;
                 Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|*TokenFaktory.GetInternalToken.Exception|{1}|{2}|", ssIntf.DisplayName, DateTime.Now.ToString("o"), exc.Message));
                 if (core.AisType != "DENTIST")
                     ValvivexContainer.FailException(exc, "TokenFaktory.GetInternalToken: '" + exc.Message + "'", new StackTrace(true));
