@@ -314,7 +314,8 @@ namespace raldezo.Tokeny
                         try
                         {
                             contentType = webException().Response.ContentType;
-                            WebResponseText = new StreamReader(webException().Response.GetResponseStream()).ReadToEnd();
+                            using (var reader = new StreamReader(webException().Response.GetResponseStream()))
+                                WebResponseText = reader.ReadToEnd();
                             if (!string.IsNullOrEmpty(WebResponseText))
                             {
                                 _webResponseBody = JsonConvert.DeserializeObject(WebResponseText);
