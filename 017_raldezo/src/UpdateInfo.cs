@@ -68,7 +68,7 @@ namespace raldezo
             }
 
             //najdu nejvyssi dulezitost
-            MaximumImportance = hotfixElem.Element("changes").Elements()
+            MaximumImportance = hotfixElem.Elements("changes").Elements()
                 .Select(el => el.Attribute("dulezitost")).Where(at => at != null)
                 .Select(at =>
                 {
