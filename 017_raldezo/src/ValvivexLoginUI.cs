@@ -11,10 +11,11 @@ namespace raldezo
         {
             IAuthInfo retval = null;
            
-            ListForm lf = new ListForm(loginClient);
+            using (ListForm lf = new ListForm(loginClient))
+            {
             DialogResult drs;
             if(hwnd != 0 ){
-                NativeWindow nw = NativeWindow.FromHandle(new IntPtr(hwnd));
+                IWin32Window nw = (IWin32Window)NativeWindow.FromHandle(new IntPtr(hwnd)) ?? new AuthTest.WindowWrapper(new IntPtr(hwnd));
                 drs = lf.ShowDialog(nw);
             }
             else {
@@ -25,6 +26,7 @@ namespace raldezo
                 retval = lf.Model.GetSelectedAuthId();
             }
             listResponse = lf.Model.ListResponse;
+            }
             return retval;
         }
 
