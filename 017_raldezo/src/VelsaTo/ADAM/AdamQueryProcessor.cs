@@ -54,20 +54,25 @@ namespace raldezo.VelsaTo.ADAM {
             Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|before CreateInstance|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("o"), scanProviderType != null ? scanProviderType.Name : null));
             var instance = Activator.CreateInstance(scanProviderType);
             IScanQueryResult queryResult;
+            object inDoc = null, inputDom = null, outputDom = null;
             try {
                 var xmlDocType = Type.GetTypeFromProgID("Msxml2.DOMDocument.3.0");
-                var inDoc = Activator.CreateInstance(xmlDocType);
-                var inputDom = Activator.CreateInstance(xmlDocType);
-                var outputDom = Activator.CreateInstance(xmlDocType);
+                inDoc = Activator.CreateInstance(xmlDocType);
+                inputDom = Activator.CreateInstance(xmlDocType);
+                outputDom = Activator.CreateInstance(xmlDocType);
 
                 byte[] initBuffer;
                 using (var ms = new MemoryStream()) {
                     using (var writer = XmlWriter.Create(ms)) {
-                        initializeDoc.WriteTo(writer);
+                        if (initializeDoc != null) {
+                            initializeDoc.WriteTo(writer);
+                        }
                     }
                     initBuffer = ms.ToArray();
                 }
-                xmlDocType.InvokeMember("load", BindingFlags.InvokeMethod, null, inDoc, new object[] { initBuffer });
+                if (initializeDoc != null) {
+                    xmlDocType.InvokeMember("load", BindingFlags.InvokeMethod, null, inDoc, new object[] { initBuffer });
+                }
 
                 var scanRequestNode = JsonConvert.DeserializeXmlNode(query.QueryJson.ToString(), "scanRequest");
                 Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|scanRequestNode|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("o"), scanRequestNode != null ? scanRequestNode.OuterXml : ""));
@@ -83,6 +88,9 @@ namespace raldezo.VelsaTo.ADAM {
                 queryResult = new AdamScanQueryResult(queryResultDoc.DocumentElement);
             }
             finally {
+                if (outputDom != null) Marshal.ReleaseComObject(outputDom);
+                if (inputDom != null) Marshal.ReleaseComObject(inputDom);
+                if (inDoc != null) Marshal.ReleaseComObject(inDoc);
                 Marshal.ReleaseComObject(instance);
             }
 
