@@ -123,7 +123,7 @@ namespace raldezo.VelsaTo.ADAM {
                 Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+ColumnNames.get|{1}", ssIntf.DisplayName, DateTime.Now.ToString("o")));
                 string[] retcn;
                 var columnNames = this.rowsElement.GetAttribute("columnNames");
-                if (columnNames != null) {
+                if (!string.IsNullOrEmpty(columnNames)) {
                     retcn = columnNames.Split(new char[] { ',' }).Select(
                         (string col) => {
                             return col.ToLowerInvariant();
@@ -169,7 +169,7 @@ namespace raldezo.VelsaTo.ADAM {
             get {
                 Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+TableName.get|{1}", ssIntf.DisplayName, DateTime.Now.ToString("o")));
                 string tnv = this.rowsElement.GetAttribute("tableName");
-                if (tnv == null) {
+                if (string.IsNullOrEmpty(tnv)) {
                     Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|rows[@tableName] is null", ssIntf.DisplayName));
                     var adamResult = this.rowsElement.ParentNode as XmlElement;
                     if (adamResult != null) {
