@@ -254,9 +254,10 @@ namespace raldezo.VelsaTo
                 }
                 else
                 {
-                    var void_hWndParent = System.Windows.Forms.NativeWindow.FromHandle(new IntPtr(hwndParent));
+                    var void_hWndParent = (IWin32Window)System.Windows.Forms.NativeWindow.FromHandle(new IntPtr(hwndParent)) ?? new AuthTest.WindowWrapper(new IntPtr(hwndParent));
                     dlgResult = waitWindow.ShowDialog(void_hWndParent);
                 }
+                waitWindow.Dispose();
                 if (dlgResult == DialogResult.Yes)
                 {
                     Trace.WriteLineIf(ssIntf.Enabled, String.Format("[{0}]|call finished waiting for handle|{1}", ssIntf.DisplayName, DateTime.Now.ToString("o")));
@@ -294,6 +295,30 @@ namespace raldezo.VelsaTo
             return stateCallCustomfunctionResultValue;
         }
 
+        private static string escapeJsonString(string s)
+        {
+            var sb = new StringBuilder();
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    default:
+                        if (c < ' ')
+                        {
+                            sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
+                        }
+                        else
+                        {
+                            sb.Append(c);
+                        }
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
+
         private string aquireCookie()
         {
             return Interlocked.Increment(ref asyncCookieCount).ToString(CultureInfo.InvariantCulture);
@@ -320,7 +345,7 @@ namespace raldezo.VelsaTo
             builder.Append(",\"errorMessage\":\"");
             if (!string.IsNullOrWhiteSpace(asyncEvent.GetErrorMessage()))
             {
-                builder.Append(asyncEvent.GetErrorMessage());
+                builder.Append(escapeJsonString(asyncEvent.GetErrorMessage()));
             }
             builder.Append("\",\"returnParamJson\":");
             if (!string.IsNullOrWhiteSpace(asyncEvent.GetReturnParamJson()))
