@@ -65,7 +65,8 @@ namespace raldezo.VelsaTo
                 {
                     if(webEx.Response != null)
                     {
-                        Stream stream = webEx.Response.GetResponseStream();
+                        using (webEx.Response)
+                        using (Stream stream = webEx.Response.GetResponseStream())
                         if (stream != null)
                         {
                             using (MemoryStream ms = new MemoryStream())
