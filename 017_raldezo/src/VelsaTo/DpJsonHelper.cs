@@ -145,18 +145,18 @@ namespace raldezo.VelsaTo
                     break;
                 case JTokenType.Integer:
                     node.SetAttribute("type", "JSON_INT");
-                    node.SetAttribute("value", ((JValue)value).Value<int>().ToString(CultureInfo.InvariantCulture));
+                    node.SetAttribute("value", ((JValue)value).Value<long>().ToString(CultureInfo.InvariantCulture));
                     break;
                 case JTokenType.Float:
                     node.SetAttribute("type", "JSON_FLOAT");
-                    node.SetAttribute("value", ((JValue)value).Value<float>().ToString(CultureInfo.InvariantCulture));
+                    node.SetAttribute("value", ((JValue)value).Value<double>().ToString("R", CultureInfo.InvariantCulture));
                     break;
                 case JTokenType.Boolean:
                     node.SetAttribute("type", "JSON_BOOL");
                     node.SetAttribute("value", ((JValue)value).Value<bool>().ToString(CultureInfo.InvariantCulture));
                     break;
                 default:
-                    node.SetAttribute("type", "JSON_BOOL");
+                    node.SetAttribute("type", "JSON_STRING");
                     node.SetAttribute("value", Convert.ToString(((JValue)value).Value<object>(), CultureInfo.InvariantCulture));
 
                     Trace.WriteLine($"Unexpected json token type {value.Type}");
