@@ -79,7 +79,7 @@ namespace raldezo.VelsaTo
                 JValue jValue = assistScanRequestJson.SelectToken("properties.sql") as JValue;
                 if(jValue != null && jValue.Value is string)
                 {
-                    Match m = Regex.Match((string)jValue.Value, @"SELECT\s+\*\s+FROM\s+(?<FROM>[a-zA-Z]*)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                    Match m = Regex.Match((string)jValue.Value, @"SELECT\s+\*\s+FROM\s+(?<FROM>[a-zA-Z0-9_]*)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                     if (m.Success)
                     {
                         ret = m.Groups["FROM"].Value;
