@@ -82,6 +82,10 @@ namespace raldezo.VelsaTo
             {
                 Queue<IDictionary<string, string>> ret = new Queue<IDictionary<string, string>>();
                 JArray rows = serverResponse.SelectToken("rows") as JArray;
+                if (rows == null)
+                {
+                    return ret.ToArray();
+                }
                 foreach (JObject row in rows)
                 {
                     Dictionary<string, string> r = new Dictionary<string, string>();
