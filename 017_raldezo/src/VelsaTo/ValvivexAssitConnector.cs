@@ -411,20 +411,20 @@ namespace raldezo.VelsaTo
 		[DispId(14)]
 		public int InitHostShutdown()
 		{
-			Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|+InitSetHostAPI|{DateTime.Now:o}|");
+			Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|+InitHostShutdown|{DateTime.Now:o}|");
 			int result;
 
 			try
 			{
 				var args = new object[] { };
-				result = (int)dpConnector.GetType().InvokeMember("InitSetHostAPI", BindingFlags.GetProperty, null, dpConnector, args, null, null, null);
+				result = (int)dpConnector.GetType().InvokeMember("InitHostShutdown", BindingFlags.GetProperty, null, dpConnector, args, null, null, null);
 			}
 			catch (Exception exc)
 			{
-				Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|-InitSetHostAPI FAILED|{DateTime.Now:o}|{exc}");
+				Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|-InitHostShutdown FAILED|{DateTime.Now:o}|{exc}");
 				throw;
 			}
-			Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|-InitSetHostAPI|{DateTime.Now:o}|{result}");
+			Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|-InitHostShutdown|{DateTime.Now:o}|{result}");
 			return result;
 		}
 		[DispId(4)]
@@ -1019,7 +1019,7 @@ namespace raldezo.VelsaTo
 						Trace.WriteLineIf(ssIntf.Enabled, $"[{ssIntf.DisplayName}]|replacing serials.db|{DateTime.Now:o}");
 
 						// no input file or zero size file...
-						var embeddedSerialsDb = Assembly.GetExecutingAssembly().GetManifestResourceStream("raldezo.serials.db");
+						using (var embeddedSerialsDb = Assembly.GetExecutingAssembly().GetManifestResourceStream("raldezo.serials.db"))
 						if (embeddedSerialsDb != null)
 						{
 							using (var output = serialsFileInfo.Create())
