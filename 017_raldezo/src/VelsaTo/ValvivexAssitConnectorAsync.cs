@@ -79,6 +79,7 @@ namespace raldezo.VelsaTo
                         Process p = new Process();
                         p.StartInfo = new ProcessStartInfo(startInfo.VitaxPath);
                         p.Start();
+                        p.Dispose();
                     });
 
             asyncResultCollection
@@ -411,6 +412,7 @@ namespace raldezo.VelsaTo
             {
                 ValvivexContainer.LogException(ex, "wait for vitax shutdown result", new StackTrace(true));
             }
+            shutDownVitaxProcess?.Dispose();
 
             string forceShutdown = System.Configuration.ConfigurationManager.AppSettings["cgmaforceshutdown"];
             if (("1".Equals(forceShutdown)))
@@ -446,6 +448,10 @@ namespace raldezo.VelsaTo
                                 {
                                     ValvivexContainer.LogException(exkill,
                                         $"kill of velsato/vitax process {pn}|{pnp.Id}", new StackTrace(true));
+                                }
+                                finally
+                                {
+                                    pnp.Dispose();
                                 }
                             }
                         }
@@ -810,7 +816,7 @@ namespace raldezo.VelsaTo
             Trace.WriteLineIf(ssIntf.Enabled,
                 $"[{ssIntf.DisplayName}]|+StateBeginObjectState|{DateTime.Now:o}|{objectName}|{objectId}|{stateName}|{actionId}");
 
-            var result = ++stateObject;
+            var result = Interlocked.Increment(ref stateObject);
 
             asyncResultCollection.commandsEnqueue(new StateBeginObjectState_Call
             {
