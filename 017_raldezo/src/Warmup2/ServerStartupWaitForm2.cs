@@ -252,6 +252,8 @@ namespace raldezo.Warmup2
          var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1.0) };
          timer.Tick += this.Timer_Tick;
          timer.Start();
+         this.Loaded += (s, a) => timer.Start();
+         this.Unloaded += (s, a) => timer.Stop();
       }
    }
 
