@@ -122,7 +122,7 @@ namespace raldezo
 
                 if (node == null && value != null)
                 {
-                    int i = xpath.LastIndexOf('/');
+                    int i = xpath.LastIndexOf('/') + 1;
 
                     if (i < 0)
                     {
