@@ -217,6 +217,7 @@ namespace raldezo.cgmserver
             if (string.IsNullOrWhiteSpace(userId))
             {
                 newUserId = LoginInfoConstants.USERNOTLOGGED;
+                this.authUserId = string.Empty;
             }
             else
             {
