@@ -41,11 +41,12 @@ namespace raldezo.pcdrctl
             IObservable<string> result;
             try
             {
-                if (wsClient == null)
+                WsClient client = wsClient;
+                if (client == null)
                 {
-                    Connect(parent.ServerName);
+                    client = Connect(parent.ServerName);
                 }
-                result = wsClient.DataManagerInitializedSubject;
+                result = client.DataManagerInitializedSubject;
             }
             catch (Exception ex)
             {
@@ -57,21 +58,35 @@ namespace raldezo.pcdrctl
             return result;
         }
 
-        private void Connect(string servername)
+        private WsClient Connect(string servername)
         {
             string url = $"wss://{servername}:12343/pcdrctl/api1/";
             string subprotocol = "pcdrctl";
 
-            wsClient = new WsClient();
+            WsClient client = new WsClient();
+            wsClient = client;
             Trace.WriteLine("before ConnectAsync");
             wsClient.ConnectAsync(url, subprotocol).ContinueWith(delegate (Task t)
             {
                 if (t.Exception != null)
                 {
                     Trace.WriteLine(t.Exception.ToString());
+                    if (wsClient == client)
+                    {
+                        wsClient = null;
+                    }
+                    try
+                    {
+                        client.Dispose();
+                    }
+                    catch (Exception exc)
+                    {
+                        Trace.WriteLine(exc.ToString());
+                    }
                 }
             });
             Trace.WriteLine("before connect thread wait");
+            return client;
         }
 
 
