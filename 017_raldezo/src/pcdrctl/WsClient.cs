@@ -76,8 +76,8 @@ namespace raldezo.pcdrctl
 
             if (WS.State == WebSocketState.Open)
             {
-                CTS.Cancel();
                 WS.CloseOutputAsync(WebSocketCloseStatus.Empty, "", CancellationToken.None).ContinueWith(t => WS.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None)).Wait(TimeSpan.FromMilliseconds(300.0));
+                CTS.Cancel();
             }
 
             WS.Dispose();
@@ -125,8 +125,13 @@ namespace raldezo.pcdrctl
                     ResponseReceived(outputStream);
                 }
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.ToString());
+                dataManagerInitializedSubject.OnError(ex);
             }
             finally
             {
