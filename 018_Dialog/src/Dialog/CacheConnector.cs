@@ -59,6 +59,7 @@ namespace Dialog
       m_mCommandType = Type.GetTypeFromProgID("M.Command");
       m_mCommand = Activator.CreateInstance(m_mCommandType);
       string tmpPath = System.Environment.SystemDirectory.TrimEnd(new Char[] { '\\' }) + "\\doktorproxy.mco";
+      bool loggedIn = false;
       try
       {
         short rc = loginFromMCO(tmpPath, Missing.Value);
@@ -66,6 +67,7 @@ namespace Dialog
         {
           throw new ApplicationException("Není možné se přihlásit k serveru Caché");
         }
+        loggedIn = true;
       }
       catch(System.Reflection.TargetInvocationException e)
       {
@@ -863,6 +865,14 @@ namespace Dialog
         else
           throw;
       }
+      finally
+      {
+        if (!loggedIn)
+        {
+          System.Environment.CurrentDirectory = m_backupCurrentDirectory;
+          System.Runtime.InteropServices.Marshal.ReleaseComObject(m_mCommand);
+        }
+      }
     }
 
     static string readMsmDir()
@@ -871,9 +881,9 @@ namespace Dialog
       string dllPath;
       using (RegistryKey key = Registry.LocalMachine.OpenSubKey(subkey, false))
       {
-        dllPath = key.GetValue("") as string;
+        dllPath = key == null ? null : key.GetValue("") as string;
       }
-      int idx = dllPath.LastIndexOf("\\");
+      int idx = dllPath == null ? -1 : dllPath.LastIndexOf("\\");
       if (idx == -1)
       {
         throw new ApplicationException("Adresář, kde je instalováno MSMOLE32.DLL je v registru špatně uveden.");
