@@ -202,7 +202,7 @@ namespace Dialog
 
 			string appdir_=GetApplicationPath_(productCode);
 
-			string doktorIniPath=appdir_+"doktor.ini";
+			string doktorIniPath=appdir_!=null ? appdir_+"doktor.ini" : null;
 			string productRegLabel=GetDoktorIniSection_(productCode);//reglabel existuje ve všech produktech, proto lze napsat produsct code 32bit <-> regLabel (vč. productcode pro 64bit na generic msi guid) 
 
 			if (doktorIniPath!=null && productRegLabel!=null)
