@@ -292,7 +292,7 @@ namespace mtconflib
 			if( eq_pos == 0 )
 			{ return -1; } //nenalezeno '='
 
-			KEY = undupC( E(keyVal,1 , eq_pos-2),'=');
+			KEY = E(keyVal,1 , eq_pos-2);
 			VAL = E(keyVal, eq_pos, keyVal.Length);
 
 			return 1;
