@@ -227,7 +227,7 @@ namespace EPlatby.Communication
         {
             if (input != null)
             {
-                const string Pattern = @"\<\s*\?\s*xml\s+[^>]*?encoding\s*=\s*(?<enc>[^?]*)\?\s*\>";
+                const string Pattern = @"\<\s*\?\s*xml\s+[^>]*?encoding\s*=\s*(?<enc>[""']?[^""'\s?]*[""']?)[^?]*\?\s*\>";
                 Match m = Regex.Match(input, Pattern, RegexOptions.IgnoreCase);
                 if (m.Success)
                 {
