@@ -76,8 +76,14 @@ namespace EPlatby.Communication
 			{
 				// Only this HResult is turned into a user-facing message naming the channel; other
 				// channel errors propagate unchanged.
+				Dispose();
 				throw new UserException(
 					string.Format(Resources.EP_CANNOT_CONNECT_RDP_CHANNEL_0, channelName));
+			}
+			catch
+			{
+				Dispose();
+				throw;
 			}
 			PrintLog("RDP DVC channel connected...");
 			// The event is created before the reader starts, so the reader always has an event to
