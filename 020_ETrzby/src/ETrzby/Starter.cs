@@ -374,7 +374,7 @@ namespace ETrzby
             // - Est pas d'identifiant d'objet valable (OID). Demande portant sur = '1.2.203.7064.1.1.1.2.50.500.2.99.743.0.0.1.0.1.2.3.0.10305.20170821'
             // - No object identifier (OID) found. Certificate requested was '1.2.203.7064.1.1.1.2.50.500.2.99.743.0.0.1.0.1.2.3.0.10305.20170821'
 
-            return Regex.IsMatch(exceptionMessage, "Required object identifier \\(OID\\) cannot be found") // english
+            return Regex.IsMatch(exceptionMessage, "Required object identifier \\(OID\\) cannot be found|No object identifier \\(OID\\) found") // english
                 || Regex.IsMatch(exceptionMessage, "Požadovaný identifikátor objektu \\(OID\\) nelze najít"); // czech
         }
 
