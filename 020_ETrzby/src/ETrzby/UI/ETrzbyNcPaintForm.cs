@@ -218,8 +218,8 @@ namespace ETrzby.UI
                         if (m.Msg == WM_NCLBUTTONDOWN) mb = MouseButtons.Left;
                         else if (m.Msg == WM_NCMBUTTONDOWN) mb = MouseButtons.Middle;
                         else if (m.Msg == WM_NCRBUTTONDOWN) mb = MouseButtons.Right;
-                        else if (m.Msg == WM_NCXBUTTONDOWN) mb = MouseButtons.XButton1;
-                        var e = new NcMouseEventArgs((FormHitTest)m.WParam.ToInt32(), mb, 1,
+                        else if (m.Msg == WM_NCXBUTTONDOWN) mb = ((m.WParam.ToInt32() >> 16) & 0xFFFF) == 2 ? MouseButtons.XButton2 : MouseButtons.XButton1;
+                        var e = new NcMouseEventArgs((FormHitTest)(m.Msg == WM_NCXBUTTONDOWN ? m.WParam.ToInt32() & 0xFFFF : m.WParam.ToInt32()), mb, 1,
                           new Point(m.LParam.ToInt32()).X, new Point(m.LParam.ToInt32()).Y, 0);
                         OnNcMouseDown(e);
                         if (e.Handled)
@@ -238,8 +238,8 @@ namespace ETrzby.UI
                         if (m.Msg == WM_NCLBUTTONUP) mb = MouseButtons.Left;
                         else if (m.Msg == WM_NCMBUTTONUP) mb = MouseButtons.Middle;
                         else if (m.Msg == WM_NCRBUTTONUP) mb = MouseButtons.Right;
-                        else if (m.Msg == WM_NCXBUTTONUP) mb = MouseButtons.XButton1;
-                        var e = new NcMouseEventArgs((FormHitTest)m.WParam.ToInt32(), mb, 1,
+                        else if (m.Msg == WM_NCXBUTTONUP) mb = ((m.WParam.ToInt32() >> 16) & 0xFFFF) == 2 ? MouseButtons.XButton2 : MouseButtons.XButton1;
+                        var e = new NcMouseEventArgs((FormHitTest)(m.Msg == WM_NCXBUTTONUP ? m.WParam.ToInt32() & 0xFFFF : m.WParam.ToInt32()), mb, 1,
                           new Point(m.LParam.ToInt32()).X, new Point(m.LParam.ToInt32()).Y, 0);
                         OnNcMouseUp(e);
                         if (e.Handled)
