@@ -539,7 +539,7 @@ namespace ETrzby.UI.GridSupport
 				using (ColumnSettingsFrm dlg = new ColumnSettingsFrm())
 				{
 					dlg.ColumnInfoCollection = cic;
-					result = dlg.ShowDialog(this);
+					result = dlg.ShowDialog(owner);
 					if (result == DialogResult.OK)
 						ApplyColumnInfo(dlg.ColumnInfoCollection);
 				}
