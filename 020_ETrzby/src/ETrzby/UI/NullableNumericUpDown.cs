@@ -37,7 +37,14 @@ namespace ETrzby.UI
                 if (value == null)
                     this.Text = string.Empty;
                 else
+                {
                     base.Value = value.Value;
+                    if (_value == null && !_settingNull)
+                    {
+                        _value = value.Value;
+                        UpdateEditText();
+                    }
+                }
             }
         }
 
