@@ -184,13 +184,13 @@ namespace ETrzby.UI
             using (var path = new GraphicsPath())
             {
                 path.AddLine(borderRelZ + borderR, borderAbsZ, borderRelZ + width - borderR - 1, borderAbsZ);
-                path.AddArc(borderRelZ + width - borderR * 2, borderAbsZ, borderR * 2, borderR * 2, 270, 90);
+                if (borderR > 0) path.AddArc(borderRelZ + width - borderR * 2, borderAbsZ, borderR * 2, borderR * 2, 270, 90);
                 path.AddLine(borderRelZ + width, borderAbsZ + borderR + 1, borderRelZ + width, borderAbsZ + height - borderR - 2);
-                path.AddArc(borderRelZ + width - borderR * 2, borderAbsZ + height - borderR * 2, borderR * 2, borderR * 2, 0, 90);
+                if (borderR > 0) path.AddArc(borderRelZ + width - borderR * 2, borderAbsZ + height - borderR * 2, borderR * 2, borderR * 2, 0, 90);
                 path.AddLine(borderRelZ + width - borderR - 2, borderAbsZ + height, borderRelZ + borderR + 1, borderAbsZ + height);
-                path.AddArc(borderRelZ, borderAbsZ + height - borderR * 2, borderR * 2, borderR * 2, 90, 90);
+                if (borderR > 0) path.AddArc(borderRelZ, borderAbsZ + height - borderR * 2, borderR * 2, borderR * 2, 90, 90);
                 path.AddLine(borderRelZ, borderAbsZ + height - borderR - 1, borderRelZ, borderAbsZ + borderR);
-                path.AddArc(borderRelZ, borderAbsZ, borderR * 2, borderR * 2, 180, 90);
+                if (borderR > 0) path.AddArc(borderRelZ, borderAbsZ, borderR * 2, borderR * 2, 180, 90);
                 path.CloseFigure();
 
                 GraphicsState state = null;
