@@ -233,6 +233,7 @@ namespace ETrzby.UI.Trzba
                     if (frm.RecordWasDeleted)
                     {
                         trzbaRecordCollection1.Remove(selectedRecord);
+                        trzbaRecordSumarCtr1.SetData(trzbaRecordCollection1);
                     }
                 }
             }
@@ -508,7 +509,7 @@ namespace ETrzby.UI.Trzba
         private void CopyToClipboard(bool selectedOnly)
         {
             string rows = GetRows("\t", selectedOnly);
-            if (rows.Length == 0)
+            if ((selectedOnly ? grid1.SelectedRows.Count : grid1.Rows.Count) == 0)
             {
                 string warning = selectedOnly ? Resources.NO_ROWS_SELECTED : Resources.NO_ROWS_IN_LIST;
                 MessageBox.Show(this, warning, Resources.WARNING, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
