@@ -61,6 +61,7 @@ namespace valvivex.eNeschopenka {
 
                 StreamConventor.ToIStream(SavePotvrdNotifikaceOdpoved(xmlUserStr, xmlTamStr, isSuccesSaveVALVIVEXServer), returnXml);
             } catch(ExternalException) {
+                throw;
             } catch(Exception exc) {
                 throw new CsszException(exc, CsszErrors.VALVIVEXCommunicationFailed, "Nepodařilo se uložit notifikace na VALVIVEX Server");
             }
@@ -112,7 +113,10 @@ namespace valvivex.eNeschopenka {
             string icpe = string.Empty;
             XmlDocument xdNoficikace = XmlNotifikace(stremXmlTam);
             if(xdNoficikace != null) {
-                icpe = xdNoficikace.SelectSingleNode("PozadavekData/Icpe").InnerText;
+                icpe = xdNoficikace.SelectSingleNode("PozadavekData/Icpe")?.InnerText;
+                if(string.IsNullOrEmpty(icpe)) {
+                    throw new CsszException(CsszErrors.AppErrorMissingIcpe, $"{nameof(NactiNoveNotifikace)}. Nelze načíst použité Ičpe.");
+                }
             } else {
                 throw new CsszException(CsszErrors.AppErrorMissingIcpe, $"{nameof(NactiNoveNotifikace)}. Nelze načíst použité Ičpe.");
             }
@@ -127,7 +131,7 @@ namespace valvivex.eNeschopenka {
                         foreach(var item in value.SelectToken("notifikace")) {
                             XmlDocument xml = new XmlDocument();
                             xml.LoadXml(item.SelectToken("xml").ToString());
-                            var xn = xml.SelectSingleNode("Notifikace");
+                            var xn = xml.DocumentElement;
                             noveNotifkace.Add(XElement.Parse(xn.OuterXml));
                         }
                     }
@@ -136,7 +140,7 @@ namespace valvivex.eNeschopenka {
                 }
             }
             if(noveNotifkace != null) {
-                StreamConventor.ToIStream(SestavXmlProAis(stremXmlUser, stremXmlTam, true, noveNotifkace), returnXml);
+                StreamConventor.ToIStream(SestavXmlProAis(stremXmlUser, stremXmlTam, true, noveNotifkace.Parent), returnXml);
             } else {
                 throw new CsszException(CsszErrors.AppErrorResponseIsEmpty, $"{nameof(NactiNoveNotifikace)}. Odpověď pro klienta je prázdná.");
             }
@@ -215,7 +219,7 @@ namespace valvivex.eNeschopenka {
             } finally {
                 wss?.Dispose();
             }
-            return (bk || bkNP);
+            return (bk && bkNP);
         }
 
         public Boolean Confirm(Json json) {
@@ -239,7 +243,9 @@ namespace valvivex.eNeschopenka {
 
                         if(xmlNodeList != null) {
                             foreach(XmlNode node in xmlNodeList) {
-                                wss.UpravNotifikace(node.InnerText, icpe, "", "P");
+                                if(!wss.UpravNotifikace(node.InnerText, icpe, "", "P")) {
+                                    result = false;
+                                }
                             }
                         }
                     }
@@ -292,7 +298,7 @@ namespace valvivex.eNeschopenka {
                              ),
                              new XElement("Input",
                                  new XElement("SoapHeader",
-                                     new XElement("SOAPAction", "IkreDpnPotvrdNotifikace")),
+                                     new XElement("SOAPAction", (String)body.Element("OdpovedHlavicka")?.Element("KodSluzby"))),
                                  new XElement("Body-raw", xmlUser),
                                  new XElement("CsszMessageFactory", xmlTam)
                              ),
@@ -316,10 +322,10 @@ namespace valvivex.eNeschopenka {
             String ret = "";
             try {
                 var doc = XmlNotifikace(xmlNotifikace);
-                if(doc.SelectSingleNode("Notifikace/icpe") != null) {
-                    ret = doc.SelectSingleNode("Notifikace/icpe").InnerText;
+                if(doc.DocumentElement.SelectSingleNode("icpe") != null) {
+                    ret = doc.DocumentElement.SelectSingleNode("icpe").InnerText;
                 }
-                doc = XmlTool.RemoveElement(doc, "/Notifikace/icpe");
+                doc = XmlTool.RemoveElement(doc, "/" + doc.DocumentElement.Name + "/icpe");
                 xmlNotifikace = doc.OuterXml.ToString();
             } catch(Exception exc) {
                 throw new CsszException(exc, CsszErrors.AppErrorXmlReader);
