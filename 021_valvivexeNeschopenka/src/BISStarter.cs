@@ -65,8 +65,9 @@ namespace valvivex.eNeschopenka {
 
                     result = export.Export(xmlDoc.OuterXml);
                 }
-            } catch(ExternalException) {
-                result = 0;
+            } catch(ExternalException externalException) {
+                result = 10300;
+                Logger.Exception(externalException);
             } catch(CsszException exc) {
                 result = exc.ErrorCode;
             } catch(Exception exception) {
@@ -117,6 +118,7 @@ namespace valvivex.eNeschopenka {
                     result = import.Import();
                 }
             } catch(ExternalException) {
+                result = 10300;
             } catch(CsszException exc) {
                 result = exc.ErrorCode;
             } catch(Exception) {
