@@ -367,7 +367,14 @@ namespace valvivex.eNeschopenka
             }
             catch (Exception ex)
             {
-                CsszException.FailException(ex, 13012, ex.Message, new StackTrace(true), null, null, null);
+                using (var errorStream = new MemoryStream())
+                using (var errorWriter = XmlWriter.Create(errorStream))
+                {
+                    CsszException.FailException(ex, 13012, ex.Message, new StackTrace(true), null, null, null)
+                                    .ToXml(errorWriter);
+                    errorWriter.Flush();
+                    errorStream.ToArray().ToIStream(xmlOutput);
+                }
             }
         }
         /// <summary>
@@ -407,20 +414,22 @@ namespace valvivex.eNeschopenka
                 {
                     Logger.Params(new LoggerParams("xmlMessage", xmlData.OuterXml));
 
-                    var userXmlObject = new UserXml(xmlUser);
-                    Logger.Params(new LoggerParams("xmlUser", userXmlObject.XmlUser.OuterXml));
-                    var consumerFaktory = new ConsumerFaktory(functionId);
-                    using (User userData = new User(userXmlObject, consumerFaktory.Contract, ComStarter.Core.InitializeXml))
-                    using (var xmlBuilder = new CsszXmlBuilder())
+                    using (var userXmlObject = new UserXml(xmlUser))
                     {
-                        var buildxml = xmlBuilder.BuildXml(userData, consumerFaktory, xmlData);
-                        Logger.Info("Validator", new LoggerParams("xml", buildxml.Root));
-                        using (MemoryStream msCommon = new MemoryStream())
+                        Logger.Params(new LoggerParams("xmlUser", userXmlObject.XmlUser.OuterXml));
+                        var consumerFaktory = new ConsumerFaktory(functionId);
+                        using (User userData = new User(userXmlObject, consumerFaktory.Contract, ComStarter.Core.InitializeXml))
+                        using (var xmlBuilder = new CsszXmlBuilder())
                         {
-                            buildxml.Save(msCommon);
-                            msCommon.Seek(0, System.IO.SeekOrigin.Begin);
-                            IValidationItem[] validationResults = Validator.ValidateFormNative(msCommon).ToArray();
-                            result = Valres2istream(xmlReturn, validationResults);
+                            var buildxml = xmlBuilder.BuildXml(userData, consumerFaktory, xmlData);
+                            Logger.Info("Validator", new LoggerParams("xml", buildxml.Root));
+                            using (MemoryStream msCommon = new MemoryStream())
+                            {
+                                buildxml.Save(msCommon);
+                                msCommon.Seek(0, System.IO.SeekOrigin.Begin);
+                                IValidationItem[] validationResults = Validator.ValidateFormNative(msCommon).ToArray();
+                                result = Valres2istream(xmlReturn, validationResults);
+                            }
                         }
                     }
                 }
@@ -428,6 +437,8 @@ namespace valvivex.eNeschopenka
             catch(Exception ex) when (ComStarter.AutoShowExceptions)
             {
                 Logger.Exception(ex, false);
+                CsszException.FailException(ex, 13012, ex.Message, new StackTrace(true), null, null, null)
+                                .ToXml(xmlReturn);
             }
             catch(Exception ex)
             {
