@@ -182,6 +182,7 @@ namespace valvivex.eNeschopenka
               InformationMessageBox.ShowModal(null, detailMessage, "VALVIVEX eNeschopenka");
           }
           Logger.Exception(ex, false, new LoggerParams("message", detailMessage), new LoggerParams("errorCode", errorCode.ToString()));
+          return;
         }
         throw ex;
       }
@@ -288,7 +289,7 @@ namespace valvivex.eNeschopenka
         var erCode = (CsszErrors)errorCode;
         return string.Format(String.IsNullOrEmpty(erCode.Prompt()) ? erCode.ToString() : erCode.Prompt(), ee == null ? "." : Environment.NewLine + "(Text výjimky: " + ee.Message + ").");
       }
-      string msg = useDefault ? "" : string.Format("Neznámé číslo chyby{0}", ee == null ? "." : Environment.NewLine + "(Text výjimky: " + ee.Message + ").");
+      string msg = useDefault ? string.Format("Neznámé číslo chyby{0}", ee == null ? "." : Environment.NewLine + "(Text výjimky: " + ee.Message + ").") : "";
 
       return (ee == null) ? msg : ee.Message;
     }
