@@ -94,7 +94,7 @@ namespace valvivex.eNeschopenka
           if (!elementList.ContainsKey(element))
             elementList.Add(element, nepr.nsp);
           if (!nepr.OnlyRoot)
-            AddElementsToList(element.Elements(), nepr);
+            AddElementsToList(new[] { element }, nepr);
         }
       }
 
