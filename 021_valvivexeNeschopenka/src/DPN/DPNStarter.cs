@@ -337,7 +337,7 @@ namespace valvivex.eNeschopenka.DPN {
                 try {
                     var notif = new BISNotifikace();
                     rc = notif.NactiNoveNotifikace(xmlTam, userXml, returnXml);
-                } catch (ExternalException) { rc = 0;
+                } catch (ExternalException) { rc = 10300;
                 } catch (CsszException ex) {
                     rc = ex.ErrorCode;
                 } catch (Exception ex) {
@@ -362,7 +362,7 @@ namespace valvivex.eNeschopenka.DPN {
                 try {
                     var notif = new BISNotifikace();
                     rc = notif.SavePotvrdNotifikace(xmlTam, userXml, returnXml);
-                } catch (ExternalException) { rc = 0;
+                } catch (ExternalException) { rc = 10300;
                 } catch (CsszException ex) {
                     rc = ex.ErrorCode;
                 } catch (Exception ex) {
