@@ -518,8 +518,7 @@ namespace valvivex.eNeschopenka
                 if (xml.SelectSingleNode(".//*/ZmenaVychazek") != null)
                 {
                     //Zrušení
-                    if (EqualsIgnoreCase(ParseXml(xml, ".//*/ZmenaVychazek/ZruseniVychazek"), "A") &&
-                        epnData.PracovniNeschopnost.vychazky != null)
+                    if (EqualsIgnoreCase(ParseXml(xml, ".//*/ZmenaVychazek/ZruseniVychazek"), "A"))
                     {
                         epnData.PracovniNeschopnost.vychazky = null;
                     }
