@@ -120,7 +120,7 @@ namespace valvivex.eNeschopenka.Dtos
       }
       catch
       {
-        return new JObject();
+        throw;
       }
     }
   }
