@@ -225,7 +225,9 @@ namespace valvivex.eNeschopenka {
                 Stav = stav.ToUpper(),
                 Frontovat = @"N"
             };
-            return new WsServices().DejSeznamAsObject(wsFilter);
+            using (WsServices wsSeznam = new WsServices()) {
+                return wsSeznam.DejSeznamAsObject(wsFilter);
+            }
         }
     }
 }
