@@ -199,6 +199,7 @@ namespace valvivex.eNeschopenka
             if (string.IsNullOrWhiteSpace(userId))
             {
                 number = LoginInfoConstants.USERNOTLOGGED;
+                _authUserId = string.Empty;
             }
             else
             {
