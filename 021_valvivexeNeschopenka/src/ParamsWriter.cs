@@ -35,6 +35,7 @@ namespace valvivex.eNeschopenka
             IServerIDInitializeDoc initializeXml)
         {
             this.MessageXml = messageXml;
+            this.InitializeXml = initializeXml;
             this.UserXml = userXml;
             this.Consumer = consumer;
         }
@@ -51,6 +52,7 @@ namespace valvivex.eNeschopenka
         {
             this.messageCustom = csszMessage;
             this.MessageXml = csszMessage.xmlCsszMessage.xmlMessage;
+            this.InitializeXml = initializeXml;
             this.UserXml = userXml;
             this.Consumer = consumer;
 
