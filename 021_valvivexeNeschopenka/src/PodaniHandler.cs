@@ -80,6 +80,7 @@ namespace valvivex.eNeschopenka {
                 }
             } catch (Exception ex) {
                 Logger.Exception(ex);
+                xmlAis = null;
             } finally {
                 if (podani != null) {
                     podani.RemoveAll();
