@@ -211,6 +211,8 @@ namespace valvivex.eNeschopenka
             var result = false;
             CancellationTokenChain.Canceled(tokenSource.Token, () => result);
             var podaniService = new PodaniPripaduServices(this.myIcpe, this.DetailPripadu.DetailPripaduEpn.CisloRozhodnuti, this.tokenSource);
+            try
+            {
             if (!podaniService.Download(this.userXml, false))
             {
                 Result = 10012;
@@ -387,9 +389,13 @@ namespace valvivex.eNeschopenka
             podaniService.PodaniPripaduXml?.RemoveAll();
 
             xml = null;
-            podaniService.Dispose();
             Logger.Result();
             return true;
+            }
+            finally
+            {
+                podaniService.Dispose();
+            }
         }
         /// <summary>
         /// Sestaveni detailu pripadu metodou vratDetailPripadu,
@@ -401,6 +407,8 @@ namespace valvivex.eNeschopenka
             bool res = false;
             frm.SaveCall(new MethodInvoker(() => AktualizujInfo("Stahuji seznam podání")));
             var podaniPripaduService = new PodaniPripaduServices(this.myIcpe, this.DetailPripadu.DetailPripaduEpn.CisloRozhodnuti, this.tokenSource);
+            try
+            {
             podaniPripaduService.Download(this.userXml, true);
 
             //detail pripadu
@@ -490,6 +498,11 @@ namespace valvivex.eNeschopenka
             xml = null;
             detailPripaduRequestXml = null;
             return res;
+            }
+            finally
+            {
+                podaniPripaduService.Dispose();
+            }
         }
         #endregion
 
