@@ -58,6 +58,7 @@ namespace valvivex.eNeschopenka.Services.CsszServiceConsumers
                 OnModifiedData?.Invoke(this, e);
 
                 dataXPath = e.DataXPath ?? dataXPath ?? DataXPath;
+                xmlDoc = e.Xml ?? xmlDoc;
             }
             return xmlDoc;
         }
