@@ -63,7 +63,7 @@ namespace valvivex.eNeschopenka.Services
                     var zmenaHosp = vstupniXml.SelectSingleNode("/PozadavekData/PodaniHol/ZmenaHospitalizace");
                     if (zmenaHosp != null)
                     {
-                        podani = XmlTool.RemoveElement(podani, "/PozadavekData/PodaniHol/PrevzetiDoPece");
+                        podani = XmlTool.RemoveElement(vstupniXml, "/PozadavekData/PodaniHol/PrevzetiDoPece");
                         podani = XmlTool.RemoveElement(podani, "/PozadavekData/Sekvence");
                         err = starter.DPN.PripravPodaniHolStr(podani.OuterXml, userXml, out v);
                         verzeZeServeru.LoadXml(v);
