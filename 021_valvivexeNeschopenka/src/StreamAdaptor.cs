@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace valvivex.eNeschopenka
@@ -36,10 +37,19 @@ namespace valvivex.eNeschopenka
         public override int Read(byte[] buffer, int offset, int count)
         {
             if (offset != 0) throw new ArgumentException("musi byt nula", nameof(offset));
-            IntPtr bytesRead = new IntPtr(0);
+            IntPtr bytesRead = Marshal.AllocCoTaskMem(sizeof(int));
             Array.Clear(buffer, 0, buffer.Length);
-            inner.Read(buffer, count, bytesRead);
-            int nBytesRead = bytesRead.ToInt32();
+            int nBytesRead;
+            try
+            {
+                Marshal.WriteInt32(bytesRead, 0);
+                inner.Read(buffer, count, bytesRead);
+                nBytesRead = Marshal.ReadInt32(bytesRead);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(bytesRead);
+            }
             if (nBytesRead == 0)
             {
                 nBytesRead = Array.IndexOf<byte>(buffer, 0);
@@ -58,9 +68,17 @@ namespace valvivex.eNeschopenka
                 case SeekOrigin.End: nOrigin = 2; break;
                 default: throw new ArgumentException("Neplatný parametr origin", nameof(origin));
             }
-            IntPtr pNewPos = new IntPtr(0);
-            inner.Seek(offset, nOrigin, pNewPos);
-            return pNewPos.ToInt64();
+            IntPtr pNewPos = Marshal.AllocCoTaskMem(sizeof(long));
+            try
+            {
+                Marshal.WriteInt64(pNewPos, 0);
+                inner.Seek(offset, nOrigin, pNewPos);
+                return Marshal.ReadInt64(pNewPos);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(pNewPos);
+            }
         }
 
         public override void SetLength(long value)
