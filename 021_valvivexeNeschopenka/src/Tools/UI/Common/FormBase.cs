@@ -408,7 +408,10 @@ namespace valvivex.eNeschopenka.Tools.UI.Common
 			}
 			cntrl.Scale(new SizeF(scaleFactor, scaleFactor));
 			ScaleFont(cntrl, scaleFactor);
-			_performedCustomScalingFactor = factor;
+			if (cntrl == this)
+			{
+				_performedCustomScalingFactor = factor;
+			}
 		}
 
 		/// <summary>
