@@ -130,7 +130,8 @@ namespace valvivex.eNeschopenka.Tools.Xml
             XmlNode node = null;
             try
             {
-                node = DocumentElement.SelectSingleNode(xpath)?.FirstChild;
+                XmlNode existing = DocumentElement.SelectSingleNode(xpath);
+                node = existing?.FirstChild ?? existing;
 
                 if (node == null)
                 {
@@ -139,7 +140,10 @@ namespace valvivex.eNeschopenka.Tools.Xml
                     node = CreateElement(name);
 
                     node.InnerText = value.ToString();
-                    DocumentElement.AppendChild(node);
+                    XmlNode parent = sep > 1
+                        ? (DocumentElement.SelectSingleNode(xpath.Substring(0, sep - 1)) ?? InsertChild(xpath.Substring(0, sep - 1), string.Empty))
+                        : DocumentElement;
+                    parent.AppendChild(node);
                 }
             }
             catch
