@@ -97,7 +97,7 @@ namespace valvivex.eNeschopenka.Tools
         /// <summary>
         /// Vrátí root xml jako řetězec.
         /// </summary>
-        public String ToString()
+        public override String ToString()
         {
             return doc.Root.ToString();
         }
