@@ -72,6 +72,8 @@ namespace valvivex.eNeschopenka.UI.Forms
 
         private string _xmlUser = "";
 
+        private ToolTip _toolTipNeodeslanych;
+
         private int _userId;
         private bool _loadData;
         private SeznamGridRecord _rowData;
@@ -152,6 +154,8 @@ namespace valvivex.eNeschopenka.UI.Forms
         {
             _rowData?.Dispose();
             rowData = null;
+            _toolTipNeodeslanych?.Dispose();
+            _toolTipNeodeslanych = null;
             TokenSource = null;
             base.Dispose();
         }
@@ -239,7 +243,7 @@ namespace valvivex.eNeschopenka.UI.Forms
                 throw;
             }
             gridFronta.Refresh();
-            lblGridCount.Text = $"{gridFronta.CurrentRow?.Index ?? 0} / {gridFronta.RowCount}";
+            lblGridCount.Text = $"{(gridFronta.CurrentRow?.Index ?? -1) + 1} / {gridFronta.RowCount}";
         }
 
         public void Activated(object sender, ref EventArgs e)
@@ -336,7 +340,7 @@ namespace valvivex.eNeschopenka.UI.Forms
         private void ZobrazPoctyNeodeslanych(int pocetNeodeslanych, int pocetBlokovanych)
         {
             lblNeodeslanych.Text = $"Počet neodeslaných podání {pocetNeodeslanych} / {pocetBlokovanych}";
-            var toolTip = new ToolTip
+            var toolTip = _toolTipNeodeslanych ??= new ToolTip
             {
                 ToolTipIcon = ToolTipIcon.Info,
                 IsBalloon = true,
@@ -401,7 +405,7 @@ namespace valvivex.eNeschopenka.UI.Forms
                     if (seznam.Count() == 1)
                     {
                         loadData = true;
-                        LoadRow(gridFronta, 1);
+                        LoadRow(gridFronta, 0);
                     }
                     ctnFrontaSummary.Visible = true;
                 }
@@ -454,7 +458,7 @@ namespace valvivex.eNeschopenka.UI.Forms
         /// </summary>
         private void LoadRow(object sender, int RowCount)
         {
-            if (RowCount < 0 || RowCount > ((DataGridView)sender).Rows.Count)
+            if (RowCount < 0 || RowCount >= ((DataGridView)sender).Rows.Count)
             {
                 return;
             }
@@ -465,10 +469,10 @@ namespace valvivex.eNeschopenka.UI.Forms
 
             try
             {
-                if (loadData && ((DataGridView)sender).RowCount > 0 && ((DataGridView)sender).Rows[selectRow].DataBoundItem != null)
+                if (loadData && ((DataGridView)sender).RowCount > 0 && ((DataGridView)sender).Rows[RowCount].DataBoundItem != null)
                 {
-                    lblGridCount.Text = $"{((DataGridView)sender).Rows[selectRow].Index + 1} / {gridFronta.RowCount}";
-                    rowData = (SeznamGridRecord)((DataGridView)sender).Rows[selectRow].DataBoundItem;
+                    lblGridCount.Text = $"{((DataGridView)sender).Rows[RowCount].Index + 1} / {gridFronta.RowCount}";
+                    rowData = (SeznamGridRecord)((DataGridView)sender).Rows[RowCount].DataBoundItem;
                     btnZablokovat.Enabled = rowData.StavID == "F" || rowData.StavID == "X" || rowData.StavID == "S";
                     btnOdeslat.Enabled = rowData.StavID == "F" || rowData.StavID == "S";
 
@@ -693,7 +697,7 @@ namespace valvivex.eNeschopenka.UI.Forms
                 }
                 try
                 {
-                    var form = new ZduvodneniTiskuForm { Uri = Uri, SelectIcpe = -1 };
+                    using var form = new ZduvodneniTiskuForm { Uri = Uri, SelectIcpe = -1 };
                     var selectedIndex = 0;
                     SeznamGridRecord record = null;
                     var nIco = "";
@@ -731,7 +735,10 @@ namespace valvivex.eNeschopenka.UI.Forms
                 }
                 finally
                 {
-                    LoadData(rowData.ProtokolID);
+                    if (rowData != null)
+                        LoadData(rowData.ProtokolID);
+                    else
+                        LoadData();
                     ZobrazPoctyNeodeslanych(ws.PocetNeodeslanych(Uri), ws.PocetZablokovanych(Uri));
                 }
             }
