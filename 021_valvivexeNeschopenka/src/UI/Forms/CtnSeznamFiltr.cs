@@ -365,7 +365,8 @@ namespace valvivex.eNeschopenka.UI.Forms
         /// </summary>
         private void OnLoad_CtnFrontaFilter(object sender, EventArgs e)
         {
-            teDatumDo.Value = DateTime.Now.Date;
+			if (datumDo < DateTime.Parse("1.1.2000"))
+                teDatumDo.Value = DateTime.Now.Date;
 			if (datumOd < DateTime.Parse("1.1.2000"))
                 teDatumOd.Value = DateTime.Now.AddDays(-914).Date;
         }
