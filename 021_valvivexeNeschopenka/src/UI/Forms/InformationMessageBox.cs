@@ -28,7 +28,7 @@ namespace valvivex.eNeschopenka.UI.Forms
         {
             InitializeComponent();
 
-            ToolTip toolTip = new ToolTip()
+            ToolTip toolTip = new ToolTip(components)
             {
                 ToolTipIcon = ToolTipIcon.Info,
                 IsBalloon = true,
@@ -66,7 +66,7 @@ namespace valvivex.eNeschopenka.UI.Forms
 
         public static DialogResult ShowModalOnThread(IWin32Window owner, string informationText, string caption)
         {
-            var t1 = new Task(new Action(() =>
+            var t1 = new Thread(new ThreadStart(() =>
             {
                 using (InformationMessageBox informationMessageBox = new InformationMessageBox())
                 {
@@ -76,8 +76,9 @@ namespace valvivex.eNeschopenka.UI.Forms
                     informationMessageBox.ShowDialog();
                 }
             }));
+            t1.SetApartmentState(ApartmentState.STA);
             t1.Start();
-            t1.Wait(-1);
+            t1.Join();
 
             return DialogResult.OK;
         }
