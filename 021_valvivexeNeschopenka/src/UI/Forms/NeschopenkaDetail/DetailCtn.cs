@@ -48,12 +48,17 @@ namespace valvivex.eNeschopenka.UI.Forms.NeschopenkaDetail
         public DetailCtn()
         {
             this.InitializeComponent();
+            this.Disposed += OnDisposed_DetailCtn;
+        }
+
+        private void OnDisposed_DetailCtn(object sender, EventArgs e)
+        {
+            Contract?.Dispose();
+            RowData?.Dispose();
         }
 
         public void Dispose()
         {
-            Contract?.Dispose();
-            RowData?.Dispose();
             base.Dispose();
         }
 
