@@ -42,7 +42,7 @@ namespace valvivex.eNeschopenka.UI.Forms
         ~WaitForm()
         {
             Logger.ResultAndTrace();
-            Dispose();
+            Dispose(false);
         }
 
         private void FrmWaitFor_Load(object sender, EventArgs e)
