@@ -187,6 +187,11 @@ namespace valvivex.eNeschopenka.UI.Forms
       {
         components.Dispose();
       }
+      if (disposing)
+      {
+        CtrPrubeh?.Dispose();
+        CtrVyber?.Dispose();
+      }
       base.Dispose(disposing);
     }
 
