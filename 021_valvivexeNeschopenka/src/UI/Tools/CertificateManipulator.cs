@@ -62,10 +62,11 @@ namespace valvivex.eNeschopenka.UI.Tools
     public X509Certificate2 SelectSuklCertificateFromLocalStore(int dlgOwner)
     {
       X509Certificate2 certificate = null;
+        ValvivexContainer appContainer = null;
 
         try
         {
-            ValvivexContainer appContainer = new ValvivexContainer();
+            appContainer = new ValvivexContainer();
             ICertificateRepositoryFactory2 localCertReposFactory = appContainer.Resolve<ICertificateRepositoryFactory2>();
             ICertificateRepository localCertificateRepository = localCertReposFactory.CreateLocalCertificateRepository(dlgOwner, "SuklPersonalQulifiedCertificate");
             certificate = SelectCertificateFromRepository(dlgOwner, localCertificateRepository, "Vyberte certifikát pro podpis");
@@ -73,6 +74,11 @@ namespace valvivex.eNeschopenka.UI.Tools
         catch (Exception ex)
         {
             ValvivexContainer.FailException(ex, "App_DispatcherUnhandledException", new System.Diagnostics.StackTrace(true), null, null);
+        }
+        finally
+        {
+            if (appContainer != null)
+                appContainer.Dispose();
         }
 
         return certificate;
@@ -98,6 +104,7 @@ namespace valvivex.eNeschopenka.UI.Tools
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly);
             var col = store.Certificates.Find(X509FindType.FindByThumbprint, certificateDescriptor.Thumbprint, true);
+            store.Close();
 
             if (col.Count > 0)
                 certificate = col[0];
