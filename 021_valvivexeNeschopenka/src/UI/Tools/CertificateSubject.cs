@@ -25,7 +25,7 @@ namespace valvivex.eNeschopenka.UI.Tools
       {
         if(string.IsNullOrEmpty(Subject))
           return null;
-        return getValue("(CN=)+(.*?),");
+        return getValue("(CN=)+(.*?)(,|$)");
       }
     }
     public string SerialNumber
@@ -34,7 +34,7 @@ namespace valvivex.eNeschopenka.UI.Tools
       {
         if(string.IsNullOrEmpty(Subject))
           return null;
-        return getValue("(SERIALNUMBER=)+(.*?),");
+        return getValue("(SERIALNUMBER=)+(.*?)(,|$)");
       }
     }
     public string T
@@ -43,7 +43,7 @@ namespace valvivex.eNeschopenka.UI.Tools
       {
         if(string.IsNullOrEmpty(Subject))
           return null;
-        return getValue("(T=)+(.*?),");
+        return getValue("\\b(T=)+(.*?)(,|$)");
       }
     }
     public string O
@@ -52,7 +52,7 @@ namespace valvivex.eNeschopenka.UI.Tools
       {
         if(string.IsNullOrEmpty(Subject))
           return null;
-        return getValue("(O=)+(.*?),");
+        return getValue("(O=)+(.*?)(,|$)");
       }
     }
     public string G
@@ -61,7 +61,7 @@ namespace valvivex.eNeschopenka.UI.Tools
       {
         if (string.IsNullOrEmpty(Subject))
           return null;
-        return getValue("(G=)+(.*?),");
+        return getValue("(G=)+(.*?)(,|$)");
       }
     }
     public string SN
@@ -70,7 +70,7 @@ namespace valvivex.eNeschopenka.UI.Tools
       {
         if (string.IsNullOrEmpty(Subject))
           return null;
-        return getValue("(SN=)+(.*?),");
+        return getValue("(SN=)+(.*?)(,|$)");
       }
     }
     public List<string> OU
@@ -80,7 +80,7 @@ namespace valvivex.eNeschopenka.UI.Tools
         List<string> results = new List<string>();
         if(string.IsNullOrEmpty(Subject))
           return null;
-        System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("(OU=)+(.*?),");
+        System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("(OU=)+(.*?)(,|$)");
         foreach(System.Text.RegularExpressions.Match m in r.Matches(Subject))
         {
             results.Add(SecurityElement.Escape(m.Groups[2]?.Value) ?? "");
