@@ -54,7 +54,7 @@ namespace valvivex.eNeschopenka.UI.Tools.Helpers
     {
       bool result = false;
       X509Store xstore = new X509Store("Ca", StoreLocation.CurrentUser);
-      Stream st = Assembly.GetExecutingAssembly().GetManifestResourceStream(string.Format("valvivex.eNeschopenka.Resources.{0}", certName));
+      using (Stream st = Assembly.GetExecutingAssembly().GetManifestResourceStream(string.Format("valvivex.eNeschopenka.Resources.{0}", certName)))
       if(st != null)
       {
         xstore.Open(OpenFlags.ReadWrite);
