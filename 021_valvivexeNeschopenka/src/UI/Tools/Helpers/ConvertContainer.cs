@@ -22,7 +22,8 @@ namespace valvivex.eNeschopenka.UI.Tools.Helpers
             if (Disposing)
                 return;
             Disposing = true;
-            ((IDisposable)StreamHelper).Dispose();
+            if (StreamHelper != null)
+                ((IDisposable)StreamHelper).Dispose();
         }
     }
 }
