@@ -12,8 +12,8 @@ namespace valvivex.eNeschopenka.UI.Tools.Helpers
     class PageSize
   {
     #region Publish
-    private double _width = 7937.007874015748;
-    private double _height = 11225.1968503937;
+    private double _width = 793.7007874015748;
+    private double _height = 1122.51968503937;
     public Double Width => _width;
     public Double Height => _height;
     #endregion
