@@ -46,6 +46,7 @@ namespace valvivex.eNeschopenka.UI.Tools.UI.Common
 
         DialogResult dialogResult = form.ShowDialog();
         value = textBox.Text;
+        form.Dispose();
         return dialogResult;
       }
     }
