@@ -46,7 +46,7 @@ namespace valvivex.eNeschopenka.UI.Tools.Xml
         {
             bool result = (element.Parent != null && element.Parent == xml.Root) ||
                 (consumer.Contract.DataLevels > 2 &&
-                element.Parent.Parent != null && element.Parent.Parent == xml.Root);
+                element.Parent != null && element.Parent.Parent != null && element.Parent.Parent == xml.Root);
             return result;
         }
         public static XmlDocument TagNameToLower(this XmlDocument value)
@@ -90,7 +90,7 @@ namespace valvivex.eNeschopenka.UI.Tools.Xml
                 using (XmlWriter writer = XmlWriter.Create(doc, ws))
                 {
                     //musim si zapsat element do writeru a pak zpetne naplnit obsah, protoze obsah je formatovany, ale samotny element ne...
-                    writer.WriteStartElement(xmlel.Name);
+                    writer.WriteStartElement(xmlel.Prefix, xmlel.LocalName, xmlel.NamespaceURI);
                     xmlel.WriteContentTo(writer);
                     writer.WriteEndElement();
 
