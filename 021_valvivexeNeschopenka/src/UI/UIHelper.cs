@@ -156,10 +156,12 @@ namespace valvivex.eNeschopenka.UI {
               new[]{(1-semi)*.0820f, (1-semi)*.0820f, (1-semi)*.0820f + semi, 0.0f, 0.0f},
               new[]{0.0f, 0.0f, 0.0f, 0.6f, 0.0f},
               new[]{0.0f, 0.0f, 0.0f, 0.0f, 1.0f}});
-          ImageAttributes ia = new ImageAttributes();
-          ia.SetColorMatrix(cm);
+          using (ImageAttributes ia = new ImageAttributes())
+          using (Bitmap bmp = icon.ToBitmap()) {
+            ia.SetColorMatrix(cm);
 
-          e.Graphics.DrawImage(icon.ToBitmap(), iconRect, 0, 0, icon.Width, icon.Height, GraphicsUnit.Pixel, ia);
+            e.Graphics.DrawImage(bmp, iconRect, 0, 0, icon.Width, icon.Height, GraphicsUnit.Pixel, ia);
+          }
         }
       }
 
