@@ -54,6 +54,7 @@ namespace valvivex.eNeschopenka
       if (this.fronta != null)
       {
         this.AutoEvent.Set();
+        this.QueueTimer?.Dispose();
         this.fronta.Dispose();
       }
       this.Disposing = true;
@@ -124,7 +125,8 @@ namespace valvivex.eNeschopenka
         XmlDocument doc = new XmlDocument();
         doc.LoadXml(xmlFiltr);
         JToken jtSeznamFiltr = JsonTool.SelectNode(JsonTool.XmlToJson(doc), "filtr");
-        xmlSeznam = JsonTool.JsonToXml(new WsServices().DejSeznamAsJObject(this.starter.ModulCore.GetUrl(), jtSeznamFiltr.ToString()), "protokoly").OuterXml;
+        using (WsServices wsServices = new WsServices())
+          xmlSeznam = JsonTool.JsonToXml(wsServices.DejSeznamAsJObject(this.starter.ModulCore.GetUrl(), jtSeznamFiltr.ToString()), "protokoly").OuterXml;
       }
       catch (Exception ex) when (ComStarter.Core.AutoShowExceptions)
       {
@@ -169,7 +171,11 @@ namespace valvivex.eNeschopenka
     }
 
     [ComVisible(true)]
-    public bool ZablokujPodani(int idpodani) => new WsServices().ZablokujPodani(this.starter.ModulCore.GetUrl(), idpodani);
+    public bool ZablokujPodani(int idpodani)
+    {
+      using (WsServices wsServices = new WsServices())
+        return wsServices.ZablokujPodani(this.starter.ModulCore.GetUrl(), idpodani);
+    }
 
     [ComVisible(true)]
     public void PocetNeodeslanychXml(IStream xmlPocty)
@@ -203,8 +209,12 @@ namespace valvivex.eNeschopenka
     [ComVisible(true)]
     public void PocetNeodeslanychStr(out string xmlPocty)
     {
-      int num1 = new WsServices(1500).PocetNeodeslanych(this.starter.ModulCore.GetUrl());
-      int num2 = new WsServices(1500).PocetZablokovanych(this.starter.ModulCore.GetUrl());
+      int num1;
+      using (WsServices wsServices1 = new WsServices(1500))
+        num1 = wsServices1.PocetNeodeslanych(this.starter.ModulCore.GetUrl());
+      int num2;
+      using (WsServices wsServices2 = new WsServices(1500))
+        num2 = wsServices2.PocetZablokovanych(this.starter.ModulCore.GetUrl());
       XDocument xdocument = new XDocument((object) new XElement[1]
       {
         new XElement((XName) "result", (object) new XElement((XName) "pocetNeodeslanych", (object) num1), (object) new XElement((XName) "pocetBlokovanych", (object) num2))
@@ -351,13 +361,14 @@ namespace valvivex.eNeschopenka
           UserXml userXml = new UserXml(pUserXml);
           if (userXml.ServerID == 1 || userXml.ServerID == -1)
           {
+            this.StopQueue();
             this.AutoEvent = new AutoResetEvent(false);
             ISoapConsumerContract consumerContract = ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnTestService, false);
             this.fronta = new Fronta(userXml, new User(userXml, consumerContract, ComStarter.Core.InitializeXml), true)
             {
               Timeout = num
             };
-            this.QueueTimer = new System.Threading.Timer(new TimerCallback(this.fronta.Loop), (object) this.AutoEvent, 30000, TimeoutInMinute * 60000);
+            this.QueueTimer = new System.Threading.Timer(new TimerCallback(this.fronta.Loop), (object) this.AutoEvent, 30000, num);
           }
         }
         catch (Exception ex)
