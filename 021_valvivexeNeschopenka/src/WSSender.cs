@@ -86,8 +86,12 @@ namespace valvivex.eNeschopenka
 
                 var asyncResult = request.BeginGetResponse(null, null);
 
-                WaitHandle.WaitAny(new[] { requestSetup.TokenSource.Token.WaitHandle, asyncResult.AsyncWaitHandle });
+                int signaled = WaitHandle.WaitAny(new[] { requestSetup.TokenSource.Token.WaitHandle, asyncResult.AsyncWaitHandle }, requestSetup.Timeout);
+                if (signaled != 1 || requestSetup.TokenSource.Token.IsCancellationRequested)
+                    request.Abort();
                 requestSetup.TokenSource.Token.ThrowIfCancellationRequested();
+                if (signaled == WaitHandle.WaitTimeout)
+                    throw new WebException("Vypršel časový limit požadavku.", WebExceptionStatus.Timeout);
 
                 using (WebResponse response = request.EndGetResponse(asyncResult))
                 {
@@ -120,6 +124,10 @@ namespace valvivex.eNeschopenka
                         {
                             throw new CsszException(ex, CsszErrors.AppErrorReadJson);
                         }
+                    }
+                    catch (CsszException)
+                    {
+                        throw;
                     }
                     catch (Exception ex2)//nejde precist odpoved
                     {
@@ -166,7 +174,7 @@ namespace valvivex.eNeschopenka
             catch (CsszException ce3)
             {
                 var webRespEx = ExceptionHelper.GetException<WebException>(ce3);
-                if (webRespEx != null)
+                if (webRespEx != null && webRespEx.Response != null)
                     result.StatusCode = ((HttpWebResponse)webRespEx.Response).StatusCode;
                 else
                     result.StatusCode = HttpStatusCode.BadRequest;
