@@ -14,6 +14,7 @@ namespace valvivex.eNeschopenka
     public class WebExceptionWriter : Exception, IExceptionWriter, IDisposable
     {
         dynamic _webResponseBody;
+        bool _itemWritten;
         private string uri { get; set; } = "";
         public Exception Exception { get; private set; }
         WebExceptionInfo result { get; set; }
@@ -101,7 +102,7 @@ namespace valvivex.eNeschopenka
             }
 
             JObject item = new JObject();
-            if (this.ErrorCode != 200)
+            if (this.ErrorCode != 200 && !_itemWritten)
             {
                 item.Add(new JProperty("exception", ExceptionType()));
                 item.Add(new JProperty("errorCode", result.ErrorCode.ToString()));
@@ -129,6 +130,7 @@ namespace valvivex.eNeschopenka
             else
             {
                 this.ErrorCode = 0;
+                _itemWritten = true;
                 item.Add(new JProperty("item", JObject.Parse(WebResponseJson.ToString())));
             }
 
@@ -152,7 +154,10 @@ namespace valvivex.eNeschopenka
                     try
                     {
                         contentType = (this.webException()).Response.ContentType;
-                        WebResponseText = new StreamReader((this.webException()).Response.GetResponseStream()).ReadToEnd();
+                        using (var reader = new StreamReader((this.webException()).Response.GetResponseStream()))
+                        {
+                            WebResponseText = reader.ReadToEnd();
+                        }
                         if (string.IsNullOrEmpty(WebResponseText))
                         {
                             return null;
@@ -178,6 +183,7 @@ namespace valvivex.eNeschopenka
                         {
                             json = new JObject(new JProperty("errorMessage", WebResponseText));
                             json.error = 4040;
+                            _webResponseBody = json;
                         }
 
                         result.LastErrorMessage = json.errorMessage ?? json.error ?? WebResponseText;
