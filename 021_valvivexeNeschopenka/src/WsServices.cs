@@ -78,7 +78,8 @@ namespace valvivex.eNeschopenka
 
                             XmlHelper.AssignIfExists(xmlNoNameSpace, "./*//RodneCislo", v => protokol.Rc = v);
 
-                            XmlHelper.AssignIfExists(xmlNoNameSpace, "./*//DatumNarozeni", v => protokol.Rc = v);
+                            if (!XmlHelper.ElementExists(xmlNoNameSpace, "./*//RodneCislo", out string _))
+                                XmlHelper.AssignIfExists(xmlNoNameSpace, "./*//DatumNarozeni", v => protokol.Rc = v);
 
                             XmlHelper.AssignIfExists(xmlNoNameSpace, "./*//Prijmeni", v => protokol.Prijmeni = v);
 
