@@ -38,7 +38,7 @@ namespace valvivex.eNeschopenka
                     }
                     finally
                     {
-                        if (someVariable == 1) Marshal.Release(ppvObject);
+                        if (someVariable >= 0 && !IntPtr.Zero.Equals(ppvObject)) Marshal.Release(ppvObject);
                     }
                 }
                 finally
