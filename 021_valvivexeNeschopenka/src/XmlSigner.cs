@@ -108,8 +108,10 @@ namespace valvivex.eNeschopenka
                     {
                         Logger.Result(new LoggerParams("return", message + " Podání nebude elektronicky podepsáno."));
                         UI.Forms.InformationMessageBox.ShowModalTimer(null, $"{message}\nPodání nebude elektronicky podepsáno.", "Upozornění", 5);
+                        k?.Dispose();
                         return;
                     }
+                    k?.Dispose();
                     throw new CsszException(10027, message);
                 }
             }
@@ -202,6 +204,10 @@ namespace valvivex.eNeschopenka
                 Logger.Exception(e, false);
                 UI.Forms.InformationMessageBox.ShowModal(null, "Podání se nepodařilo elektronicky podepsat.\nPodání nebude elektronicky podepsáno.", "Upozornění");
                 return;
+            }
+            finally
+            {
+                k.Dispose();
             }
 
             var signed = signedXml.GetXml();
@@ -349,8 +355,8 @@ namespace valvivex.eNeschopenka
                     url = "http://www.w3.org/2001/04/xmlenc#sha512";
                     break;
                 default:
-                    result = "";
-                    url = "";
+                    result = "SHA256";
+                    url = "http://www.w3.org/2001/04/xmlenc#sha256";
                     break;
             }
             return result;
