@@ -20,7 +20,10 @@ namespace valvivex.eNeschopenka
 
             var x = new XmlDocument();
             x.XmlResolver = null;
-            x.Load(reader);
+            using (reader)
+            {
+                x.Load(reader);
+            }
             doc = x;
 
             return booksVerification.ValidationResult;
@@ -84,6 +87,10 @@ namespace valvivex.eNeschopenka
             booksSettings.Schemas.Add("urn:cz:isvs:cssz:schemas:IkreDpnPripravPodani:v1", reader6);
             booksSettings.Schemas.Add("urn:cz:isvs:cssz:schemas:IkreNpMessages:v1", reader7);
             booksSettings.Schemas.Add("urn:cz:isvs:cssz:schemas:IkreNpPripravPodani:v1", reader8);
+            foreach (var d in new IDisposable[] { reader0, reader1, reader2, reader3, reader4, reader5, reader6, reader7, reader8, defaultInput, newInput_0, newInput_1, newInput_2, newInput_3, newInput_4, newInput_5, newInput_6, newInput_7 })
+            {
+                d?.Dispose();
+            }
             booksSettings.ValidationType = ValidationType.Schema;
 
             booksSettings.ValidationEventHandler += tool.ValidationEventHandler;
