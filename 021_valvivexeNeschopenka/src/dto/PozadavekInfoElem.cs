@@ -21,7 +21,7 @@ namespace valvivex.eNeschopenka.dto
             return new XElement(rootNsp + "PozadavekInfo",
                 Element("Cas", Cas),
                 Element("DuvodUcel", DuvodUcel),
-                Element("Popis", string.Format(Popis, version)),
+                Element("Popis", Popis),
                 Element("VstupniKanalId", VstupniKanalId),
                 Element("PozadovanyVystupniKanalId", PozadovanyVystupniKanalId)
             );
