@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
+using raldezo.Tokeny;
+using raldezo.VelsaTo;
+using raldezo.VelsaTo.ADAM;
+using Xunit;
+
+namespace raldezo.Tests
+{
+    /// <summary> Readers of the assist engine's answers, tokens, update information and the login state. </summary>
+    public class MendsH2Tests
+    {
+        static string Jwt(string payload)
+        {
+            string B(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            return B("{\"alg\":\"none\"}") + "." + B(payload) + ".sig";
+        }
+
+        [Fact]
+        public void ServerAnswersConvertToTheEnginesXmlWithTheirValues()
+        {
+            var xml = DpJsonHelper.ConvertJsonToValvivexXml("{\"id\":3000000000,\"x\":0.123456789012,\"d\":\"2024-01-15T10:00:00\"}", 0);
+            Assert.Equal("3000000000", xml.SelectSingleNode("callInfo/n/n[@name='id']/@value").Value);
+            Assert.Equal("0.123456789012", xml.SelectSingleNode("callInfo/n/n[@name='x']/@value").Value);
+            Assert.Equal("JSON_STRING", xml.SelectSingleNode("callInfo/n/n[@name='d']/@type").Value);
+        }
+    }
+}
