@@ -28,5 +28,18 @@ namespace raldezo.Tests
             Assert.Equal("0.123456789012", xml.SelectSingleNode("callInfo/n/n[@name='x']/@value").Value);
             Assert.Equal("JSON_STRING", xml.SelectSingleNode("callInfo/n/n[@name='d']/@type").Value);
         }
+
+        [Fact]
+        public void ScanResultsGiveTheirTableAndRows()
+        {
+            Assert.Empty(new ScanQueryResult(JObject.Parse("{\"moduleErrorCode\":\"E1\"}")).Rows);
+            var query = new PatientScanQuery(JObject.Parse("{\"properties\":{\"sql\":\"SELECT * FROM Vysetreni_2024 WHERE 1=1\"}}"), "u");
+            Assert.Equal("vysetreni_2024", query.SqlFrom);
+            var doc = new XmlDocument();
+            doc.LoadXml("<adamResult tableName='Vysetreni'><rows><row><value name='a' value='1'/></row></rows></adamResult>");
+            var adam = new AdamScanQueryResult(doc.DocumentElement);
+            Assert.Equal("Vysetreni", adam.TableName);
+            Assert.Empty(adam.Tables[0].ColumnNames);
+        }
     }
 }
