@@ -41,5 +41,15 @@ namespace raldezo.Tests
             Assert.Equal("Vysetreni", adam.TableName);
             Assert.Empty(adam.Tables[0].ColumnNames);
         }
+
+        [Fact]
+        public void TokenReaderReadsUrlSafePayloadsAndModulesWithoutCount()
+        {
+            const string tenant = "\"tenantPayload\":{\"corporateAccountSapId\":\"1000123\",\"marketingAttributes\":[],\"modules\":[{\"product\":\"PCDOKTOR\",\"code\":\"ERECEPT\"";
+            using (var reader = new SimpleTokenReader(Jwt("{" + tenant + ",\"count\":\"3\"}]},\"note\":\"???\"}")))
+                Assert.Equal(3, reader.Modules.Single().Count);
+            using (var reader = new SimpleTokenReader(Jwt("{" + tenant + "},{\"product\":\"PCDOKTOR\",\"code\":\"EDOKUMENT\",\"count\":1}]}}")))
+                Assert.Equal(new[] { 0, 1 }, reader.Modules.Select(m => m.Count));
+        }
     }
 }
