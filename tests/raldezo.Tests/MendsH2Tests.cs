@@ -51,5 +51,13 @@ namespace raldezo.Tests
             using (var reader = new SimpleTokenReader(Jwt("{" + tenant + "},{\"product\":\"PCDOKTOR\",\"code\":\"EDOKUMENT\",\"count\":1}]}}")))
                 Assert.Equal(new[] { 0, 1 }, reader.Modules.Select(m => m.Count));
         }
+
+        [Fact]
+        public void HotfixWithoutChangesIsListed()
+        {
+            var info = new UpdateInfo(XElement.Parse("<updateInfo><hotfixInfo version='2.4.0.31'/>"
+                + "<hotfixInfo version='2.4.0.32'><changes><change dulezitost='2'/></changes></hotfixInfo></updateInfo>"));
+            Assert.Equal(new[] { 0, 2 }, info.Hotfixes.Select(h => h.MaximumImportance));
+        }
     }
 }
