@@ -59,5 +59,15 @@ namespace raldezo.Tests
                 + "<hotfixInfo version='2.4.0.32'><changes><change dulezitost='2'/></changes></hotfixInfo></updateInfo>"));
             Assert.Equal(new[] { 0, 2 }, info.Hotfixes.Select(h => h.MaximumImportance));
         }
+
+        [Fact]
+        public void LogoutForgetsTheUserName()
+        {
+            var core = new cgmserver.ClientRawCore();
+            core.Login("7|novak");
+            Assert.Equal("novak", core.AisAuthUserId);
+            core.Login(null);
+            Assert.Equal("", core.AisAuthUserId);
+        }
     }
 }
