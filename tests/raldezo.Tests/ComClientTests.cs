@@ -74,6 +74,8 @@ namespace raldezo.Tests
         {
             Assert.Equal(0, client.SendEmailStr(Email));
             Assert.Equal(-22, client.SendEmailStr(Email.Replace("<recipient>pacient@example.org</recipient>", "")));
+            // an attachment whose file is not there is refused, not sent empty
+            Assert.Equal(-28, client.SendEmailStr(Email.Replace("<content>YWhvag==</content>", "<path>/nonexistent/a.txt</path>")));
         }
 
         [Fact]
