@@ -111,6 +111,11 @@ namespace raldezo.Tests
                 assist.StateCallCustomfunctionAsync("nowhere", "f", "{}", out var unknown);
                 Assert.Equal(1, Pop(assist, unknown, out json));
                 Assert.Contains("unknown plugin nowhere", json);
+                // a message with a backslash reaches the listeners as valid JSON
+                assist.StateCallCustomfunctionAsync("bubblemanager", "showBubble", "{\"id\":\"C:\\\\data\"}", out var path);
+                string raised = null;
+                WaitFor(() => { lock (listener.Events) return (raised = listener.Events.Find(e => e.Contains("\"asynccookie\":" + path + ","))) != null; });
+                Assert.Equal("unknown bubble C:\\data", (string)Newtonsoft.Json.Linq.JObject.Parse(raised)["errorMessage"]);
 
                 // the bubble manager: added, shown, closed once its second has run out
                 Assert.Equal(0, assist.ShowBubble("b2", 1, "Pacient", "info", "text", null));
