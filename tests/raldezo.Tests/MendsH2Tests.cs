@@ -61,6 +61,12 @@ namespace raldezo.Tests
         }
 
         [Fact]
+        public void ServerNameOfANetWithoutItsRegistryKeysIsUnknown()
+        {
+            Assert.Null(PCDR.PcdrProductFamilyResolver.ResolveServerName(2));
+        }
+
+        [Fact]
         public void LogoutForgetsTheUserName()
         {
             var core = new cgmserver.ClientRawCore();
