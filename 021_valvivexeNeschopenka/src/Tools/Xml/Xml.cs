@@ -76,7 +76,7 @@ namespace valvivex.eNeschopenka.Tools.Xml
         /// Vraci cisty XML dokument
         /// </summary>
         /// <returns>Vraci outer XML</returns>
-        public string ToString() { return this.OuterXml??"<result />"; }
+        public override string ToString() { return this.OuterXml??"<result />"; }
 
         /// <summary>
         /// Prepíše xml za jiný.
