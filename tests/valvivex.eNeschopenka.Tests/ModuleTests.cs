@@ -96,7 +96,7 @@ namespace valvivex.eNeschopenka.Tests
         {
             Assert.Equal("Vypršel časový limit komunikace.", CsszException.CodeToDescription(CsszErrors.Timeout));
             Assert.Contains("(Text výjimky: down).", CsszException.CodeToDescription((int)CsszErrors.ConnectFailure, true, new Exception("down")));
-            Assert.Equal("", CsszException.CodeToDescription(99999));
+            Assert.Equal("Neznámé číslo chyby.", CsszException.CodeToDescription(99999));
             Assert.Equal((int)CsszErrors.AppErrorBadFormatUserXml, new CsszException(CsszErrors.AppErrorBadFormatUserXml, "x").ErrorCode);
         }
 
