@@ -41,5 +41,19 @@ namespace valvivex.eNeschopenka.Tests
             Assert.Equal("3", result.SelectSingleNode("Result/VALVIVEX/IdProtokolu").InnerText);
             Assert.Equal(cislo, result.SelectSingleNode("//DetailPripaduDpn/CisloRozhodnuti").InnerText);
         }
+
+        [Fact]
+        public void TakeOverFromTheSecondStepSendsTheHospitalisationChange()
+        {
+            string cislo = CisloRozhodnuti("6904046666");
+            int before = Module.Cssz.AcceptedCount;
+            int rc = Module.Sender().VALVIVEX.PrevezmiVratPripad(
+                "<PozadavekData><Sekvence>2</Sekvence><PodaniHol><RodneCislo>6904046666</RodneCislo><Icpe>12345678</Icpe><CisloRozhodnuti>" + cislo + "</CisloRozhodnuti>" +
+                "<PrevzetiDoPece><DatumOd>2026-12-15</DatumOd></PrevzetiDoPece><ZmenaHospitalizace><DatumOd>2026-12-16</DatumOd></ZmenaHospitalizace></PodaniHol></PozadavekData>",
+                Module.User(), out string xml);
+
+            Assert.True(rc == 0, xml);
+            Assert.Equal(before + 1, Module.Cssz.AcceptedCount);
+        }
     }
 }
