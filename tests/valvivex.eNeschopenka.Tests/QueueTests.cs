@@ -59,6 +59,27 @@ namespace valvivex.eNeschopenka.Tests
             });
         }
 
+        [Fact]
+        public void QueueLoopPassesOverAProtocolWithoutItsDocument()
+        {
+            var sender = Module.Sender();
+            BehindTheLicenceCheck(() =>
+            {
+                // an unsent protocol whose original document is empty, then a sound one
+                JsonTool.SelectValue(Call("ZalozProtokol", new JObject(new JProperty("typpodani", "RDPN1"), new JProperty("cislodpn", "E1"),
+                    new JProperty("icpe", "12345678"), new JProperty("frontovat", "N"), new JProperty("xmlais", ""))), "idprotokol", out int broken);
+                int id = Unsent(sender, "7304048888");
+                var userXml = new UserXml(Module.User());
+                using (var fronta = new Fronta(userXml, new User(userXml, ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnTestService), ComStarter.Core.InitializeXml), false))
+                    fronta.Loop(null);
+
+                var podani = new Protokol();
+                podani.AddXml(Call("DejPodani", new JObject(new JProperty("idprotokol", id))));
+                Assert.Equal("O", podani.Stav);
+                Call("ZablokujPodani", new JObject(new JProperty("idprotokol", broken)));
+            });
+        }
+
         /// <summary>Runs the action with the licence check's kept answer set as once it has passed, then puts it back.</summary>
         static void BehindTheLicenceCheck(Action action)
         {
