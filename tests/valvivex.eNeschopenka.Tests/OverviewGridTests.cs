@@ -15,7 +15,7 @@ namespace valvivex.eNeschopenka.Tests
     [Collection("module")]
     public class OverviewGridTests
     {
-        static void BehindTheLicenceCheck(Action action)
+        internal static void BehindTheLicenceCheck(Action action)
         {
             var kept = typeof(InitializeDocW).GetField("tryGetEneschopenkaEnable", BindingFlags.Instance | BindingFlags.NonPublic);
             var before = kept.GetValue(ComStarter.Core.InitializeXml);

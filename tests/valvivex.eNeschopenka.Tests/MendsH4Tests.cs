@@ -1,0 +1,35 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using valvivex.eNeschopenka.dto;
+using valvivex.eNeschopenka.Services.SoapServiceClients;
+using valvivex.eNeschopenka.UI.Forms;
+using valvivex.eNeschopenka.UI.Tools.Xml;
+using Xunit;
+
+namespace valvivex.eNeschopenka.Tests
+{
+    [Collection("module")]
+    public class MendsH4Tests
+    {
+        [Fact]
+        public void ProtocolKeepsTheBirthNumberBesideABirthDate()
+        {
+            Module.Sender();
+            const string rc = "7606061234";
+            OverviewGridTests.BehindTheLicenceCheck(() =>
+            {
+                using (var ws = new WsServices())
+                {
+                    int id = ws.ZalozProtokol(CsszFunctionID.IkreDpnPripravPodaniRdpn1, ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnPripravPodaniRdpn1),
+                        Module.Xml("<Envelope><Body><PodaniRdpn1><KlientId>12345678</KlientId><CisloRozhodnuti>E7606061</CisloRozhodnuti>" +
+                        "<RodneCislo>" + rc + "</RodneCislo><DatumNarozeni>1976-06-06</DatumNarozeni></PodaniRdpn1></Body></Envelope>"), true, false);
+                    // blocked, so the queue leaves it
+                    ws.ZablokujPodani(ComStarter.Core.GetUrl(), id);
+                    Assert.Equal(1, ws.DejSeznamAsObject(new WsFilter { UriValvivexServer = ComStarter.Core.GetUrl(), Rc = rc }).Count());
+                }
+            });
+        }
+    }
+}
