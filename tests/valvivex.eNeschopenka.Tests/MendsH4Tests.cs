@@ -31,5 +31,19 @@ namespace valvivex.eNeschopenka.Tests
                 }
             });
         }
+
+        [Fact]
+        public void FilterKeepsTheHostsPeriodOnLoad()
+        {
+            Module.Sender();
+            using (var filtr = new CtnSeznamFiltr())
+            {
+                filtr.NastavFiltr(Module.Xml("<filtr><datumod>2026-11-01</datumod><datumdo>2026-11-20</datumdo></filtr>"));
+                filtr.CreateControl();
+
+                Assert.Equal(new DateTime(2026, 11, 1), Screens.Field<DateTimePicker>(filtr, "teDatumOd").Value);
+                Assert.Equal(new DateTime(2026, 11, 20), Screens.Field<DateTimePicker>(filtr, "teDatumDo").Value);
+            }
+        }
     }
 }
