@@ -45,5 +45,14 @@ namespace valvivex.eNeschopenka.Tests
                 Assert.Equal(new DateTime(2026, 11, 20), Screens.Field<DateTimePicker>(filtr, "teDatumDo").Value);
             }
         }
+
+        [Fact]
+        public void DetailShowsAPrefixedEnvelope()
+        {
+            var envelope = Module.Xml("<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\"><soapenv:Body/></soapenv:Envelope>");
+            var text = (string)typeof(XmlHelper).GetMethod("FormatXML", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { envelope.DocumentElement });
+
+            Assert.Equal(envelope.DocumentElement.OuterXml, Module.Xml(text).DocumentElement.OuterXml);
+        }
     }
 }
