@@ -54,5 +54,15 @@ namespace valvivex.eNeschopenka.Tests
 
             Assert.Equal(envelope.DocumentElement.OuterXml, Module.Xml(text).DocumentElement.OuterXml);
         }
+
+        [Fact]
+        public void RequestDescriptionWithABraceIsSentAsWritten()
+        {
+            Module.Sender();
+            Assert.EndsWith("_" + ComStarter.Core.ThisVersion, new PozadavekInfoElem().Popis);
+            var info = new PozadavekInfoElem { Popis = "Ordinace {Praha 1}" }.ToXElement("1.17.0");
+
+            Assert.Equal("Ordinace {Praha 1}", info.Element(XName.Get("Popis", "urn:cz:isvs:cssz:schemas:IkrMessageTypes:v1")).Value);
+        }
     }
 }
