@@ -88,7 +88,7 @@ namespace valvivex.HttpServiceException
                 eKey = "ApplicationException";
                 ErrorCode = -2;
             }
-            else if (this.exc is System.ArgumentException && !(this.exc is System.ArgumentNullException))
+            else if (this.exc is System.ArgumentException && !(this.exc is System.ArgumentNullException) && !(this.exc is System.Globalization.CultureNotFoundException) && !(this.exc is System.ComponentModel.InvalidAsynchronousStateException))
             {
                 // Derived types such as ArgumentOutOfRangeException also land here and get -3.
                 eKey = "ArgumentException";
@@ -231,7 +231,7 @@ namespace valvivex.HttpServiceException
                 eKey = "XsltException";
                 ErrorCode = -31;
             }
-            else if (this.exc is System.Xml.Schema.XmlSchemaException)
+            else if (this.exc is System.Xml.Schema.XmlSchemaException && !(this.exc is System.Xml.Schema.XmlSchemaInferenceException))
             {
                 eKey = "XmlSchemaException";
                 ErrorCode = -32;
@@ -251,7 +251,7 @@ namespace valvivex.HttpServiceException
                 eKey = "SerializationException";
                 ErrorCode = -35;
             }
-            else if (this.exc is System.IO.IOException)
+            else if (this.exc is System.IO.IOException && !(this.exc is System.IO.FileLoadException) && !(this.exc is System.IO.FileNotFoundException) && !(this.exc is System.IO.EndOfStreamException))
             {
                 eKey = "IOException";
                 ErrorCode = -36;
