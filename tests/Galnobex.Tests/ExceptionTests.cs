@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Threading.Tasks;
 using System.Xml;
 using NETMSXML2;
+using Newtonsoft.Json;
 using valvivex.HttpServiceException;
 using Xunit;
 
@@ -37,6 +40,26 @@ namespace Galnobex.Tests
                 Assert.Equal(code, writer.ErrorCode);
                 Assert.Equal(code.ToString(), (string)writer.ToJson()["result"]["errorCode"]);
             }
+        }
+
+        [Theory]
+        [InlineData(typeof(ArgumentNullException), -4)]
+        [InlineData(typeof(JsonSerializationException), -10)]
+        [InlineData(typeof(TaskCanceledException), -18)]
+        [InlineData(typeof(UriFormatException), -20)]
+        [InlineData(typeof(IOException), -36)]
+        [InlineData(typeof(FileNotFoundException), -38)]
+        public void ExceptionWriter_gives_a_derived_exception_its_own_error_code(Type type, int code)
+        {
+            using (var writer = new ExceptionWriter((Exception)Activator.CreateInstance(type)))
+                Assert.Equal(code, writer.ErrorCode);
+        }
+
+        [Fact]
+        public void WebExceptionWriter_reports_an_exception_that_is_not_a_web_exception()
+        {
+            using (var writer = new WebExceptionWriter(new InvalidOperationException("failed"), "https://127.0.0.1:1/ncc/dpgw/token"))
+                Assert.Equal("600", (string)writer.ToJson()["result"]["errorCode"]);
         }
     }
 }
