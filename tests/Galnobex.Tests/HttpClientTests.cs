@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Threading;
 using valvivex.HttpService;
 using valvivex.HttpServiceHelpers;
@@ -52,6 +54,21 @@ namespace Galnobex.Tests
                 Assert.False(sender.Success);
                 Assert.Equal(401, sender.StatusCode);
                 Assert.Contains("Unauthorized", sender.ResponseContent.StreamToString());
+            }
+        }
+
+        [Fact]
+        public void HttpClientSender_sends_the_body_as_utf8_and_leaves_its_timed_response_readable()
+        {
+            using (var sender = Sender("/di/api/highestInteraction", "ais_client:PASSWORD_PLACEHOLDER"))
+            {
+                sender.HttpMethod = HttpMethod.POST;
+                sender.Body = "[\"0012345\",\"čípky\"]";
+
+                sender.SendAsync();
+
+                Assert.Contains("\"čípky\"", new StreamReader(sender.ResponseContent).ReadToEnd());
+                Assert.True(sender.Duration > TimeSpan.Zero);
             }
         }
     }
