@@ -51,5 +51,17 @@ namespace Galnobex.Tests
             Assert.Contains(logs, f => File.ReadAllText(f).Contains("Variable:\t\tline: >>0xxx"));
             Assert.All(logs, f => Assert.True(new FileInfo(f).Length <= 1024 * 1024 + 4096));
         }
+
+        [Fact]
+        public void JsonTool_and_Xml_handle_text_that_is_not_json_and_an_empty_element()
+        {
+            Assert.Equal("internalError", JsonTool.JsonToXml("<token/>", "").DocumentElement.FirstChild.Name);
+
+            using (var xml = new Xml("<a><b /></a>"))
+            {
+                Assert.True(xml.CreateOrEditSingleValue("b", 1));
+                Assert.Equal("<a><b>1</b></a>", xml.OuterXml);
+            }
+        }
     }
 }
