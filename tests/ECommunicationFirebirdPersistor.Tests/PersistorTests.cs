@@ -279,7 +279,7 @@ namespace ECommunicationFirebirdPersistor.Tests
         public void LastMessagesDownloadTime_SaveLoadDelete()
         {
             mail.SaveLastMessagesDownloadTime(new DateTime(2026, 12, 18, 14, 30, 0), null);
-            Assert.Equal(new DateTime(2026, 12, 18), mail.LoadLastMessageDownloadTime(null));
+            Assert.Equal(new DateTime(2026, 12, 18, 14, 30, 0), mail.LoadLastMessageDownloadTime(null));
 
             mail.SaveLastMessagesDownloadTime(new DateTime(2026, 12, 19), null);
             Assert.Equal(new DateTime(2026, 12, 19), mail.LoadLastMessageDownloadTime(null));
