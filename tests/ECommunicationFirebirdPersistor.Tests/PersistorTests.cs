@@ -234,6 +234,9 @@ namespace ECommunicationFirebirdPersistor.Tests
             Assert.Equal(new[] { "M2" }, ids(new EMailboxMessageFilter { MessageID = "M2" }));
             var mailbox201 = new IMailboxFilter[] { new EMailboxFilter { HICCode = "201", MailboxID = "ZZ", IncludeEmptyMailboxes = true } };
             Assert.Equal(new[] { "M3" }, ids(new EMailboxMessageFilter { IncludeDeleted = true, MailboxFilters = mailbox201 }));
+            // several mailbox filters are or-ed
+            var both = new IMailboxFilter[] { new EMailboxFilter { HICCode = "201", MailboxID = "ZZ" }, new EMailboxFilter { HICCode = "111", MailboxID = "ZZ" } };
+            Assert.Equal(new[] { "M1", "M2", "M3" }, ids(new EMailboxMessageFilter { IncludeDeleted = true, MailboxFilters = both }));
 
             var loaded = mail.LoadMessages(new EMailboxMessageFilter { UniqueID = m1.UniqueID }, null).Single();
             Assert.Equal("box 111", loaded.MailboxName);
