@@ -279,6 +279,26 @@ namespace ECommunicationFirebirdPersistor.Tests
         }
 
         [Fact]
+        public void Resave_KeepsTheCreationTime()
+        {
+            var record = Submission("novak", "111", SubmissionStateEnum.ReadyToSend, new DateTime(2026, 12, 2), null);
+            book.Save(record, null);
+            mail.SaveMailboxes(new[] { Mailbox("111", "ZZ") }, null);
+            mail.SaveMessages(new[] { Message("111", "ZZ", "M1", null, false, true, false, false, new DateTime(2026, 1, 2)) }, null);
+            var only = new EMailboxMessageFilter { MessageID = "M1" };
+            var bookCreated = book.Load(record.UniqueID, null).Created;
+            var messageCreated = mail.LoadMessages(only, null).Single().Created;
+            System.Threading.Thread.Sleep(50);
+
+            book.Save(book.Load(record.UniqueID, null), null);
+            Assert.Equal(bookCreated, book.Load(record.UniqueID, null).Created);
+            mail.SaveMessages(mail.LoadMessages(only, null), null);
+            Assert.Equal(messageCreated, mail.LoadMessages(only, null).Single().Created);
+            mail.SaveMessageInfos(mail.LoadMessageInfos(only, null), null);
+            Assert.Equal(messageCreated, mail.LoadMessages(only, null).Single().Created);
+        }
+
+        [Fact]
         public void LastMessagesDownloadTime_SaveLoadDelete()
         {
             mail.SaveLastMessagesDownloadTime(new DateTime(2026, 12, 18, 14, 30, 0), null);
