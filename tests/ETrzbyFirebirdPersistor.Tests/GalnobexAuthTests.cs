@@ -20,6 +20,13 @@ namespace ETrzbyFirebirdPersistor.Tests
             Assert.Empty(provider.GetUserRoles(tenant, new GenericIdentity(""), null));
         }
 
+        [Fact]
+        public void AisUrl_WithTheDocumentedQueryPart_SignsIn()
+        {
+            var tenant = new Tenant(FirebirdServer.AisType, FirebirdServer.AisUrl + "/?ServerType=0");
+            Assert.True(provider.ValidateUser(tenant, FirebirdServer.User, FirebirdServer.Password, null));
+        }
+
         [Theory]
         [InlineData(SecurityTarget.Commands, true)]
         [InlineData(SecurityTarget.ManageServer, true)]
