@@ -254,11 +254,22 @@ namespace brevirRepair
 
                             File.SetAttributes(BREVIRDB3PARTFILENAME, FileAttributes.Normal);
                             File.SetAttributes(BREVIRDBFILENAME, FileAttributes.Normal);
-                            File.Delete(BREVIRDBFILENAME);               
-                            File.Move(BREVIRDB3PARTFILENAME, BREVIRDBFILENAME);
-                            File.SetAttributes(BREVIRDBFILENAME, FileAttributes.ReadOnly);
-                            tr.Commit();
+                            var brevirZaloha = BREVIRDBFILENAME + ".bak";
+                            File.Replace(BREVIRDB3PARTFILENAME, BREVIRDBFILENAME, brevirZaloha);
+                            try
+                            {
+                                tr.Commit();
+                            }
+                            catch
+                            {
+                                File.Replace(brevirZaloha, BREVIRDBFILENAME, null);
+                                File.SetAttributes(BREVIRDBFILENAME, FileAttributes.ReadOnly);
+                                throw;
+                            }
                             success = true;
+                            File.SetAttributes(brevirZaloha, FileAttributes.Normal);
+                            File.Delete(brevirZaloha);
+                            File.SetAttributes(BREVIRDBFILENAME, FileAttributes.ReadOnly);
                         }
 
                         catch (Exception exc)
@@ -483,6 +494,10 @@ namespace brevirRepair
 
                 for ( int i = 0; i != ChangeLetakChainRevision.Count; i++)
                 {
+                    if (local_resLetakRevision == null || !ChangeLetakChainRevision.ContainsKey(local_resLetakRevision))
+                    {
+                        break;
+                    }
 
                     resultRevisionparsed = ChangeLetakChainRevision[local_resLetakRevision];                 
                     path.Add(ChangeLetakChainPath[local_resLetakRevision]);
@@ -518,6 +533,7 @@ namespace brevirRepair
                     errmesage = string.Format("Letak.db3 je datumu {0} tento hotfix vyžaduje, aby letak.db3 byl datumu {1}.",this.actualLetakDate.ToShortDateString(),actualLetakCreateDate.ToShortDateString());
                     throw new InvalidOperationException(string.Format("Není možné aktualizaci brevíře: \r\n Důvod:  {0}", errmesage));
                 }
+                path.Clear();
             }
             else
             {
@@ -541,7 +557,7 @@ namespace brevirRepair
             using (var stm = new FileStream(BREVIRDB3PARTFILENAME, FileMode.CreateNew, FileAccess.Write))
             {
               
-                using (var connectionPart = new SQLiteConnection(string.Format("Data Source={0};Read Only=false",chdbPaths[0])))
+                using (var connectionPart = new SQLiteConnection(string.Format("Data Source={0};Read Only=false",chdbPaths[chdbPaths.Count - 1])))
                 {
                     connectionPart.Open();
 
