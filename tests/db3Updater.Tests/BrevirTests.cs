@@ -77,6 +77,27 @@ namespace db3Updater.Tests
         }
 
         [Fact]
+        public void LetakPatch_ChangesOfTwoHotfixes_InstallTheNewestBrevir()
+        {
+            MakeLetak("R0", "2021-01-01T00:00:00");
+            MakeBrevir(brevir, "R0");
+            MakeChange("change1.db3", "R0", "R1", "2021-01-01T00:00:00", "2021-02-01T00:00:00", "L1",
+                "update manifest set value = 'R1' where property = 'letakRevision'");
+            MakeChange("change2.db3", "R1", "R2", "2021-02-01T00:00:00", "2021-03-01T00:00:00", "L2",
+                "update manifest set value = 'R2' where property = 'letakRevision'");
+            // the older hotfix's change db carries the brevir.db3 of its own revision
+            var brevirR1 = Path.Combine(dir, "brevir-r1.db3");
+            MakeBrevir(brevirR1, "R1");
+            Updater.Exec(Path.Combine(changes, "change1.db3"), "update resultbrevirdb3 set brevirdata = @p0", File.ReadAllBytes(brevirR1));
+
+            var r = Updater.Run("-b", letak + ";" + changes);
+
+            Assert.Equal(0, r.ExitCode);
+            Assert.Equal("R2", Updater.Scalar(letak, "select value from manifest where property = 'letakRevision'"));
+            Assert.Equal("R2", Updater.Scalar(brevir, "select value from manifest where property = 'letakRevision'"));
+        }
+
+        [Fact]
         public void LetakPatch_FailingCommandInTheChain_RollsBackEverything()
         {
             MakeLetak("R0", "2021-01-01T00:00:00");
