@@ -2,6 +2,10 @@
 // ComStarter.CreateEPlatbyStarter gives.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using EPlatby;
 using EPlatby.Communication;
@@ -51,6 +55,32 @@ namespace ETrzby.Tests
             var output = new MemoryStream();
             starter.CardPaymentXml(0, Terminal, Streams.Of("<CardPaymentRequest><TotalAmount>10</TotalAmount><Currency>EUR</Currency></CardPaymentRequest>"), new ManagedIStream(output));
             Assert.Contains("OverallResult=\"Success\"", Streams.Text(output));
+        }
+
+        [Fact]
+        public void Answer_whose_declaration_is_standalone_is_read()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var terminal = Task.Run(() =>
+            {
+                using (var stream = new NetworkStream(listener.AcceptSocket(), true))
+                {
+                    var reader = new BinaryReader(stream);
+                    reader.ReadBytes(IPAddress.NetworkToHostOrder(reader.ReadInt32()));
+                    var answer = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><CardServiceResponse RequestType=\"TicketReprint\" OverallResult=\"Success\"/>");
+                    new BinaryWriter(stream).Write(IPAddress.HostToNetworkOrder(answer.Length));
+                    stream.Write(answer, 0, answer.Length);
+                }
+            });
+            var print = new PrintRequest();
+            print.AddTextLine("Děkujeme");
+
+            var seen = Ui.Run(() => Starter().Print(0, "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, print));
+
+            Assert.Empty(seen);
+            terminal.Wait();
+            listener.Stop();
         }
 
         [Fact]
