@@ -74,5 +74,23 @@ namespace ETrzbyServer.Tests
             Assert.True(result.IsSuspended);
             Assert.False(result.IsClosed);
         }
+
+        [Fact]
+        public void RequeuedSale_GivesTheResultOfItsNewAttempt()
+        {
+            var sale = ServerFixture.NewSale(Eic);
+            sale.overeni = true;
+            server.Call("clerk", c => c.QueueTrzba(ServerFixture.Context(), sale));
+            var first = server.Call("clerk", c => c.GetTrzbaResult(ServerFixture.Context(), sale.GUID, 30));
+            System.Threading.Thread.Sleep(1100); // the portal's refusal time has whole seconds
+
+            server.Call("clerk", c => c.ReQueueTrzba(ServerFixture.Context(), sale.GUID));
+            server.Call("clerk", c => c.GetTrzbaResult(ServerFixture.Context(), sale.GUID, 30));
+            System.Threading.Thread.Sleep(500);
+            var again = server.Call("clerk", c => c.GetTrzbaResult(ServerFixture.Context(), sale.GUID, 0));
+
+            Assert.True(again.IsSuspended);
+            Assert.NotEqual(first.ErrorResponse.dat_odmit, again.ErrorResponse.dat_odmit);
+        }
     }
 }
