@@ -64,7 +64,7 @@ namespace ETrzbyFirebirdPersistor
 			datasource = "";				
 			port = 0;
 
-            string regex_patter = "^firebird://(?<datasource>[^/]+)/(?<port>[^:]+):(?<database>[^$]+)";
+            string regex_patter = @"^firebird://(?<datasource>[^/]+)/(?<port>[^:]+):(?<database>[^?]+?)/?(\?.*)?$";
 			Match m = Regex.Match(dbName, regex_patter, RegexOptions.IgnoreCase);
 			if(!m.Success)
 			{
