@@ -262,16 +262,16 @@ namespace VALVIVEX.Tools.UI.Common
                 // top-left arc from 180. Each arc sits in a square of side 2 * radius at its
                 // corner and is joined to the end of the previous line within the same figure.
                 path.AddLine(left + radius, top, left + w - radius - 1, top);
-                path.AddArc(left + w - radius * 2, top, radius * 2, radius * 2, 270, 90);
+                if (radius > 0) path.AddArc(left + w - radius * 2, top, radius * 2, radius * 2, 270, 90);
                 // Right
                 path.AddLine(left + w, top + radius + 1, left + w, top + h - radius - 2);
-                path.AddArc(left + w - radius * 2, top + h - radius * 2, radius * 2, radius * 2, 0, 90);
+                if (radius > 0) path.AddArc(left + w - radius * 2, top + h - radius * 2, radius * 2, radius * 2, 0, 90);
                 // Bottom
                 path.AddLine(left + w - radius - 2, top + h, left + radius + 1, top + h);
-                path.AddArc(left, top + h - radius * 2, radius * 2, radius * 2, 90, 90);
+                if (radius > 0) path.AddArc(left, top + h - radius * 2, radius * 2, radius * 2, 90, 90);
                 // Left
                 path.AddLine(left, top + h - radius - 1, left, top + radius);
-                path.AddArc(left, top, radius * 2, radius * 2, 180, 90);
+                if (radius > 0) path.AddArc(left, top, radius * 2, radius * 2, 180, 90);
                 // Close
                 path.CloseFigure();
                 // Saving the state keeps HighQuality smoothing from carrying over into the
