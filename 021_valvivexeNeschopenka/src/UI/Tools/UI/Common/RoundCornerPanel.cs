@@ -148,19 +148,19 @@ namespace valvivex.eneschopenka.UI.Tools.UI.Common {
 				//Top border
 				path.AddLine(adjust + radius, diameter, adjust + borderRight - radius - 1, diameter);
 				//Top right corner
-				path.AddArc(adjust + borderRight - (radius * 2), diameter, radius * 2, radius * 2, 270, 90);
+				if (radius > 0) path.AddArc(adjust + borderRight - (radius * 2), diameter, radius * 2, radius * 2, 270, 90);
 				//Right border
 				path.AddLine(adjust + borderRight, diameter + radius + 1, adjust + borderRight, diameter + borderBottom - radius - 2);
 				//Bottom right corner
-				path.AddArc(adjust + borderRight - (radius * 2), diameter + borderBottom - (radius * 2), radius * 2, radius * 2, 0, 90);
+				if (radius > 0) path.AddArc(adjust + borderRight - (radius * 2), diameter + borderBottom - (radius * 2), radius * 2, radius * 2, 0, 90);
 				//Bottom border
 				path.AddLine(adjust + borderRight - radius - 2, diameter + borderBottom, adjust + radius + 1, diameter + borderBottom);
 				//Bottom left corner
-				path.AddArc(adjust, diameter + borderBottom - (radius * 2), radius * 2, radius * 2, 90, 90);
+				if (radius > 0) path.AddArc(adjust, diameter + borderBottom - (radius * 2), radius * 2, radius * 2, 90, 90);
 				//Left border
 				path.AddLine(adjust, diameter + borderBottom - radius - 1, adjust, diameter + radius);
 				//Top left corner
-				path.AddArc(adjust, diameter, radius * 2, radius * 2, 180, 90);
+				if (radius > 0) path.AddArc(adjust, diameter, radius * 2, radius * 2, 180, 90);
 				path.CloseFigure();
 
 				GraphicsState state = null;
