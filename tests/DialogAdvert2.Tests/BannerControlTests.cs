@@ -113,7 +113,7 @@ namespace DialogAdvert2.Tests
                 if (viewer == null || !viewer.Visible)
                     return;
                 var web = viewer.Controls["webBrowser1"];
-                shown = Directory.GetFiles(Path.GetTempPath(), "DialogAdvert2leaflet.htm").FirstOrDefault();
+                shown = Directory.GetFiles(Path.Combine(Path.GetTempPath(), "DialogAdvert2"), "leaflet.htm").FirstOrDefault();
                 title = (string)web.GetType().GetMethod("GetElementInnerTextById").Invoke(web, new object[] { "title" });
                 viewer.Close();
             };
