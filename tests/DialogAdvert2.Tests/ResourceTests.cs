@@ -49,8 +49,8 @@ namespace DialogAdvert2.Tests
                 Assert.Equal("", tools.ExtractFiles("none.xml"));
             }
             Assert.Equal(new[] { "acme_banner.png", "acme_banner.xml", "leaflet.htm", "order" }, files);
-            // Dispose deletes what was written; "order" has no row, so it stayed an empty file that is not recorded.
-            Assert.Equal(new[] { "order" }, Directory.GetFiles(path).Select(Path.GetFileName).ToArray());
+            // Dispose deletes what was written, the empty file of "order" (it has no row) too.
+            Assert.Empty(Directory.GetFiles(path));
             ResourceServer.ClearTempPath(path);
         }
 
