@@ -33,7 +33,7 @@ namespace DialogAdvert2.Tests
                 Assert.Contains("Leaflet", File.ReadAllText(file));
                 File.Delete(file);
                 Assert.Equal("", srv.PrepInfoFile("missing.htm", new ResourceServer()));
-                File.Delete(ResourceServer.GetTempPath("missing.htm"));   // left empty by PrepInfoFile
+                Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "DialogAdvert2", "missing.htm")));
             }
         }
 
