@@ -87,7 +87,7 @@ namespace msqlcnet.Tests
         {
             using (var seed = new Seed())
             {
-                seed.Ini("; komentář\r\n[Jiná]\r\nA=1\r\n  [Sekce]\r\nVersion=2\r\nDATA..BASE.X==Y.c=Žluťoučký kůň\r\na.b.c.d=čtyři\r\n");
+                seed.Ini("; komentář\r\n[Jiná]\r\nA=1\r\n  [Sekce]\r\nVersion=2\r\nDATA..BASE.X==Y.c=Žluťoučký kůň\r\na.b.c.d=čtyři\r\nX====Y=dvě\r\n");
                 string err = null;
                 var tree = new MTree();
                 Assert.Equal(1, MTini.GET(ref err, "sekce", tree, seed.Folder + "doktor.ini"));
@@ -96,6 +96,7 @@ namespace msqlcnet.Tests
                 Assert.Equal("Žluťoučký kůň", tree.GET("DATA.BASE", "X=Y", "C"));
                 Assert.Equal("čtyři", tree.GET("A", "B", "C", "D"));
                 Assert.Null(tree.GET("A"));
+                Assert.Equal("dvě", tree.GET("X==Y"));
 
                 seed.Ini("[Sekce]\r\nbez rovnítka\r\n");
                 Assert.Equal(-5, MTini.GET(ref err, "Sekce", new MTree(), seed.Folder + "doktor.ini"));
