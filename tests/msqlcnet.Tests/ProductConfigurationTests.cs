@@ -36,6 +36,11 @@ namespace msqlcnet.Tests
                 seed.Ini("[PC DOKTOR NIS]\r\nVERSION=2\r\nNETTYPE=7\r\n");
                 Assert.Throws<ApplicationException>(() => ProcuctConfigFactory.CreateConfig(Seed.NisCode));
                 Assert.Throws<ApplicationException>(() => ProcuctConfigFactory.CreateConfig("{00000000-0000-0000-0000-000000000000}"));
+                // Without the product folder no doktor.ini is read, not the working folder's either: local by default.
+                seed.WorkInFolder();
+                using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\SOLNENIX Ltd.\\" + Seed.NisSection + "\\SetupSettings", true))
+                    key.DeleteValue("ApplicationPath");
+                Assert.IsType<PCDLocal>(ProcuctConfigFactory.CreateConfig(Seed.NisCode));
             }
         }
 
