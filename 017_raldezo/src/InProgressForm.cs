@@ -37,7 +37,7 @@ namespace raldezo
             }
             else
             {
-                NativeWindow containing = NativeWindow.FromHandle(new IntPtr(parentHwnd));
+                IWin32Window containing = (IWin32Window)NativeWindow.FromHandle(new IntPtr(parentHwnd)) ?? new AuthTest.WindowWrapper(new IntPtr(parentHwnd));
                 this.ShowDialog(containing);
             }
 
