@@ -31,7 +31,7 @@ namespace raldezo
                 IWin32Window ownerWindow = owner as IWin32Window;
                 if (ownerWindow == null && owner is int hwnd && hwnd != 0 && hwnd != -1)
                 {
-                    ownerWindow = NativeWindow.FromHandle(new IntPtr(hwnd));
+                    ownerWindow = (IWin32Window)NativeWindow.FromHandle(new IntPtr(hwnd)) ?? new AuthTest.WindowWrapper(new IntPtr(hwnd));
                 }
                 form.ShowDialog(ownerWindow);
                 return form.Result;
