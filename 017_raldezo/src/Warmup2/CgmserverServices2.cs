@@ -85,7 +85,7 @@ namespace raldezo.Warmup2
             {
                 if (parentHwnd != -1 && parentHwnd != 0)
                 {
-                    form.ShowDialog(WinForms.NativeWindow.FromHandle(new IntPtr(parentHwnd)));
+                    form.ShowDialog((WinForms.IWin32Window)WinForms.NativeWindow.FromHandle(new IntPtr(parentHwnd)) ?? new AuthTest.WindowWrapper(new IntPtr(parentHwnd)));
                 }
                 else
                 {
