@@ -42,10 +42,12 @@ namespace raldezo.Tests
             var manifest = Xml("<aisDb><deploy><product productCode='{P}'><s pv='2.4.0.31' ls='20240518090000' td='/t' hn=''/></product></deploy></aisDb>");
             Assert.True(ClientRaw.IsServerProductInstalled(manifest, "{P}", null));
             Assert.True(ClientRaw.IsServerProductInstalled(manifest, "{P}", "2.4.0.30"));
-            Assert.False(ClientRaw.IsServerProductInstalled(manifest, "{P}", "2.4.0.31"));
+            Assert.True(ClientRaw.IsServerProductInstalled(manifest, "{P}", "2.4.0.31"));
+            Assert.False(ClientRaw.IsServerProductInstalled(manifest, "{P}", "2.4.0.32"));
             Assert.False(ClientRaw.IsServerProductInstalled(manifest, "{Q}", null));
             Assert.True(ClientRaw.IsServerProductMindateInstalled(manifest, "{P}", "201609061200"));
             Assert.False(ClientRaw.IsServerProductMindateInstalled(manifest, "{P}", "20250101"));
+            Assert.True(ClientRaw.IsServerProductMindateInstalled(manifest, "{P}", "20240518090000"));
             // ebooking needs its server product; a module without one is always deployed
             Assert.False(ClientRaw.IsServerModuleDeployed("ebooking", 1, manifest));
             Assert.True(ClientRaw.IsServerModuleDeployed("interaction", 1, manifest));
