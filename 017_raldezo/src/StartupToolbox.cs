@@ -135,6 +135,7 @@ namespace raldezo
             }
             ServicePointManager.DefaultConnectionLimit = int.MaxValue;
             ServicePointManager.UseNagleAlgorithm = false;
+            ServicePointManager.ServerCertificateValidationCallback -= ValidateServerCertificate;
             ServicePointManager.ServerCertificateValidationCallback += ValidateServerCertificate;
         }
 
