@@ -1003,10 +1003,10 @@ namespace raldezo
 
 		public void InitializeModule(string moduleName, object o)
 		{
-			Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+InitializeModule|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("o"), moduleName, o));
+			Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+InitializeModule|{1}|{2}|{3}", ssIntf.DisplayName, DateTime.Now.ToString("o"), moduleName, o));
 			var handle = ComMsmHandle == null || Missing.Value.Equals(ComMsmHandle);
 			inner.InitializeModule(AisDbId, Manifest, handle, moduleName, o);
-			Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-InitializeModule|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("o"), moduleName, o));
+			Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-InitializeModule|{1}|{2}|{3}", ssIntf.DisplayName, DateTime.Now.ToString("o"), moduleName, o));
 		}
 
 		public XmlDocument LoadManifestFromArchive(string archiveFilePath)
