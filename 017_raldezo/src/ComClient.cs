@@ -1925,7 +1925,7 @@ namespace raldezo
             });
 
             /* Wait for the download to finish. */
-            new InProgressForm(task.ToObservable(), hwnd);
+            new InProgressForm(task.ToObservable(), hwnd).Dispose();
             task.Wait();
         }
 
