@@ -24,5 +24,26 @@ namespace raldezo.Tests
             Assert.Equal(new byte[] { 5, 6, 9, 9 }, buffer);
             Assert.Equal(1, stream.Seek(-1, SeekOrigin.End));
         }
+
+        [Fact]
+        public void ConfigurationFilesGiveTheirKeysAsWritten()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "[PC DOKTOR]\r\nklic =hodnota\r\nA====B=1\r\n");
+                Assert.Equal("hodnota", new IniFile(file).GetValue("PC DOKTOR", "klic"));
+                string err = null;
+                var tree = new MTree();
+                Assert.Equal(1, MTini.GET(ref err, "PC DOKTOR", tree, file));
+                Assert.Equal("1", tree.GET("A==B"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            // input data without product codes is copied for the older login's configuration
+            Assert.Equal("PCDENT", new InputData(new InputData { AisType = "PCDENT" }).AisType);
+        }
     }
 }
