@@ -45,5 +45,12 @@ namespace raldezo.Tests
             // input data without product codes is copied for the older login's configuration
             Assert.Equal("PCDENT", new InputData(new InputData { AisType = "PCDENT" }).AisType);
         }
+
+        [Fact]
+        public void CustomerDataAnswersAreRead()
+        {
+            Assert.Equal(2, NccFaktory.JsonToXml("[{\"a\":1},{\"a\":2}]").SelectNodes("/result/item").Count);
+            Assert.Equal(408, new NccException(new WebException("Platnost operace vypršela.", WebExceptionStatus.Timeout)).ErrorCode);
+        }
     }
 }
