@@ -163,6 +163,23 @@ namespace raldezo.Tests
             Assert.NotNull(System.Configuration.ConfigurationManager.AppSettings["serverCertificate"]);
         }
 
+        [Fact]
+        public void TheLocalListenerServesOnAfterARequestFails()
+        {
+            string Get(string id)
+            {
+                var request = System.Net.WebRequest.Create("http://localhost:18522/ui/openrc?id=" + id);
+                request.Timeout = 10000;
+                using (var response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return reader.ReadToEnd();
+            }
+            // a subscriber that fails ends only its own request
+            using (((IObservable<string>)client.GetG2OpenPatientObs()).Subscribe(id => throw new InvalidOperationException(id)))
+                Assert.DoesNotContain("8001011234", Get("8001011234"));
+            Assert.Contains("8001015678", Get("8001015678"));
+        }
+
         static UnmanagedStreamWrapper Stream(string text) => new UnmanagedStreamWrapper(new MemoryStream(Encoding.UTF8.GetBytes(text)));
     }
 }
