@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using Dialog;
@@ -51,6 +53,30 @@ namespace raldezo.Tests
         {
             Assert.Equal(2, NccFaktory.JsonToXml("[{\"a\":1},{\"a\":2}]").SelectNodes("/result/item").Count);
             Assert.Equal(408, new NccException(new WebException("Platnost operace vypršela.", WebExceptionStatus.Timeout)).ErrorCode);
+        }
+
+        class FailingLoginClient : ILoginClient
+        {
+            public IListResponse List(string filter, int count, int maxDocumentAge) => null;
+            public IAisGetInfoByUrlResponse AisGetInfoByUrl(string AisType, string AisUrl) => throw new NotImplementedException();
+            public ILoginResponse Autenticate(string userName, string password, string cert) => throw new NotImplementedException();
+            public IGetCertResponse GetServerInfo() => throw new NotImplementedException();
+            public ILookupResponse Lookup(Guid objectGuid) => throw new NotImplementedException();
+        }
+
+        [Fact]
+        public void TheUserListSearchesAgainAfterAFailedSearch()
+        {
+            var states = new BlockingCollection<string>();
+            var model = new ListFormModel(new FailingLoginClient(), s => { }, states.Add, lines => { });
+            Assert.Equal("Idle", states.Take());
+            // a search the server answers with nothing ends in Error; the next key searches again
+            foreach (var c in "no")
+            {
+                model.CharacterKeyPressed(c);
+                foreach (var expected in new[] { "Calling", "Error" })
+                    Assert.True(states.TryTake(out string state, 30000) && state == expected, expected);
+            }
         }
     }
 }
