@@ -139,7 +139,8 @@ namespace DocumentServer.Tests
                 Assert.Equal("/", ((ShellInfo)list.Items[1].Tag).Path);
                 Assert.Equal(new ShellInfo(KnownFolders.Desktop).Path, list.Path);
                 list.Navigate(_dir);
-                Assert.Equal(3, list.Items.Count);
+                Assert.Equal(4, list.Items.Count);
+                Assert.Equal(_dir, list.Path);
             }
         }
     }
