@@ -1033,6 +1033,8 @@ namespace PDFView
             }
             catch (Exception ex)
             {
+                this.pdfPageView.Enabled = true;
+                this.pdfPageView.Visible = true;
                 System.Windows.Forms.MessageBox.Show("Načtení dokumentu se nezdařilo." + "\n" + ex.Message.ToString(), "PDF", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
