@@ -112,6 +112,14 @@ namespace DocumentServer.Tests
         }
 
         [Fact]
+        public void ShellInfo_IsOneSetKeyPerFileAndAMissingPdfHasNoThumbnail()
+        {
+            string png = Picture("scan.png", ImageFormat.Png);
+            Assert.True(new System.Collections.Generic.HashSet<ShellInfo> { new ShellInfo(png) }.Contains(new ShellInfo(png)));
+            Assert.Null(new ShellInfo(Path.Combine(_dir, "missing.pdf")).Thumbnail);
+        }
+
+        [Fact]
         public void ShellInfo_RendersTheFirstPdfPageAsThumbnail()
         {
             var pdf = new PdfSharp.Pdf.PdfDocument();
