@@ -35,6 +35,18 @@ namespace VALVIVEX.Tools.UI.Tests
         }
 
         [Fact]
+        public void The_wait_form_shows_again_after_it_was_switched_off_and_on()
+        {
+            using (var factory = new WaitFormFactory { ShowWaitForm = true })
+            {
+                factory.ShowWaitForm = false;
+                factory.ShowWaitForm = true;
+                using (Ui.When("WaitForm", form => Ui.Field<Button>(form, "btnCancel").PerformClick()))
+                    Assert.Equal(DialogResult.Cancel, factory.ShowDialog(true, new CancellationTokenSource()));
+            }
+        }
+
+        [Fact]
         public void The_cancellable_wait_form_returns_the_result_or_throws_UserCancelledException_on_abort()
         {
             Assert.Equal(42, CancellableWaitForm.InvokeFunction(null, () => { Thread.Sleep(300); return 42; }, "Počítám"));
