@@ -71,6 +71,17 @@ namespace VALVIVEX.Tools.UI.Tests
             Assert.True(stillOpen);
         }
 
+        [Fact]
+        public void The_steps_to_replicate_the_caller_gives_are_shown_in_the_dialog()
+        {
+            var resolver = new DefaultCriticalExceptionResolver("http://127.0.0.1:18438/ExceptionService/");
+            string steps = null;
+            Ui.When("CriticalErrorForm", form => { steps = Ui.Field<TextBox>(form, "txtSteps").Text; form.Close(); });
+            resolver.FailException(new Exception("test"), "při tisku", null, new[] { "Otevřel jsem kartu.", "Vytiskl jsem ji." }, null);
+            Assert.Contains("Otevřel jsem kartu.", steps);
+            Assert.Contains("Vytiskl jsem ji.", steps);
+        }
+
         public class Params : IGuiParams
         {
             public static RecordingResolver Resolver = new RecordingResolver();
