@@ -52,6 +52,23 @@ namespace PDFView.Tests
         }
 
         [Fact]
+        public void ShowView_UnreadableDocument_LeavesThePageViewShown()
+        {
+            string bad = Path.Combine(Path.GetTempPath(), "pdfview-bad.pdf");
+            File.WriteAllText(bad, "no pdf");
+            using (var v = new Viewer())
+            {
+                var view = v.Field<PDFPageView>("pdfPageView");
+                v.Control.ShowView(Sample);
+                Assert.Equal("PDF", Viewer.WithDialog(() => v.Control.ShowView(bad)));
+                Assert.True(view.Visible && view.Enabled);
+                Assert.Equal("PDF", Viewer.WithDialog(() => v.Control.ShowView(new MemoryStream(File.ReadAllBytes(bad)))));
+                Assert.True(view.Visible && view.Enabled);
+            }
+            File.Delete(bad);
+        }
+
+        [Fact]
         public void Keyboard_TurnsPagesAndZooms()
         {
             using (var v = new Viewer())
