@@ -146,7 +146,7 @@ namespace valvivex.interaction
                             using (var xml = new Tools.Xml("<result />"))
                             {
                                 xml.InsertChild("error", e.Message);
-                                senderResult.json = JObject.Parse(xml.ToString());
+                                senderResult.json = new JObject(new JProperty("result", new JObject(new JProperty("error", e.Message))));
                             }
                         }
                     }
@@ -156,7 +156,7 @@ namespace valvivex.interaction
                         using (var xml = new Tools.Xml("<result />"))
                         {
                             xml.InsertChild("error", E.Message);
-                            senderResult.json = JObject.Parse(xml.ToString());
+                            senderResult.json = new JObject(new JProperty("result", new JObject(new JProperty("error", E.Message))));
                         }
                     }
                     finally
