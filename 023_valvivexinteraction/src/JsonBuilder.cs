@@ -54,7 +54,7 @@ namespace valvivex.interaction
                 if (Tool.IsNotNullOrEmpty(token))
                     result.Add(new JProperty("token", token));
                 if (xml.SelectSingleValue("StateCodes") != null)
-                    result.Add(new JProperty("stateDrugCode", xml.SelectSingleValue("StateCodes").ToLower().Substring(0,2)));
+                    result.Add(new JProperty("stateDrugCode", xml.SelectSingleValue("StateCodes").ToLower().Substring(0, Math.Min(2, xml.SelectSingleValue("StateCodes").Length))));
                 
             }
             catch (Exception ex)
