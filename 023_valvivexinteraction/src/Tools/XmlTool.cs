@@ -206,7 +206,7 @@ namespace valvivex.interaction.Tools
 			{
 				return xml;
 			}
-			return formattedXml.Replace("&quot;", "\"");
+			return formattedXml;
 		}
 	}
 }
