@@ -194,7 +194,7 @@ namespace valvivex.interaction.Tools
 		{
 			try
 			{
-				var node = DocumentElement.SelectSingleNode(xpath)?.FirstChild;
+				var node = DocumentElement.SelectSingleNode(xpath);
 				if ((node == null))
 				{
 					// vytvoreni nove hodnoty
