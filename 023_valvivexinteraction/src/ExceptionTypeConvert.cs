@@ -89,7 +89,7 @@ namespace valvivex.interaction
                 ret = "ApplicationException";
                 this.ErrorCode = -2;
             }
-            else if (exc is ArgumentException)
+            else if (exc is ArgumentException && !(exc is ArgumentNullException) && !(exc is CultureNotFoundException) && !(exc is InvalidAsynchronousStateException))
             {
                 ret = "ArgumentException";
                 // ArgumentOutOfRangeException, which derives from ArgumentException, also returns
@@ -101,7 +101,7 @@ namespace valvivex.interaction
                 ret = "ArgumentNullException";
                 this.ErrorCode = -4;
             }
-            else if (exc is JsonException)
+            else if (exc is JsonException && !(exc is JsonSerializationException) && !(exc is JsonWriterException) && !(exc is JsonSchemaException))
             {
                 ret = "JsonException";
                 // A JsonReaderException, which derives from Newtonsoft's JsonException, also
@@ -113,7 +113,7 @@ namespace valvivex.interaction
                 ret = "NullReferenceException";
                 this.ErrorCode = -6;
             }
-            else if (exc is FormatException)
+            else if (exc is FormatException && !(exc is UriFormatException))
             {
                 ret = "FormatException";
                 this.ErrorCode = -7;
@@ -161,19 +161,12 @@ namespace valvivex.interaction
                 ret = "StackOverflowException";
                 this.ErrorCode = -16;
             }
-            else if (exc is OperationCanceledException)
+            else if (exc is OperationCanceledException && !(exc is TaskCanceledException))
             {
                 ret = "OperationCanceledException";
                 // OperationCanceledException derives from SystemException and is tested first, so
                 // it receives -52 instead of -17.
                 this.ErrorCode = -52;
-            }
-            else if (exc is SystemException)
-            {
-                ret = "SystemException";
-                // Every SystemException not matched above ends here. For example, an
-                // InvalidCastException returns "SystemException" with -17.
-                this.ErrorCode = -17;
             }
             else if (exc is TaskCanceledException)
             {
@@ -245,7 +238,7 @@ namespace valvivex.interaction
                 ret = "XsltException";
                 this.ErrorCode = -31;
             }
-            else if (exc is XmlSchemaException)
+            else if (exc is XmlSchemaException && !(exc is XmlSchemaInferenceException))
             {
                 ret = "XmlSchemaException";
                 this.ErrorCode = -32;
@@ -265,7 +258,7 @@ namespace valvivex.interaction
                 ret = "SerializationException";
                 this.ErrorCode = -35;
             }
-            else if (exc is IOException)
+            else if (exc is IOException && !(exc is FileLoadException) && !(exc is FileNotFoundException) && !(exc is EndOfStreamException))
             {
                 ret = "IOException";
                 this.ErrorCode = -36;
@@ -344,6 +337,13 @@ namespace valvivex.interaction
             {
                 ret = "InvalidAsynchronousStateException";
                 this.ErrorCode = -51;
+            }
+            else if (exc is SystemException)
+            {
+                ret = "SystemException";
+                // Every SystemException not matched above ends here. For example, an
+                // InvalidCastException returns "SystemException" with -17.
+                this.ErrorCode = -17;
             }
             else
             {
