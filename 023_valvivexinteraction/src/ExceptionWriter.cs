@@ -147,7 +147,7 @@ namespace valvivex.interaction
             {
                 using (ExceptionWriter writer = new ExceptionWriter(e))
                 {
-                    xml = writer.ToXml();
+                    xml = new valvivex.interaction.Tools.Xml(JsonTool.JsonToXml(writer.ToJson(), "result"));
                 }
             }
             catch (Exception ex)
@@ -155,7 +155,7 @@ namespace valvivex.interaction
                 logger.Logger.Exception(ex, true);
                 using (ExceptionWriter writer = new ExceptionWriter(ex))
                 {
-                    xml = writer.ToXml();
+                    xml = new valvivex.interaction.Tools.Xml(JsonTool.JsonToXml(writer.ToJson(), "result"));
                 }
             }
             return xml;
@@ -169,7 +169,7 @@ namespace valvivex.interaction
             {
                 using (ExceptionWriter writer = new ExceptionWriter(e))
                 {
-                    writer.ToIStream(output);
+                    StreamConventor.xmlDocumentToIStream(writer.ToXmlDoc(), output);
                 }
             }
             catch (Exception ex)
@@ -177,7 +177,7 @@ namespace valvivex.interaction
                 logger.Logger.Exception(ex, true);
                 using (ExceptionWriter writer = new ExceptionWriter(ex))
                 {
-                    writer.ToIStream(output);
+                    StreamConventor.xmlDocumentToIStream(writer.ToXmlDoc(), output);
                 }
             }
         }
