@@ -55,7 +55,7 @@ namespace valvivex.interaction
                 }
             } catch
             {
-                return "{\"errors\": { \"fieldName\": \"" + ExceptionType() + "\", \"message\": \"" + originalMessage + "\"}}";
+                return new JObject(new JProperty("errors", new JObject(new JProperty("fieldName", ExceptionType()), new JProperty("message", originalMessage)))).ToString();
             }
             return jsonError.ToString();
         }
