@@ -125,16 +125,17 @@ namespace valvivex.interaction.logger
       public bool ReceiveResult( int timeout )
       {
          // pockam na dokonceni zpracovani asynchronniho volani
-         var result = asynchResultCompress.AsyncWaitHandle.WaitOne( timeout );
+         var asynchResult = callback is FindOldLogsCallback ? asynchResultFind : asynchResultCompress;
+         var result = asynchResult.AsyncWaitHandle.WaitOne( timeout );
          if ( result )
             if ( callback is CompressLogCallback )
             {
-               ( ( CompressLogCallback )callback ).EndInvoke( asynchResultCompress );
+               ( ( CompressLogCallback )callback ).EndInvoke( asynchResult );
                return result;
             }
             else if ( callback is FindOldLogsCallback )
             {
-               (( FindOldLogsCallback)callback).EndInvoke( asynchResultCompress );
+               (( FindOldLogsCallback)callback).EndInvoke( asynchResult );
                return result;
             }
             else
@@ -248,15 +249,17 @@ namespace valvivex.interaction.logger
             string[] mFiles = new string[0];
             foreach ( string ext in extension )
                if ( Path.GetExtension( fileMask ) == ext )
-                  mFiles = Directory.GetFiles( loggerStream.FileLogPath, fileMask );
+                  mFiles = mFiles.Concat( Directory.GetFiles( loggerStream.FileLogPath, fileMask ) ).ToArray();
                else
-                  mFiles = Directory.GetFiles( loggerStream.FileLogPath, fileMask + ext );
+                  mFiles = mFiles.Concat( Directory.GetFiles( loggerStream.FileLogPath, fileMask + ext ) ).ToArray();
             if ( mFiles.Count() == 0 )
                return null;
 
             foreach ( string file in mFiles )
             {
                DateTime fileDate = File.GetLastWriteTime( file );
+               while ( dictNameDate.ContainsKey( fileDate ) )
+                  fileDate = fileDate.AddTicks( 1 );
                dictNameDate.Add( fileDate, file );
             }
          }
