@@ -192,11 +192,13 @@ namespace valvivex.interaction.logger
       internal static bool ParseFlag(string input,out bool stav)
       {
          stav=false;
+         bool parsed = false;
          if(!String.IsNullOrEmpty(input))
          {
             stav = ( input == "1" || input == "-1" );
+            parsed = stav || input == "0";
          }
-         return stav;
+         return parsed;
       }
 
       /// <summary>
@@ -242,6 +244,8 @@ namespace valvivex.interaction.logger
                         LoggedHint = valueBool;
                      if ( ParseFlag( moduleSection["LoggedInfo"], out valueBool ) )
                         LoggedInfo = valueBool;
+                     if ( ParseFlag( moduleSection["LoggedWarning"], out valueBool ) )
+                        LoggedWarning = valueBool;
                      if ( ParseFlag( moduleSection["LoggedException"], out valueBool ) )
                         LoggedException = valueBool;
                      if ( ParseFlag( moduleSection["LoggedHttpRequest"], out valueBool ) )
