@@ -263,6 +263,7 @@ namespace valvivex.interaction.logger
                     System.IO.FileMode FM = compressCurrentFile ? System.IO.FileMode.Create : System.IO.FileMode.Open;
 
                     inner = new System.IO.FileStream(CurrentLogPath, FM, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+                    DataWritten = inner.Seek(0, System.IO.SeekOrigin.End);
                     FileFullPath = CurrentLogPath;
                     CanOpen = inner.CanWrite;
                 }
@@ -282,6 +283,20 @@ namespace valvivex.interaction.logger
             catch (Exception e)
             {
                 Trace.WriteLine("LoggerStream.SwitchFiles.Exception: " + e.Message);
+                if (!CanOpen)
+                {
+                    try
+                    {
+                        inner = new System.IO.FileStream(CurrentLogPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+                        DataWritten = inner.Seek(0, System.IO.SeekOrigin.End);
+                        FileFullPath = CurrentLogPath;
+                        CanOpen = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine("LoggerStream.SwitchFiles.FileStream.Exception: " + ex.Message);
+                    }
+                }
             }
         }
                 
@@ -393,8 +408,8 @@ namespace valvivex.interaction.logger
             }
             catch (Exception e)
             {
-                ret = -1;
                 Trace.WriteLine("LoggerStream.Read.Exception: " + e.Message);
+                throw;
             }
             return ret;
         }
