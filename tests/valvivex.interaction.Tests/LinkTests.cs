@@ -41,6 +41,18 @@ namespace valvivex.interaction.Tests
             Assert.Equal("True", Value(storage, "allowLio"));
         }
 
+        [Theory]
+        [InlineData("")]
+        [InlineData("s")]
+        public void A_StateCodes_shorter_than_two_letters_still_gives_the_link_and_its_drugs(string state)
+        {
+            string link = Server.Module().LinkInteractionStr(Input.Replace(">SK<", ">" + state + "<"), out string storageXml);
+
+            Assert.Equal("https://127.0.0.1:18442/di/", link);
+            Assert.Equal(2, JArray.Parse(Value(Load(storageXml), "drugs")).Count);
+            Assert.Equal(state, Value(Load(storageXml), "stateDrugCode") ?? "");
+        }
+
         [Fact]
         public void LinkInteractionBase64Str_wraps_the_same_localStorage_in_Base64()
         {
