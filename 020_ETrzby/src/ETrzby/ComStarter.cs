@@ -845,7 +845,7 @@ namespace ETrzby
             {
                 dlgOwner = System.Windows.Forms.Control.FromHandle(ptr);
                 if (null == dlgOwner)
-                    dlgOwner = System.Windows.Forms.NativeWindow.FromHandle(ptr);
+                    dlgOwner = (System.Windows.Forms.IWin32Window)System.Windows.Forms.NativeWindow.FromHandle(ptr) ?? new VALVIVEX.Tools.UI.CriticalError.WindowWrapper(ptr);
             }
             return dlgOwner;
         }
