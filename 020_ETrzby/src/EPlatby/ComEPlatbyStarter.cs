@@ -152,7 +152,7 @@ namespace EPlatby
         }
 
         private static IWin32Window WindowFromHandle(int handle) =>
-            handle == 0 ? null : (IWin32Window)Control.FromHandle(new IntPtr(handle)) ?? NativeWindow.FromHandle(new IntPtr(handle));
+            handle == 0 ? null : (IWin32Window)Control.FromHandle(new IntPtr(handle)) ?? (IWin32Window)NativeWindow.FromHandle(new IntPtr(handle)) ?? new VALVIVEX.Tools.UI.CriticalError.WindowWrapper(new IntPtr(handle));
 
         private static T Run<T>(int dlgOwnerHandle, Func<T> job)
         {
