@@ -29,7 +29,7 @@ namespace raldezo.Tokeny
             json.Add(new JProperty(key, value));
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return json.ToString();
         }
