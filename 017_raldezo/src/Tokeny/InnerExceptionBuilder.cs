@@ -47,7 +47,7 @@ namespace raldezo.Tokeny
             }
             catch
             {
-                return "{\"errors\": { \"fieldName\": \"" + ExceptionType() + "\", \"message\": \"" + originalMessage + "\"}}";
+                return new JObject(new JProperty("errors", new JObject(new JProperty("fieldName", ExceptionType()), new JProperty("message", originalMessage)))).ToString();
             }
             
             return jsomDError.ToString();
@@ -61,7 +61,7 @@ namespace raldezo.Tokeny
             }
         }
 
-        public String ToString()
+        public override String ToString()
         {
             return ToJsonString(DefaultMessage);
         }
