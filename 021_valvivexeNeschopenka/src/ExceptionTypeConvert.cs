@@ -97,11 +97,11 @@ namespace valvivex.eNeschopenka {
       var ic  = exc as CsszException;        if ( ic  != null) {  ret = "InternalException";                ErrorCode = ic.ErrorCode; }
       else if ( exc is System.Net.WebException ) {  ret = "WebException";
       } else if ( exc is System.ApplicationException ) {  ret = "ApplicationException";  ErrorCode = -1002; 
-      } else if ( exc is System.ArgumentException ) {  ret = "ArgumentException";  ErrorCode = -1003; 
+      } else if ( exc is System.ArgumentException && !(exc is System.ArgumentNullException) && !(exc is System.Globalization.CultureNotFoundException) && !(exc is System.ComponentModel.InvalidAsynchronousStateException) ) {  ret = "ArgumentException";  ErrorCode = -1003; 
       } else if ( exc is System.ArgumentNullException ) {  ret = "ArgumentNullException";  ErrorCode = -1004; 
-      } else if ( exc is Newtonsoft.Json.JsonException ) {  ret = "JsonException";  ErrorCode = -1005; 
+      } else if ( exc is Newtonsoft.Json.JsonException && !(exc is Newtonsoft.Json.JsonSerializationException) && !(exc is Newtonsoft.Json.JsonWriterException) && !(exc is Newtonsoft.Json.Schema.JsonSchemaException) ) {  ret = "JsonException";  ErrorCode = -1005; 
       } else if ( exc is System.NullReferenceException ) {  ret = "NullReferenceException";  ErrorCode = -1006; 
-      } else if ( exc is System.FormatException ) {  ret = "FormatException";  ErrorCode = -1007; 
+      } else if ( exc is System.FormatException && !(exc is System.UriFormatException) ) {  ret = "FormatException";  ErrorCode = -1007; 
       } else if ( exc is System.Net.HttpListenerException ) {  ret = "HttpListenerException";  ErrorCode = -1008; 
       } else if ( exc is System.IndexOutOfRangeException ) {  ret = "IndexOutOfRangeException";  ErrorCode = -1009; 
       } else if ( exc is Newtonsoft.Json.JsonSerializationException ) {  ret = "JsonSerializationException";  ErrorCode = -1010; 
@@ -110,8 +110,7 @@ namespace valvivex.eNeschopenka {
       } else if ( exc is System.OutOfMemoryException ) {  ret = "OutOfMemoryException";  ErrorCode = -1014; 
       } else if ( exc is System.OverflowException ) {  ret = "OverflowException";  ErrorCode = -1015; 
       } else if ( exc is System.StackOverflowException ) {  ret = "StackOverflowException";  ErrorCode = -1016; 
-      } else if ( exc is System.OperationCanceledException ) {  ret = "OperationCanceledException";   ErrorCode= -1052; 
-      } else if ( exc is System.SystemException ) {  ret = "SystemException";  ErrorCode = -1017; 
+      } else if ( exc is System.OperationCanceledException && !(exc is System.Threading.Tasks.TaskCanceledException) ) {  ret = "OperationCanceledException";   ErrorCode= -1052; 
       } else if ( exc is System.Threading.Tasks.TaskCanceledException ) {  ret = "TaskCanceledException";  ErrorCode = -1018; 
       } else if ( exc is System.TimeoutException ) {  ret = "TimeoutException";  ErrorCode = -1019; 
       } else if ( exc is System.UriFormatException ) {  ret = "UriFormatException";  ErrorCode = -1020; 
@@ -126,11 +125,11 @@ namespace valvivex.eNeschopenka {
       } else if ( exc is System.Xml.XmlException ) {  ret = "XmlException";  ErrorCode = -1029; 
       } else if ( exc is System.Xml.XPath.XPathException ) {  ret = "XPathException";  ErrorCode = -1030; 
       } else if ( exc is System.Xml.Xsl.XsltException ) {  ret = "XsltException";  ErrorCode = -1031; 
-      } else if ( exc is System.Xml.Schema.XmlSchemaException ) {  ret = "XmlSchemaException";  ErrorCode = -1032; 
+      } else if ( exc is System.Xml.Schema.XmlSchemaException && !(exc is System.Xml.Schema.XmlSchemaInferenceException) ) {  ret = "XmlSchemaException";  ErrorCode = -1032; 
       } else if ( exc is System.Security.XmlSyntaxException ) {  ret = "XmlSyntaxException";  ErrorCode = -1033; 
       } else if ( exc is System.Xml.Schema.XmlSchemaInferenceException ) {  ret = "XmlSchemaInferenceException";  ErrorCode = -1034; 
       } else if ( exc is System.Runtime.Serialization.SerializationException ) {  ret = "SerializationException";  ErrorCode = -1035; 
-      } else if ( exc is System.IO.IOException ) {  ret = "IOException";  ErrorCode = -1036; 
+      } else if ( exc is System.IO.IOException && !(exc is System.IO.FileLoadException) && !(exc is System.IO.FileNotFoundException) && !(exc is System.IO.EndOfStreamException) ) {  ret = "IOException";  ErrorCode = -1036; 
       } else if ( exc is System.IO.FileLoadException ) {  ret = "FileLoadException";  ErrorCode = -1037; 
       } else if ( exc is System.IO.FileNotFoundException ) {  ret = "FileNotFoundException";  ErrorCode = -1038; 
       } else if ( exc is System.BadImageFormatException ) {  ret = "BadImageFormatException";  ErrorCode = -1039; 
@@ -146,6 +145,7 @@ namespace valvivex.eNeschopenka {
       } else if ( exc is System.InvalidOperationException ) {  ret = "InvalidOperationException";  ErrorCode = -1049;
       } else if ( exc is System.InvalidProgramException ) {  ret = "InvalidProgramException";  ErrorCode = -1050;
       } else if ( exc is System.ComponentModel.InvalidAsynchronousStateException ) {  ret = "InvalidAsynchronousStateException";  ErrorCode = -1051;
+      } else if ( exc is System.SystemException ) {  ret = "SystemException";  ErrorCode = -1017; 
       } else {  ret = exc.GetType().ToString(); }
 
       // A type that matches no branch returns its full type name, namespace included, and leaves
