@@ -156,8 +156,14 @@ namespace valvivex.eNeschopenka.logger
                 archive = ZipFile.Open(fileZip, ZipArchiveMode.Update);
             }
 
-            archive.CreateEntryFromFile(fileLog, Path.GetFileName(fileLog), CompressionLevel.Optimal);
-            archive.Dispose();
+            try
+            {
+                archive.CreateEntryFromFile(fileLog, Path.GetFileName(fileLog), CompressionLevel.Optimal);
+            }
+            finally
+            {
+                archive.Dispose();
+            }
 
             File.Delete(fileLog);
             Logger.Info(string.Format("Smazání logu '{0}' po jeho archivaci {1}.", Path.GetFileName(fileLog), fileZip));
