@@ -265,6 +265,11 @@ namespace valvivex.eNeschopenka.logger
                                 this.LoggedInfo = currentBool;
                             }
 
+                            if (LoggerEx.TryParseBool(config["LoggedWarning"], out currentBool))
+                            {
+                                this.LoggedWarning = currentBool;
+                            }
+
                             if (LoggerEx.TryParseBool(config["LoggedException"], out currentBool))
                             {
                                 this.LoggedException = currentBool;
