@@ -31,13 +31,15 @@ namespace valvivex.eNeschopenka.logger
         public static bool TryParseBool(this string value, out bool stav)
         {
             stav = false;
+            bool parsed = false;
 
             if (!string.IsNullOrEmpty(value))
             {
                 stav = (value == "1" || value == "-1" || value.ToLower() == true.ToString().ToLower());
+                parsed = stav || value == "0";
             }
 
-            return stav;
+            return parsed;
         }
 
         public static bool TryParseInt(this string value, out int stav)
@@ -368,9 +370,10 @@ namespace valvivex.eNeschopenka.logger
                 {
                     bool createdNewFile = compressCurrentFile && !File.Exists(this.CurrentLogPath);
                     inner = new FileStream(this.CurrentLogPath
-                                          , compressCurrentFile ? FileMode.Create : FileMode.Truncate
+                                          , compressCurrentFile ? FileMode.Create : FileMode.Open
                                           , FileAccess.ReadWrite
                                           , FileShare.ReadWrite);
+                    DataWritten = inner.Seek(0, SeekOrigin.End);
 
                     this.FileFullPath = CurrentLogPath;
                     CanOpen = inner.CanWrite;
