@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace Dialog.Goblin
@@ -58,11 +59,20 @@ namespace Dialog.Goblin
       if (offset != 0)
         throw new ArgumentException("musi byt nula", "offset");
 
-      IntPtr ptr = new IntPtr(0);
+      IntPtr ptr = Marshal.AllocCoTaskMem(sizeof(int));
       Array.Clear(buffer, 0, buffer.Length);
 
-      this.inner.Read(buffer, count, ptr);
-      int bytesRead = ptr.ToInt32();
+      int bytesRead;
+      try
+      {
+        Marshal.WriteInt32(ptr, 0);
+        this.inner.Read(buffer, count, ptr);
+        bytesRead = Marshal.ReadInt32(ptr);
+      }
+      finally
+      {
+        Marshal.FreeCoTaskMem(ptr);
+      }
       if (bytesRead == 0) // .dll fix #
       {
         bytesRead = Array.IndexOf(buffer, (byte)0);
@@ -90,10 +100,17 @@ namespace Dialog.Goblin
         default:
           throw new ArgumentException("Neplatný parametr origin", "origin");
       }
-      IntPtr pos = new IntPtr(0);
-      this.inner.Seek(offset, so, pos);
-      long ret = pos.ToInt64();
-      return ret;
+      IntPtr pos = Marshal.AllocCoTaskMem(sizeof(long));
+      try
+      {
+        Marshal.WriteInt64(pos, 0);
+        this.inner.Seek(offset, so, pos);
+        return Marshal.ReadInt64(pos);
+      }
+      finally
+      {
+        Marshal.FreeCoTaskMem(pos);
+      }
     }
 
     public override void SetLength(long value)
