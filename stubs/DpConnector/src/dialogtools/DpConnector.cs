@@ -82,6 +82,9 @@ namespace dialogtools
             return 0;
         }
 
+        /// <summary>Ends the host's session: the engine takes no custom-function calls until the next InitDone.</summary>
+        public int InitHostShutdown() { Initialized = false; return 0; }
+
         public int EventListenerRegister(object listener)
         {
             lock (sync)
