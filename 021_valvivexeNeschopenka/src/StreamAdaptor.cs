@@ -38,7 +38,7 @@ namespace valvivex.eNeschopenka
         {
             if (offset != 0) throw new ArgumentException("musi byt nula", nameof(offset));
             IntPtr bytesRead = Marshal.AllocCoTaskMem(sizeof(int));
-            Array.Clear(buffer, 0, buffer.Length);
+            Array.Clear(buffer, 0, count);
             int nBytesRead;
             try
             {
@@ -52,8 +52,8 @@ namespace valvivex.eNeschopenka
             }
             if (nBytesRead == 0)
             {
-                nBytesRead = Array.IndexOf<byte>(buffer, 0);
-                if (nBytesRead == -1) nBytesRead = buffer.Length;
+                nBytesRead = Array.IndexOf<byte>(buffer, 0, 0, count);
+                if (nBytesRead == -1) nBytesRead = count;
             }
             return nBytesRead;
         }
