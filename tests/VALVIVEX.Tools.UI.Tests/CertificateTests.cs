@@ -18,10 +18,12 @@ namespace VALVIVEX.Tools.UI.Tests
         static readonly string Dir = Path.GetDirectoryName(typeof(CertificateTests).Assembly.Location);
         static readonly X509Certificate2 TestCertificate = new X509Certificate2(Path.Combine(Dir, "test-user.cer"));
 
-        public CertificateTests(BubbleFixture fixture) { }
+        readonly BubbleFixture fixture;
+
+        public CertificateTests(BubbleFixture fixture) { this.fixture = fixture; }
 
         [Fact]
-        public void A_certificate_is_picked_from_the_personal_store_preselected_by_issuer_and_serial_number()
+        public void A_certificate_is_picked_from_the_personal_store_preselected_by_issuer_and_serial_number() => fixture.Run(() =>
         {
             // The store the picker opens: the user's default one (Mono keeps it in the folder "MY").
             var store = new X509Store(StoreLocation.CurrentUser);
@@ -46,7 +48,7 @@ namespace VALVIVEX.Tools.UI.Tests
                 store.Remove(TestCertificate);
                 store.Close();
             }
-        }
+        });
 
         class Report : ICertificateImportReport
         {
@@ -72,7 +74,7 @@ namespace VALVIVEX.Tools.UI.Tests
         }
 
         [Fact]
-        public void A_certificate_is_picked_from_the_repository_the_caller_hands_in()
+        public void A_certificate_is_picked_from_the_repository_the_caller_hands_in() => fixture.Run(() =>
         {
             var repository = new Repository();
             repository.Certificates.Add(new Certificate(TestCertificate));
@@ -87,10 +89,10 @@ namespace VALVIVEX.Tools.UI.Tests
             var picked = ui.SelectCertificateFromRepository(IntPtr.Zero, settings, null, repository, "Výběr certifikátu");
 
             Assert.Equal(TestCertificate.Thumbprint, picked.Thumbprint);
-        }
+        });
 
         [Fact]
-        public void F4_on_the_repository_picker_shows_the_certificate_detail()
+        public void F4_on_the_repository_picker_shows_the_certificate_detail() => fixture.Run(() =>
         {
             var repository = new Repository();
             repository.Certificates.Add(new Certificate(new X509Certificate2(Path.Combine(Dir, "test-user.pfx"), "heslo")));
@@ -118,10 +120,10 @@ namespace VALVIVEX.Tools.UI.Tests
             Assert.Equal("5A6B7C", serial);
             Assert.Equal(TestCertificate.Thumbprint, thumbprint);
             Assert.True(privateKey);
-        }
+        });
 
         [Fact]
-        public void A_pfx_import_with_a_wrong_password_is_refused_and_with_the_right_one_reaches_the_repository()
+        public void A_pfx_import_with_a_wrong_password_is_refused_and_with_the_right_one_reaches_the_repository() => fixture.Run(() =>
         {
             var repository = new Repository();
             var ui = new ValvivexCertificateUI();
@@ -161,7 +163,7 @@ namespace VALVIVEX.Tools.UI.Tests
             Assert.Equal(new[] { "heslo" }, repository.ImportedPasswords);
             Assert.Contains("lekar", report);
             Assert.Equal(TestCertificate.Thumbprint, picked.Thumbprint);
-        }
+        });
 
         [Fact]
         public void A_certificate_selector_is_saved_and_loaded_as_xml()

@@ -16,10 +16,12 @@ namespace VALVIVEX.Tools.UI.Tests
     [Collection("UI")]
     public class CriticalErrorTests
     {
-        public CriticalErrorTests(BubbleFixture fixture) { }
+        readonly BubbleFixture fixture;
+
+        public CriticalErrorTests(BubbleFixture fixture) { this.fixture = fixture; }
 
         [Fact]
-        public void The_user_note_is_sent_to_the_error_service()
+        public void The_user_note_is_sent_to_the_error_service() => fixture.Run(() =>
         {
             var service = new LoopbackServers.ExceptionService();
             service.Start(18431);
@@ -51,10 +53,10 @@ namespace VALVIVEX.Tools.UI.Tests
             {
                 service.Stop();
             }
-        }
+        });
 
         [Fact]
-        public void When_the_service_cannot_be_reached_the_user_is_told_and_the_dialog_stays()
+        public void When_the_service_cannot_be_reached_the_user_is_told_and_the_dialog_stays() => fixture.Run(() =>
         {
             var resolver = new DefaultCriticalExceptionResolver("http://127.0.0.1:18438/ExceptionService/");
             string answer = null;
@@ -69,10 +71,10 @@ namespace VALVIVEX.Tools.UI.Tests
             resolver.ResolveError(0, "System.Exception: test", "   at X.Y()", "Kritická chyba");
             Assert.Contains("nepodařilo odeslat", answer);
             Assert.True(stillOpen);
-        }
+        });
 
         [Fact]
-        public void The_steps_to_replicate_the_caller_gives_are_shown_in_the_dialog()
+        public void The_steps_to_replicate_the_caller_gives_are_shown_in_the_dialog() => fixture.Run(() =>
         {
             var resolver = new DefaultCriticalExceptionResolver("http://127.0.0.1:18438/ExceptionService/");
             string steps = null;
@@ -80,7 +82,7 @@ namespace VALVIVEX.Tools.UI.Tests
             resolver.FailException(new Exception("test"), "při tisku", null, new[] { "Otevřel jsem kartu.", "Vytiskl jsem ji." }, null);
             Assert.Contains("Otevřel jsem kartu.", steps);
             Assert.Contains("Vytiskl jsem ji.", steps);
-        }
+        });
 
         public class Params : IGuiParams
         {
@@ -98,7 +100,7 @@ namespace VALVIVEX.Tools.UI.Tests
         }
 
         [Fact]
-        public void ShowError_shows_the_message_of_a_UserException_found_among_the_inner_exceptions()
+        public void ShowError_shows_the_message_of_a_UserException_found_among_the_inner_exceptions() => fixture.Run(() =>
         {
             string shown = null;
             Ui.When("MessageBoxForm", box => shown = Ui.ReadAndClose(box));
@@ -107,15 +109,15 @@ namespace VALVIVEX.Tools.UI.Tests
             Assert.Contains("Chybí IČZ zařízení.", shown);
             Assert.Contains("(detail)", shown);
             Assert.Null(Params.Resolver.Resolved);
-        }
+        });
 
         [Fact]
-        public void ShowError_hands_any_other_exception_to_the_critical_error_resolver()
+        public void ShowError_hands_any_other_exception_to_the_critical_error_resolver() => fixture.Run(() =>
         {
             var error = new InvalidOperationException("bez uživatelské chyby");
             BaseFormTemplate<Params>.ShowError(null, error);
             Assert.Same(error, Params.Resolver.Resolved);
             Params.Resolver.Resolved = null;
-        }
+        });
     }
 }

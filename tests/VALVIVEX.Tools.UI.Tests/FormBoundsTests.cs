@@ -11,7 +11,9 @@ namespace VALVIVEX.Tools.UI.Tests
     [Collection("UI")]
     public class FormBoundsTests
     {
-        public FormBoundsTests(BubbleFixture fixture) { }
+        readonly BubbleFixture fixture;
+
+        public FormBoundsTests(BubbleFixture fixture) { this.fixture = fixture; }
 
         public class Store : IUserPreferencesPersistor
         {
@@ -40,7 +42,7 @@ namespace VALVIVEX.Tools.UI.Tests
         }
 
         [Fact]
-        public void A_form_saves_its_bounds_on_close_and_restores_them_when_shown_again()
+        public void A_form_saves_its_bounds_on_close_and_restores_them_when_shown_again() => fixture.Run(() =>
         {
             var bounds = new Rectangle(120, 90, 420, 260);
             using (var form = new Detail())
@@ -60,6 +62,6 @@ namespace VALVIVEX.Tools.UI.Tests
                 Assert.Equal(bounds.Size, form.Size);
                 form.Close();
             }
-        }
+        });
     }
 }

@@ -13,10 +13,12 @@ namespace VALVIVEX.Tools.UI.Tests
     [Collection("UI")]
     public class WaitFormTests
     {
-        public WaitFormTests(BubbleFixture fixture) { }
+        readonly BubbleFixture fixture;
+
+        public WaitFormTests(BubbleFixture fixture) { this.fixture = fixture; }
 
         [Fact]
-        public void Cancelling_the_wait_form_cancels_its_token()
+        public void Cancelling_the_wait_form_cancels_its_token() => fixture.Run(() =>
         {
             using (var factory = new WaitFormFactory { ShowWaitForm = true })
             {
@@ -32,10 +34,10 @@ namespace VALVIVEX.Tools.UI.Tests
                 Assert.True(tokens.IsCancellationRequested);
                 Assert.Equal("Načítám pacienty", caption);
             }
-        }
+        });
 
         [Fact]
-        public void The_wait_form_shows_again_after_it_was_switched_off_and_on()
+        public void The_wait_form_shows_again_after_it_was_switched_off_and_on() => fixture.Run(() =>
         {
             using (var factory = new WaitFormFactory { ShowWaitForm = true })
             {
@@ -44,10 +46,10 @@ namespace VALVIVEX.Tools.UI.Tests
                 using (Ui.When("WaitForm", form => Ui.Field<Button>(form, "btnCancel").PerformClick()))
                     Assert.Equal(DialogResult.Cancel, factory.ShowDialog(true, new CancellationTokenSource()));
             }
-        }
+        });
 
         [Fact]
-        public void The_cancellable_wait_form_returns_the_result_or_throws_UserCancelledException_on_abort()
+        public void The_cancellable_wait_form_returns_the_result_or_throws_UserCancelledException_on_abort() => fixture.Run(() =>
         {
             Assert.Equal(42, CancellableWaitForm.InvokeFunction(null, () => { Thread.Sleep(300); return 42; }, "Počítám"));
 
@@ -55,6 +57,6 @@ namespace VALVIVEX.Tools.UI.Tests
             Ui.When("CancellableWaitForm", form => Ui.Field<Button>(form, "btnAbort").PerformClick());
             Assert.Throws<UserCancelledException>(() => CancellableWaitForm.InvokeAction(null,
                 () => canceller.Token.WaitHandle.WaitOne(10000), "Čekám", null, canceller));
-        }
+        });
     }
 }
