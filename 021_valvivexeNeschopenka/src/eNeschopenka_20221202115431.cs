@@ -122,7 +122,17 @@ namespace valvivex.eNeschopenka
             catch (Exception e)
             {
                 logger.Logger.Exception(e, false);
-                ToIstream(e, xmlOutput);
+                try
+                {
+                    using (ExceptionWriter exw = new ExceptionWriter(e))
+                    {
+                        StreamConventor.ToIStream(exw.ToXmlDoc(), xmlOutput);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    logger.Logger.Exception(ex, false);
+                }
             }
         }
 
@@ -247,7 +257,7 @@ namespace valvivex.eNeschopenka
             }
             catch
             {
-                return "{\"errors\": { \"fieldName\": \"" + ExceptionType() + "\", \"message\": \"" + originalMessage + "\"}}";
+                return new JObject(new JProperty("errors", new JObject(new JProperty("fieldName", ExceptionType()), new JProperty("message", originalMessage)))).ToString();
             } 
             return js.ToString();
         }
@@ -385,7 +395,7 @@ namespace valvivex.eNeschopenka
                     }
                 }
             }
-            return result.Trim();
+            return result?.Trim();
         }
 
         private int TryGetErrorCodeByHttp()
