@@ -72,6 +72,7 @@ namespace valvivex.eNeschopenka
                 if (bodyNode != null)
                 {
                     root = bodyNode.FirstChild;
+                    if (root == null) return;
                 }
 
                 if (bodyNode == null)
@@ -89,7 +90,7 @@ namespace valvivex.eNeschopenka
                     }
                     else
                     {
-                        root = csszOdpoved.FirstChild;
+                        root = csszOdpoved.DocumentElement;
                     }
                     if (root == null) return;
                 }
@@ -146,7 +147,7 @@ namespace valvivex.eNeschopenka
             if (!string.IsNullOrEmpty(StavProtokolu))
                 w.WriteElementString("StavProtokolu", StavProtokolu);
             w.WriteElementString("OfflineMod", ComStarter.Core.CsszOffline ? "1" : "0");
-            if (Exception != null && ((CsszException)Exception).ErrorCode != 500)
+            if (Exception != null && (!(Exception is CsszException) || ((CsszException)Exception).ErrorCode != 500))
             {
                 if (Exception is CsszException)
                     w.WriteElementString("ErrorCode", ((CsszException)Exception).ErrorCode.ToString());
