@@ -132,7 +132,7 @@ namespace valvivex.eNeschopenka.logger
             string LogMessage = string.Format("[{0} {1}]" + "|{2}|{3}|",
                 Assembly.GetExecutingAssembly().GetName().Name.ToString(),
                 Assembly.GetExecutingAssembly().GetName().Version.ToString(),
-                DateTime.Now.ToString("yyyyMMdd hh:mm:ss.ffff"),
+                DateTime.Now.ToString("yyyyMMdd HH:mm:ss.ffff"),
                 "Hint");
 
             System.Reflection.MethodBase aTrace = GetSourceMethod(2);
@@ -715,7 +715,8 @@ namespace valvivex.eNeschopenka.logger
                 return( result);
 
             var inParams = HttpResponseHeaderReader(response);
-            LoggerEx.Add(inParams, "<--Response.Duration (ms)", LoggerEx.Duration(DateTime.Now, timestamp));
+            if (timestamp.HasValue)
+                inParams = LoggerEx.Add(inParams, "<--Response.Duration (ms)", LoggerEx.Duration(DateTime.Now, timestamp));
 
             try
             {
@@ -792,7 +793,8 @@ namespace valvivex.eNeschopenka.logger
                 return (null);
 
             var inParams = HttpResponseHeaderReader(response);
-            LoggerEx.Add(inParams, "<--Response.Duration (ms)", LoggerEx.Duration(DateTime.Now, startTime).TotalMilliseconds);
+            if (startTime.HasValue)
+                inParams = LoggerEx.Add(inParams, "<--Response.Duration (ms)", LoggerEx.Duration(DateTime.Now, startTime).TotalMilliseconds);
             try
             {
                 response.GetResponseStream().CopyTo(result);
@@ -848,8 +850,8 @@ namespace valvivex.eNeschopenka.logger
             {
                 if (sourceXml.SelectSingleNode(path) != null)
                 {
-                    var xmlNode = sourceXml.SelectSingleNode(path);
-                    xmlNode.InnerText = new string('*', xmlNode.InnerText.Length);
+                    foreach (XmlNode xmlNode in sourceXml.SelectNodes(path))
+                        xmlNode.InnerText = new string('*', xmlNode.InnerText.Length);
                 }
             }
             return (sourceXml);
@@ -917,7 +919,11 @@ namespace valvivex.eNeschopenka.logger
         {
             System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
 
-            return MethodBase.GetMethodFromHandle(stackTrace.GetFrame(level).GetMethod().MethodHandle);
+            var method = stackTrace.GetFrame(level).GetMethod();
+            while (method.DeclaringType == typeof(Logger) && level + 1 < stackTrace.FrameCount && method.Name == stackTrace.GetFrame(level - 1).GetMethod().Name)
+                method = stackTrace.GetFrame(++level).GetMethod();
+
+            return MethodBase.GetMethodFromHandle(method.MethodHandle);
         }
 
         private static string ModulName()
@@ -960,7 +966,7 @@ namespace valvivex.eNeschopenka.logger
                 foreach (var p in methodBase.GetParameters())
                 {
                     if (p.IsOut) logMethodParams += "out ";
-                    if (p.IsRetval) logMethodParams += "ref ";
+                    if (p.ParameterType.IsByRef && !p.IsOut) logMethodParams += "ref ";
                     logMethodParams += $"{p.ParameterType?.ToString()} {p.Name}";
                     if (p.Position != methodBase.GetParameters().Count() - 1) logMethodParams += ", ";
                 }
@@ -1119,7 +1125,7 @@ namespace valvivex.eNeschopenka.logger
             var logTime = string.Format("[{0} {1}]" + "|{2}|{3}|",
             Assembly.GetExecutingAssembly().GetName().Name,
             Assembly.GetExecutingAssembly().GetName().Version,
-            DateTime.Now.ToString("yyyyMMdd hh:mm:ss.ffff"),
+            DateTime.Now.ToString("yyyyMMdd HH:mm:ss.ffff"),
             "Info");
 
             if (methodBase != null)
