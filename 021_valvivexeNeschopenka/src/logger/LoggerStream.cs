@@ -274,6 +274,7 @@ namespace valvivex.eNeschopenka.logger
                 {
                     inner = new FileStream(CurrentLogPath, FileMode.Open);
                     DataWritten = inner.Length;
+                    inner.Seek(0, SeekOrigin.End);
                 }
                 else
                 {
@@ -343,6 +344,9 @@ namespace valvivex.eNeschopenka.logger
 
                 string backupFilePath = string.Empty;
 
+                bool switchSucceeded = false;
+                lock (this.semafor)
+                {
                 if (this.CanWrite)
                 {
                     this.inner.Flush();
@@ -365,7 +369,6 @@ namespace valvivex.eNeschopenka.logger
                     }
                 }
 
-                bool switchSucceeded = false;
                 try
                 {
                     bool createdNewFile = compressCurrentFile && !File.Exists(this.CurrentLogPath);
@@ -397,6 +400,7 @@ namespace valvivex.eNeschopenka.logger
 
                     this.Opened = DateTime.Today;
                     this.SwitchFailedUntil = DateTime.Now.Add(c_switchFailedCooldown);
+                }
                 }
 
                 if (switchSucceeded)
