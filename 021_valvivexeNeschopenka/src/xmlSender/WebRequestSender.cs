@@ -136,7 +136,10 @@ namespace valvivex.eNeschopenka.xmlSender
                 IAsyncResult ar = request.BeginGetResponse(null, null);
 
                 if (WaitHandle.WaitAny(new[] { token.WaitHandle, ar.AsyncWaitHandle }, request.Timeout, true) == WaitHandle.WaitTimeout)
+                {
+                    request.Abort();
                     throw new WebException($"Vypršel časový limit ({request.Timeout} ms) pro komunikaci.", WebExceptionStatus.Timeout);
+                }
 
                 token.ThrowIfCancellationRequested();
 
@@ -191,8 +194,8 @@ namespace valvivex.eNeschopenka.xmlSender
 
             catch (OperationCanceledException e)
             {
-                state = State.ProtokolError;
-                exception = new CsszException(e, CsszErrors.ProtocolError);
+                state = State.RequestCanceled;
+                exception = new CsszException(e, CsszErrors.AppCanceledUser);
 
                 return new WebFailureSender(state, input, new WebException("Uživatel zrušil požavek: " + e.Message, e, WebExceptionStatus.RequestCanceled, null));
             }
