@@ -113,6 +113,7 @@ namespace dialogfrmtools {
 			} catch (Exception ex) {
 				Trace.WriteLine(DateTime.Now.ToString("s") + " " + ex.ToString());
 				Trace.Fail(ex.ToString());
+				throw new ApplicationErrNoException(ex.Message, (short)ComHelperTextStream.Errors.UnexpectedException, ex);
 			}
 		}
 
