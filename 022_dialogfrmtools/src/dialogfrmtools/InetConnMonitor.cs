@@ -49,7 +49,11 @@ namespace dialogfrmtools {
 			int res = (int)ResponseStatus.NoResponseYet;
 			var hostNo = host.ToLowerInvariant();
 			PingCompletedEventArgs e;
-			if (responses.TryGetValue(hostNo, out e)) {
+			bool found;
+			lock (responses) {
+				found = responses.TryGetValue(hostNo, out e);
+			}
+			if (found) {
 				res = (int)ResponseStatus.Error;
 				var sb = new StringBuilder();
 				sb.AppendFormat("ping_PingCompleted\r\n");
@@ -82,10 +86,12 @@ namespace dialogfrmtools {
 			// Cancelled pings are dropped, so an earlier result for that host stays in place.
 			if (!e.Cancelled) {
 				string serverNo = (e.UserState).ToString().ToLowerInvariant();
-				if (responses.ContainsKey(serverNo)) {
-					responses[serverNo] = e;
-				} else {
-					responses.Add(serverNo, e);
+				lock (responses) {
+					if (responses.ContainsKey(serverNo)) {
+						responses[serverNo] = e;
+					} else {
+						responses.Add(serverNo, e);
+					}
 				}
 			}
 		}
