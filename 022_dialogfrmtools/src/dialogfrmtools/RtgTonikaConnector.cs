@@ -93,6 +93,12 @@ namespace dialogfrmtools
 				string logfile = System.Configuration.ConfigurationSettings.AppSettings["RtgTonikaLog"];
 				if(logfile!=null)
 				{
+					TraceListener old = Trace.Listeners["rtgtonika"];
+					if(old!=null)
+					{
+						Trace.Listeners.Remove("rtgtonika");
+						old.Close();
+					}
 					FileStream fl = new System.IO.FileStream(logfile, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 					StreamWriter sw = new StreamWriter(fl);
 					sw.AutoFlush = true;
@@ -117,9 +123,10 @@ namespace dialogfrmtools
 				// The connection is created by type name and used only through IDbConnection, so
 				// this class needs no compile-time reference to Npgsql.
 				Type type = assembly.GetType("Npgsql.NpgsqlConnection");
-				c = (IDbConnection)Activator.CreateInstance(type);
-				c.ConnectionString = connectionString;
-				c.Open();
+				IDbConnection conn = (IDbConnection)Activator.CreateInstance(type);
+				conn.ConnectionString = connectionString;
+				conn.Open();
+				c = conn;
 			}
 			catch(Dialog.ApplicationErrNoException e)
 			{
