@@ -28,6 +28,8 @@ namespace valvivex.interaction
         public static ModulCore Core { get; private set; }
         
         private static string _token = null;
+        private static int _instanceCount = 0;
+        private bool _disposed = false;
         
         [ComVisible(false)]
         public static string Token
@@ -94,6 +96,7 @@ namespace valvivex.interaction
 
         public ComStarter() {
             Logger.Method();
+            System.Threading.Interlocked.Increment(ref _instanceCount);
             Core = new ModulCore(GetVersion());
             Logger.Result();
         }
@@ -104,7 +107,12 @@ namespace valvivex.interaction
         public void Dispose()
         {
             ObservableMonitor = null;
-            Core = null;
+            if (!_disposed)
+            {
+                _disposed = true;
+                if (System.Threading.Interlocked.Decrement(ref _instanceCount) == 0)
+                    Core = null;
+            }
             Logger.ResultAndTrace();
         }
         #endregion
