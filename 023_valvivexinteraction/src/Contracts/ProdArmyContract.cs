@@ -24,7 +24,7 @@ namespace valvivex.interaction.Contracts
         public bool IsArmy { get; } = true;
         private string token { get; set; } = null;
         private IEnvironmentDetector environmentDetector { get; }
-        public bool BypassCertificateValidation { get; } = true;
+        public bool BypassCertificateValidation { get; } = false;
 
         public string Autorizace
         {
