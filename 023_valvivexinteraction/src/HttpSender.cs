@@ -33,6 +33,7 @@ namespace valvivex.interaction
             Logger.Method();
             asyncResult = null;
             callback = null;
+            tokenSource?.Dispose();
             Logger.Result();
         }
         #endregion
