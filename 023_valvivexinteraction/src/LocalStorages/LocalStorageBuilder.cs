@@ -79,8 +79,8 @@ namespace valvivex.interaction.LocalStorages
                         AddElement(false, "jti", jti),
                         AddElement(false, "stateDrugCode", State),
                         AddElement(false, "allowLio", AllowLio.ToString()),
-                        (Token?.Length < 512 ? AddElement(true, "user", contract.Uzivatel) : null),
-                        (Token?.Length < 512 ? AddElement(true, "password", contract.Heslo) : null)
+                        ((Token?.Length ?? 0) < 512 ? AddElement(true, "user", contract.Uzivatel) : null),
+                        ((Token?.Length ?? 0) < 512 ? AddElement(true, "password", contract.Heslo) : null)
                     )
                 )
             );
