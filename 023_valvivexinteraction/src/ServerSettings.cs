@@ -69,6 +69,7 @@ namespace valvivex.interaction
             catch (Exception exc)
             {
                 Logger.Exception(exc, false);
+                throw;
             }
         }
 
