@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
@@ -78,7 +79,7 @@ namespace valvivex.interaction.logger
                 foreach (ParameterInfo item in methodBase.GetParameters())
                 {
                     if (item.IsOut) properties += "out ";
-                    if (item.IsRetval) properties += "ref ";
+                    if (item.ParameterType.IsByRef && !item.IsOut) properties += "ref ";
                     properties += item.ParameterType?.ToString() + " " + item.Name;
                     if (item.Position != methodBase.GetParameters().Count() - 1) properties += ", ";
                 }
@@ -247,7 +248,7 @@ namespace valvivex.interaction.logger
             }
             string val = string.Format("[{0} {1}]|{2}|{3}|", Assembly.GetExecutingAssembly().GetName().Name,
                                        Assembly.GetExecutingAssembly().GetName().Version,
-                                       DateTime.Now.ToString("yyyyMMdd hh:mm:ss.ffff"), "Info");
+                                       DateTime.Now.ToString("yyyyMMdd HH:mm:ss.ffff"), "Info");
             if (methodBase != null)
             {
                 val += methodBase.DeclaringType.Name + "." + methodBase.Name.Replace(".", "");
@@ -344,7 +345,7 @@ namespace valvivex.interaction.logger
             {
                 return;
             }
-            string tmp = String.Format("[{0} {1}]|{2}|{3}|", Assembly.GetExecutingAssembly().GetName().Name.ToString(), Assembly.GetExecutingAssembly().GetName().Version.ToString(), DateTime.Now.ToString("yyyyMMdd hh:mm:ss.ffff"), "Hint");
+            string tmp = String.Format("[{0} {1}]|{2}|{3}|", Assembly.GetExecutingAssembly().GetName().Name.ToString(), Assembly.GetExecutingAssembly().GetName().Version.ToString(), DateTime.Now.ToString("yyyyMMdd HH:mm:ss.ffff"), "Hint");
             MethodBase sourceMethod = GetSourceMethod();
             tmp += sourceMethod.DeclaringType.Name + "." + sourceMethod.Name.Replace(".", "");
             string numberLine = GetNumberLine();
@@ -618,7 +619,7 @@ namespace valvivex.interaction.logger
             }
             if (ShowErrorRequested == false & showErrorOrThrow)
             {
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
             }
         }
 
@@ -641,7 +642,7 @@ namespace valvivex.interaction.logger
             }
             else
             {
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
             }
 
         }
@@ -659,7 +660,7 @@ namespace valvivex.interaction.logger
             }
             else if (ShowErrorRequested == false & showErrorOrThrow)
             {
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
             }
         }
 
@@ -731,7 +732,7 @@ namespace valvivex.interaction.logger
                     if (responseBuffer != null)
                     {
                         string data = null;
-                        if (responseBuffer.Length < LoggerSettings.Settings.LoggerResponseContentSize)
+                        if (LoggerSettings.Settings.LoggerResponseContentSize < 0 || responseBuffer.Length < LoggerSettings.Settings.LoggerResponseContentSize)
                         {
                             data = responseBuffer;
                         }
@@ -850,7 +851,7 @@ namespace valvivex.interaction.logger
                 if (loggerResponseContent)
                 {
                     string data = null;
-                    if (resultStream.Length < LoggerSettings.Settings.LoggerResponseContentSize)
+                    if (LoggerSettings.Settings.LoggerResponseContentSize < 0 || resultStream.Length < LoggerSettings.Settings.LoggerResponseContentSize)
                     {
                         data = Encoding.UTF8.GetString(resultStream.GetBuffer(), 0, (int)resultStream.Length);
                     }
@@ -874,6 +875,7 @@ namespace valvivex.interaction.logger
                 LogWrite(LoggerSettings.Settings.LoggedHttpResponse, "WebResponse", null, GetSourceMethod(), par);
             }
 
+            resultStream.Position = 0;
             return resultStream;
         }
 
