@@ -39,9 +39,8 @@ namespace valvivex.Tools
             {
                 foreach (KeyValuePair<string, JToken> item in JObject.Parse(File.ReadAllText(fileName)))
                 {
-                    // JObject.Add throws on a name that already exists. The catch turns that into
-                    // false, but the properties added before the clash stay in place.
-                    this.Add(item.Key, item.Value);
+                    // A name that already exists takes the value from the file.
+                    this[item.Key] = item.Value;
                 }
             }
             catch
