@@ -894,7 +894,8 @@ namespace valvivex.interaction.logger
             {
                 if (sourceXml.SelectSingleNode(hiden) != null)
                 {
-                    sourceXml.SelectSingleNode(hiden).InnerText = "**************";
+                    foreach (XmlNode node in sourceXml.SelectNodes(hiden))
+                        node.InnerText = "**************";
                 }
             }
             return sourceXml;
