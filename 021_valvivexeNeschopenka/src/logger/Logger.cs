@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
@@ -640,7 +641,7 @@ namespace valvivex.eNeschopenka.logger
             }
 
             if (!ShowErrorRequested && showErrorOrThrow)
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
         }
 
         public static void Exception(Exception exc, params LoggerParams[] inParams)
@@ -662,7 +663,7 @@ namespace valvivex.eNeschopenka.logger
                 }
             }
             else
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
         }
 
         public static void Exception(Exception exc, bool showErrorOrThrow, params LoggerParams[] inParams)
@@ -676,7 +677,7 @@ namespace valvivex.eNeschopenka.logger
                 ValvivexContainer.FailException(exc, TraceInfo.DeclaringType.Name + "." + TraceInfo.Name.Replace(".", ""), new System.Diagnostics.StackTrace(true));
 
             if (!ShowErrorRequested && showErrorOrThrow)
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
         }
         #endregion
 
@@ -805,7 +806,7 @@ namespace valvivex.eNeschopenka.logger
                 if (loggerResponseContent)
                 {
                     string resultToLog = null;
-                    if (result.Length < LoggerSettings.Settings.LoggerResponseContentSize)
+                    if (LoggerSettings.Settings.LoggerResponseContentSize < 0 || result.Length < LoggerSettings.Settings.LoggerResponseContentSize)
                         resultToLog = System.Text.Encoding.UTF8.GetString(result.GetBuffer(), 0, (int)result.Length);
                     else
                     {
@@ -827,6 +828,7 @@ namespace valvivex.eNeschopenka.logger
                 LogWrite(LoggerSettings.Settings.LoggedHttpResponse, "WebResponse", null, GetSourceMethod(2), inParams);
             }
 
+            result.Position = 0;
             return result;
         }
 
