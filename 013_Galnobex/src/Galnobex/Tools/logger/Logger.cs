@@ -135,7 +135,7 @@ namespace Galnobex.Tools.logger
 
         public static void Exception(Exception exc)
         {
-            Exception(exc, false);
+            Exception(exc, false, GetSourceMethod(), null);
         }
 
         public static void Exception(Exception exc, bool showErrorOrThrow)
