@@ -9,6 +9,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using valvivex.HttpService;
@@ -159,7 +160,7 @@ namespace Galnobex.Tools.logger
             }
             else if (ShowErrorRequested == false & showErrorOrThrow)
             {
-                throw exc;
+                ExceptionDispatchInfo.Capture(exc).Throw();
             }
         }
 
