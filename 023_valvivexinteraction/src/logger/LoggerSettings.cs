@@ -317,17 +317,17 @@ namespace valvivex.interaction.logger
 
       public void FullLog( )
       {
-         Settings.LoggedException = true;
-         Settings.LoggedHint = true;
-         Settings.LoggedHttpRequest = true;
-         Settings.LoggedHttpResponse = true;
-         Settings.LoggedInfo = true;
-         Settings.LoggedInputMethod = true;
-         Settings.LoggedMemory = true;
-         Settings.LoggedParams = true;
-         Settings.LoggedResultMethod = true;
-         Settings.LoggedSeparator = true;
-         Settings.LoggedWarning = true;
+         this.LoggedException = true;
+         this.LoggedHint = true;
+         this.LoggedHttpRequest = true;
+         this.LoggedHttpResponse = true;
+         this.LoggedInfo = true;
+         this.LoggedInputMethod = true;
+         this.LoggedMemory = true;
+         this.LoggedParams = true;
+         this.LoggedResultMethod = true;
+         this.LoggedSeparator = true;
+         this.LoggedWarning = true;
       }
 
    }
