@@ -56,6 +56,7 @@ namespace valvivex.interaction.logger
                 {
                     inner = new System.IO.FileStream(CurrentLogPath, System.IO.FileMode.Open);
                     DataWritten = inner.Length;
+                    inner.Seek(0, System.IO.SeekOrigin.End);
                 }
                 else
                 {
