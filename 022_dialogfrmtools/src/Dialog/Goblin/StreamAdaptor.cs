@@ -121,7 +121,7 @@ namespace Dialog.Goblin
     // .dll: function write(buffer: tByteBufferPtr; count: Integer; bytesWritten: LongWord): HResult; stdcall;
     public override void Write(byte[] buffer, int offset, int count)
     {
-      if (count>offset)
+      if (count > 0)
       if (offset > 0)
       {
         // fix #
