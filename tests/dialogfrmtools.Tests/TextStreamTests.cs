@@ -153,6 +153,11 @@ namespace dialogfrmtools.Tests
                 File.Delete(file);
             }
             Assert.Equal("a;b|2|-1", new ComHelperTextStream().ADODBRsGetString(new Recordset(), 2, -1, ";"));
+
+            // A file that cannot be created is reported, not passed over as done.
+            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "field.bin");
+            var e = Assert.Throws<ApplicationErrNoException>(() => new ComHelperTextStream().ADODBDumpFieldToFile(new Field(bytes), missing));
+            Assert.Equal(unchecked((int)0x80040002), e.ErrorCode);
         }
     }
 }
