@@ -19,13 +19,17 @@ namespace dialogfrmtools.Tests
         // name and throw instead, so they are set aside while the connection opens.
         static RtgTonikaConnector Open()
         {
+            return Open(new RtgTonikaConnector(), ConnectionString);
+        }
+
+        static RtgTonikaConnector Open(RtgTonikaConnector connector, string connectionString)
+        {
             var field = typeof(AppDomain).GetField("AssemblyResolve", BindingFlags.NonPublic | BindingFlags.Instance);
             var resolvers = field.GetValue(AppDomain.CurrentDomain);
             field.SetValue(AppDomain.CurrentDomain, null);
             try
             {
-                var connector = new RtgTonikaConnector();
-                connector.Open(ConnectionString);
+                connector.Open(connectionString);
                 return connector;
             }
             finally
@@ -99,6 +103,19 @@ namespace dialogfrmtools.Tests
                     connector.SetPacientInternal(new[] { "PatientID" }, new[] { "P" })).ErrorCode);
                 Assert.Equal(unchecked((int)0x80040004), Assert.Throws<ApplicationErrNoException>(() =>
                     connector.InsertPacient("x", "NoSuchColumn", "v", null, null, null, null, null, null, null, null, null)).ErrorCode);
+            }
+            finally
+            {
+                connector.Dispose();
+            }
+
+            // A failed Open (no such database) leaves the connector closed, so the next Open connects.
+            connector = new RtgTonikaConnector();
+            try
+            {
+                var missing = new NpgsqlConnectionStringBuilder(ConnectionString) { Database = "rtgtonika_missing" }.ToString();
+                Assert.Equal(unchecked((int)0x80040004), Assert.Throws<ApplicationErrNoException>(() => Open(connector, missing)).ErrorCode);
+                Assert.Equal(0, Open(connector, ConnectionString).KillPacient("T-none"));
             }
             finally
             {
