@@ -112,8 +112,13 @@ namespace valvivex.interaction
                 #region načítání dat
                 var asyncResult = sender.BeginGetResponse(null, null);
 
+                var waitIndex = WaitHandle.WaitAny(new WaitHandle[] { tokenSource.Token.WaitHandle, asyncResult.AsyncWaitHandle }, sender.Timeout);
+                if (waitIndex != 1)
+                {
+                    sender.Abort();
+                }
                 //vrací result
-                if (WaitHandle.WaitAny(new WaitHandle[] { tokenSource.Token.WaitHandle, asyncResult.AsyncWaitHandle }, sender.Timeout) == System.Threading.WaitHandle.WaitTimeout)
+                if (waitIndex == System.Threading.WaitHandle.WaitTimeout)
                 {
                     throw new System.Net.WebException($"Vypšel časový limit pro komunikaci",
                        new TimeoutException($"Server nevrátil žádnou odpověď během '{sender.Timeout}' ms."),
