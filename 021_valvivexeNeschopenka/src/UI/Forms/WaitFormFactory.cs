@@ -52,7 +52,7 @@ namespace valvivex.eNeschopenka.UI.Forms
             {
                 if (waitForm.InvokeRequired)
                 {
-                    if (!waitForm.IsDisposed)
+                    if (!waitForm.IsDisposed && waitForm.IsHandleCreated)
                     {
                         waitForm?.Invoke((Action)waitForm.Close);
                     }
