@@ -10,8 +10,8 @@ using Xunit;
 
 namespace raldezo.Tests
 {
-    /// <summary> Cases the mends of issue 28 put right: each failed before its mend. </summary>
-    public class MendsH1Tests
+    /// <summary> Cases the mends put right: each failed before its mend. </summary>
+    public class HelperTests
     {
         [Fact]
         public void TheHostStreamWritesASliceKeepsTheRestOfTheBufferAndTellsThePosition()
