@@ -12,7 +12,7 @@ using Xunit;
 namespace raldezo.Tests
 {
     /// <summary> Readers of the assist engine's answers, tokens, update information and the login state. </summary>
-    public class MendsH2Tests
+    public class ReaderTests
     {
         static string Jwt(string payload)
         {
