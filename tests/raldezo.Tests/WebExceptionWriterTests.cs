@@ -4,7 +4,7 @@ using Xunit;
 
 namespace raldezo.Tests
 {
-    public class MendsH10Tests
+    public class WebExceptionWriterTests
     {
         [Fact]
         public void ErrorDocumentKeepsAMessageWithQuotesAndBackslashes()
