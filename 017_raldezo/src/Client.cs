@@ -97,8 +97,8 @@ namespace raldezo
 				.Merge(new[] { "init" }.ToObservable())
 				.Merge(backgroundErrorSubject.Throttle(TimeSpan.FromMilliseconds(1000)).Take(50))
 				.Merge(waitFormTimerTickSubject)
-				.TakeWhile((Func<string, bool>)(dummy => !backgroutInitComplete))
-				.Subscribe((Action<string>)(eventName =>
+				.TakeWhile(dummy => !backgroutInitComplete)
+				.Subscribe(eventName =>
 				{
 					Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+Client.configurationUpdatedSubscription|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("o"), eventName));
 					try
@@ -111,7 +111,7 @@ namespace raldezo
 					}
 
 					Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-Client.configurationUpdatedSubscription|{1}", ssIntf.DisplayName, DateTime.Now.ToString("o")));
-				}));
+				});
 
 			task = Task.Factory.StartNew(delegate
 			{
