@@ -122,7 +122,7 @@ namespace Dialog
             Write(pv, 0, cb);
             if (pcbWritten != IntPtr.Zero)
             {
-                System.Runtime.InteropServices.Marshal.WriteInt32(pcbWritten, (int)cb);
+                System.Runtime.InteropServices.Marshal.WriteInt32(pcbWritten, cb);
             }
         }
 
