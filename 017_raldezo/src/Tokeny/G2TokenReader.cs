@@ -87,7 +87,7 @@ namespace raldezo.Tokeny
                 xmlDocument.Load(xmlReader);
 
                 var root = xmlDocument.DocumentElement;
-                if ((bool)InsertXmlDeclaration)
+                if (InsertXmlDeclaration)
                 {
                     var xmlDeclaration = xmlDocument.CreateXmlDeclaration("1.0", "UTF-8", null);
                     xmlDocument.InsertBefore(xmlDeclaration, root);
