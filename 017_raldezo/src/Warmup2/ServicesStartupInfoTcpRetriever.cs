@@ -17,10 +17,10 @@ namespace raldezo.Warmup2
             object func = "IValvivexServerSupport.WaitServicesStatus";
             object timeout = 100;
 
-            var s = ((object) obj.NetDo("INVOKE#DORRILIN", ref func, ref timeout,
+            var s = obj.NetDo("INVOKE#DORRILIN", ref func, ref timeout,
                 ref param, ref param, ref param, ref param,
                 ref param, ref param, ref param, ref param, ref param, ref param, ref param,
-                ref param, ref param, ref param)).ToString();
+                ref param, ref param, ref param).ToString();
             Trace.WriteLine(s);
             return new StartupMessage(s);
         }
