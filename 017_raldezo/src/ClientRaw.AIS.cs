@@ -692,8 +692,7 @@ namespace raldezo
 				{
 					WaitHandle.WaitAny(new[] {ar.AsyncWaitHandle, token.WaitHandle});
 					token.ThrowIfCancellationRequested();
-					var r = ServerLongRunningOperation.EndOperation(ar);
-					return r;
+					return ServerLongRunningOperation.EndOperation(ar);
 				}
 			}, token, TaskCreationOptions.LongRunning).ContinueWith(t =>
 			{
@@ -762,8 +761,7 @@ namespace raldezo
 		private CgmserverAlcatrasPasswordRepository CreateAlcatrazRepository(int hwnd)
 		{
 			var assemblyVersion = Assembly.GetExecutingAssembly ().GetName().Version;
-			var repository = Core.CreateRepository(hwnd, assemblyVersion);
-			return repository;
+			return Core.CreateRepository(hwnd, assemblyVersion);
 		}
 
 		private AlcatrazService CreateAlcatrazService(int hwnd)
