@@ -48,8 +48,7 @@ namespace Dialog.Goblin
             try
             {
                 strm.Read(buffer, buffer.Length, ptr);
-                int ptrRes = Marshal.ReadInt32(ptr);
-                return ptrRes;
+                return Marshal.ReadInt32(ptr);
             }
             finally
             {
@@ -64,8 +63,7 @@ namespace Dialog.Goblin
             {
                 strm.Write(buffer, buffer.Length, ptr);
 
-                int ptrRes = Marshal.ReadInt32(ptr);
-                return ptrRes;
+                return Marshal.ReadInt32(ptr);
             }
             finally
             {
@@ -190,8 +188,7 @@ namespace Dialog.Goblin
             try
             {
                 strm.Seek(dlibMove, dwOrigin, ptr);
-                int ptrRes = System.Runtime.InteropServices.Marshal.ReadInt32(ptr);
-                return ptrRes;
+                return System.Runtime.InteropServices.Marshal.ReadInt32(ptr);
             }
             finally
             {
