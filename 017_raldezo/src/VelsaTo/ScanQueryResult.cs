@@ -9,8 +9,7 @@ namespace raldezo.VelsaTo
     {
         public IScanQueryResult Query(IPatientScanQuery query)
         {
-            IScanQueryResult ret = new ScanQueryResult(JObject.Parse("{\"rows\":[{\"id\": \"1\", \"created\": \"20140112000000000\"}],\"tablename\": \"" + query.SqlFrom + "\"}"));
-            return ret;
+            return new ScanQueryResult(JObject.Parse("{\"rows\":[{\"id\": \"1\", \"created\": \"20140112000000000\"}],\"tablename\": \"" + query.SqlFrom + "\"}"));
         }
     }
     public class QueryFailedResult : IScanQueryResult
