@@ -184,15 +184,15 @@ namespace AuthTest
                 if (pres != CredUIReturnCodes.NO_ERROR)
                     break;
 
-                bool v1 = logonUser(user, pass);
+                bool loggedOn = logonUser(user, pass);
                 // The confirmation result is only traced and does not affect the loop.
-                CredUIReturnCodes res2 = CredUIConfirmCredentials(serverName, v1);
+                CredUIReturnCodes res2 = CredUIConfirmCredentials(serverName, loggedOn);
 
                 System.Diagnostics.Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|resConfirmCred|{1}", ssIntf.DisplayName, res2));
 
                 // Acceptance ends the loop. Otherwise INCORRECT_PASSWORD is added, so the next
                 // dialog shows the error and is pre-filled with the name just entered.
-                if (v1)
+                if (loggedOn)
                     break;
                 else
                     flags |= CREDUI_FLAGS.INCORRECT_PASSWORD;
@@ -203,15 +203,15 @@ namespace AuthTest
 
             // After the loop, a NO_ERROR status can only mean that logonUser accepted the
             // credentials.
-            bool v = CredUIReturnCodes.NO_ERROR == pres;
+            bool accepted = CredUIReturnCodes.NO_ERROR == pres;
 
             // This is stored even on failure, so User then holds whatever the last dialog
             // returned.
             _user = user;
 
-            System.Diagnostics.Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-AuthPrompt.PromptForPassword|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("s"), v));
+            System.Diagnostics.Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|-AuthPrompt.PromptForPassword|{1}|{2}", ssIntf.DisplayName, DateTime.Now.ToString("s"), accepted));
 
-            return v;
+            return accepted;
         }
 
 
