@@ -137,9 +137,9 @@ namespace raldezo
 		{
 			get
 			{
-				var tmp = serverPort;
-				if (string.IsNullOrWhiteSpace(tmp)) tmp = "12343";
-				return tmp;
+				var port = serverPort;
+				if (string.IsNullOrWhiteSpace(port)) port = "12343";
+				return port;
 			}
 		}
 
