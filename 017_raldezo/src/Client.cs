@@ -1216,8 +1216,8 @@ namespace raldezo
 		public AisList GetAisList()
 		{
 			var c3 = new Core3(this) { HttpMethod = "GET" };
-			var memento = new ValvivexServerClient();
-			return memento.GetAisList(c3);
+			var client = new ValvivexServerClient();
+			return client.GetAisList(c3);
 		}
 
 		private static string Module2HotfixName(IInitModule module)
