@@ -28,7 +28,7 @@ namespace raldezo.cgmserver
 
         private string aisUrl;
 
-        private int userId = -1;
+        private int userId = LoginInfoConstants.USERNOTLOGGED;
 
         private ClientCache cache;
 
