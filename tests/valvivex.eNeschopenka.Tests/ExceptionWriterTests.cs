@@ -6,7 +6,7 @@ using Xunit;
 
 namespace valvivex.eNeschopenka.Tests
 {
-    public class MendsH10Tests
+    public class ExceptionWriterTests
     {
         [Theory]
         [InlineData(typeof(ArgumentNullException), -1004)]
