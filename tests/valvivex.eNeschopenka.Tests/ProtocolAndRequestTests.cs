@@ -11,7 +11,7 @@ using Xunit;
 namespace valvivex.eNeschopenka.Tests
 {
     [Collection("module")]
-    public class MendsH4Tests
+    public class ProtocolAndRequestTests
     {
         [Fact]
         public void ProtocolKeepsTheBirthNumberBesideABirthDate()
