@@ -52,14 +52,13 @@ namespace valvivex.eNeschopenka
                 httpResult = CsszSender.PostData(token, input.messageCustom, user, input, out exception);
 
                 #region ReadResponse
-                state = State.ReadResponse; // #012
+                state = State.ReadResponse;
                 XmlDocument binaryFormatResult = new XmlDocument();
                 if (httpResult != null)
                 {
                     csszResultResponseReadXmlDocument = CsszToolbox.ResponseToXmlDocument(httpResult, csszResult);
                     csszResult.LoadResult(csszResultResponseReadXmlDocument);
 
-                    // #012
                     var rawData = XmlTool.SelectSingleNode(csszResultResponseReadXmlDocument, "Result/Output/RawData");
                     if (rawData != null)
                     {

@@ -39,7 +39,7 @@ namespace valvivex.eNeschopenka
             var doc = new XmlDocument();
             try
             {
-                doc.XmlResolver = null; // empty resulver #012
+                doc.XmlResolver = null; // empty resulver
                 doc.LoadXml(csszOdpoved);
                 LoadResult(doc);
             }
