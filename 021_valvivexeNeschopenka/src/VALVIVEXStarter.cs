@@ -59,7 +59,7 @@ namespace valvivex.eNeschopenka
       }
       this.Disposing = true;
       this.csszCaller.Dispose();
-      this.starter = (ComStarter) null;
+      this.starter = null;
       Logger.Result();
     }
 
@@ -89,7 +89,7 @@ namespace valvivex.eNeschopenka
       bool useDetailPripadu = true)
     {
       Logger.MethodAndTrace(new LoggerParams("cisloRozhodnuti", cisloRozhodnuti), new LoggerParams("icpe", icpe), new LoggerParams(nameof (userXml), userXml), new LoggerParams("useDetailPripadu", useDetailPripadu.ToString()));
-      RestorePripadu restorePripadu = (RestorePripadu) null;
+      RestorePripadu restorePripadu = null;
       using (RestorePripaduFactory pripaduFactory = new RestorePripaduFactory())
       {
         using (RestoreSetting restoreSetting = new RestoreSetting())
@@ -130,7 +130,7 @@ namespace valvivex.eNeschopenka
       }
       catch (Exception ex) when (ComStarter.Core.AutoShowExceptions)
       {
-        ValvivexContainer.FailException(ex, string.Format("eneschopenka_VratSeznamPodaniStr_{0}", (object) ex.GetType()), new StackTrace(true), (string[]) null, (object) null);
+        ValvivexContainer.FailException(ex, string.Format("eneschopenka_VratSeznamPodaniStr_{0}", ex.GetType()), new StackTrace(true), null, null);
       }
     }
 
@@ -143,13 +143,13 @@ namespace valvivex.eNeschopenka
         string xmlSeznam1;
         using (MemoryStream memoryStream = new MemoryStream())
         {
-          ((DOMDocument) xmlFiltr).save((object) new UnmanagedStreamWrapper((Stream) memoryStream));
+          ((DOMDocument) xmlFiltr).save(new UnmanagedStreamWrapper(memoryStream));
           memoryStream.Seek(0L, SeekOrigin.Begin);
-          using (XmlReader xmlReader = XmlReader.Create((Stream) memoryStream))
+          using (XmlReader xmlReader = XmlReader.Create(memoryStream))
           {
             XmlDocument xmlDocument = new XmlDocument()
             {
-              XmlResolver = ((XmlResolver) null)
+              XmlResolver = null
             };
             xmlDocument.Load(xmlReader);
             string outerXml = xmlDocument.OuterXml;
@@ -160,7 +160,7 @@ namespace valvivex.eNeschopenka
       }
       catch (Exception ex) when (ComStarter.Core.AutoShowExceptions)
       {
-        CsszException.FailException(ex, 13012, "UnknownError", new StackTrace(true), (string[]) null, (object) null, (MethodBase) null);
+        CsszException.FailException(ex, 13012, "UnknownError", new StackTrace(true), null, null, null);
       }
       catch (Exception ex)
       {
@@ -192,7 +192,7 @@ namespace valvivex.eNeschopenka
           string appSetting = ConfigurationManager.AppSettings["codumIgnoreEpnError"];
           if ("1".Equals(appSetting))
           {
-            ValvivexContainer.LogException(ex, nameof (PocetNeodeslanychStr), new StackTrace(true), (string[]) null);
+            ValvivexContainer.LogException(ex, nameof (PocetNeodeslanychStr), new StackTrace(true), null);
             xmlPocty1 = "<result><pocetNeodeslanych>0</pocetNeodeslanych><pocetBlokovanych>0</pocetBlokovanych></result>";
           }
           else
@@ -202,7 +202,7 @@ namespace valvivex.eNeschopenka
       }
       catch (Exception ex) when (ComStarter.Core.AutoShowExceptions)
       {
-        ValvivexContainer.FailException(ex, nameof (PocetNeodeslanychXml), new StackTrace(true), (string[]) null, (object) null);
+        ValvivexContainer.FailException(ex, nameof (PocetNeodeslanychXml), new StackTrace(true), null, null);
       }
     }
 
@@ -215,9 +215,9 @@ namespace valvivex.eNeschopenka
       int num2;
       using (WsServices wsServices2 = new WsServices(1500))
         num2 = wsServices2.PocetZablokovanych(this.starter.ModulCore.GetUrl());
-      XDocument xdocument = new XDocument((object) new XElement[1]
+      XDocument xdocument = new XDocument(new XElement[1]
       {
-        new XElement((XName) "result", (object) new XElement((XName) "pocetNeodeslanych", (object) num1), (object) new XElement((XName) "pocetBlokovanych", (object) num2))
+        new XElement("result", new XElement("pocetNeodeslanych", num1), new XElement("pocetBlokovanych", num2))
       });
       xmlPocty = xdocument.ToString();
     }
@@ -247,11 +247,11 @@ namespace valvivex.eNeschopenka
       try
       {
         using (WsServices wsServices = new WsServices())
-          xmlDetailPodani = JsonTool.JsonToXml(new JObject((object) new JProperty("podani", (object) wsServices.DejPodani(idProtokolu, true, false).SelectToken(""))), "").OuterXml;
+          xmlDetailPodani = JsonTool.JsonToXml(new JObject(new JProperty("podani", wsServices.DejPodani(idProtokolu, true, false).SelectToken(""))), "").OuterXml;
       }
       catch (Exception ex)
       {
-        CsszException.FailException(ex, 10304, "VALVIVEXCommunicationFailed", new StackTrace(true), (string[]) null, (object) null, (MethodBase) null);
+        CsszException.FailException(ex, 10304, "VALVIVEXCommunicationFailed", new StackTrace(true), null, null, null);
       }
       Logger.ResultAndTrace();
     }
@@ -264,13 +264,13 @@ namespace valvivex.eNeschopenka
       {
         using (WsServices wsServices = new WsServices())
         {
-          string outerXml = JsonTool.JsonToXml(new JObject((object) new JProperty("podani", (object) wsServices.DejPodani(idProtokolu, true, false).SelectToken(""))), "").OuterXml;
+          string outerXml = JsonTool.JsonToXml(new JObject(new JProperty("podani", wsServices.DejPodani(idProtokolu, true, false).SelectToken(""))), "").OuterXml;
           StreamConventor.ToIStream(new MemoryStream(Encoding.UTF8.GetBytes(outerXml)).ToArray(), xmlDetailPodani);
         }
       }
       catch (Exception ex)
       {
-        CsszException.FailException(ex, 10304, "VALVIVEXCommunicationFailed", new StackTrace(true), (string[]) null, (object) null, (MethodBase) null);
+        CsszException.FailException(ex, 10304, "VALVIVEXCommunicationFailed", new StackTrace(true), null, null, null);
       }
       Logger.ResultAndTrace();
     }
@@ -298,13 +298,13 @@ namespace valvivex.eNeschopenka
       {
         using (MemoryStream memoryStream = new MemoryStream())
         {
-          ((DOMDocument) pUserXml).save((object) new UnmanagedStreamWrapper((Stream) memoryStream));
+          ((DOMDocument) pUserXml).save(new UnmanagedStreamWrapper(memoryStream));
           memoryStream.Seek(0L, SeekOrigin.Begin);
-          using (XmlReader xmlReader = XmlReader.Create((Stream) memoryStream))
+          using (XmlReader xmlReader = XmlReader.Create(memoryStream))
           {
             XmlDocument xmlDocument = new XmlDocument()
             {
-              XmlResolver = ((XmlResolver) null)
+              XmlResolver = null
             };
             xmlDocument.Load(xmlReader);
             this.StartQueueInt(TimeoutInMinute, xmlDocument.OuterXml);
@@ -352,7 +352,7 @@ namespace valvivex.eNeschopenka
     [ComVisible(false)]
     private void StartQueueInt(int TimeoutInMinute, string pUserXml)
     {
-      Logger.Method(new LoggerParams("IsNeschopenkaEnabled", (object) ComStarter.Core.IsNeschopenkaEnabled));
+      Logger.Method(new LoggerParams("IsNeschopenkaEnabled", ComStarter.Core.IsNeschopenkaEnabled));
       if (ComStarter.Core.IsNeschopenkaEnabled)
       {
         int num = TimeoutInMinute < 5 ? 300000 : TimeoutInMinute * 60000;
@@ -368,7 +368,7 @@ namespace valvivex.eNeschopenka
             {
               Timeout = num
             };
-            this.QueueTimer = new System.Threading.Timer(new TimerCallback(this.fronta.Loop), (object) this.AutoEvent, 30000, num);
+            this.QueueTimer = new System.Threading.Timer(new TimerCallback(this.fronta.Loop), this.AutoEvent, 30000, num);
           }
         }
         catch (Exception ex)
@@ -395,12 +395,12 @@ namespace valvivex.eNeschopenka
             seznamFrm.Uri = this.starter.ModulCore.GetUrl();
             seznamFrm.UserId = 0;
             seznamFrm.Filtr(xmlDocument);
-            int num = (int) seznamFrm.ShowDialog();
+            seznamFrm.ShowDialog();
           }
         }
         catch (CsszException ex) when (!ComStarter.Core.AutoShowExceptions)
         {
-          InformationMessageBox.ShowModal((IWin32Window) null, string.Format("Error {0}: Messsage '{1}'", (object) ex.ErrorCode, (object) ex.ErrorMessage), "eNeschopenka");
+          InformationMessageBox.ShowModal(null, string.Format("Error {0}: Messsage '{1}'", ex.ErrorCode, ex.ErrorMessage), "eNeschopenka");
         }
       }
       else
@@ -409,10 +409,10 @@ namespace valvivex.eNeschopenka
         {
           this.starter.InfoModuleVersion();
           Logger.Warning("Přehled nelze zobrazit.\nModul eNeschopenka není aktuálně na VALVIVEX Server dostupný.\n\nZkuste to znovu za několik minut. V případě, že problém přetrvává, obraťte se na zákaznickou podporu.");
-          InformationMessageBox.ShowModal((IWin32Window) null, "Přehled nelze zobrazit.\nModul eNeschopenka není aktuálně na VALVIVEX Server dostupný.\n\nZkuste to znovu za několik minut. V případě, že problém přetrvává, obraťte se na zákaznickou podporu.", "Upozornění");
+          InformationMessageBox.ShowModal(null, "Přehled nelze zobrazit.\nModul eNeschopenka není aktuálně na VALVIVEX Server dostupný.\n\nZkuste to znovu za několik minut. V případě, že problém přetrvává, obraťte se na zákaznickou podporu.", "Upozornění");
         }
         else
-          InformationMessageBox.ShowModal((IWin32Window) null, "Na VALVIVEX Serveru není instalovaný modul eNeschopenka\nPřehled nelze zobrazit.", "Upozornění");
+          InformationMessageBox.ShowModal(null, "Na VALVIVEX Serveru není instalovaný modul eNeschopenka\nPřehled nelze zobrazit.", "Upozornění");
       }
     }
 
