@@ -71,11 +71,11 @@ namespace valvivex.eNeschopenka
       IStream returnXml,
       bool useDetailPripadu = true)
     {
-      string str1 = StreamConventor.ToStr(userXml);
+      string userXmlText = StreamConventor.ToStr(userXml);
       if (!ComStarter.Core.BIS)
         ComStarter.Core.BIS = this.IsBis(ref userXml);
       string xmlReturned;
-      int retVal = this.SestavPripadStr(cisloRozhodnuti, icpe, str1, out xmlReturned, useDetailPripadu);
+      int retVal = this.SestavPripadStr(cisloRozhodnuti, icpe, userXmlText, out xmlReturned, useDetailPripadu);
       StreamConventor.ToIStream(xmlReturned, returnXml);
       return retVal;
     }
@@ -140,7 +140,7 @@ namespace valvivex.eNeschopenka
       Logger.MethodAndTrace();
       try
       {
-        string xmlSeznam1;
+        string xmlSeznamText;
         using (MemoryStream memoryStream = new MemoryStream())
         {
           ((DOMDocument) xmlFiltr).save(new UnmanagedStreamWrapper(memoryStream));
@@ -153,8 +153,8 @@ namespace valvivex.eNeschopenka
             };
             xmlDocument.Load(xmlReader);
             string outerXml = xmlDocument.OuterXml;
-            this.VratSeznamPodaniStr(outerXml, out xmlSeznam1);
-            StreamConventor.ToIStream(new MemoryStream(Encoding.UTF8.GetBytes(xmlSeznam1)).ToArray(), xmlSeznam);
+            this.VratSeznamPodaniStr(outerXml, out xmlSeznamText);
+            StreamConventor.ToIStream(new MemoryStream(Encoding.UTF8.GetBytes(xmlSeznamText)).ToArray(), xmlSeznam);
           }
         }
       }
@@ -182,10 +182,10 @@ namespace valvivex.eNeschopenka
     {
       try
       {
-        string xmlPocty1;
+        string xmlPoctyText;
         try
         {
-          this.PocetNeodeslanychStr(out xmlPocty1);
+          this.PocetNeodeslanychStr(out xmlPoctyText);
         }
         catch (Exception ex)
         {
@@ -193,12 +193,12 @@ namespace valvivex.eNeschopenka
           if ("1".Equals(appSetting))
           {
             ValvivexContainer.LogException(ex, nameof (PocetNeodeslanychStr), new StackTrace(true), null);
-            xmlPocty1 = "<result><pocetNeodeslanych>0</pocetNeodeslanych><pocetBlokovanych>0</pocetBlokovanych></result>";
+            xmlPoctyText = "<result><pocetNeodeslanych>0</pocetNeodeslanych><pocetBlokovanych>0</pocetBlokovanych></result>";
           }
           else
             throw;
         }
-        StreamConventor.ToIStream(new MemoryStream(Encoding.UTF8.GetBytes(xmlPocty1)).ToArray(), xmlPocty);
+        StreamConventor.ToIStream(new MemoryStream(Encoding.UTF8.GetBytes(xmlPoctyText)).ToArray(), xmlPocty);
       }
       catch (Exception ex) when (ComStarter.Core.AutoShowExceptions)
       {
@@ -209,15 +209,15 @@ namespace valvivex.eNeschopenka
     [ComVisible(true)]
     public void PocetNeodeslanychStr(out string xmlPocty)
     {
-      int num1;
+      int pocetNeodeslanych;
       using (WsServices wsServices1 = new WsServices(1500))
-        num1 = wsServices1.PocetNeodeslanych(this.starter.ModulCore.GetUrl());
-      int num2;
+        pocetNeodeslanych = wsServices1.PocetNeodeslanych(this.starter.ModulCore.GetUrl());
+      int pocetBlokovanych;
       using (WsServices wsServices2 = new WsServices(1500))
-        num2 = wsServices2.PocetZablokovanych(this.starter.ModulCore.GetUrl());
+        pocetBlokovanych = wsServices2.PocetZablokovanych(this.starter.ModulCore.GetUrl());
       XDocument xdocument = new XDocument(new XElement[1]
       {
-        new XElement("result", new XElement("pocetNeodeslanych", num1), new XElement("pocetBlokovanych", num2))
+        new XElement("result", new XElement("pocetNeodeslanych", pocetNeodeslanych), new XElement("pocetBlokovanych", pocetBlokovanych))
       });
       xmlPocty = xdocument.ToString();
     }
@@ -355,7 +355,7 @@ namespace valvivex.eNeschopenka
       Logger.Method(new LoggerParams("IsNeschopenkaEnabled", ComStarter.Core.IsNeschopenkaEnabled));
       if (ComStarter.Core.IsNeschopenkaEnabled)
       {
-        int num = TimeoutInMinute < 5 ? 300000 : TimeoutInMinute * 60000;
+        int timeout = TimeoutInMinute < 5 ? 300000 : TimeoutInMinute * 60000;
         try
         {
           UserXml userXml = new UserXml(pUserXml);
@@ -366,9 +366,9 @@ namespace valvivex.eNeschopenka
             ISoapConsumerContract consumerContract = ConsumerManager.AllocationSoap(CsszFunctionID.IkreDpnTestService, false);
             this.fronta = new Fronta(userXml, new User(userXml, consumerContract, ComStarter.Core.InitializeXml), true)
             {
-              Timeout = num
+              Timeout = timeout
             };
-            this.QueueTimer = new System.Threading.Timer(new TimerCallback(this.fronta.Loop), this.AutoEvent, 30000, num);
+            this.QueueTimer = new System.Threading.Timer(new TimerCallback(this.fronta.Loop), this.AutoEvent, 30000, timeout);
           }
         }
         catch (Exception ex)
@@ -418,18 +418,18 @@ namespace valvivex.eNeschopenka
 
     internal bool IsBis(ref IStream xmlUser)
     {
-      bool flag = false;
+      bool isBis = false;
       using (MemoryStream memoryStream = new MemoryStream())
       {
         XmlDocument xmlDocument = StreamConventor.ToXmlDocument(xmlUser);
         XmlDocument xml = XmlHelper.TagNameToLower(xmlDocument);
         if (xml.SelectSingleNode("uzivatel/serverid") != null)
         {
-          flag = xml.SelectSingleNode("uzivatel/serverid").InnerText == "2" || xml.SelectSingleNode("uzivatel/serverid").InnerText == "-2";
-          ComStarter.Core.BIS = flag;
+          isBis = xml.SelectSingleNode("uzivatel/serverid").InnerText == "2" || xml.SelectSingleNode("uzivatel/serverid").InnerText == "-2";
+          ComStarter.Core.BIS = isBis;
         }
       }
-      return flag;
+      return isBis;
     }
 
     [ComVisible(true)]
