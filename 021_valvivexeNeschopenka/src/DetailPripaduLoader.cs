@@ -640,7 +640,7 @@ namespace valvivex.eNeschopenka
                     detailPripaduEpnNode = detailPripaduEpn.Element("DetailPripaduDpn");
                 }
 
-                if (parent.Result == 10012 || parent.Result == 10353 || parent.Result == 10025 || parent.Result == 10024)
+                if (parent.Result == (int)CsszErrors.AppErrorNenalezenZadnyZaznam || parent.Result == (int)CsszErrors.CsszNeplatneIcpe || parent.Result == (int)CsszErrors.AppCsszError || parent.Result == (int)CsszErrors.AppErrorSpecifikaceVPopisu)
                 {
                     output_xml = new XDocument(
                         new XElement("Result",

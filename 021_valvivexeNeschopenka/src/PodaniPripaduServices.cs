@@ -102,7 +102,7 @@ namespace valvivex.eNeschopenka
                 }
                 if (ret != 0 || returnXml.Contains("<SubKod>NENALEZEN_ZADNY_ZAZNAM</SubKod>"))
                 {
-                    ret = 10012;
+                    ret = (int)CsszErrors.AppErrorNenalezenZadnyZaznam;
                     ResultMessage = "Nebyl nalezen žádný záznam vyhovující Vašemu požadavku.";
                     Logger.Result(new LoggerParams("return", ret.ToString()),
                         new LoggerParams("APLIKACNI_CHYBA", CsszErrors.AppErrorNenalezenZadnyZaznam.ToString()));

@@ -215,7 +215,7 @@ namespace valvivex.eNeschopenka
             {
             if (!podaniService.Download(this.userXml, false))
             {
-                Result = 10012;
+                Result = (int)CsszErrors.AppErrorNenalezenZadnyZaznam;
                 ResultMessage = podaniService.ResultMessage;
                 Logger.Result(new LoggerParams("return", Result.ToString()), new LoggerParams("APLIKACNI_CHYBA", CsszErrors.AppErrorNenalezenZadnyZaznam.ToString()));
                 return result;
@@ -228,7 +228,7 @@ namespace valvivex.eNeschopenka
             if (podaniService.PodaniPripaduXml.SelectSingleNode("Result/Output/RawData/IkreDpnVratPodaniOdpoved/AplikacniStatus/VysledekDetail/VarovaniSubKod") != null)
                 if ("NENALEZEN_ZADNY_ZAZNAM" == podaniService.PodaniPripaduXml.SelectSingleNode("Result/Output/RawData/IkreDpnVratPodaniOdpoved/AplikacniStatus/VysledekDetail/VarovaniSubKod").InnerText.ToUpper())
                 {
-                    Result = 10012;
+                    Result = (int)CsszErrors.AppErrorNenalezenZadnyZaznam;
                     Logger.Result(new LoggerParams("return", Result.ToString()), new LoggerParams("APLIKACNI_CHYBA", CsszErrors.AppErrorNenalezenZadnyZaznam.ToString()));
                     return result;
                 }
@@ -431,18 +431,18 @@ namespace valvivex.eNeschopenka
                 if (epnResult.HttpStatusCsszMessageDetail == "NENALEZEN_ZADNY_ZAZNAM")
                 {
                     Logger.Warning(new LoggerParams("APLIKACNI_CHYBA", CsszErrors.AppErrorNenalezenZadnyZaznam.ToString()));
-                    Result = 10012;
+                    Result = (int)CsszErrors.AppErrorNenalezenZadnyZaznam;
                 }
                 else if (epnResult.HttpStatusCsszMessageDetail == "SPECIFIKACE_V_POPISU")
                 {
                     Logger.Warning(new LoggerParams(CsszErrors.AppErrorSpecifikaceVPopisu.ToString(), epnResult.HttpStatusCsszMessageDetail));
-                    Result = 10024;
+                    Result = (int)CsszErrors.AppErrorSpecifikaceVPopisu;
                     return res;
                 }
                 else
                 {
                     Logger.Warning(new LoggerParams(CsszErrors.AppCsszError.ToString(), epnResult.HttpStatusCsszMessageDetail));
-                    Result = 10025;
+                    Result = (int)CsszErrors.AppCsszError;
                     return res;
                 }
             }
@@ -520,17 +520,17 @@ namespace valvivex.eNeschopenka
                 if (xml.SelectSingleNode("Result/CSSZ/AplikacniStatus/SubKod") != null && xml.SelectSingleNode("Result/CSSZ/AplikacniStatus/SubKod").InnerText == "CHYBA_OVERENI_CERTIFIKATU")
                 {
                     Logger.Warning(new LoggerParams("APLIKACNI_CHYBA", CsszErrors.AppErrorChybaOvereniCertifikatu.ToString()));
-                    Result = 10014;
+                    Result = (int)CsszErrors.AppErrorChybaOvereniCertifikatu;
                 }
                 else if (xml.SelectSingleNode("Result/CSSZ/AplikacniStatus/SubKod") != null && xml.SelectSingleNode("Result/CSSZ/AplikacniStatus/SubKod").InnerText == "NEPLATNE_ICPE")
                 {
                     Logger.Warning(new LoggerParams("NEPLATNE_ICPE", CsszErrors.CsszNeplatneIcpe.ToString()));
-                    Result = 10353;
+                    Result = (int)CsszErrors.CsszNeplatneIcpe;
                 }
                 else
                 {
                     Logger.Warning(new LoggerParams("APLIKACNI_CHYBA", CsszErrors.AppErrorNenalezenZadnyZaznam.ToString()));
-                    Result = 10012;
+                    Result = (int)CsszErrors.AppErrorNenalezenZadnyZaznam;
                 }
                 ResultMessage = xml.SelectSingleNode("Result/CSSZ/AplikacniStatus/Popis")?.InnerText;
                 Logger.Result();

@@ -160,7 +160,7 @@ namespace valvivex.eNeschopenka
       }
       catch (Exception ex) when (ComStarter.Core.AutoShowExceptions)
       {
-        CsszException.FailException(ex, 13012, "UnknownError", new StackTrace(true), null, null, null);
+        CsszException.FailException(ex, (int)CsszErrors.Unknown, "UnknownError", new StackTrace(true), null, null, null);
       }
       catch (Exception ex)
       {
@@ -251,7 +251,7 @@ namespace valvivex.eNeschopenka
       }
       catch (Exception ex)
       {
-        CsszException.FailException(ex, 10304, "VALVIVEXCommunicationFailed", new StackTrace(true), null, null, null);
+        CsszException.FailException(ex, (int)CsszErrors.VALVIVEXCommunicationFailed, "VALVIVEXCommunicationFailed", new StackTrace(true), null, null, null);
       }
       Logger.ResultAndTrace();
     }
@@ -270,7 +270,7 @@ namespace valvivex.eNeschopenka
       }
       catch (Exception ex)
       {
-        CsszException.FailException(ex, 10304, "VALVIVEXCommunicationFailed", new StackTrace(true), null, null, null);
+        CsszException.FailException(ex, (int)CsszErrors.VALVIVEXCommunicationFailed, "VALVIVEXCommunicationFailed", new StackTrace(true), null, null, null);
       }
       Logger.ResultAndTrace();
     }
