@@ -151,11 +151,11 @@ namespace valvivex.eNeschopenka
                         else
                             datumPrijetiPodaniNaCssz = DateTime.Now;
 
-                        var ar = WsServices.DejPodani(intValue, true, false);
-                        var ar2 = string.Empty;
-                        JsonTool.SelectValue(ar, "xmlais", out ar2);
-                        ar2 = Base64.Decode(ar2);
-                        xml = XmlTool.RemoveAllNamespaces(ar2);
+                        var podaniJson = WsServices.DejPodani(intValue, true, false);
+                        var xmlAis = string.Empty;
+                        JsonTool.SelectValue(podaniJson, "xmlais", out xmlAis);
+                        xmlAis = Base64.Decode(xmlAis);
+                        xml = XmlTool.RemoveAllNamespaces(xmlAis);
                         switch (typPodani)
                         {
                             case "RDPN1":

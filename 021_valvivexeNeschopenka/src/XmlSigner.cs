@@ -37,8 +37,8 @@ namespace valvivex.eNeschopenka
         public static void SignXml(XmlDocument doc, ICertificateInfoFull certificateInfo, string elementToSign, string serviceName)
         {
             Logger.Method();
-            var certStore0 = new CertStoreHelper();
-            var certificate = certStore0.GetCertificateFromStore(certificateInfo);
+            var certStore = new CertStoreHelper();
+            var certificate = certStore.GetCertificateFromStore(certificateInfo);
 
             string IdentifikaceCertifikatu()
             {

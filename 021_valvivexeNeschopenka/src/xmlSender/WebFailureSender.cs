@@ -126,13 +126,13 @@ namespace valvivex.eNeschopenka.xmlSender
 
                 XmlNamespaceManager nsmgr = new NamespaceManagerBuilder(null).NamespaceManager(xmlDoc.NameTable, null);
 
-                XmlNode n0 = xmlDoc.SelectSingleNode("/soapenv:Envelope/soapenv:Body", nsmgr);
-                if (n0 == null) n0 = xmlDoc.SelectSingleNode("/");
+                XmlNode body = xmlDoc.SelectSingleNode("/soapenv:Envelope/soapenv:Body", nsmgr);
+                if (body == null) body = xmlDoc.SelectSingleNode("/");
                 using (MemoryStream ms2 = new MemoryStream())
                 {
                     using (XmlWriter xmlWriter = XmlWriter.Create(ms2))
                     {
-                        foreach (XmlNode node in n0.ChildNodes)
+                        foreach (XmlNode node in body.ChildNodes)
                             node.WriteTo(xmlWriter);
 
                         xmlWriter.Close();
