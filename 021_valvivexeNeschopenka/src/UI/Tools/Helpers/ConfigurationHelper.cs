@@ -40,8 +40,7 @@ namespace valvivex.eNeschopenka.UI.Tools.Helpers
       var s = ConfigurationManager.AppSettings[key];
       if (s.IsNotNullOrEmpty())        
       {
-        bool result = s == "1" || String.Equals(s, Boolean.TrueString, StringComparison.OrdinalIgnoreCase);
-        return result;
+        return s == "1" || String.Equals(s, Boolean.TrueString, StringComparison.OrdinalIgnoreCase);
       }
       return defaultValue;
     }
