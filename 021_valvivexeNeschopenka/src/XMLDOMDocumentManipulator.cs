@@ -55,7 +55,7 @@ namespace valvivex.eNeschopenka
 
         public void SaveToXMLDOMDocument(byte[] data)
         {
-            this.outputXmlObjectType.InvokeMember("load", BindingFlags.InvokeMethod, null, this.outputXmlObject, new object[] { (object)data });
+            this.outputXmlObjectType.InvokeMember("load", BindingFlags.InvokeMethod, null, this.outputXmlObject, new object[] { data });
         }
     }
 }

@@ -86,7 +86,7 @@ namespace valvivex.eNeschopenka.UI.Forms
           // A current copy of the record is fetched; a null result returns false without logging a
           // result or printing.
           var protocol = ws.DejPodani(protokol.IdProtokol, true, false);
-          if ((object)protocol == null)
+          if (protocol == null)
             return false;
           protokol.AddXml(protocol);
         }
