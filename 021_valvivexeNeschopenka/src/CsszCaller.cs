@@ -290,7 +290,7 @@ namespace valvivex.eNeschopenka
                     new LoggerParams("messageXml", xmlMessage.OuterXml));
                 IResult result = null;
                 CsszTransaction transaction = null;
-                ComStarter.Core.BIS = ComStarter.Core.BIS || userXml.ServerID == 2 || userXml.ServerID == -2;
+                ComStarter.Core.BIS = ComStarter.Core.BIS || userXml.ServerID == (int)CsszServerType.OSTRE_ULOZISTE_BIS || userXml.ServerID == (int)CsszServerType.TESTOVACI_ULOZISTE_BIS;
 
                 Logger.Info(ssIntf, new LoggerParams("current.functionId", consumer.ID.ToString()),
                     new LoggerParams("pUserXml", userXml?.XmlUser?.OuterXml));

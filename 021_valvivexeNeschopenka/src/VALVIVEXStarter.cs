@@ -359,7 +359,7 @@ namespace valvivex.eNeschopenka
         try
         {
           UserXml userXml = new UserXml(pUserXml);
-          if (userXml.ServerID == 1 || userXml.ServerID == -1)
+          if (userXml.ServerID == (int)CsszServerType.OSTRE_ULOZISTE || userXml.ServerID == (int)CsszServerType.TESTOVACI_ULOZISTE)
           {
             this.StopQueue();
             this.AutoEvent = new AutoResetEvent(false);
