@@ -125,10 +125,10 @@ namespace ETrzby.UI
             var prefs = base.RestoreUserPreferences();
             if (prefs != null)
             {
-                var columnInfocolumnInfoString = prefs[CERTIFICATES_COLUMN_INFO_KEY];
-                if (!string.IsNullOrWhiteSpace(columnInfocolumnInfoString))
+                var columnInfoString = prefs[CERTIFICATES_COLUMN_INFO_KEY];
+                if (!string.IsNullOrWhiteSpace(columnInfoString))
                 {
-                    ColumnInfoCol columnInfo = XmlPersistor<ColumnInfoCol>.CreateObjectFromXml(columnInfocolumnInfoString);
+                    ColumnInfoCol columnInfo = XmlPersistor<ColumnInfoCol>.CreateObjectFromXml(columnInfoString);
                     if (columnInfo != null)
                     {
                         this.dataGridView.ApplyColumnInfo(columnInfo);
