@@ -378,7 +378,7 @@ namespace ETrzby.UI
 				if (!string.IsNullOrEmpty(Text)) {
 					TextRenderingHint hint = e.Graphics.TextRenderingHint;
 					e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
-					using (Font captionFont = new Font(FontFamily.GenericSansSerif, 15, FontStyle.Bold, GraphicsUnit.Pixel))
+					using (Font captionFont = new Font(FontFamily.GenericSansSerif, CAPTION_HEIGHT, FontStyle.Bold, GraphicsUnit.Pixel))
 					{
 						checked {
 							// The caption is drawn at fixed coordinates. Its Y is centred with
