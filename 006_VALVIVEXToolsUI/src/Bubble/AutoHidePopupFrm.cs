@@ -25,8 +25,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 			}
 			set
 			{
-				bool flag = value < 0;
-				if (flag)
+				if (value < 0)
 				{
 					throw new ArgumentOutOfRangeException("value", value, "value must be >= 0");
 				}
@@ -43,8 +42,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 			}
 			set
 			{
-				bool flag = value < 0;
-				if (flag)
+				if (value < 0)
 				{
 					throw new ArgumentOutOfRangeException("value", value, "value must be >= 0");
 				}
@@ -68,8 +66,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 		protected override void OnShowing(EventArgs e)
 		{
 			base.OnShowing(e);
-			bool flag = base.Owner != null && !base.DesignMode;
-			if (flag)
+			if (base.Owner != null && !base.DesignMode)
 			{
 				base.Owner.VisibleChanged += new EventHandler(this.Owner_VisibleChanged);
 			}
@@ -78,8 +75,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 		protected override void AfterLoad()
 		{
 			base.AfterLoad();
-			bool flag = this.AutoHideDelay > 0 && !base.DesignMode;
-			if (flag)
+			if (this.AutoHideDelay > 0 && !base.DesignMode)
 			{
 				this.StartAutoHideProcess();
 			}
@@ -88,8 +84,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 		protected override void OnClosed(EventArgs e)
 		{
 			base.OnClosed(e);
-			bool flag = base.Owner != null && !base.DesignMode;
-			if (flag)
+			if (base.Owner != null && !base.DesignMode)
 			{
 				base.Owner.VisibleChanged -= new EventHandler(this.Owner_VisibleChanged);
 			}
@@ -98,8 +93,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 		protected override void OnDeactivate(EventArgs e)
 		{
 			base.OnDeactivate(e);
-			bool flag = this.HideOnDeactivate;
-			if (flag)
+			if (this.HideOnDeactivate)
 			{
 				base.BeginInvoke(new MethodInvoker(this.Close));
 			}
@@ -107,8 +101,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 
 		private void Owner_VisibleChanged(object sender, EventArgs e)
 		{
-			bool visible = base.Owner.Visible;
-			if (!visible)
+			if (!base.Owner.Visible)
 			{
 				this.Close();
 			}
@@ -116,14 +109,12 @@ namespace VALVIVEX.Tools.UI.Bubble
 
 		protected void StartAutoHideProcess()
 		{
-			bool flag = this.AutoHideDelay <= 0;
-			if (flag)
+			if (this.AutoHideDelay <= 0)
 			{
 				throw new InvalidOperationException(string.Format("Cannot start auto hide process, AutoHideDelay must be > 0. Its current value is {0}.", this.AutoHideDelay));
 			}
 			this._autoHideProcessStartUtc = DateTime.UtcNow;
-			bool visible = base.Visible;
-			if (visible)
+			if (base.Visible)
 			{
 				this.timer.Start();
 			}
@@ -143,8 +134,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 
 		private void Timer_Tick(object sender, EventArgs e)
 		{
-			bool flag = UIHelper.IsCursorOver(this);
-			if (flag)
+			if (UIHelper.IsCursorOver(this))
 			{
 				base.Opacity = 1.0;
 				this._autoHideProcessStartUtc = DateTime.UtcNow;
@@ -152,24 +142,20 @@ namespace VALVIVEX.Tools.UI.Bubble
 			else
 			{
 				TimeSpan t = DateTime.UtcNow - this._autoHideProcessStartUtc - TimeSpan.FromSeconds((double)this.AutoHideDelay);
-				bool flag2 = t > TimeSpan.Zero;
-				if (flag2)
+				if (t > TimeSpan.Zero)
 				{
-					bool flag3 = this.AutoHideDuration == 0;
-					if (flag3)
+					if (this.AutoHideDuration == 0)
 					{
 						base.Opacity = 0.0;
 					}
 					else
 					{
-						bool flag4 = base.Opacity > 0.0;
-						if (flag4)
+						if (base.Opacity > 0.0)
 						{
 							base.Opacity = 1.0 - t.TotalSeconds / (double)this.AutoHideDuration;
 						}
 					}
-					bool flag5 = base.Opacity <= 0.0;
-					if (flag5)
+					if (base.Opacity <= 0.0)
 					{
 						this.timer.Stop();
 						this.Close();
@@ -180,8 +166,7 @@ namespace VALVIVEX.Tools.UI.Bubble
 
 		protected override void Dispose(bool disposing)
 		{
-			bool flag = disposing && this.components != null;
-			if (flag)
+			if (disposing && this.components != null)
 			{
 				this.components.Dispose();
 			}
