@@ -259,7 +259,7 @@ namespace VALVIVEX.Tools.UI.Common {
             if (Rectangle.Union(headerRect, remainingHeaderRect).IntersectsWith(e.ClipRectangle) && !String.IsNullOrEmpty(this.Text)) {
                 TextRenderingHint hint = e.Graphics.TextRenderingHint;
                 e.Graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
-                using (Font captionFont = new Font(FontFamily.GenericSansSerif, 15, FontStyle.Bold, GraphicsUnit.Pixel)) {
+                using (Font captionFont = new Font(FontFamily.GenericSansSerif, CAPTION_HEIGHT, FontStyle.Bold, GraphicsUnit.Pixel)) {
                     e.Graphics.DrawString(Text, captionFont, Brushes.White, new Point(CAPTION_LEFT, (headerRect.Height - CAPTION_HEIGHT) / 2));
                 }
 
