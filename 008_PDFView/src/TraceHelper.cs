@@ -20,10 +20,10 @@ namespace PDFView
 					sb.Append("[PDFView]");						//prepínač
 					sb.Append("|");
 					string sholder = holder.GetType().ToString();
-					string[] sslolder = holder.GetType().ToString().Split('.');
-					if (sslolder.Length > 0)
+					string[] holderTypeNameParts = holder.GetType().ToString().Split('.');
+					if (holderTypeNameParts.Length > 0)
 					{
-						sholder = sslolder[sslolder.Length - 1];
+						sholder = holderTypeNameParts[holderTypeNameParts.Length - 1];
 					}
 					sb.Append(sholder);							//objekt
 					sb.Append("|");
