@@ -1583,12 +1583,12 @@ namespace PDFView
                     }
                 }
             }
-            else if ((e.Control || e.Alt) && (e.KeyCode == System.Windows.Forms.Keys.Oemplus || e.KeyValue == 107))
+            else if ((e.Control || e.Alt) && (e.KeyCode == System.Windows.Forms.Keys.Oemplus || e.KeyValue == (int)System.Windows.Forms.Keys.Add))
             {
                 e.SuppressKeyPress = true;
                 this.OnClick_toolStripIn(sender, null);
             }
-            else if ((e.Control || e.Alt) && (e.KeyCode == System.Windows.Forms.Keys.OemMinus || e.KeyValue == 109))
+            else if ((e.Control || e.Alt) && (e.KeyCode == System.Windows.Forms.Keys.OemMinus || e.KeyValue == (int)System.Windows.Forms.Keys.Subtract))
             {
                 e.SuppressKeyPress = true;
                 this.OnClick_toolStripOut(sender, null);
