@@ -259,8 +259,7 @@ namespace Dialog.Webview
 
                         this.webView2.Visible = true;
                         Uri uri = new Uri(url, UriKind.Absolute);
-                        string uzi = uri.ToString() + "#view=FitH&toolbar=0";
-                        this.webView2.Navigate(uzi);
+                        this.webView2.Navigate(uri.ToString() + "#view=FitH&toolbar=0");
                     }
                     else
                     {
@@ -372,8 +371,7 @@ namespace Dialog.Webview
         }
         private static bool IsPdfUrl(string url)
         {
-            bool value = !string.IsNullOrWhiteSpace(url) && url.ToLowerInvariant().EndsWith(".pdf");
-            return (value);
+            return !string.IsNullOrWhiteSpace(url) && url.ToLowerInvariant().EndsWith(".pdf");
         }
         private static bool IsWebView2Deployed()
         {
