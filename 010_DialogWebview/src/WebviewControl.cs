@@ -202,10 +202,10 @@ namespace Dialog.Webview
                 case ViewType.web:
                     {
                         object[] args = { js };
-                        object result2 = webView.Document.InvokeScript("eval", args);
-                        if (result2 != null)
+                        object result = webView.Document.InvokeScript("eval", args);
+                        if (result != null)
                         {
-                            value = result2.ToString();
+                            value = result.ToString();
                         }
                         else
                         {
