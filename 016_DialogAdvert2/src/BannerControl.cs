@@ -293,8 +293,7 @@ namespace Dialog.Advert2
         /// </summary>
         public string GetParams()
         {
-            string s = defFile + "|" + otherPar;
-            return s;
+            return defFile + "|" + otherPar;
         }
 
         /// <summary>
