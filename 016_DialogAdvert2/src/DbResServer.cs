@@ -37,10 +37,10 @@ namespace Dialog.Advert2 {
 		/// <param name="file"></param>
 		public DbResServer(string path, string file) {
 			CreateConnection(path);
-			var x = file;
-			if (x != "")
-				x = x.Split('_')[0];
-			company = x.ToLower(CultureInfo.InvariantCulture);
+			var fileCompany = file;
+			if (fileCompany != "")
+				fileCompany = fileCompany.Split('_')[0];
+			company = fileCompany.ToLower(CultureInfo.InvariantCulture);
 		}
 
 		#region Dispose
