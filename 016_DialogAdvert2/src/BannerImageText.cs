@@ -89,23 +89,23 @@ namespace Dialog.Advert2
             // Numbers use the invariant culture, so "12.5" parses while "12,5" fails and leaves
             // the value at 0.
             if (!string.IsNullOrWhiteSpace(fontEmSizeA) &&
-                float.TryParse(fontEmSizeA, NumberStyles.Float, CultureInfo.InvariantCulture, out float n))
+                float.TryParse(fontEmSizeA, NumberStyles.Float, CultureInfo.InvariantCulture, out float emSize))
             {
-                FontEmSize = n;
+                FontEmSize = emSize;
             }
 
             string xValue = xmlElement.GetAttribute("x");
             if (!string.IsNullOrWhiteSpace(xValue) &&
-                            float.TryParse(xValue, NumberStyles.Float, CultureInfo.InvariantCulture, out float m))
+                            float.TryParse(xValue, NumberStyles.Float, CultureInfo.InvariantCulture, out float x))
             {
-                X = m;
+                X = x;
             }
 
             string yA = xmlElement.GetAttribute("y");
             if (!string.IsNullOrWhiteSpace(yA) &&
-                            float.TryParse(yA, NumberStyles.Float, CultureInfo.InvariantCulture, out float o))
+                            float.TryParse(yA, NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
             {
-                Y = o;
+                Y = y;
             }
 
             string fontFamilyName = xmlElement.GetAttribute("fontFamilyName");
