@@ -223,7 +223,7 @@ USE [master]
             string instance = HttpUtility.UrlDecode(m.Result("${inst}"));
             string database = HttpUtility.UrlDecode(m.Result("${db}"));
 
-            // unx #13797: ADO.NET & ADO.NET - DataSource: Local Host nelze připojit (MT služba běží pod Local System)
+            // ADO.NET & ADO.NET - DataSource: Local Host nelze připojit (MT služba běží pod Local System)
             // Poznámka: Služba na MT může být spuštěna pod službou Local Service, ale člověk se musí rozhodnout. Takže jsme rozhodli pro
             // variantu připojení na SQL Server s Local System.
             // Local System: Vestavěný účet, který je podobný jako u správce kromě toho, že tento účet nemá žádná přihlašovací práva.
