@@ -17,8 +17,7 @@ namespace ETrzbyServer.Authentication
 
 		private string PrintTenant(Tenant tenant)
 		{
-			string s = (tenant != null) ? string.Format("{0},{1},{2}", tenant.AisType, tenant.AisUrl, tenant.Tag) : null;
-			return s;
+			return (tenant != null) ? string.Format("{0},{1},{2}", tenant.AisType, tenant.AisUrl, tenant.Tag) : null;
 		}
 
 		public bool AuthorizeUser(Tenant tenant, IPrincipal userPrincipal, SecurityTarget target, string targetParams, object state)
@@ -301,11 +300,9 @@ namespace ETrzbyServer.Authentication
 			if (password == null)
 				throw new ArgumentNullException("password");
 
-			string pwd = password;
-
 			tenant.Tag = new string[] { "Admin", "User" };
 
-			res = validateUser(GetConnectionString(tenant), CreateConnectionString(tenant.AisUrl, userName, pwd), userName);
+			res = validateUser(GetConnectionString(tenant), CreateConnectionString(tenant.AisUrl, userName, password), userName);
 
 			Trace.WriteLineIf(ssIntf.Enabled, string.Format("[{0}]|+ValidateUser|{1}|{2}|{3}|{4}|{5}|{6}"
 				, ssIntf.DisplayName
