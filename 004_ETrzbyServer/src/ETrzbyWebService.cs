@@ -601,8 +601,7 @@ namespace ETrzbyServer {
             }
 
             var dbFilter = ConvertFilter(filter);
-            var retVal = persistor.LoadTrzbaRecordsCount(tenant, dbFilter);
-            return retVal;
+            return persistor.LoadTrzbaRecordsCount(tenant, dbFilter);
         }
 
         [ETrzbyWebExceptionHandlingBehavior]
@@ -938,9 +937,7 @@ namespace ETrzbyServer {
 
             var configuration = persistor.LoadServerConfiguration(tenant);
 
-            var retVal = Helper.GetCertificateRuleStatus(configuration.CertificateRules.ToArray(), eic, id_jednotky, id_pokl);
-
-            return retVal;
+            return Helper.GetCertificateRuleStatus(configuration.CertificateRules.ToArray(), eic, id_jednotky, id_pokl);
         }
 
         private static Tenant GetTenant(CallContextType context) {
