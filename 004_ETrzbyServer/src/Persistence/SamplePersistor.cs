@@ -359,7 +359,7 @@ namespace ETrzbyServer.Persistence
             }, (obj) =>
             {
                 var hash1 = StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Item1 ?? string.Empty);
-                var hash2 = (int?)obj.Item2;
+                var hash2 = obj.Item2;
                 return (hash1 ^ hash2) ?? 0 ^ StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Item3 ?? string.Empty);
             }));
             foreach (DbCertificateRuleRecord rec in configuration.CertificateRules)
