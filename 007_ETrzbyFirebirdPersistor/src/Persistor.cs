@@ -296,7 +296,7 @@ namespace ETrzbyFirebirdPersistor
 				}
 			}
 			cfg.Tag = string.Format(
-				(IFormatProvider)CultureInfo.InvariantCulture,
+				CultureInfo.InvariantCulture,
 				"Count={0};MaxTS={1}",
 				count,
 				maxTS);
@@ -682,7 +682,7 @@ namespace ETrzbyFirebirdPersistor
 					}
 					else
 					{
-						res = Convert.ChangeType(val, typeof(T), (IFormatProvider)CultureInfo.InvariantCulture);
+						res = Convert.ChangeType(val, typeof(T), CultureInfo.InvariantCulture);
 					}
 					return (T)res;
 				}
