@@ -409,7 +409,6 @@ namespace ETrzbyFirebirdPersistor
                 FROM
                     EET2_TRZBA WHERE guid=@guid
                 ";
-			string sql = selec;
 
 			List<DbTrzbaRecord> list = new List<DbTrzbaRecord>();
 			using (FbConnection conn = new FbConnection(cnString))
@@ -417,7 +416,7 @@ namespace ETrzbyFirebirdPersistor
 				conn.Open();
 				using (FbTransaction tran = conn.BeginTransaction())
 				{
-					using (FbCommand cmd = new FbCommand(sql, conn, tran))
+					using (FbCommand cmd = new FbCommand(selec, conn, tran))
 					{
 						foreach (Guid guid in guids)
 						{
