@@ -19,7 +19,7 @@ namespace ETrzbyDentistPersistor
 
         public static DateTime StripMilliseconds(this DateTime dt)
         {
-            return new DateTime(10000000L * (dt.Ticks / 10000000L), DateTimeKind.Local);
+            return new DateTime(TimeSpan.TicksPerSecond * (dt.Ticks / TimeSpan.TicksPerSecond), DateTimeKind.Local);
         }
 
         public static SqlParameter AddWithValue(this List<SqlParameter> list, string parameterName, object value)
