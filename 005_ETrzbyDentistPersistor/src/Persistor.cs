@@ -763,9 +763,9 @@ namespace ETrzbyDentistPersistor
             string[] instance_names = null;
             try
             {
-                using (var lm64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
+                using (var localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
                 {
-                    using (var sqlregkey = lm64.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL"))
+                    using (var sqlregkey = localMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL"))
                         instance_names = sqlregkey?.GetValueNames();
                 }
             }
