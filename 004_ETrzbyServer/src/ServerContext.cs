@@ -46,8 +46,8 @@ namespace ETrzbyServer
 
             if (def != null)
             {
-                Type persistorType = Type.GetType(def.AuthProviderType, true);
-                return (Authentication.IETrzbyAuthProvider)Activator.CreateInstance(persistorType);
+                Type authProviderType = Type.GetType(def.AuthProviderType, true);
+                return (Authentication.IETrzbyAuthProvider)Activator.CreateInstance(authProviderType);
             }
             else
                 return null;
