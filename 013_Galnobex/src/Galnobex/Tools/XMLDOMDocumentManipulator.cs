@@ -40,7 +40,7 @@ namespace Galnobex.Tools
                     {
                         if (iUnknownForXMLDOMDocument != IntPtr.Zero)
                         {
-                            int num = Marshal.Release(iUnknownForXMLDOMDocument);
+                            Marshal.Release(iUnknownForXMLDOMDocument);
                         }
                     }
                 }
@@ -48,7 +48,7 @@ namespace Galnobex.Tools
                 {
                     if (!IntPtr.Zero.Equals(iUnknownForObject))
                     {
-                        int num2 = Marshal.Release(iUnknownForObject);
+                        Marshal.Release(iUnknownForObject);
                     }
                 }
 #pragma warning restore CA1416 // Ověřit kompatibilitu platformy
