@@ -311,23 +311,22 @@ namespace valvivex.HttpService
 
         public void SendAsync()
         {
-            HttpClient httpClient1 = new HttpClient(handler) { Timeout = TimeSpan.FromMilliseconds(TimeoutInMiliseconds) };
-            httpClient1.DefaultRequestHeaders.Add("Accept", accept.ContentMediaType);
-            httpClient1.DefaultRequestHeaders.Add("Accept-charset", accept.ContentCharset);
-            httpClient1.DefaultRequestHeaders.Add("Accept-encoding", "identity");
-            httpClient1.DefaultRequestHeaders.ExpectContinue = false;
+            HttpClient httpClient = new HttpClient(handler) { Timeout = TimeSpan.FromMilliseconds(TimeoutInMiliseconds) };
+            httpClient.DefaultRequestHeaders.Add("Accept", accept.ContentMediaType);
+            httpClient.DefaultRequestHeaders.Add("Accept-charset", accept.ContentCharset);
+            httpClient.DefaultRequestHeaders.Add("Accept-encoding", "identity");
+            httpClient.DefaultRequestHeaders.ExpectContinue = false;
             foreach (var header in handler.Properties)
-                httpClient1.DefaultRequestHeaders.TryAddWithoutValidation(header.Key, header.Value?.ToString());
-            HttpClient httpClient2 = httpClient1;
+                httpClient.DefaultRequestHeaders.TryAddWithoutValidation(header.Key, header.Value?.ToString());
             switch (AuthorizationType)
             {
                 case AuthorizationType.BASIC:
                     byte[] bytes = new UTF8Encoding().GetBytes(Authorization);
-                    httpClient2.DefaultRequestHeaders.Add("Authorization", "Basic " + Convert.ToBase64String(bytes));
+                    httpClient.DefaultRequestHeaders.Add("Authorization", "Basic " + Convert.ToBase64String(bytes));
                     break;
                 case AuthorizationType.TOKEN:
-                    httpClient2.DefaultRequestHeaders.Add("Authorization", "Bearer " + Authorization);
-                    httpClient2.DefaultRequestHeaders.Add("X-VALVIVEX-TOKEN", Authorization);
+                    httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + Authorization);
+                    httpClient.DefaultRequestHeaders.Add("X-VALVIVEX-TOKEN", Authorization);
                     break;
             }
             StringContent stringContent = null;
@@ -345,7 +344,7 @@ namespace valvivex.HttpService
             try
             {
                 Task<HttpResponseMessage> response = null;
-                response = Task.Run(() => Send(httpClient2, stringContent));
+                response = Task.Run(() => Send(httpClient, stringContent));
                 if (response.Result == null)
                 {
                     TraceHelper.WriteLineIf(ssIntf, this, "", "response.Result==null");
