@@ -78,10 +78,10 @@ namespace valvivex.interaction
 
                 using (ServerSettings configuration = new ServerSettings(this.Input))
                 {
-                    using (RequestSettings configuration2 = new RequestSettings())
+                    using (RequestSettings requestSettings = new RequestSettings())
                     {
-                        configuration2.ShowWaitForm = this.Input.SelectSingleBool("WaitForm", false);
-                        configuration2.DelayCancelButtonSec = this.Input.SelectSingleInt("DelayCancelButton", 3) ?? 3;
+                        requestSettings.ShowWaitForm = this.Input.SelectSingleBool("WaitForm", false);
+                        requestSettings.DelayCancelButtonSec = this.Input.SelectSingleInt("DelayCancelButton", 3) ?? 3;
                         string localState = this.Input.SelectSingleValue("StateCodes") ?? "cs";
                         string apiUrl = c_apiUrl;
                         UrlBuilder.AddParam(ref apiUrl, "locale", localState);
@@ -100,18 +100,18 @@ namespace valvivex.interaction
                             if (Tool.IsNotNullOrEmpty(jti))
                             {
                                 UrlBuilder.AddParam(ref apiUrl, "jti", jti);
-                                configuration2.Headers.Add("X-VALVIVEX-TOKEN", token);
-                                configuration2.Headers.Add("X-VALVIVEX-JTI", jti);
+                                requestSettings.Headers.Add("X-VALVIVEX-TOKEN", token);
+                                requestSettings.Headers.Add("X-VALVIVEX-JTI", jti);
                             }
                         }
 
-                        configuration2.ApiMethod = apiUrl;
-                        configuration2.DataIsJArray = true;
-                        configuration2.TimeOut = Tool.ToInt(this.Input.SelectSingleValue("Timeout"), 30000);
-                        configuration2.Json = strToClean;
+                        requestSettings.ApiMethod = apiUrl;
+                        requestSettings.DataIsJArray = true;
+                        requestSettings.TimeOut = Tool.ToInt(this.Input.SelectSingleValue("Timeout"), 30000);
+                        requestSettings.Json = strToClean;
                         using (HttpSender httpSender = new HttpSender())
                         {
-                            answer = httpSender.JsonSend(configuration, configuration2);
+                            answer = httpSender.JsonSend(configuration, requestSettings);
                         }
                         if (answer != null)
                         {
