@@ -43,7 +43,7 @@ namespace valvivex.interaction
         /// Starts at -1, the same value as LoginInfoConstants.USERNOTLOGGED, and is what AisUserId
         /// returns.
         /// </summary>
-        int _userId { get; set; } = -1;
+        int _userId { get; set; } = LoginInfoConstants.USERNOTLOGGED;
 
         public static class LoginInfoConstants
         {
