@@ -75,7 +75,7 @@ namespace valvivex.interaction.Tools
 					{
 						UnmanagedStreamWrapper unmanagedStreamWrapper = new UnmanagedStreamWrapper(stream);
 
-						((NETMSXML2.DOMDocument)(object)inStream).save(unmanagedStreamWrapper);
+						((NETMSXML2.DOMDocument)inStream).save(unmanagedStreamWrapper);
 						stream.Seek(0, SeekOrigin.Begin);
 						using (XmlReader reader = XmlReader.Create(stream))
 						{
