@@ -39,9 +39,7 @@ namespace valvivex.interaction.Tools
 			doc.LoadXml(xmlString);
 			var xEl = ToXDocument(doc);
 			RemoveAllNamespaces(xEl.Root);
-			var d = ToXmlDocument(xEl);
-
-			return d;
+			return ToXmlDocument(xEl);
 		}
 
 		public static XmlDocument ToXmlDocument(this XDocument xDocument)
