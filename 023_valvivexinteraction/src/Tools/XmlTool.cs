@@ -49,8 +49,8 @@ namespace valvivex.interaction.Tools
 			{
 				xmlDocument.Load(xmlReader);
 
-				var xml1 = xmlDocument.DocumentElement;
-				xmlDocument.AppendChild(xml1);
+				var documentElement = xmlDocument.DocumentElement;
+				xmlDocument.AppendChild(documentElement);
 			}
 
 			return xmlDocument;
@@ -63,8 +63,8 @@ namespace valvivex.interaction.Tools
 			{
 				xmlDocument.Load(xmlReader);
 
-				var xml1 = xmlDocument.DocumentElement;
-				xmlDocument.AppendChild(xml1);
+				var documentElement = xmlDocument.DocumentElement;
+				xmlDocument.AppendChild(documentElement);
 			}
 
 			return xmlDocument;
