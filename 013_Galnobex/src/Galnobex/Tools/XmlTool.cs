@@ -55,8 +55,8 @@ namespace Galnobex.Tools
             using (var xmlReader = xDocument.CreateReader())
             {
                 xmlDocument.Load(xmlReader);
-                var xmlDeclaration = xmlDocument.DocumentElement;
-                xmlDocument.AppendChild(xmlDeclaration);
+                var documentElement = xmlDocument.DocumentElement;
+                xmlDocument.AppendChild(documentElement);
             }
             return xmlDocument;
         }
@@ -67,8 +67,8 @@ namespace Galnobex.Tools
             using (var xmlReader = xDocument.CreateReader())
             {
                 xml.Load(xmlReader);
-                var xmlDeclaration = xml.DocumentElement;
-                xml.AppendChild(xmlDeclaration);
+                var documentElement = xml.DocumentElement;
+                xml.AppendChild(documentElement);
             }
             return xml;
         }
