@@ -60,7 +60,7 @@ namespace valvivex.interaction
             catch (Exception ex)
             {
                 Logger.Exception(ex, false,
-                    new LoggerParams("xml", xml?.OuterXml?.ToString()),
+                    new LoggerParams("xml", xml?.OuterXml),
                     new LoggerParams("drugs", drugsRequisition.ToString()),
                     new LoggerParams("prescDrugCodes", prescDrugCodes.ToString()),
                     new LoggerParams("res", WithoutToken(result)?.ToString()));

@@ -53,7 +53,7 @@ namespace valvivex.interaction
             {
                 if (inner.InnerException != null)
                 {
-                    returnString = inner.InnerException.Message.ToString().Replace("Nemohlo být vytvořeno žádné připojení, protože cílový počítač je aktivně odmítl", "");
+                    returnString = inner.InnerException.Message.Replace("Nemohlo být vytvořeno žádné připojení, protože cílový počítač je aktivně odmítl", "");
                 }
                 else
                 {

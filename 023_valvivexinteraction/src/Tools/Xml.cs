@@ -91,7 +91,7 @@ namespace valvivex.interaction.Tools
 
 		public new string ToString()
 		{
-			return OuterXml?.ToString();
+			return OuterXml;
 		}
 
 		public void Assign(XmlDocument newXml)

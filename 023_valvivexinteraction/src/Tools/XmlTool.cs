@@ -160,7 +160,7 @@ namespace valvivex.interaction.Tools
 
 		public static XmlDocument RemoveElement(XmlDocument sourceXml, string path)
 		{
-			sourceXml.LoadXml(sourceXml.OuterXml.ToString());
+			sourceXml.LoadXml(sourceXml.OuterXml);
 			RemoveElementFromXml(sourceXml, path);
 			return sourceXml;
 		}

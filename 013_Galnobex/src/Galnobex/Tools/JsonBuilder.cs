@@ -81,7 +81,7 @@ namespace Galnobex.Tools
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, false, new LoggerParams("xml", xml?.OuterXml?.ToString()),
+                Logger.Exception(ex, false, new LoggerParams("xml", xml?.OuterXml),
                     new LoggerParams("drugs", drugs.ToString()), new LoggerParams("prescDrugCodes", prescCodesJson.ToString()),
                     new LoggerParams("res", tmpResult?.ToString()));
                 throw;

@@ -122,7 +122,7 @@ namespace Galnobex.Tools
             string tmpResult = "";
             XmlDocument jsonXml;
             JsonToXml(json, rootElement, out jsonXml);
-            tmpResult = jsonXml?.OuterXml.ToString();
+            tmpResult = jsonXml?.OuterXml;
             jsonXml?.RemoveAll();
             return tmpResult;
         }

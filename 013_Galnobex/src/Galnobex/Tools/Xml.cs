@@ -77,7 +77,7 @@ namespace Galnobex.Tools
 
         #region Overrides
         public new string ToString()
-        { return this.OuterXml?.ToString(); }
+        { return this.OuterXml; }
         #endregion
 
         public void Assign(XmlDocument newXml)

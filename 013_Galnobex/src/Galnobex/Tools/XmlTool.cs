@@ -164,7 +164,7 @@ namespace Galnobex.Tools
 
         public static XmlDocument RemoveElement(XmlDocument sourceXml, string path)
         {
-            sourceXml.LoadXml(sourceXml.OuterXml.ToString());
+            sourceXml.LoadXml(sourceXml.OuterXml);
 
             RemoveElementFromXml(sourceXml, path);
             return sourceXml;

@@ -146,7 +146,7 @@ namespace valvivex.Tools
             XmlDocument toXml;
             JsonToXml(json, rootElement, out toXml);
             // When json is null or empty no document is built, and the result is null.
-            string myret = toXml?.OuterXml.ToString();
+            string myret = toXml?.OuterXml;
             // The document is cleared only after its text has been copied out, because the string
             // is all this method returns.
             toXml?.RemoveAll();
