@@ -224,21 +224,21 @@ namespace valvivex.interaction.logger
                      int valueParam;
                      string valueString=string.Empty;
                      bool valueBool;
-                     if ( int.TryParse( moduleSection["SizeOneLog"]?.ToString( ), out valueParam ) )
+                     if ( int.TryParse( moduleSection["SizeOneLog"], out valueParam ) )
                         SizeMbOneLog = valueParam;
-                     if ( int.TryParse( moduleSection["SizeLogsPerDay"]?.ToString( ), out valueParam ) )
+                     if ( int.TryParse( moduleSection["SizeLogsPerDay"], out valueParam ) )
                         SizeMbLogsPerDay = valueParam;
-                     if ( int.TryParse( moduleSection["SizeAllLogs"]?.ToString( ), out valueParam ) )
+                     if ( int.TryParse( moduleSection["SizeAllLogs"], out valueParam ) )
                         SizeMbAllLogs = valueParam;
-                     if ( int.TryParse(moduleSection["DayConfigFiles"]?.ToString(), out valueParam))
+                     if ( int.TryParse(moduleSection["DayConfigFiles"], out valueParam))
                         CountConfigPerDay = valueParam;
-                     if (int.TryParse(moduleSection["DeletesConfigAfterDay"]?.ToString(), out valueParam))
+                     if (int.TryParse(moduleSection["DeletesConfigAfterDay"], out valueParam))
                         LogDeleteAfterDay = valueParam;
-                     if (int.TryParse(moduleSection["CompressUnusedLogs"]?.ToString(), out valueParam))
+                     if (int.TryParse(moduleSection["CompressUnusedLogs"], out valueParam))
                         CompressLog = valueParam==1;
                      if (SectionAsString(moduleSection, "DirectoryLogs", out valueString))
                         PathLog = valueString;
-                     if ( int.TryParse( moduleSection["LoggerResponseContentSize"]?.ToString( ), out valueParam ) )
+                     if ( int.TryParse( moduleSection["LoggerResponseContentSize"], out valueParam ) )
                         LoggerResponseContentSize = valueParam;
                      if ( ParseFlag( moduleSection["LoggedHint"], out valueBool ) )
                         LoggedHint = valueBool;

@@ -552,7 +552,7 @@ namespace valvivex.HttpService
             TraceHelper.WriteLine(this, "+", "AssignedCertificate");
             try
             {
-                if (uri.Scheme == Uri.UriSchemeHttps.ToString() && this.SslClientCertificate != null)
+                if (uri.Scheme == Uri.UriSchemeHttps && this.SslClientCertificate != null)
                 {
                     X509Certificate2 certificateFromStore = new CertStore().GetCertificateFromStore(this.SslClientCertificate);
                     if (certificateFromStore != null)

@@ -105,7 +105,7 @@ namespace Galnobex.Tools.logger
 			bool hasValue = false;
 			if (moduleSection[key] != null)
 			{
-				returnString = moduleSection[key].ToString();
+				returnString = moduleSection[key];
 				hasValue = true;
 			}
 			return hasValue;
@@ -422,37 +422,37 @@ namespace Galnobex.Tools.logger
 							bool b = false;
 
 							// velikost logu
-							if (int.TryParse(section["SizeOneLog"]?.ToString(), out size))
+							if (int.TryParse(section["SizeOneLog"], out size))
 							{
 								SizeMbOneLog = size;
 							}
 
 							// Velikost logů za den
-							if (int.TryParse(section["SizeLogsPerDay"]?.ToString(), out size))
+							if (int.TryParse(section["SizeLogsPerDay"], out size))
 							{
 								SizeMbLogsPerDay = size;
 							}
 
 							// Velikost všech logů
-							if (int.TryParse(section["SizeAllLogs"]?.ToString(), out size))
+							if (int.TryParse(section["SizeAllLogs"], out size))
 							{
 								SizeMbAllLogs = size;
 							}
 
 							// počet configu za den
-							if (int.TryParse(section["DayConfigFiles"]?.ToString(), out size))
+							if (int.TryParse(section["DayConfigFiles"], out size))
 							{
 								CountConfigPerDay = size;
 							}
 
 							// Po jaké době se mají mazat logy
-							if (int.TryParse(section["DeletesConfigAfterDay"]?.ToString(), out size))
+							if (int.TryParse(section["DeletesConfigAfterDay"], out size))
 							{
 								LogDeleteAfterDay = size;
 							}
 
 							// Komprimování nepoužitých logů
-							if (int.TryParse(section["CompressUnusedLogs"]?.ToString(), out size))
+							if (int.TryParse(section["CompressUnusedLogs"], out size))
 							{
 								CompressLog = size == 1;
 							}
