@@ -98,9 +98,9 @@ namespace Galnobex.Tools
 
         public int? SelectSingleInt(string xpath, int? defaultValue = null)
         {
-            if (int.TryParse(this.SelectSingleValue(xpath), out int someVar))
+            if (int.TryParse(this.SelectSingleValue(xpath), out int result))
             {
-                return someVar;
+                return result;
             }
             return defaultValue;
         }
