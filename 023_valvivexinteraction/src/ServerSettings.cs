@@ -81,8 +81,7 @@ namespace valvivex.interaction
                 inner = serverSettings;
                 if (serverSettings.SelectSingleNode("Token") != null)
                 {
-                    String val = serverSettings.SelectSingleValue("Token");
-                    ServerAuthenticationToken = val;
+                    ServerAuthenticationToken = serverSettings.SelectSingleValue("Token");
                 }
 
                 if (serverSettings.SelectSingleNode("StateCodes") != null)
