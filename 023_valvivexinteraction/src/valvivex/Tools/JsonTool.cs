@@ -202,8 +202,7 @@ namespace valvivex.Tools
 
         public static string XmlToJsonStr(XmlDocument xml)
         {
-            var result = JsonConvert.SerializeXmlNode(xml);
-            return result;
+            return JsonConvert.SerializeXmlNode(xml);
         }
 
         public static JObject XmlToJson(string xml)
