@@ -209,10 +209,10 @@ namespace valvivex.interaction.logger
          string sectioningName = modulename.Replace(".", "_");
          try
          {
-            var cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
-            ConfigurationManager.RefreshSection(cfa.GetSection(sectioningName)?.SectionInformation.Name);
-            SectionInformation SectionInfo = cfa.GetSection(sectioningName)?.SectionInformation;
+            ConfigurationManager.RefreshSection(config.GetSection(sectioningName)?.SectionInformation.Name);
+            SectionInformation SectionInfo = config.GetSection(sectioningName)?.SectionInformation;
             NameValueCollection moduleSection = null;
             try
             {
