@@ -13,8 +13,8 @@ namespace valvivex.interaction.Contracts
             var contractClientType = typeof(IContractClient);
             foreach (var implType in Assembly.GetExecutingAssembly().GetTypes().Where(t => t.GetInterfaces().Contains(contractClientType)))
             {
-                var ov = Activator.CreateInstance(Assembly.GetAssembly(implType).GetName().FullName, implType.FullName);
-                yield return (IContractClient)ov.Unwrap();
+                var handle = Activator.CreateInstance(Assembly.GetAssembly(implType).GetName().FullName, implType.FullName);
+                yield return (IContractClient)handle.Unwrap();
             }
         }
 
