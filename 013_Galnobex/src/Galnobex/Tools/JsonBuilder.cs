@@ -59,8 +59,8 @@ namespace Galnobex.Tools
 
                 #region tmpResult.allowLio
                 var strLio = xml.SelectSingleNode($@"{roorElementName}/AllowLio")?.InnerText ?? "false";
-                bool allowLiostr = strLio == "1" || strLio.ToLower() == "true";
-                tmpResult.Add(new JProperty("allowLio", allowLiostr));
+                bool allowLio = strLio == "1" || strLio.ToLower() == "true";
+                tmpResult.Add(new JProperty("allowLio", allowLio));
                 #endregion
 
                 #region tmpResult.token
