@@ -128,7 +128,7 @@ namespace db3Updater {
 					int c;
 					List<string> dbPaths = new List<string>( );
 					string letRevision = null;
-					string logFile = null;
+					string pgConfPath = null;
 					Trace.Listeners.Add( new TextWriterTraceListener( writer ) );
 					while ((c = g.getopt( )) != -1) {
 						switch (c) {
@@ -152,7 +152,7 @@ namespace db3Updater {
 								Trace.Indent( );
 								break;
 							case 'p':
-								logFile = g.Optarg;
+								pgConfPath = g.Optarg;
 								break;
 							case '?':
 								throw new InvalidOperationException(String.Format("zadán neznamý parametr \"{0}\" na příkazové řádce", Char.ConvertFromUtf32(g.Optopt)));
@@ -181,7 +181,7 @@ namespace db3Updater {
 								dbname = db3paths;
 							}
 							try {
-								string port = PostgresConfig.ResolvePgPort(logFile);
+								string port = PostgresConfig.ResolvePgPort(pgConfPath);
 								Trace.WriteLineIf(bs.Enabled, string.Format("[{0}|{1} zacatek vytvoreni postgresUpdateru s parametry db3cesta {2} port {3}]", bs.DisplayName, DateTime.Now.ToString("s"), db3paths, port));
 								postgreUpdater updater = new postgreUpdater(dbname, port, username);
 								updater.UpdateSchema();
