@@ -210,12 +210,12 @@ namespace db3Updater
                                             Trace.WriteLineIf(this.brevirupdater.Enabled, String.Format("[{0}|zacatek vkladani novych letaku z {2}: {1}]", this.brevirupdater.DisplayName, DateTime.Now.ToString("s"), chdbPath));
                                             while (sqdr.Read())
                                             {
-                                                string command = sqdr.GetString(0);
+                                                string letakId = sqdr.GetString(0);
 
                                                 byte[] obsah = (byte[])sqdr.GetValue(1);
 
                                                 cmd1.CommandText = "insert into letak (letakId, data) values(@letakId, @data)";
-                                                cmd1.Parameters.AddWithValue("@letakId", command);
+                                                cmd1.Parameters.AddWithValue("@letakId", letakId);
                                                 cmd1.Parameters.AddWithValue("@data", obsah);
                                                 cmd1.ExecuteNonQuery();
                                                 cmd1.Parameters.Clear();
