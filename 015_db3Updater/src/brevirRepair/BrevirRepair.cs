@@ -425,10 +425,10 @@ namespace brevirRepair
 
             var local_resLetakRevision = resultLetakRevision;
             System.Diagnostics.Trace.WriteLineIf(brevirupdater.Enabled,string.Format("[{0}| Zacatek nacitani newLetakrevision z changedatabazi|{1}]",brevirupdater.DisplayName,DateTime.Now.ToString("s")));
-            foreach (var path2 in Directory.GetFiles(changeDbDirPath, "change*db3"))
+            foreach (var dbPath in Directory.GetFiles(changeDbDirPath, "change*db3"))
             {
 
-                using (var connection = new SQLiteConnection(string.Format("Data Source={0};Read Only=false", path2)))
+                using (var connection = new SQLiteConnection(string.Format("Data Source={0};Read Only=false", dbPath)))
                 {
                     connection.Open();
 
@@ -475,7 +475,7 @@ namespace brevirRepair
                             maximalLetakCreateDate = newLetakCreateDate;
                         }
                         ChangeLetakChainRevision.Add(innerNewLetakRevision, innerOriginLetakRevision);
-                        ChangeLetakChainPath.Add(innerNewLetakRevision, path2);
+                        ChangeLetakChainPath.Add(innerNewLetakRevision, dbPath);
                         continue;
                     }
                 }
