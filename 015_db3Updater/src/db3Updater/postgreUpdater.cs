@@ -232,8 +232,7 @@ namespace db3Updater {
                 conn.Open();
                 try {
                     using (IDbCommand cmd = conn.CreateCommand()) {
-                        var cmdText = sql;
-                        cmd.CommandText = cmdText;
+                        cmd.CommandText = sql;
                         cmd.ExecuteNonQuery();
                     }
                     result = true;
