@@ -67,8 +67,8 @@ namespace Dialog
 							break;
 
 						case 2:
-                            bool nettypeFalse = PCDhelper.IsDoktorProxyLocalX();
-                            if (nettypeFalse)
+                            bool proxyLocal = PCDhelper.IsDoktorProxyLocalX();
+                            if (proxyLocal)
 							{
 								cfg=new PCDDcomServer(productCode);
 							}
