@@ -21,7 +21,7 @@ namespace DocumentServer
         public Document(string path=null) : base (path)
         {
         }
-        public Document(Document doc) : base((ShellInfo)doc)
+        public Document(Document doc) : base(doc)
         {
             Description = doc.Description;
         }
