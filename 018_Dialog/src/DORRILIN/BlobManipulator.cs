@@ -16,9 +16,8 @@ namespace DORRILIN
         public static byte[] CompressAndEncrypt(byte[] data, string password)
         {
             byte[] compressedData = Compress(data);
-            byte[] compressedAndEncryptedData = Encrypt(compressedData, password);
 
-            return compressedAndEncryptedData;
+            return Encrypt(compressedData, password);
         }
 
         public static byte[] LoadCompressAndEncrypt(string fileName, string password)
@@ -32,9 +31,7 @@ namespace DORRILIN
         {
             byte[] compressedData = Decrypt(encryptedAndCompressedData, password);
 
-            byte[] binary = Decompress(compressedData);
-
-            return binary;
+            return Decompress(compressedData);
         }
 
         public static void DecryptAndDecompressAndSave(byte[] encryptedAndCompressedData, string password, string fileName)
@@ -80,7 +77,6 @@ namespace DORRILIN
 
             byte[] buffer = new byte[0x1000];
             int bytesRead;
-            byte[] data;
 
             MemoryStream destinationStream = new MemoryStream();
             do
@@ -94,9 +90,8 @@ namespace DORRILIN
             } while (bytesRead > 0);
 
             destinationStream.Close();
-            data = destinationStream.ToArray();
 
-            return data;
+            return destinationStream.ToArray();
         }
 
 
@@ -132,10 +127,8 @@ namespace DORRILIN
             MemoryStream uncompressedMem = new MemoryStream(compressedData);
             BZip2InputStream unzipper = new BZip2InputStream(uncompressedMem);
 
-            byte[] data = copyStream(unzipper);
 
-
-            return data;
+            return copyStream(unzipper);
 
         }
 
@@ -147,9 +140,7 @@ namespace DORRILIN
             zipper.Write(data, 0, data.Length);
             zipper.Close();
 
-            byte[] compressedData = compressedMem.ToArray();
-
-            return compressedData;
+            return compressedMem.ToArray();
         }
 
         #endregion
@@ -162,16 +153,13 @@ namespace DORRILIN
             MemoryStream encryptedMem = new MemoryStream(encryptedData);
             RijndaelManaged rijndael = new RijndaelManaged();
             byte[] key, IV;
-            byte[] concryptedtData;
 
             rijndael.KeySize = 128;
             parsePassword(password, out key, out IV);
             ICryptoTransform decryptor = rijndael.CreateDecryptor(key, IV);
             CryptoStream decryptedMem = new CryptoStream(encryptedMem, decryptor, CryptoStreamMode.Read);
 
-            concryptedtData = copyStream(decryptedMem);
-
-            return concryptedtData;
+            return copyStream(decryptedMem);
 
         }
 
@@ -190,9 +178,7 @@ namespace DORRILIN
             decryptedMem.Write(data, 0, data.Length);
             decryptedMem.FlushFinalBlock();
 
-            byte[] encryptedData = encryptedMem.ToArray();
-
-            return encryptedData;
+            return encryptedMem.ToArray();
         }
 
         #endregion
