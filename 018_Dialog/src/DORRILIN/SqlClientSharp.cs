@@ -105,8 +105,7 @@ namespace DORRILIN
         public string GetDefaultSrvAddr(string productCode)
         {
             string productDirectory;
-            string result = getDefaultSrvAddr(productCode, out productDirectory);
-            return result;
+            return getDefaultSrvAddr(productCode, out productDirectory);
         }
 
         /// <summary>
@@ -285,8 +284,7 @@ namespace DORRILIN
         /// <returns>Číslo verze pravidel v databázi.</returns>
         public long GetUserVersion(string moniker)
         {
-            long result = cli.GetUserVersion(moniker);
-            return result;
+            return cli.GetUserVersion(moniker);
         }
 
         /// <summary>
@@ -499,8 +497,7 @@ namespace DORRILIN
         {
             Trace.WriteLineIf(SqlClientSharp.ssIntf.Enabled, string.Format("[{0}]|{1}|+Query|{2}|{3}|{4}|{5}", ssIntf.DisplayName, DateTime.Now.ToString("s"), moniker, sql, string.Join("|", sqlParams), string.Join("^", Array.ConvertAll(paramValues, delegate (object o) { return string.Format("{0}", o).PadRight(20).Substring(0, 20).TrimEnd(new Char[] { }); }))));
 
-            object[, ] result = cli.Query(moniker, sql, sqlParams, paramValues);
-            return result;
+            return cli.Query(moniker, sql, sqlParams, paramValues);
         }
 
         /// <summary>
