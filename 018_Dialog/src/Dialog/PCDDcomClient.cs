@@ -126,9 +126,7 @@ namespace Dialog
         {
             get
             {
-                string updateDir = PCDhelper.GetApplicationPath_(productCode);
-
-                return updateDir;
+                return PCDhelper.GetApplicationPath_(productCode);
 
             }
 

@@ -247,9 +247,7 @@ namespace Dialog
             {
 
 
-                string updateDir = PCDhelper.GetApplicationPath_(ProductCode);
-
-                return updateDir;
+                return PCDhelper.GetApplicationPath_(ProductCode);
             }
         }
         #endregion

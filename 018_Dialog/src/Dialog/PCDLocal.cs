@@ -34,8 +34,7 @@ namespace Dialog
         {
             get
             { 
-                string updateDir=PCDhelper.GetApplicationPath_(ProductCode);
-                return updateDir;
+                return PCDhelper.GetApplicationPath_(ProductCode);
             }
         }
 
