@@ -92,8 +92,7 @@ namespace mtconflib
 
 		private static string undupC(string s,char c)
 		{
-			string S = s.Replace(new string(c,2),new string(c,1));
-			return S;
+			return s.Replace(new string(c,2),new string(c,1));
 		}
 
 #if TRACE
@@ -105,8 +104,7 @@ namespace mtconflib
 
 		private static string dupC(string s ,char c)
 		{
-			string S = s.Replace(new string(c,1),new string(c,2));
-			return S;
+			return s.Replace(new string(c,1),new string(c,2));
 		}
 		
 #if TRACE
@@ -149,8 +147,7 @@ namespace mtconflib
 					}
 				}
 			}
-			string key= enc.ToString();
-			return key;
+			return enc.ToString();
 		}
 
 #if TRACE
