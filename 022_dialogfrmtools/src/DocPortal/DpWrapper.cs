@@ -22,8 +22,7 @@ namespace DocPortal
     
     public int dpinitSetDbPath(string binaryPath, string globalFixPath, string globalVariablePath, string localPath) 
     {
-      int ret = (int)DpConnect.dpinit_setDbPath(binaryPath, globalFixPath, globalVariablePath, localPath);
-      return ret;
+      return (int)DpConnect.dpinit_setDbPath(binaryPath, globalFixPath, globalVariablePath, localPath);
     }
     public int dpinit_done() { return 0; }
     public void dpinit_enterMsgLoop() { }
