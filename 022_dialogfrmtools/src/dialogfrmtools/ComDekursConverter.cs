@@ -20,8 +20,7 @@ namespace dialogfrmtools {
 				throw new ArgumentNullException("dentistDekurzBlob", "Zadaný parametr je prázdný");
 			}
 			var dentistDekurs = new DentistDekurs(dentistDekurzBlob);
-			var pcDoktoromDekurs = dentistDekurs.ConvertToPcDoktor();
-			return pcDoktoromDekurs;
+			return dentistDekurs.ConvertToPcDoktor();
 		}
 	}
 }
