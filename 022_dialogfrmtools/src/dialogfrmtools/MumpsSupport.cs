@@ -28,8 +28,7 @@ namespace dialogfrmtools {
 					result.Enqueue(string.Empty);
 				}
 			}
-			string v = string.Join("|", result);
-			return v;
+			return string.Join("|", result);
 		}
 	}
 }
