@@ -61,8 +61,7 @@ namespace dialogfrmtools {
 		[DispId(3)]
 		public bool EOF {
 			get {
-				var result = (reader == null || eof);
-				return result;
+				return (reader == null || eof);
 			}
 		}
 
@@ -182,8 +181,7 @@ namespace dialogfrmtools {
 				Object[] _params = { this.ReadToEnd() };
 				var o = t.InvokeMember("loadXML", System.Reflection.BindingFlags.InvokeMethod, null, handle, _params);
 				// Returns -1 for success, which is the Automation value for true, and 0 otherwise.
-				var result = (o is bool && (bool)o) ? -1 : 0;
-				return result;
+				return (o is bool && (bool)o) ? -1 : 0;
 			} catch (Exception ex) {
 				Trace.WriteLine(DateTime.Now.ToString("s") + " " + ex.ToString());
 				throw new ApplicationErrNoException(ex.Message, (short)ComHelperTextStream.Errors.UnexpectedException, ex);
