@@ -22,8 +22,7 @@ namespace dialogfrmtools {
 		public ComHelperTextStream Build {
 			get {
 				var text = stringBuilder.ToString();
-				var result = new ComHelperTextStream(text);
-				return result;
+				return new ComHelperTextStream(text);
 			}
 		}
 
@@ -50,8 +49,7 @@ namespace dialogfrmtools {
 				var encoding = Encoding.GetEncoding(encodingId);
 				var bytes = encoding.GetBytes(text);
 				var base64 = Convert.ToBase64String(bytes);
-				var result = new ComHelperTextStream(base64);
-				return result;
+				return new ComHelperTextStream(base64);
 			} catch (Exception ex) {
 				ValvivexContainer.FailException(ex, "Selhala konverze do BASE64");
 				throw;
