@@ -602,8 +602,7 @@ namespace dialogfrmtools
 				sb.AppendFormat(@"\x{0:X2}",b);
 			}
 			sb.Append("'");
-			string rval = sb.ToString();
-			return rval;
+			return sb.ToString();
 		}
 
 		/// <summary>
