@@ -39,8 +39,7 @@ namespace DORRILIN
 			sb.Append(INVOKE_DORRILIN);
 			sb.Append('\0');
 			sb.Append(url);
-			string locator = sb.ToString();
-			return locator;
+			return sb.ToString();
 		}
 
 		#region IDisposable Members
