@@ -18,15 +18,13 @@ namespace DORRILIN
 		public object NetDo(string routine, ref object v1, ref object v2, ref object v3, ref object v4, ref object v5, ref object v6, ref object v7, ref object v8, ref object v9, ref object v10, ref object v11, ref object v12, ref object v13, ref object v14, ref object v15, ref object v16)
 		{
 			// This is a remote call passed to the server.
-			object retVal = srv.NetDo(routine,ref v1,ref v2,ref v3,ref v4,ref v5,ref v6,ref v7,ref v8,ref v9,ref v10,ref v11,ref v12,ref v13,ref v14,ref v15,ref v16);
-			return retVal;
+			return srv.NetDo(routine,ref v1,ref v2,ref v3,ref v4,ref v5,ref v6,ref v7,ref v8,ref v9,ref v10,ref v11,ref v12,ref v13,ref v14,ref v15,ref v16);
 		}
 
 		public string NetXecute(string command)
 		{
 			// This is a remote call passed to the server.
-			string retVal = srv.NetXecute(command);
-			return retVal;
+			return srv.NetXecute(command);
 		}
 	}
 }
