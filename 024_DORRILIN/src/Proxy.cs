@@ -236,10 +236,8 @@ namespace DORRILIN
         public bool ExistAny(string moniker, string tableName, string[] colNames, object[] values)
         {
             object v_colNames = colNames, v_values = values;
-            bool rval1 = (bool)invokeMonikerTable("ISqlServer.ExistAny", moniker, tableName, 
+            return (bool)invokeMonikerTable("ISqlServer.ExistAny", moniker, tableName, 
 				ref v_colNames, ref v_values);
-
-            return rval1;
         }
 
         public long GetUserVersion(string moniker)
@@ -297,82 +295,64 @@ namespace DORRILIN
         public object[,] NextVFirst(string moniker, string tableName, string[] colNames, object[] values, long count)
         {
             object v_colNames = colNames, v_values = values, v_count = count;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.NextVFirst", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.NextVFirst", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count);
-
-            return rval1;
         }
 
         public object[,] NextVFirst(string moniker, string tableName, string[] colNames, object[] values, long count, string[] index)
         {
             object v_colNames = colNames, v_values = values, v_count = count, v_index = index;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.NextVFirst", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.NextVFirst", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count, ref v_index);
-
-            return rval1;
         }
 
         public object[,] NextV(string moniker, string tableName, string[] colNames, object[] values, long count)
         {
             object v_colNames = colNames, v_values = values, v_count = count;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.NextV", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.NextV", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count);
-
-            return rval1;
         }
 
         public object[,] NextV(string moniker, string tableName, string[] colNames, object[] values, long count, string[] index)
         {
             object v_colNames = colNames, v_values = values, v_count = count, v_index = index;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.NextV", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.NextV", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count, ref v_index);
-
-            return rval1;
         }
 
         public object[,] PrevVFirst(string moniker, string tableName, string[] colNames, object[] values, long count)
         {
             object v_colNames = colNames, v_values = values, v_count = count;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.PrevVFirst", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.PrevVFirst", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count);
-
-            return rval1;
         }
 
         public object[,] PrevVFirst(string moniker, string tableName, string[] colNames, object[] values, long count, string[] index)
         {
             object v_colNames = colNames, v_values = values, v_count = count, v_index = index;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.PrevVFirst", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.PrevVFirst", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count, ref v_index);
-
-            return rval1;
         }
 
         public object[,] PrevV(string moniker, string tableName, string[] colNames, object[] values, long count)
         {
             object v_colNames = colNames, v_values = values, v_count = count;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.PrevV", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.PrevV", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count);
-
-            return rval1;
         }
 
         public object[,] PrevV(string moniker, string tableName, string[] colNames, object[] values, long count, string[] index)
         {
             object v_colNames = colNames, v_values = values, v_count = count, v_index = index;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.PrevV", moniker, tableName,
+            return (object[,])invokeMonikerTable("ISqlServer.PrevV", moniker, tableName,
                 ref v_colNames, ref v_values, ref v_count, ref v_index);
-
-            return rval1;
         }
 
         public object[,] Query(string moniker, string sql, string[] sqlParams, object[] paramValues)
         {
             object v_sqlParams = sqlParams, v_paramValues = paramValues;
-            object[,] rval1 = (object[,])invokeMonikerTable("ISqlServer.Query", moniker, sql,
+            return (object[,])invokeMonikerTable("ISqlServer.Query", moniker, sql,
                 ref v_sqlParams, ref v_paramValues);
-
-            return rval1;
         }
 		#endregion
 	}
