@@ -63,11 +63,11 @@ namespace DORRILIN
 
     private static int execute(SqliteConnection connection, string sql, params object[] values)
     {
-      using (var command = command_(connection, sql, values))
+      using (var command = createCommand(connection, sql, values))
         return command.ExecuteNonQuery();
     }
 
-    private static SqliteCommand command_(SqliteConnection connection, string sql, object[] values)
+    private static SqliteCommand createCommand(SqliteConnection connection, string sql, object[] values)
     {
       var command = connection.CreateCommand();
       command.CommandText = sql;
@@ -113,7 +113,7 @@ namespace DORRILIN
     {
       var keys = new SortedList<long, string>();
       bool exists = false;
-      using (var command = command_(connection, "SELECT name, pk FROM pragma_table_info(@p0)", new object[] { tableName }))
+      using (var command = createCommand(connection, "SELECT name, pk FROM pragma_table_info(@p0)", new object[] { tableName }))
       using (var reader = command.ExecuteReader())
       {
         while (reader.Read())
@@ -214,7 +214,7 @@ namespace DORRILIN
         + " ORDER BY " + string.Join(", ", order.ToArray()) + " LIMIT @p" + parameters.Count;
       parameters.Add(count);
       var rows = new List<object[]>();
-      using (var command = command_(connection, sql, parameters.ToArray()))
+      using (var command = createCommand(connection, sql, parameters.ToArray()))
       using (var reader = command.ExecuteReader())
       {
         while (reader.Read())
@@ -247,7 +247,7 @@ namespace DORRILIN
       SqliteConnection connection = db(moniker);
       var parameters = new List<object>();
       string where = equalities(wholeKey(primaryKey(connection, tableName), map(colNames, values)), parameters);
-      using (var command = command_(connection, "SELECT " + columns(colNames) + " FROM " + quote(tableName) + " WHERE " + where, parameters.ToArray()))
+      using (var command = createCommand(connection, "SELECT " + columns(colNames) + " FROM " + quote(tableName) + " WHERE " + where, parameters.ToArray()))
       using (var reader = command.ExecuteReader())
       {
         if (!reader.Read()) return false;
@@ -312,7 +312,7 @@ namespace DORRILIN
     {
       var parameters = new List<object>();
       string where = equalities(match, parameters);
-      using (var command = command_(connection, "SELECT EXISTS (SELECT 1 FROM " + quote(tableName) + " WHERE " + where + ")", parameters.ToArray()))
+      using (var command = createCommand(connection, "SELECT EXISTS (SELECT 1 FROM " + quote(tableName) + " WHERE " + where + ")", parameters.ToArray()))
         return Convert.ToInt64(command.ExecuteScalar()) != 0;
     }
 
@@ -365,7 +365,7 @@ namespace DORRILIN
     #region Schema
     public long GetUserVersion(string moniker)
     {
-      using (var command = command_(db(moniker), "PRAGMA user_version", new object[0]))
+      using (var command = createCommand(db(moniker), "PRAGMA user_version", new object[0]))
         return Convert.ToInt64(command.ExecuteScalar());
     }
 
@@ -421,7 +421,7 @@ namespace DORRILIN
     public void EnforceConstraints(string moniker, string tableName)
     {
       SqliteConnection connection = db(moniker);
-      using (var command = command_(connection, "SELECT COUNT(*) FROM pragma_foreign_key_check(@p0)", new object[] { tableName }))
+      using (var command = createCommand(connection, "SELECT COUNT(*) FROM pragma_foreign_key_check(@p0)", new object[] { tableName }))
       {
         long broken = Convert.ToInt64(command.ExecuteScalar());
         if (broken > 0)
