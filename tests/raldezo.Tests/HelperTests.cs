@@ -10,7 +10,7 @@ using Xunit;
 
 namespace raldezo.Tests
 {
-    /// <summary> Cases the mends put right: each failed before its mend. </summary>
+    /// <summary> The host stream, the configuration files, the customer data answers and the user list. </summary>
     public class HelperTests
     {
         [Fact]
