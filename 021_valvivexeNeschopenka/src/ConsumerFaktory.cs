@@ -53,11 +53,7 @@ namespace valvivex.eNeschopenka
     /// <include file='..\..\docs\Lib\Documentation.xml' path='doc/members[@name="ConsumerFaktory"]/CsszFunctionIDConstructorDoc/*'/>
     public ConsumerFaktory(CsszFunctionID csszFunctionId)
     {
-      CsszFunctionID selectFunctionID = csszFunctionId;
-      var signXml1 = ComStarter.Core?.User?.SignXml;
-      bool? nullable = signXml1;
-      int num = nullable.GetValueOrDefault() ? 1 : 0;
-      var soapConsumerContract = ConsumerManager.AllocationSoap(selectFunctionID, num != 0);
+      var soapConsumerContract = ConsumerManager.AllocationSoap(csszFunctionId, ComStarter.Core?.User?.SignXml ?? false);
       Contract = soapConsumerContract ?? throw new NotSupportedException("Služba není implementována.", new Exception($"Je požadována neznámá služba '{csszFunctionId}' pro odeslání na server ČSSZ."));
       SetVerzi(Contract);
     }
