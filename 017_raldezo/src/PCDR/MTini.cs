@@ -9,8 +9,8 @@ namespace raldezo.PCDR
 
         public static void BldKey_TEST()
         {
-            BldKey("DATABAZE", "DATA", "UCI", (string)null);
-            BldKey(".", "=", "x.=", (string)null);
+            BldKey("DATABAZE", "DATA", "UCI", null);
+            BldKey(".", "=", "x.=", null);
         }
 
         public static void dupC_TEST()
@@ -22,142 +22,141 @@ namespace raldezo.PCDR
 
         public static int GET(ref string ERR, string section, MTree VALUE, string file)
         {
-            int num = 0;
+            int PARGET = 0;
             section = section.ToUpper();
-            int num1 = 0;
-            int num2 = 0;
-            int num3 = 0;
-            string str = null;
-            bool flag = File.Exists(file);
+            int line_i = 0;
+            int PARKEYVAL = 0;
+            int leng = 0;
+            string lin = null;
+            bool fex = File.Exists(file);
             try
             {
-                flag = File.Exists(file);
+                fex = File.Exists(file);
             }
-            catch (Exception exception)
+            catch (Exception exe)
             {
-                Exception exception1 = exception;
-                num = -2;
-                ERR = string.Concat("Selhalo nalezeni ini souboru ", file, " r:", exception1.ToString());
+                PARGET = -2;
+                ERR = string.Concat("Selhalo nalezeni ini souboru ", file, " r:", exe.ToString());
             }
-            if (flag && num >= 0)
+            if (fex && PARGET >= 0)
             {
-                StreamReader streamReader = null;
+                StreamReader sr = null;
                 try
                 {
-                    streamReader = new StreamReader(file, System.Text.Encoding.GetEncoding(1250));
+                    sr = new StreamReader(file, System.Text.Encoding.GetEncoding(1250));
                 }
-                catch (Exception exception3)
+                catch (Exception exe)
                 {
-                    num = -3;
-                    ERR = "Selhalo otevření ini souboru " + file + " r:" + exception3.ToString();
+                    PARGET = -3;
+                    ERR = "Selhalo otevření ini souboru " + file + " r:" + exe.ToString();
                 }
-                if (streamReader != null)
+                if (sr != null)
                 {
-                    using (streamReader)
+                    using (sr)
                     {
-                        string str1 = null;
-                        while ((str = streamReader.ReadLine()) != null)
+                        string SM = null;
+                        while ((lin = sr.ReadLine()) != null)
                         {
-                            num1++;
-                            string str2 = null;
-                            string str3 = null;
-                            num2 = PrsLn(str, out str3, out str2);
-                            if (num2 < 0)
+                            line_i++;
+                            string KEYVAL = null;
+                            string SEC = null;
+                            PARKEYVAL = PrsLn(lin, out SEC, out KEYVAL);
+                            if (PARKEYVAL < 0)
                             {
-                                num = -4;
-                                if (num2 != -1)
+                                PARGET = -4;
+                                if (PARKEYVAL != -1)
                                 {
-                                    ERR = "Chybný formát ini na řádku " + num1.ToString() + " - " + str;
+                                    ERR = "Chybný formát ini na řádku " + line_i.ToString() + " - " + lin;
                                 }
                                 else
                                 {
-                                    ERR = "Neukončení sekce na řádku " + num1.ToString() + " - " + str;
+                                    ERR = "Neukončení sekce na řádku " + line_i.ToString() + " - " + lin;
                                 }
-                                return num;
+                                return PARGET;
                             }
-                            if (num2 == 2)
+                            if (PARKEYVAL == 2)
                             {
-                                str1 = str3;
+                                SM = SEC;
                             }
-                            if (str1 != null && str1.ToUpper() == section && num2 == 3)
+                            if (SM != null && SM.ToUpper() == section && PARKEYVAL == 3)
                             {
-                                string str4 = null;
-                                string str5 = null;
-                                int num4 = PrsSLn(str2, out str5, out str4);
-                                if (num4 < 0)
+                                string VAL = null;
+                                string KEY = null;
+                                int PARSM = PrsSLn(KEYVAL, out KEY, out VAL);
+                                if (PARSM < 0)
                                 {
-                                    num = -5;
-                                    if (num4 != -1)
+                                    PARGET = -5;
+                                    if (PARSM != -1)
                                     {
-                                        ERR = "Chybný formát ini (jmeno=hodnota) na řádku " + num1.ToString() + " - " + str;
+                                        ERR = "Chybný formát ini (jmeno=hodnota) na řádku " + line_i.ToString() + " - " + lin;
                                     }
                                     else
                                     {
-                                        ERR = "Očekávána řádek ve tvaru jmeno=hodnota. Nenaleze na znak '=' na řádku " + num1.ToString() + " - " + str;
+                                        ERR = "Očekávána řádek ve tvaru jmeno=hodnota. Nenaleze na znak '=' na řádku " + line_i.ToString() + " - " + lin;
                                     }
-                                    return num;
+                                    return PARGET;
                                 }
-                                string str6 = null;
-                                string str7 = null;
-                                string str8 = null;
-                                string str9 = null;
-                                num3 = PrsKey(str5, out str6, out str7, out str8, out str9);
-                                if (num3 >= 0)
+                                string S0 = null;
+                                string S1 = null;
+                                string S2 = null;
+                                string S3 = null;
+                                leng = PrsKey(KEY, out S0, out S1, out S2, out S3);
+                                if (leng >= 0)
                                 {
-                                    if (num3 <= 0)
+                                    if (leng <= 0)
                                     {
                                         continue;
                                     }
-                                    num = 1;
-                                    if (num3 == 1)
+                                    PARGET = 1;
+                                    if (leng == 1)
                                     {
-                                        VALUE.SET(str4, str6.ToUpper(), null, null, null);
+                                        VALUE.SET(VAL, S0.ToUpper(), null, null, null);
                                         continue;
                                     }
-                                    if (num3 == 2)
+                                    if (leng == 2)
                                     {
-                                        VALUE.SET(str4, str6.ToUpper(), str7.ToUpper(), null, null);
+                                        VALUE.SET(VAL, S0.ToUpper(), S1.ToUpper(), null, null);
                                         continue;
                                     }
-                                    if (num3 == 3)
+                                    if (leng == 3)
                                     {
-                                        VALUE.SET(str4, str6.ToUpper(), str7.ToUpper(), str8.ToUpper(), null);
+                                        VALUE.SET(VAL, S0.ToUpper(), S1.ToUpper(), S2.ToUpper(), null);
                                         continue;
                                     }
-                                    if (num3 != 4)
+                                    if (leng != 4)
                                     {
                                         continue;
                                     }
-                                    num = 1;
-                                    VALUE.SET(str4, str6.ToUpper(), str7.ToUpper(), str8.ToUpper(), str9.ToUpper());
+                                    PARGET = 1;
+                                    VALUE.SET(VAL, S0.ToUpper(), S1.ToUpper(), S2.ToUpper(), S3.ToUpper());
                                     continue;
                                 }
                                 else
                                 {
-                                    num = -6;
-                                    ERR = string.Concat((-1 * num3).ToString(), ". Část jména klíče je text o nulové délce: ", num1.ToString(), " - ", str);
-                                    return num;
+                                    PARGET = -6;
+                                    ERR = string.Concat((-1 * leng).ToString(), ". Část jména klíče je text o nulové délce: ", line_i.ToString(), " - ", lin);
+                                    return PARGET;
                                 }
                             }
                         }
-                        return num;
+                        return PARGET;
                     }
                 }
-                return num;
+                return PARGET;
             }
             else
             {
                 ERR = "Nenalezen soubor ini " + file;
-                num = -1;
+                PARGET = -1;
             }
-            return num;
+            return PARGET;
         }
 
         public static void GET_TEST()
         {
             MTree mTree = new MTree();
-            string str = null;
-            GET(ref str, "test", mTree, "c:\\Program Files\\Micronetics\\MSMWS\\Program\\doktor.ini");
+            string ERR = null;
+            GET(ref ERR, "test", mTree, "c:\\Program Files\\Micronetics\\MSMWS\\Program\\doktor.ini");
             mTree.GET("VERSION");
             mTree.GET("NETTYPE");
             mTree.GET("DATABASE", "PRACOVNI", "LOCAL", "PATH");
@@ -182,27 +181,27 @@ namespace raldezo.PCDR
         }
         private static string BldKey(string s0, string s1, string s2, string s3)
         {
-            StringBuilder empty = new StringBuilder();
+            StringBuilder enc = new StringBuilder();
             if (s0 != null && s0.Length > 0)
             {
-                empty.Append(encKey(s0));
+                enc.Append(encKey(s0));
                 if (s1 != null && s1.Length > 0)
                 {
-                    empty.Append('.');
-                    empty.Append(encKey(s1));
+                    enc.Append('.');
+                    enc.Append(encKey(s1));
                     if (s2 != null && s2.Length > 0)
                     {
-                        empty.Append('.');
-                        empty.Append(encKey(s2));
+                        enc.Append('.');
+                        enc.Append(encKey(s2));
                         if (s3 != null && s3.Length > 0)
                         {
-                            empty.Append('.');
-                            empty.Append(encKey(s3));
+                            enc.Append('.');
+                            enc.Append(encKey(s3));
                         }
                     }
                 }
             }
-            return empty.ToString();
+            return enc.ToString();
         }
 
         private static string decKey(string s)
@@ -222,20 +221,20 @@ namespace raldezo.PCDR
 
         private static string E(string s, int start, int stop)
         {
-            string str;
+            string sub;
             if (s.Length >= start && stop >= start)
             {
                 if (stop > s.Length)
                 {
                     stop = s.Length;
                 }
-                str = s.Substring(start - 1, stop - start + 1);
+                sub = s.Substring(start - 1, stop - start + 1);
             }
             else
             {
-                str = "";
+                sub = "";
             }
-            return str;
+            return sub;
         }
 
         private static string encKey(string s)
@@ -288,24 +287,24 @@ namespace raldezo.PCDR
 
         private static int fndEq(string s, char c, int pos)
         {
-            int num = 0;
+            int save_eq = 0;
             while (true)
             {
                 pos = F(s, c, pos);
-                if (pos == 0 || (num > 0 & pos - num > 1))
+                if (pos == 0 || (save_eq > 0 & pos - save_eq > 1))
                 {
                     break;
                 }
-                if (num <= 0)
+                if (save_eq <= 0)
                 {
-                    num = pos;
+                    save_eq = pos;
                 }
                 else
                 {
-                    num = 0;
+                    save_eq = 0;
                 }
             }
-            return num;
+            return save_eq;
         }
 
         private static void fndEq_TEST()
@@ -321,109 +320,95 @@ namespace raldezo.PCDR
 
         private static int PrsKey(string key, out string S0, out string S1, out string S2, out string S3)
         {
-            int num;
-            int num1;
-            int num2;
-            string str = null;
+            int res;
+            int l;
+            int save_l;
             S3 = null;
-            S2 = str;
-            S1 = str;
-            S0 = str;
-            num1 = 1;
-            num2 = 1;
-            num1 = fndEq(key, '.', num1);
-            S0 = decKey(E(key, num2, (num1 == 0 ? key.Length : num1 - 2)));
+            S2 = null;
+            S1 = null;
+            S0 = null;
+            l = 1;
+            save_l = 1;
+            l = fndEq(key, '.', l);
+            S0 = decKey(E(key, save_l, (l == 0 ? key.Length : l - 2)));
             if (S0.Length == 0)
             {
                 return -1;
             }
-            num = 1;
-            if (num1 > 0)
+            res = 1;
+            if (l > 0)
             {
-                num2 = num1;
-                num1 = fndEq(key, '.', num1);
-                S1 = decKey(E(key, num2, (num1 == 0 ? key.Length : num1 - 2)));
+                save_l = l;
+                l = fndEq(key, '.', l);
+                S1 = decKey(E(key, save_l, (l == 0 ? key.Length : l - 2)));
                 if (S1.Length == 0)
                 {
                     return -2;
                 }
-                num = 2;
-                if (num1 > 0)
+                res = 2;
+                if (l > 0)
                 {
-                    num2 = num1;
-                    num1 = fndEq(key, '.', num1);
-                    S2 = decKey(E(key, num2, (num1 == 0 ? key.Length : num1 - 2)));
+                    save_l = l;
+                    l = fndEq(key, '.', l);
+                    S2 = decKey(E(key, save_l, (l == 0 ? key.Length : l - 2)));
                     if (S2.Length == 0)
                     {
                         return -3;
                     }
-                    num = 3;
-                    if (num1 > 0)
+                    res = 3;
+                    if (l > 0)
                     {
-                        num2 = num1;
-                        num1 = fndEq(key, '.', num1);
-                        S3 = decKey(E(key, num2, (num1 == 0 ? key.Length : num1 - 2)));
+                        save_l = l;
+                        l = fndEq(key, '.', l);
+                        S3 = decKey(E(key, save_l, (l == 0 ? key.Length : l - 2)));
                         if (S3.Length == 0)
                         {
                             return -4;
                         }
-                        num = 4;
+                        res = 4;
                     }
                 }
             }
-            return num;
+            return res;
         }
 
         private static void PrsKey_TEST()
         {
-            string str;
-            string str1;
-            string str2;
-            string str3;
-            PrsKey(".", out str, out str1, out str2, out str3);
-            string str4;
-            string str5;
-            string str6;
-            string str7;
-            PrsKey("xxx.", out str4, out str5, out str6, out str7);
-            string str8;
-            string str9;
-            string str10;
-            string str11;
-            PrsKey("xxx.yyy", out str8, out str9, out str10, out str11);
-            string str12;
-            string str13;
-            string str14;
-            string str15;
-            PrsKey("1..Cast klice.klic cast: 2 obsahuje == (rovna se)...3..cast klice.x", out str12, out str13, out str14, out str15);
+            string S0;
+            string S1;
+            string S2;
+            string S3;
+            PrsKey(".", out S0, out S1, out S2, out S3);
+            PrsKey("xxx.", out S0, out S1, out S2, out S3);
+            PrsKey("xxx.yyy", out S0, out S1, out S2, out S3);
+            PrsKey("1..Cast klice.klic cast: 2 obsahuje == (rovna se)...3..cast klice.x", out S0, out S1, out S2, out S3);
         }
 
         private static int PrsLn(string line, out string SECTION, out string KEYVAL)
         {
-            int num;
-            string str;
+            int i;
             SECTION = null;
             KEYVAL = null;
-            string str1 = null;
-            num = 1;
-            while (num <= line.Length)
+            string c = null;
+            i = 1;
+            while (i <= line.Length)
             {
-                char chr = line[num - 1];
-                if (" \t".IndexOf(chr) == -1)
+                char LC = line[i - 1];
+                if (" \t".IndexOf(LC) == -1)
                 {
-                    str1 = new string(chr, 1);
+                    c = new string(LC, 1);
                     break;
                 }
                 else
                 {
-                    num++;
+                    i++;
                 }
             }
-            if (str1 == null)
+            if (c == null)
             {
                 return 0;
             }
-            char chr1 = str1[0];
+            char chr1 = c[0];
             if (chr1 == ';')
             {
                 return 1;
@@ -432,46 +417,45 @@ namespace raldezo.PCDR
             {
                 if (chr1 != '[')
                 {
-                    KEYVAL = E(line, num, line.Length);
+                    KEYVAL = E(line, i, line.Length);
                     return 3;
                 }
-                int num1 = F(line, "]", num + 1);
-                if (num1 == 0)
+                int closeb = F(line, "]", i + 1);
+                if (closeb == 0)
                 {
                     return -1;
                 }
-                SECTION = E(line, num + 1, num1 - 2);
+                SECTION = E(line, i + 1, closeb - 2);
                 return 2;
             }
         }
 
         private static void PrsLn_TEST()
         {
-            string str;
-            string str1;
-            PrsLn("  Version=2", out str1, out str);
+            string S;
+            string KV;
+            PrsLn("  Version=2", out KV, out S);
         }
 
         private static int PrsSLn(string keyVal, out string KEY, out string VAL)
         {
-            int num = fndEq(keyVal, '=');
-            int num1 = num;
+            int eq_pos = fndEq(keyVal, '=');
             KEY = null;
             VAL = null;
-            if (num == 0)
+            if (eq_pos == 0)
             {
                 return -1;
             }
-            KEY = E(keyVal, 1, num1 - 2);
-            VAL = E(keyVal, num1, keyVal.Length);
+            KEY = E(keyVal, 1, eq_pos - 2);
+            VAL = E(keyVal, eq_pos, keyVal.Length);
             return 1;
         }
 
         private static void PrsSLn_TEST()
         {
-            string str;
-            string str1;
-            PrsSLn("Version=2", out str, out str1);
+            string K;
+            string V;
+            PrsSLn("Version=2", out K, out V);
         }
 
         private static string undupC(string s, char c)
