@@ -39,15 +39,15 @@ namespace raldezo.PCDR
 
         public string GET(string i0, string i1, string i2, string i3)
         {
-            Node item = this.root;
-            if (i0 != null && item != null && item.Children.TryGetValue(i0, out item) && i1 != null && item.Children.TryGetValue(i1, out item) && i2 != null && item.Children.TryGetValue(i2, out item) && i3 != null && !item.Children.TryGetValue(i3, out item))
+            Node n = this.root;
+            if (i0 != null && n != null && n.Children.TryGetValue(i0, out n) && i1 != null && n.Children.TryGetValue(i1, out n) && i2 != null && n.Children.TryGetValue(i2, out n) && i3 != null && !n.Children.TryGetValue(i3, out n))
             {
-                item = null;
+                n = null;
             }
             string value;
-            if (item != null)
+            if (n != null)
             {
-                value = item.Value;
+                value = n.Value;
             }
             else
             {
@@ -78,24 +78,24 @@ namespace raldezo.PCDR
 
         public void SET(string val, string i0, string i1, string i2, string i3)
         {
-            Node node = this.root;
+            Node n = this.root;
             string[] strArrays = new string[] { i0, i1, i2, i3 };
             for (int i = 0; i < strArrays.Length; i++)
             {
-                string str = strArrays[i];
-                if (str == null)
+                string key = strArrays[i];
+                if (key == null)
                 {
                     break;
                 }
-                Node node1;
-                if (!node.Children.TryGetValue(str, out node1))
+                Node nn;
+                if (!n.Children.TryGetValue(key, out nn))
                 {
-                    node1 = new Node();
-                    node.Children.Add(str, node1);
+                    nn = new Node();
+                    n.Children.Add(key, nn);
                 }
-                node = node1;
+                n = nn;
             }
-            node.Value = val;
+            n.Value = val;
         }
     }
 
