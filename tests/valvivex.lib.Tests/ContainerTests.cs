@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using Xunit;
 
+// One test at a time: under Mono, the container's loading of the assemblies beside it while other tests run
+// at times crashes the test host ("Method has zero rva").
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace valvivex.lib.Tests
 {
     public interface IScannedService { }
