@@ -64,6 +64,18 @@ namespace db3Updater.Tests
         }
 
         [Fact]
+        public void PgFileMissing_GivesMinusOne()
+        {
+            var conf = Path.Combine(dir, "cgmserver.conf");
+            File.WriteAllText(conf, "port = " + Port + "\n");
+
+            var r = Updater.Run("-b", database + ";" + Path.Combine(dir, schema + ".pg"), "-p", conf);
+
+            Assert.Equal(-1, r.ExitCode);
+            Assert.Contains("neexistuje soubor", r.Error);
+        }
+
+        [Fact]
         public void Port_ComesFromCgmserverConf_ElseFromPostgresqlConf()
         {
             // PostgreSQL's own postgresql.conf ends its port line with a comment

@@ -190,6 +190,7 @@ namespace db3Updater {
 									errorWriter.WriteLine(string.Format("Chyba při aktualizaci schematu {0} v postgresu. Popis: {1}", fn, e.Message));
 								}
 								Trace.WriteLine(string.Format("Exception: {0}",e.ToString()));
+								returnValue = -1;
 							}
 							continue;
 						}
