@@ -46,17 +46,33 @@ namespace db3Updater.Tests
         }
 
         [Fact]
-        public void Ecommunication_NewFile_FailingFirstScriptIsRolledBackAndTheRestApplied()
+        public void Ecommunication_NewFile_AllScriptsApplyInOrder()
         {
             var db = Path.Combine(dir, "ecommunication.db3");
 
             var r = Updater.Run("-b", db);
 
             Assert.Equal(0, r.ExitCode);
-            Assert.Equal("10", Updater.SchemaVersion(db));
-            Assert.Contains("rollback", r.Error);
+            Assert.Equal("11", Updater.SchemaVersion(db));
+            Assert.DoesNotContain("rollback", r.Error);
             Assert.Equal(1, Convert.ToInt32(Updater.Scalar(db, "select count(*) from sqlite_master where name = 'BookOfSubmissionAttachment'")));
             Assert.Contains("UserDescription", Updater.Column(db, "select name from pragma_table_info('BookOfSubmissions')"));
+        }
+
+        [Fact]
+        public void Ecommunication_AtVersionOne_RunsOnlyTheLaterScripts()
+        {
+            var db = Path.Combine(dir, "ecommunication.db3");
+            Updater.Exec(db, "create table manifest(property varchar(100) not null primary key, value varchar(200));"
+                + "insert into manifest (property, value) values ('schemaVersion', '1');"
+                + "create table BookOfSubmissions(GUID uniqueidentifier not null primary key, Created datetime not null);");
+
+            var r = Updater.Run("-b", db);
+
+            Assert.Equal(0, r.ExitCode);
+            Assert.Equal("11", Updater.SchemaVersion(db));
+            Assert.DoesNotContain("rollback", r.Error);
+            Assert.Contains("PeriodTo", Updater.Column(db, "select name from pragma_table_info('BookOfSubmissions')"));
         }
 
         [Fact]

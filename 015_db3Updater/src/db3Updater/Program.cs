@@ -9,7 +9,6 @@ using conftool;
 namespace db3Updater {
 	class Program {
 		private static List<string> fillChanges(List<String> ecommunicationSql, List<String> emessageSql){
-			ecommunicationSql.Add( "UPDATE manifest SET value = '11' WHERE property = 'schemaVersion'; " );
 			ecommunicationSql.Add( "create table manifest(property varchar(100) not null primary key,value varchar(200));insert into manifest (property, value) values ('schemaVersion', '1');"
 				+ "CREATE TABLE [BookOfSubmissions]("
 				+ "[GUID] [uniqueidentifier] NOT NULL PRIMARY KEY,"
@@ -74,6 +73,7 @@ namespace db3Updater {
 				+ "UPDATE manifest SET value = '8' WHERE property = 'schemaVersion';" );
 			ecommunicationSql.Add( "CREATE TABLE [BookOfSubmissionAttachment] ( [GUID] [uniqueidentifier] NOT NULL PRIMARY KEY, [GUID_BookOfSubmissions] [uniqueidentifier] NOT NULL, [MyOrder] [int] NOT NULL, [HasAlreadyBeenSent] [int] NOT NULL, [Name] [nvarchar](255) NOT NULL, [Content] [image] NULL  );"
 				+ "     UPDATE manifest SET value = '10' WHERE property = 'schemaVersion'; ");
+			ecommunicationSql.Add( "UPDATE manifest SET value = '11' WHERE property = 'schemaVersion'; " );
 
 
 
