@@ -79,12 +79,12 @@ namespace valvivex.interaction
             try
             {
                 inner = serverSettings;
-                if (serverSettings.SelectSingleNode("Token") != null)
+                if (serverSettings.DocumentElement.SelectSingleNode("Token") != null)
                 {
                     ServerAuthenticationToken = serverSettings.SelectSingleValue("Token");
                 }
 
-                if (serverSettings.SelectSingleNode("StateCodes") != null)
+                if (serverSettings.DocumentElement.SelectSingleNode("StateCodes") != null)
                 {
                     String val = serverSettings.SelectSingleValue("StateCodes");
                     if (val.Length >= 2)
@@ -104,7 +104,7 @@ namespace valvivex.interaction
                     }
                 }
 
-                if (serverSettings.SelectSingleNode(@"G3/BypassCertificateValidition") != null)
+                if (serverSettings.DocumentElement.SelectSingleNode(@"G3/BypassCertificateValidition") != null)
                 {
                     ServerCertPolicy.BypassCertificateValidation = false;
                 }

@@ -72,6 +72,17 @@ namespace valvivex.interaction.Tests
             Assert.Equal("Token není platný.", xml.SelectSingleNode("/Result/errorInnerText").InnerText);
         }
 
+        [Fact]
+        public void ServerSettings_reads_the_token_and_state_codes_under_the_root_element()
+        {
+            Server.Module();
+            using (var settings = new ServerSettings(new Tools.Xml("<HighestInteraction><Token>abc</Token><StateCodes>sk</StateCodes></HighestInteraction>")))
+            {
+                Assert.Equal("abc", settings.ServerAuthenticationToken);
+                Assert.Equal("sk-SK", settings.ServerLocalCodes);
+            }
+        }
+
         [Theory]
         [InlineData("Ke vzdálenému serveru se nelze připojit.", 404, "errorInnerText", "Ke vzdálenému serveru")]
         [InlineData("Vzdálený server vrátil chybu: (503) Server Unavailable.", 503, "errorMessage", "(503)")]
