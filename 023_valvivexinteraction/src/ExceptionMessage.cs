@@ -15,7 +15,7 @@ namespace valvivex.interaction
     {
         /// <summary>
         /// The element content is the InnerException of exc, written as its ToString text. When
-        /// there is no inner exception the element is left empty, and a null exc throws.
+        /// there is no inner exception exc itself is written, and a null exc throws.
         /// </summary>
         private static XDocument ToXDocument(Exception exc, string exceptionElement, StackTrace stack = null)
         {
@@ -28,7 +28,7 @@ namespace valvivex.interaction
                 xDoc = new XDocument(
                     new XElement("result",
                      new XElement(exceptionElement,
-                    new XElement("message", exc.InnerException)),
+                    new XElement("message", exc.InnerException ?? exc)),
                     new XElement("stack", stack.ToString())
                        ));
             }
@@ -36,7 +36,7 @@ namespace valvivex.interaction
             {
                 xDoc = new XDocument(
                     new XElement("result",
-                     new XElement(exceptionElement, exc.InnerException)));
+                     new XElement(exceptionElement, exc.InnerException ?? exc)));
             }
             return xDoc;
         }

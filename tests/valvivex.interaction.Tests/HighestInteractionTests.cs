@@ -83,6 +83,13 @@ namespace valvivex.interaction.Tests
             }
         }
 
+        [Fact]
+        public void ExceptionMessage_writes_an_exception_that_has_no_inner_one()
+        {
+            var write = typeof(ComStarter).Assembly.GetType("valvivex.interaction.ExceptionMessage").GetMethod("ErrorMessageToString");
+            Assert.Contains("InvalidOperationException: failed", (string)write.Invoke(null, new object[] { new InvalidOperationException("failed") }));
+        }
+
         [Theory]
         [InlineData("Ke vzdálenému serveru se nelze připojit.", 404, "errorInnerText", "Ke vzdálenému serveru")]
         [InlineData("Vzdálený server vrátil chybu: (503) Server Unavailable.", 503, "errorMessage", "(503)")]
