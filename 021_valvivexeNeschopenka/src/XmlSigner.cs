@@ -202,6 +202,8 @@ namespace valvivex.eNeschopenka
             catch (Exception e)
             {
                 Logger.Exception(e, false);
+                if (!ComStarter.AutoShowExceptions && serviceName != "IkreDpnTestService")
+                    throw new CsszException(e, 10029, "Podání se nepodařilo elektronicky podepsat.");
                 UI.Forms.InformationMessageBox.ShowModal(null, "Podání se nepodařilo elektronicky podepsat.\nPodání nebude elektronicky podepsáno.", "Upozornění");
                 return;
             }
