@@ -14,6 +14,9 @@ namespace valvivex.eNeschopenka.Tests
         [InlineData(typeof(TaskCanceledException), -1018)]
         [InlineData(typeof(UriFormatException), -1020)]
         [InlineData(typeof(FileNotFoundException), -1038)]
+        [InlineData(typeof(TimeoutException), -1019)]
+        [InlineData(typeof(IOException), -1036)]
+        [InlineData(typeof(InvalidOperationException), -1049)]
         public void ExceptionWriterGivesADerivedExceptionItsOwnErrorCode(Type type, int code)
         {
             using (var writer = new ExceptionWriter((Exception)Activator.CreateInstance(type)))
