@@ -92,5 +92,18 @@ namespace ETrzby.Tests
             Assert.True(response.WithClosure);
             Assert.Equal("LOOP0001", response.TerminalID);
         }
+
+        [Fact]
+        public void Failed_service_response_survives_serializing_its_exception()
+        {
+            var error = new ServiceResponseUserException(new ServiceResponse { RequestType = ServiceRequestTypeEnum.Reconciliation, OverallResult = "Failure" });
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, error);
+            stream.Position = 0;
+            var copy = (ServiceResponseUserException)formatter.Deserialize(stream);
+            Assert.Equal("Failure", error.Response?.OverallResult);
+            Assert.Equal("Failure", copy.Response?.OverallResult);
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace EPlatby.Communication
     /// <param name="context">Context.</param>
     protected ServiceResponseUserException(SerializationInfo info, StreamingContext context) : base(info, context)
     {
-      this.Data["Response"] = this.Response;
+      this.Response = (ServiceResponse)this.Data["Response"];
     }
 
     /// <summary>
@@ -39,8 +39,8 @@ namespace EPlatby.Communication
     /// </PermissionSet>
     public override void GetObjectData(SerializationInfo info, StreamingContext context)
     {
+      this.Data["Response"] = this.Response;
       base.GetObjectData(info, context);
-      this.Response = (ServiceResponse)this.Data["Response"];
     }
 
     /// <summary>
