@@ -1,6 +1,7 @@
 // The rules the jobs rest on: the server contract gate, the fault of a refused call, the filter panel's dates, the
 // filter's XML form and the EET CSV export of the record list.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -58,6 +59,27 @@ namespace ETrzby.Tests
             Assert.Equal(DateTime.Today, filter.dat_trzby_od);
             Assert.Equal(DateTime.Today, filter.dat_trzby_do);
             Assert.Equal("CZ1212121218", filter.eic_popl);
+        }
+
+        [Fact]
+        public void Filter_panel_reports_eic_changes_of_a_filter_given_after_loading()
+        {
+            var raised = new List<string>();
+            Ui.Run(() =>
+            {
+                using (var form = new System.Windows.Forms.Form())
+                {
+                    var first = new TrzbaFilter();
+                    var panel = new TrzbaFilterCtr { Filter = first };
+                    form.Controls.Add(panel);
+                    form.Show();
+                    panel.EicChanged += (s, e) => raised.Add(panel.Filter.eic_popl);
+                    panel.Filter = new TrzbaFilter();
+                    first.eic_popl = "CZ0000000000";
+                    panel.Filter.eic_popl = "CZ1212121218";
+                }
+            });
+            Assert.Equal(new[] { "CZ1212121218" }, raised);
         }
 
         [Fact]

@@ -78,13 +78,18 @@ namespace ETrzby.UI.Trzba
             {
             get { return trzbaFilterCmp1.InternalObject; }
             // Replacing the object updates bound controls through the component, but the unit text
-            // and pickers are copied here by hand. PropertyChanged is not attached to the new
-            // object here; only OnLoad attaches it.
+            // and pickers are copied here by hand. PropertyChanged moves from the old object to the
+            // new one once OnLoad has attached it; before that OnLoad attaches it.
             set
                 {
+                Filter.PropertyChanged -= this.Filter_PropertyChanged;
                 trzbaFilterCmp1.InternalObject = value;
                 this.txtJednotka.Text = Filter.id_jednotky.HasValue ? Filter.id_jednotky.Value.ToString() : string.Empty;
                 this.UpdateDates();
+                if ( this.Created )
+                    {
+                    Filter.PropertyChanged += new PropertyChangedEventHandler( this.Filter_PropertyChanged );
+                    }
                 }
             }
 
