@@ -24,7 +24,7 @@ namespace ECommunicationFirebirdPersistor
                 try
                 {
                     System.Data.DataTable sqlTable = new System.Data.DataTable();
-                    FbCommand sqlCmd = new FbCommand("select MessageID, IsRead from ED_MAILBOXMESSAGE where ID > 0 and SubmissionID = @SubmissionID", Connector.Connection);
+                    FbCommand sqlCmd = new FbCommand("select MessageID, IsRead from ED_MAILBOXMESSAGE where ID > 0 and SubmissionID = @SubmissionID", Connector.Connection, Connector.Transaction);
                     sqlCmd.Parameters.Add(new FbParameter("@SubmissionID", submissionID ?? string.Empty));
                     FbDataAdapter sqlAdapt = new FbDataAdapter(sqlCmd);
 

@@ -25,9 +25,9 @@ namespace ECommunicationFirebirdPersistor
                 try {
                     EBookOfSubmissionAttachments attachments = new EBookOfSubmissionAttachments();
                     DataTable table = new DataTable();
-                    FbDataAdapter adapter = new FbDataAdapter
+                    FbDataAdapter adapter = new FbDataAdapter(new FbCommand
                         ("select att.\"ORDER\" as XORDER, att.HAS_ALREADY_BEEN_SENT, att.NAME, att.CONTENT from ED_BOOKOFSUBMISSIONATTACH att " +
-                        "inner join ED_BOOKOFSUBMISSIONS book on (att.BOOK_OF_SUBMISSION_ID = book.ID and book.UNIQUEID = @id)", Connector.Connection);
+                        "inner join ED_BOOKOFSUBMISSIONS book on (att.BOOK_OF_SUBMISSION_ID = book.ID and book.UNIQUEID = @id)", Connector.Connection, Connector.Transaction));
                     adapter.SelectCommand.Parameters.Add("@id", bookOfSubmissionId);                    
                     adapter.Fill(table);
                     if (table.Rows.Count > 0)
@@ -63,7 +63,7 @@ namespace ECommunicationFirebirdPersistor
                 {
                     EBookOfSubmissionsRecord record = new EBookOfSubmissionsRecord();
                     DataTable table = new DataTable();
-                    FbDataAdapter adapter = new FbDataAdapter("select * from ED_BOOKOFSUBMISSIONS where UNIQUEID = @id", Connector.Connection);
+                    FbDataAdapter adapter = new FbDataAdapter(new FbCommand("select * from ED_BOOKOFSUBMISSIONS where UNIQUEID = @id", Connector.Connection, Connector.Transaction));
                     if (adapter.SelectCommand.Parameters.Contains("@id"))
                         adapter.SelectCommand.Parameters["@id"].Value = uniqueId;
                     else
@@ -195,8 +195,8 @@ namespace ECommunicationFirebirdPersistor
                         sqlCommandWhereClause += "(extract(year from SentDate) = @Year)";
                     }
 
-                    FbDataAdapter adapter = new FbDataAdapter(sqlCommand + (sqlCommandWhereClause == String.Empty ? "" : " where ") +
-                        sqlCommandWhereClause, Connector.Connection);
+                    FbDataAdapter adapter = new FbDataAdapter(new FbCommand(sqlCommand + (sqlCommandWhereClause == String.Empty ? "" : " where ") +
+                        sqlCommandWhereClause, Connector.Connection, Connector.Transaction));
 
                     if (!string.IsNullOrEmpty(filter.Creator))
                         adapter.SelectCommand.Parameters.Add("@Creator", filter.Creator);
@@ -297,11 +297,11 @@ namespace ECommunicationFirebirdPersistor
 
                     FbDataAdapter adapter = new FbDataAdapter();
                     adapter.InsertCommand = new FbCommand("insert into ED_BOOKOFSUBMISSIONATTACH (BOOK_OF_SUBMISSION_ID,\"ORDER\",HAS_ALREADY_BEEN_SENT,NAME,CONTENT) VALUES " +
-                        "((select ID from ED_BOOKOFSUBMISSIONS where UNIQUEID = @UNIQUEID), @ORDER, @HAS_ALREADY_BEEN_SENT, @NAME,@CONTENT)", Connector.Connection);
+                        "((select ID from ED_BOOKOFSUBMISSIONS where UNIQUEID = @UNIQUEID), @ORDER, @HAS_ALREADY_BEEN_SENT, @NAME,@CONTENT)", Connector.Connection, Connector.Transaction);
 
                     DataTable table = new DataTable();
                     FbCommand command = adapter.InsertCommand;
-                    FbCommand delete = new FbCommand("delete from ED_BOOKOFSUBMISSIONATTACH where BOOK_OF_SUBMISSION_ID = (select ID from ED_BOOKOFSUBMISSIONS where UNIQUEID = @UNIQUEID)", Connector.Connection);
+                    FbCommand delete = new FbCommand("delete from ED_BOOKOFSUBMISSIONATTACH where BOOK_OF_SUBMISSION_ID = (select ID from ED_BOOKOFSUBMISSIONS where UNIQUEID = @UNIQUEID)", Connector.Connection, Connector.Transaction);
                     delete.Parameters.Add("@UNIQUEID", uniqueId);
                     delete.ExecuteNonQuery();
                     for (int i = 0; i < attachments.Count; i++)
@@ -340,17 +340,17 @@ namespace ECommunicationFirebirdPersistor
                 try {
                     FbDataAdapter adapter = new FbDataAdapter();
                     adapter.SelectCommand = new FbCommand("select first 1 * from ED_BOOKOFSUBMISSIONS where UniqueID = @UniqueID",
-                        Connector.Connection);
+                        Connector.Connection, Connector.Transaction);
                     adapter.UpdateCommand = new FbCommand("update ED_BOOKOFSUBMISSIONS set Created = @Created, Creator = @Creator, FDavkaContent = @FDavkaContent, HCPCode = @HCPCode, HCPPersonName = @HCPPersonName, " +
                         "HICCode = @HICCode, InvoiceNumber = @InvoiceNumber, KDavkaContent = @KDavkaContent, PeriodFrom = @PeriodFrom, " +
                         "PeriodTo = @PeriodTo, Protocol = @Protocol, Request = @Request, RequestType = @RequestType, SentDate = @SentDate, " +
                         "ServerResponse = @ServerResponse, State = @State, SubmissionID = @SubmissionID, TotalSum = @TotalSum, UserDescription = @UserDescription where UniqueID = @UniqueID",
-                        Connector.Connection);
+                        Connector.Connection, Connector.Transaction);
                     adapter.InsertCommand = new FbCommand("insert into ED_BOOKOFSUBMISSIONS (Created, Creator, FDavkaContent, HCPCode, HCPPersonName, " +
                         "HICCode, InvoiceNumber, KDavkaContent, PeriodFrom, PeriodTo, Protocol, Request, RequestType, SentDate, " +
                         "ServerResponse, State, SubmissionID, TotalSum, UniqueID, UserDescription) values (@Created, @Creator, @FDavkaContent, @HCPCode, @HCPPersonName, @HICCode, " +
                         "@InvoiceNumber, @KDavkaContent, @PeriodFrom, @PeriodTo, @Protocol, @Request, @RequestType, @SentDate, @ServerResponse, " +
-                        "@State, @SubmissionID, @TotalSum, @UniqueID, @UserDescription)", Connector.Connection);
+                        "@State, @SubmissionID, @TotalSum, @UniqueID, @UserDescription)", Connector.Connection, Connector.Transaction);
 
                     DataTable table = new DataTable();
                     adapter.SelectCommand.Parameters.Clear();

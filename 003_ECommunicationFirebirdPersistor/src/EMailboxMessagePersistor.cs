@@ -49,7 +49,7 @@ namespace ECommunicationFirebirdPersistor
 
 				try
 				{
-					FbCommand cmd = new FbCommand("delete from ED_STORAGE where NAME = 'LastMessagesDownloadTime'", Connector.Connection);
+					FbCommand cmd = new FbCommand("delete from ED_STORAGE where NAME = 'LastMessagesDownloadTime'", Connector.Connection, Connector.Transaction);
 					cmd.ExecuteNonQuery();
 				}
 				finally
@@ -83,7 +83,7 @@ namespace ECommunicationFirebirdPersistor
 				try
 				{
 					DataTable dataTable = new DataTable();
-					FbDataAdapter da = new FbDataAdapter("select VALUEB from ED_STORAGE where NAME = 'LastMessagesDownloadTime'", Connector.Connection);
+					FbDataAdapter da = new FbDataAdapter(new FbCommand("select VALUEB from ED_STORAGE where NAME = 'LastMessagesDownloadTime'", Connector.Connection, Connector.Transaction));
 					da.Fill(dataTable);
 
 					if (dataTable.Rows.Count == 0)
@@ -156,7 +156,7 @@ namespace ECommunicationFirebirdPersistor
 						")";
 				}
 
-				FbDataAdapter da = new FbDataAdapter(sqlString + (whereString == string.Empty ? "" : " where ") + whereString, Connector.Connection);
+				FbDataAdapter da = new FbDataAdapter(new FbCommand(sqlString + (whereString == string.Empty ? "" : " where ") + whereString, Connector.Connection, Connector.Transaction));
 
 				if (!string.IsNullOrEmpty(filter.HICCode))
 				{
@@ -300,7 +300,7 @@ namespace ECommunicationFirebirdPersistor
 
 					sqlString += (whereString == string.Empty ? "" : " where ") + whereString;
 
-					FbDataAdapter da = new FbDataAdapter(sqlString, Connector.Connection);
+					FbDataAdapter da = new FbDataAdapter(new FbCommand(sqlString, Connector.Connection, Connector.Transaction));
 
 					if (filter.Attachments != AttachmentFilteringEnum.None)
 					{
@@ -503,7 +503,7 @@ namespace ECommunicationFirebirdPersistor
 
 					sqlString += (whereString == string.Empty ? "" : " where ") + whereString;
 
-					FbDataAdapter da = new FbDataAdapter(sqlString, Connector.Connection);
+					FbDataAdapter da = new FbDataAdapter(new FbCommand(sqlString, Connector.Connection, Connector.Transaction));
 
 					if (filter.Attachments != AttachmentFilteringEnum.None)
 					{
@@ -638,14 +638,14 @@ namespace ECommunicationFirebirdPersistor
 
 				da.SelectCommand = new FbCommand(
 					"select first 1 * from ED_STORAGE where NAME = 'LastMessagesDownloadTime'",
-					Connector.Connection);
+					Connector.Connection, Connector.Transaction);
 				da.UpdateCommand = new FbCommand(
 					"update ED_STORAGE set VALUEB = @VALUEB where NAME = 'LastMessagesDownloadTime'",
-					Connector.Connection);
+					Connector.Connection, Connector.Transaction);
 				da.InsertCommand = new FbCommand(
 					"insert into ED_STORAGE (NAME, VALUEB)" +
 					" values ('LastMessagesDownloadTime', @VALUEB)",
-					Connector.Connection);
+					Connector.Connection, Connector.Transaction);
 
 				DataTable dataTable = new DataTable();
 				da.Fill(dataTable);
@@ -691,16 +691,16 @@ namespace ECommunicationFirebirdPersistor
 
 					da.SelectCommand = new FbCommand(
 						"select first 1 * from ED_MAILBOX where UniqueID = @UniqueID",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 					da.UpdateCommand = new FbCommand(
 						"update ED_MAILBOX" +
 						" set Description = @Description, HICCode = @HICCode, MailboxID = @MailboxID, Name = @Name" +
 						" where UniqueID = @UniqueID",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 					da.InsertCommand = new FbCommand(
 						"insert into ED_MAILBOX (Description, HICCode, MailboxID, Name, UniqueID)" +
 						" values (@Description, @HICCode, @MailboxID, @Name, @UniqueID)",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 
 					DataTable dataTable = new DataTable();
 
@@ -766,20 +766,20 @@ namespace ECommunicationFirebirdPersistor
 
 					da.SelectCommand = new FbCommand(
 						"select first 1 * from ED_MAILBOXMESSAGE where UniqueID = @UniqueID",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 					da.UpdateCommand = new FbCommand(
 						"update ED_MAILBOXMESSAGE" +
 						" set Created = @Created, Creator = @Creator, Delivered = @Delivered, HasAttachments = @HasAttachments, HICCode = @HICCode, " +
 						"IsDeleted = @IsDeleted, IsNew = @IsNew, IsRead = @IsRead, MailboxID = @MailboxID, MessageID = @MessageID, Notice = @Notice, " +
 						"SubmissionID = @SubmissionID, Text = @Text" +
 						" where UniqueID = @UniqueID",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 					da.InsertCommand = new FbCommand(
 						"insert into ED_MAILBOXMESSAGE (Created, Creator, Delivered, HasAttachments, HICCode, IsDeleted, IsNew, IsRead, MailboxID, MessageID, Notice, " +
 						"SubmissionID, Text, UniqueID)" +
 						" values (@Created, @Creator, @Delivered, @HasAttachments, @HICCode, @IsDeleted, @IsNew, @IsRead, @MailboxID, @MessageID, @Notice, " +
 						"@SubmissionID, @Text, @UniqueID)",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 
 					DataTable dataTable = new DataTable();
 
@@ -866,20 +866,20 @@ namespace ECommunicationFirebirdPersistor
 
 					da.SelectCommand = new FbCommand(
 						"select first 1 * from ED_MAILBOXMESSAGE where UniqueID = @UniqueID",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 					da.UpdateCommand = new FbCommand(
 						"update ED_MAILBOXMESSAGE" +
 						" set Created = @Created, Creator = @Creator, Delivered = @Delivered, HasAttachments = @HasAttachments, HICCode = @HICCode, " +
 						"IsDeleted = @IsDeleted, IsNew = @IsNew, IsRead = @IsRead, MailboxID = @MailboxID, MessageID = @MessageID, Notice = @Notice, " +
 						"RawBytes = @RawBytes, SubmissionID = @SubmissionID, Text = @Text" +
 						" where UniqueID = @UniqueID",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 					da.InsertCommand = new FbCommand(
 						"insert into ED_MAILBOXMESSAGE (Created, Creator, Delivered, HasAttachments, HICCode, IsDeleted, IsNew, IsRead, MailboxID, MessageID, Notice, " +
 						"RawBytes, SubmissionID, Text, UniqueID)" +
 						" values (@Created, @Creator, @Delivered, @HasAttachments, @HICCode, @IsDeleted, @IsNew, @IsRead, @MailboxID, @MessageID, @Notice, " +
 						"@RawBytes, @SubmissionID, @Text, @UniqueID)",
-						Connector.Connection);
+						Connector.Connection, Connector.Transaction);
 
 					DataTable dataTable = new DataTable();
 

@@ -299,6 +299,20 @@ namespace ECommunicationFirebirdPersistor.Tests
         }
 
         [Fact]
+        public void Calls_WorkInTheTransactionTheHostOpenedOnTheConnection()
+        {
+            var conn = Connector.Instance();
+            conn.Open();
+            mail.SaveMailboxes(new[] { Mailbox("111", "ZZ") }, conn.BeginTransaction());
+            conn.Open();
+            book.Save(Submission("novak", "111", SubmissionStateEnum.ReadyToSend, new DateTime(2026, 12, 2), null), conn.BeginTransaction());
+            conn.Open();
+            Assert.Equal("novak", Assert.Single(book.LoadInfoRecords(new EBookOfSubmissionsFilter(), conn.BeginTransaction())).Creator);
+
+            Assert.Equal("111", Assert.Single(mail.LoadMailboxes(new EMailboxFilter { IncludeEmptyMailboxes = true }, null)).HICCode);
+        }
+
+        [Fact]
         public void LastMessagesDownloadTime_SaveLoadDelete()
         {
             mail.SaveLastMessagesDownloadTime(new DateTime(2026, 12, 18, 14, 30, 0), null);
