@@ -217,7 +217,7 @@ namespace DocumentServer
                 switch ((WiaPageSize)value)
                 {
                     case WiaPageSize.A4: this.ViewRect = new RectangleF(0, 0, 209, 296); break; 
-                    case WiaPageSize.Letter: this.ViewRect = new RectangleF(0, 0, 215.9f, 254); break; 
+                    case WiaPageSize.Letter: this.ViewRect = new RectangleF(0, 0, 215.9f, 279.4f); break; 
                     case WiaPageSize.A5: this.ViewRect = new RectangleF(0, 0, 148, 210); break; 
                     case WiaPageSize.A6: this.ViewRect = new RectangleF(0, 0, 105, 148); break; 
                     case WiaPageSize.B5: this.ViewRect = new RectangleF(0, 0, 176, 250); break; 

@@ -73,6 +73,18 @@ namespace DocumentServer.Tests
         }
 
         [Fact]
+        public void PageFormat_LetterSetsAPageElevenInchesHigh()
+        {
+            Environment.SetEnvironmentVariable("WIA_SCANNER", Page("flat.png", Color.White));
+            var scanner = new WiaScanner();
+            Assert.True(scanner.SelectScanner());
+
+            scanner.PageFormat = (int)WiaPageSize.Letter;
+
+            Assert.Equal(279, Math.Round(scanner.ViewRect.Height));
+        }
+
+        [Fact]
         public void ScanOneImage_SavesAJpegWithDescriptionAndDate()
         {
             Environment.SetEnvironmentVariable("WIA_SCANNER", Page("flat.png", Color.Khaki));
