@@ -374,7 +374,7 @@ namespace raldezo
 
 		public IObservable<XmlElement> Init2(IInitStruct initStruct)
 		{
-			IObservable<XmlElement> result = null;
+			AsyncSubject<XmlElement> result = null;
 			var debugSeq = Guid.NewGuid().ToString("N");
 			Trace.WriteLineIf(ssIntf.Enabled,
 				$"[{ssIntf.DisplayName}]|+Init2|{DateTime.Now.ToString("o")}|{debugSeq}|{initStruct.AisType}|{initStruct.AisUrl}|{initStruct.Certificate}|{initStruct.Key != null}|{string.Join(";", initStruct.Products)}|{initStruct.Serial}|{initStruct.ServerName}|{initStruct.ServerPort}|{string.Join(";", initStruct.Modules.Select(m => $"{m.ModuleName}-{m.Version}"))}");
@@ -409,6 +409,8 @@ namespace raldezo
 
 				if (ClientHelper.AllowInitServicePointManager)
 					StartupToolbox.initServicePointManager();
+				result.OnNext(null);
+				result.OnCompleted();
 			}
 			catch (Exception e)
 			{

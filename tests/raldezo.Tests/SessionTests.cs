@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Xml;
 using Xunit;
 
@@ -28,6 +29,14 @@ namespace raldezo.Tests
                 manifest.LoadXml(database.Manifest);
                 Assert.NotNull(manifest.SelectSingleNode("aisDb/installedModules/module[@name='etrzby']"));
             }
+        }
+
+        [Fact]
+        public void Init2XmlEndsTheObservableItGives()
+        {
+            Server.Start();
+            using (var client = new Client(new valvivex.lib.ValvivexContainer()))
+                Assert.True(client.Init2Xml(Server.InitXml("cache://session/F")).ToTask().Wait(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
