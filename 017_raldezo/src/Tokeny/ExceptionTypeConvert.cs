@@ -33,7 +33,7 @@ namespace raldezo.Tokeny
             {
                 ErrorCode = -2;
             }
-            else if (exc is ArgumentException)
+            else if (exc is ArgumentException && !(exc is ArgumentNullException) && !(exc is System.Globalization.CultureNotFoundException) && !(exc is System.ComponentModel.InvalidAsynchronousStateException))
             {
                 ErrorCode = -3;
             }
@@ -41,7 +41,7 @@ namespace raldezo.Tokeny
             {
                 ErrorCode = -4;
             }
-            else if (exc is JsonException)
+            else if (exc is JsonException && !(exc is JsonSerializationException) && !(exc is JsonWriterException) && !(exc is Newtonsoft.Json.Schema.JsonSchemaException))
             {
                 ErrorCode = -5;
             }
@@ -49,7 +49,7 @@ namespace raldezo.Tokeny
             {
                 ErrorCode = -6;
             }
-            else if (exc is FormatException)
+            else if (exc is FormatException && !(exc is UriFormatException))
             {
                 ErrorCode = -7;
             }
@@ -88,10 +88,6 @@ namespace raldezo.Tokeny
             else if (exc is StackOverflowException)
             {
                 ErrorCode = -16;
-            }
-            else if (exc is SystemException)
-            {
-                ErrorCode = -17;
             }
             else if (exc is TaskCanceledException)
             {
@@ -149,7 +145,7 @@ namespace raldezo.Tokeny
             {
                 ErrorCode = -31;
             }
-            else if (exc is XmlSchemaException)
+            else if (exc is XmlSchemaException && !(exc is XmlSchemaInferenceException))
             {
                 ErrorCode = -32;
             }
@@ -165,7 +161,7 @@ namespace raldezo.Tokeny
             {
                 ErrorCode = -35;
             }
-            else if (exc is System.IO.IOException)
+            else if (exc is System.IO.IOException && !(exc is System.IO.FileLoadException) && !(exc is System.IO.FileNotFoundException) && !(exc is System.IO.EndOfStreamException))
             {
                 ErrorCode = -36;
             }
@@ -224,6 +220,10 @@ namespace raldezo.Tokeny
             else if (exc is System.ComponentModel.InvalidAsynchronousStateException)
             {
                 ErrorCode = -51;
+            }
+            else if (exc is SystemException)
+            {
+                ErrorCode = -17;
             }
             return exc.GetType().ToString();
         }
